@@ -1,0 +1,95 @@
+using UnityEngine;
+
+/// <summary>
+/// Appear effect that trails the player at a fixed 35 units ahead, locked to the lane line it
+/// spawned on.
+/// </summary>
+public class BossAppearEffect : ObjectBase
+{
+    protected GameObject m_player;
+    protected BossControl.Direcetion Dir;
+    protected float m_basePos;
+
+    // Use this for initialization
+    void Start()
+    {
+        m_player = GameObject.Find("Player");
+        // Euler y is cast to int and normalised to 0..359; only exact right angles match a case,
+        // so any other heading leaves Dir at its default E_UP and m_basePos at 0.
+        int iAngle = (int)m_player.transform.localEulerAngles.y;
+        iAngle += 360;
+        iAngle %= 360;
+        switch (iAngle)
+        {
+            case 0:
+                Dir = BossControl.Direcetion.E_UP;
+                // Running along z keeps x fixed as the lane line; along x keeps z fixed.
+                m_basePos = transform.position.x;
+                break;
+
+            case 90:
+                Dir = BossControl.Direcetion.E_RIGHT;
+                m_basePos = transform.position.z;
+                break;
+
+            case 180:
+                Dir = BossControl.Direcetion.E_DOWN;
+                m_basePos = transform.position.x;
+                break;
+
+            case 270:
+                Dir = BossControl.Direcetion.E_LEFT;
+                m_basePos = transform.position.z;
+                break;
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        updatePosition();
+    }
+
+    private void updatePosition()
+    {
+        if (m_player == null)
+        {
+            m_player = GameObject.Find("Player");
+        }
+
+        if (m_player != null)
+        {
+            Vector3 pos = transform.position;
+            Vector3 forward = m_player.transform.TransformDirection(Vector3.forward);
+            // Named velocity but is a target point 35 units in front of the player.
+            Vector3 targetVelocity = m_player.transform.position + forward * 35.0f;
+            targetVelocity.y = pos.y;
+            switch (Dir)
+            {
+                case BossControl.Direcetion.E_UP:
+                    targetVelocity.x = m_basePos;
+                    pos.z = targetVelocity.z;
+                    break;
+
+                case BossControl.Direcetion.E_DOWN:
+                    targetVelocity.x = m_basePos;
+                    pos.z = targetVelocity.z;
+                    break;
+
+                case BossControl.Direcetion.E_RIGHT:
+                    targetVelocity.z = m_basePos;
+                    pos.x = targetVelocity.x;
+                    break;
+
+                case BossControl.Direcetion.E_LEFT:
+                    targetVelocity.z = m_basePos;
+                    pos.x = targetVelocity.x;
+                    break;
+            }
+            // Lerp factor deltaTime*2 eases sideways toward the lane line, while the running axis
+            // was already snapped to the target so it never lags behind the player.
+            Vector3 dir_speed = Vector3.Lerp(pos, targetVelocity, Time.deltaTime * 2.0f);
+            transform.position = dir_speed;
+        }
+    }
+}

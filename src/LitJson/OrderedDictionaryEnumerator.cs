@@ -1,0 +1,56 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace LitJson
+{
+    internal class OrderedDictionaryEnumerator : IDictionaryEnumerator
+    {
+        IEnumerator<KeyValuePair<string, JsonData>> list_enumerator;
+
+        /// <summary>
+        /// Returns the entry boxed as an object, for the non-generic IEnumerator interface.
+        /// </summary>
+        public object Current
+        {
+            get { return Entry; }
+        }
+
+        /// <summary>
+        /// Reads the wrapped Current, so it is valid only after MoveNext has returned true.
+        /// </summary>
+        public DictionaryEntry Entry
+        {
+            get
+            {
+                KeyValuePair<string, JsonData> curr = list_enumerator.Current;
+                return new DictionaryEntry(curr.Key, curr.Value);
+            }
+        }
+
+        public object Key
+        {
+            get { return list_enumerator.Current.Key; }
+        }
+
+        public object Value
+        {
+            get { return list_enumerator.Current.Value; }
+        }
+
+        public OrderedDictionaryEnumerator(
+                IEnumerator<KeyValuePair<string, JsonData>> enumerator)
+        {
+            list_enumerator = enumerator;
+        }
+
+        public bool MoveNext()
+        {
+            return list_enumerator.MoveNext();
+        }
+
+        public void Reset()
+        {
+            list_enumerator.Reset();
+        }
+    }
+}
