@@ -1,0 +1,12 @@
+using UnityEngine;
+using PureMVC.Patterns;
+using PureMVC.Interfaces;
+
+/// <summary>
+/// Second sub-command of StartUpCommand: registers the game's commands.
+/// </summary>
+public class BootstrapCommands : SimpleCommand {
+    public override void Execute(INotification notification) {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace SimpleFramework {
+    /// <summary>
+    /// A socket message body, handed to Lua's Network.OnSocket.
+    /// </summary>
+    public class ByteBuffer {
+    }
+}
