@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using PureMVC.Interfaces;
+using UnityEngine;
 
 namespace PureMVC.Interfaces
 {
@@ -97,11 +98,11 @@ namespace PureMVC.Patterns
         protected virtual void InitializeModel() { }
         protected virtual void InitializeView() { }
 
-        public virtual void RegisterCommand(string notificationName, Type commandType) { m_commands[notificationName] = commandType; }
-        public virtual void RemoveCommand(string notificationName) { m_commands.Remove(notificationName); }
+        public virtual void RegisterCommand(string notificationName, Type commandType) { m_commands[notificationName] = commandType; Debug.Log("PureMVC: command " + notificationName + " -> " + commandType.Name); }
+        public virtual void RemoveCommand(string notificationName) { if (m_commands.Remove(notificationName)) Debug.Log("PureMVC: command " + notificationName + " removed"); }
         public virtual bool HasCommand(string notificationName) { return m_commands.ContainsKey(notificationName); }
 
-        public virtual void RegisterProxy(IProxy proxy) { m_proxies[proxy.ProxyName] = proxy; proxy.OnRegister(); }
+        public virtual void RegisterProxy(IProxy proxy) { m_proxies[proxy.ProxyName] = proxy; Debug.Log("PureMVC: proxy " + proxy.ProxyName); proxy.OnRegister(); }
         public virtual IProxy RetrieveProxy(string proxyName) { IProxy p; return m_proxies.TryGetValue(proxyName, out p) ? p : null; }
         public virtual IProxy RemoveProxy(string proxyName) { IProxy p = RetrieveProxy(proxyName); if (p != null) { m_proxies.Remove(proxyName); p.OnRemove(); } return p; }
         public virtual bool HasProxy(string proxyName) { return m_proxies.ContainsKey(proxyName); }
@@ -110,6 +111,7 @@ namespace PureMVC.Patterns
         {
             if (m_mediators.ContainsKey(mediator.MediatorName)) return;
             m_mediators[mediator.MediatorName] = mediator;
+            Debug.Log("PureMVC: mediator " + mediator.MediatorName);
             foreach (string n in mediator.ListNotificationInterests())
             {
                 if (!m_interests.ContainsKey(n)) m_interests[n] = new List<IMediator>();

@@ -4,6 +4,7 @@
 -- Ids may arrive as floats (10000.0); they are normalised to integers before lookup.
 
 local function normid(id)
+    if id == nil then return nil end
     local n = tonumber(id)
     if n == nil then return id end
     return math.tointeger(n) or n
