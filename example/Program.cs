@@ -13,6 +13,10 @@ public static class Program
         string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(root, "example", "data");
         Engine.Init(root, data);
         Console.WriteLine("data folder: " + Application.persistentDataPath);
+        // the phone: online unless GAME_NETWORK=off; its app version from GAME_APP_VERSION
+        Device.NetworkAvailable = Environment.GetEnvironmentVariable("GAME_NETWORK") != "off";
+        Device.AppVersion = Environment.GetEnvironmentVariable("GAME_APP_VERSION") ?? Device.AppVersion;
+        if (Device.NetworkAvailable) StartServers(root);
         Engine.LoadScene(0);
         string line;
         while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
@@ -29,14 +33,37 @@ public static class Program
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                     Engine.Frame(Step);
                     break;
+                case "network":
+                    Device.NetworkAvailable = arg != "off";
+                    Console.WriteLine("network " + (Device.NetworkAvailable ? "on" : "off"));
+                    break;
+                case "answer":
+                    Device.AnswerMessageBox(arg);
+                    Engine.Frame(Step);
+                    break;
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: frames N | key NAME | quit");
+                    Console.WriteLine("commands: frames N | key NAME | network on|off | answer 0|1 (the native dialog) | quit");
                     break;
             }
         }
         return 0;
+    }
+
+    /// <summary>The game server and the HTTP time source, on the addresses of the game's Lua config.</summary>
+    static void StartServers(string root)
+    {
+        try
+        {
+            GameServer.ServerConfig c = GameServer.ServerConfig.Read(root);
+            GameServer.Server.Start(c.Host, c.Port);
+            if (!string.IsNullOrEmpty(c.TimeUrl)) GameServer.TimeServer.StartAt(c.TimeUrl);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("servers not started: " + e.Message);
+        }
     }
 
     /// <summary>The checkout: the first folder upwards that holds Resources/index.txt.</summary>

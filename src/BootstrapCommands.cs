@@ -7,6 +7,6 @@ using PureMVC.Interfaces;
 /// </summary>
 public class BootstrapCommands : SimpleCommand {
     public override void Execute(INotification notification) {
-        
+        Facade.RegisterCommand(NotiConst.DISPATCH_MESSAGE, typeof(SocketCommand));
     }
 }

@@ -335,7 +335,7 @@ public class DataLevels : XlsDataBase
 						// The rocket set is loaded once. Moving to state 2 stops it from being
 						// drawn again before the rocket time ends.
 						int rocketId = roadsframe.randRocket();
-						randBarriers = new DataBarriers(rocketId);
+						randBarriers = new DataBarriers(rocketId, 0);
 						m_rocketState = 2;
 					}
 					else if (m_bossRoadState)

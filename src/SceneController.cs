@@ -4,6 +4,15 @@ using UnityEngine;
 public class SceneController
 {
     /// <summary>
+    /// Scene ids for replaceScene: E_Game is the home scene, SCENE_BATTLE the run scene.
+    /// </summary>
+    public static class SceneType
+    {
+        public const int E_Game = 1;
+        public const int SCENE_BATTLE = 2;
+    }
+
+    /// <summary>
     /// Screen paths handed across a scene load; set by replaceScene and consumed once through
     /// NextUI.
     /// </summary>

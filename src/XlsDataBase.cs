@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 public class XlsDataBase
 {
+    //表所在的Lua目录
+    public static string PERFIX = "xlsdata/";
     //表名定义
     public static string NODE_ID = "id";
     public static string NODE_NAME = "name";

@@ -549,10 +549,10 @@ public class patternsystem : ObjectBase
                 break;
             case 90:
                 //assicate问题,联动变scale
-                road.transform.FindChild("Floors/floor[0]").localScale = new Vector3(1, 1, 0.5f);
+                road.transform.FindChild("Floors").GetChild(0).localScale = new Vector3(1, 1, 0.5f);
                 break;
             case 270:
-                road.transform.FindChild("Floors/floor[0]").localScale = new Vector3(1, 1, 0.5f);
+                road.transform.FindChild("Floors").GetChild(0).localScale = new Vector3(1, 1, 0.5f);
                 break;
             default:
                 break;

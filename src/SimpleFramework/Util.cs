@@ -61,6 +61,27 @@ namespace SimpleFramework {
         }
 
         /// <summary>
+        /// Calls the Lua global module.func(args...) through the LuaManager's state; its results, or null
+        /// (logged) when there is no such function or no Lua state yet.
+        /// </summary>
+        public static object[] CallMethod(string module, string func, params object[] args) {
+            LuaManager manager = LuaManager.Instance;
+            if (manager == null || manager.getMgr() == null) {
+                Debug.LogError("Util.CallMethod: no Lua state for " + module + "." + func);
+                return null;
+            }
+            string funcName = (module + "." + func).Replace("(Clone)", "");
+            LuaInterface.LuaFunction f = manager.getMgr().GetLuaFunction(funcName);
+            if (f == null) {
+                Debug.LogError("Util.CallMethod: no Lua function " + funcName);
+                return null;
+            }
+            object[] r = f.Call(args);
+            f.Dispose();
+            return r;
+        }
+
+        /// <summary>
         /// HashToMD5Hex
         /// </summary>
         public static string md5(string source) {

@@ -66,6 +66,25 @@ namespace UnityEngine
             currentVelocity = (currentVelocity - num * num6) * num3;
             return target + (num4 + num6) * num3;
         }
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = Repeat(target - current, 360f);
+            if (d > 180f) d -= 360f;
+            return d;
+        }
+        public static float MoveTowardsAngle(float current, float target, float maxDelta)
+        {
+            float d = DeltaAngle(current, target);
+            if (-maxDelta < d && d < maxDelta) return target;
+            return MoveTowards(current, current + d, maxDelta);
+        }
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
+        {
+            return SmoothDamp(current, current + DeltaAngle(current, target), ref currentVelocity, smoothTime);
+        }
+        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
+        public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
+        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
     }
 
     public struct Vector2

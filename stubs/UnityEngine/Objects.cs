@@ -116,6 +116,13 @@ namespace UnityEngine
             AttachComponent(c);
             return c;
         }
+        /// <summary>Unity 4: adds a script component by its class name.</summary>
+        public Component AddComponent(string className)
+        {
+            Type t = Engine.FindType(className);
+            if (t == null) { Debug.LogError("AddComponent: no script class named " + className); return null; }
+            return AddComponent(t);
+        }
         internal void AttachComponent(Component c)
         {
             c.m_gameObject = this;
@@ -186,6 +193,17 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { List<GameObject> l = new List<GameObject>(); foreach (GameObject go in Engine.AllObjects()) if (go.activeInHierarchy && go.tag == tag) l.Add(go); return l.ToArray(); }
         public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+
+        // Unity 4 shortcut properties (GetComponent of each kind).
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Light light { get { return GetComponent<Light>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public GUIText guiText { get { return GetComponent<GUIText>(); } }
     }
 
     public class Component : Object
@@ -211,6 +229,17 @@ namespace UnityEngine
         public void SendMessage(string method, object value, SendMessageOptions o) { m_gameObject.SendMessage(method, value, o); }
         public void BroadcastMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.DontRequireReceiver) { m_gameObject.BroadcastMessage(method, value, o); }
         public void SendMessageUpwards(string method, object value = null, SendMessageOptions o = SendMessageOptions.DontRequireReceiver) { m_gameObject.SendMessageUpwards(method, value, o); }
+
+        // Unity 4 shortcut properties (GetComponent of each kind).
+        public Renderer renderer { get { return m_gameObject.renderer; } }
+        public Collider collider { get { return m_gameObject.collider; } }
+        public Animation animation { get { return m_gameObject.animation; } }
+        public AudioSource audio { get { return m_gameObject.audio; } }
+        public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
+        public Camera camera { get { return m_gameObject.camera; } }
+        public Light light { get { return m_gameObject.light; } }
+        public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
+        public GUIText guiText { get { return m_gameObject.guiText; } }
     }
 
     public class Behaviour : Component
