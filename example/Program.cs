@@ -41,10 +41,38 @@ public static class Program
                     Device.AnswerMessageBox(arg);
                     Engine.Frame(Step);
                     break;
+                case "click":
+                    GameObject target = FindObject(arg);
+                    if (target == null) Console.WriteLine("no object " + arg);
+                    else if (!UICamera.Click(target)) Console.WriteLine(arg + " does not take a touch now");
+                    Engine.RunFrames(2, Step);
+                    break;
+                case "show":
+                    Show(arg);
+                    break;
+                case "swipe":
+                    Swipe(arg);
+                    break;
+                case "tap":
+                    Input.MouseDown(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+                    Engine.Frame(Step);
+                    Input.MouseUp(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+                    Engine.Frame(Step);
+                    break;
+                case "pause":
+                case "resume":
+                    bool paused = words[0] == "pause";
+                    foreach (GameObject go in Engine.AllObjects())
+                    {
+                        go.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+                        go.SendMessage("OnApplicationFocus", !paused, SendMessageOptions.DontRequireReceiver);
+                    }
+                    Engine.Frame(Step);
+                    break;
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: frames N | key NAME | network on|off | answer 0|1 (the native dialog) | quit");
+                    Console.WriteLine("commands: frames N | click NAME/PATH | show NAME/PATH | swipe left|right|up|down | tap | key NAME | pause | resume | network on|off | answer 0|1 (the native dialog) | quit");
                     break;
             }
         }
@@ -64,6 +92,47 @@ public static class Program
         {
             Console.WriteLine("servers not started: " + e.Message);
         }
+    }
+
+    /// <summary>An active object by name or by a path's end; the newest one when several match (the top screen).</summary>
+    static GameObject FindObject(string path)
+    {
+        string[] parts = path.Trim('/').Split('/');
+        GameObject best = null;
+        foreach (GameObject go in Engine.AllObjects())
+        {
+            if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+            Transform t = go.transform;
+            bool ok = true;
+            for (int i = parts.Length - 2; i >= 0 && ok; i--) { t = t.parent; ok = t != null && t.name == parts[i]; }
+            if (ok && (best == null || go.GetInstanceID() > best.GetInstanceID())) best = go;
+        }
+        return best;
+    }
+
+    /// <summary>Prints the text of every active label under an object, with the label's path.</summary>
+    static void Show(string path)
+    {
+        GameObject root = FindObject(path);
+        if (root == null) { Console.WriteLine("no object " + path); return; }
+        foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+        {
+            string name = label.name;
+            for (Transform t = label.transform.parent; t != null && t != root.transform.parent; t = t.parent) name = t.name + "/" + name;
+            Console.WriteLine(name + ": " + label.processedText);
+        }
+    }
+
+    /// <summary>A finger drawn across the screen over a few frames.</summary>
+    static void Swipe(string dir)
+    {
+        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Vector3 step = dir == "left" ? new Vector3(-40, 0, 0) : dir == "right" ? new Vector3(40, 0, 0) : dir == "up" ? new Vector3(0, 40, 0) : new Vector3(0, -40, 0);
+        Input.MouseDown(from);
+        Engine.Frame(Step);
+        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Step); }
+        Input.MouseUp(from + step * 3);
+        Engine.Frame(Step);
     }
 
     /// <summary>The checkout: the first folder upwards that holds Resources/index.txt.</summary>

@@ -57,6 +57,7 @@ public class LuaBridgeTests : IDisposable
     public void LuaDataRegisteredFromLuaIsFoundByLuaManager()
     {
         Run("mod", @"
+            Runs = (Runs or 0) + 1
             local d = LuaData.New('mod')
             d:setFunction('Mod.add', function(a, b) return a + b, d.Name end)
             d:setTable('Mod', { k = 1 })
@@ -65,7 +66,8 @@ public class LuaBridgeTests : IDisposable
         Assert.NotNull(data);
         Assert.Equal(new object[] { 5.0, "mod" }, LuaManager.callFunction("mod", "Mod.add", 2, 3));
         Assert.Equal(1.0, data.getTable("Mod")["k"]);
-        Assert.Null(m_mgr.DoFile("mod"));   // a file runs only once
+        Assert.Null(m_mgr.DoFile("mod"));   // a file runs only once, DoFile'd or require'd
+        Assert.Equal(1.0, m_mgr.DoString("require 'mod' return Runs")[0]);
     }
 
     [Fact]

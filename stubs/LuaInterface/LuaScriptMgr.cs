@@ -183,6 +183,15 @@ function H.makeprint(log)
   end
 end
 function H.addpath(p) package.path = p .. '?.lua;' .. package.path end
+function H.isloaded(name)
+  return package.loaded[name] ~= nil or package.loaded[(name:gsub('/', '.'))] ~= nil
+end
+function H.markloaded(name, v)
+  if v == nil then v = true end
+  local dotted = (name:gsub('/', '.'))
+  if package.loaded[name] == nil then package.loaded[name] = v end
+  if package.loaded[dotted] == nil then package.loaded[dotted] = v end
+end
 H.ubox = setmetatable({}, { __mode = 'v' })
 H.rcache = {}
 unpack = unpack or table.unpack
@@ -895,13 +904,17 @@ return H
 
     internal void Unref(int reference) { if (m_alive) lua.Unref(LuaRegistry.Index, reference); }
 
-    /// <summary>Runs Util.LuaPath() + name + ".lua" (name without ".lua"), once per name, as uLua does; its results, or null.</summary>
+    /// <summary>
+    /// Runs Util.LuaPath() + name + ".lua" (name without ".lua"), once per name, as uLua does; its
+    /// results, or null. A file Lua already require'd is not run again, and a file run here counts as
+    /// loaded for require (package.loaded).
+    /// </summary>
     public object[] DoFile(string fileName)
     {
         if (!m_alive || fileName == null) return null;
         string name = fileName.Replace('\\', '/');
         if (name.EndsWith(".lua", StringComparison.Ordinal)) name = name.Substring(0, name.Length - 4);
-        if (m_loaded.Contains(name)) return null;
+        if (m_loaded.Contains(name) || CallHelper("isloaded", name, null)) return null;
         string path = LuaPath() + name + ".lua";
         if (!File.Exists(path))
         {
@@ -911,6 +924,21 @@ return H
         m_loaded.Add(name);
         object[] r = RunChunk(File.ReadAllBytes(path), "@" + name + ".lua", "LuaScriptMgr.DoFile " + name);
         if (r == null) m_loaded.Remove(name);
+        else CallHelper("markloaded", name, r.Length > 0 ? r[0] : null);
+        return r;
+    }
+
+    /// <summary>Calls a helper of the helper chunk with (name, value); whether its first result is true.</summary>
+    bool CallHelper(string helper, string name, object value)
+    {
+        Lua l = lua;
+        int oldTop = l.GetTop();
+        l.RawGetInteger(LuaRegistry.Index, m_helpersRef);
+        l.GetField(-1, helper);
+        PushStr(l, name);
+        PushAny(l, value);
+        bool r = l.PCall(2, 1, 0) == LuaStatus.OK && l.ToBoolean(-1);
+        l.SetTop(oldTop);
         return r;
     }
 
@@ -1273,10 +1301,10 @@ return H
         LuaType lt = l.Type(index);
         if (lt == LuaType.Nil || lt == LuaType.None) return null;
         object o = GetMgr(L).ToObject(l, index);
-        object r;
+        object r = o;
         if (o != null && t != null && !GetMgr(L).ConvertTo(o, t, out r))
             throw new LuaScriptException(string.Format("bad argument #{0} ({1} expected, got {2})", index, t.Name, TypeNameAt(l, index)));
-        return o;
+        return r;
     }
 
     public static UnityEngine.Object GetUnityObject(IntPtr L, int index, Type t)
