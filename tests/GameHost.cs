@@ -1,4 +1,4 @@
-// Test helper: starts the engine stand-in on a fresh data folder, as the example does.
+// Test helper: starts the engine stand-in on the test run's data folder, as the example does.
 using System;
 using System.IO;
 using UnityEngine;
@@ -8,6 +8,9 @@ using Xunit;
 
 public static class GameHost
 {
+    /// <summary>The device's storage for the whole test run (the game caches its save path in statics).</summary>
+    public static readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
     public static string Root
     {
         get
@@ -18,13 +21,21 @@ public static class GameHost
         }
     }
 
-    /// <summary>A new engine on an empty data folder, with scene 0 loaded and run for the given frames.</summary>
-    public static string Boot(int frames = 1, string data = null)
+    /// <summary>A new engine with scene 0 loaded and run for the given frames; a new player unless keepData.</summary>
+    public static string Boot(int frames = 1, bool keepData = false)
     {
-        data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Engine.Init(Root, data);
+        if (!keepData && Directory.Exists(Data)) Directory.Delete(Data, true);
+        Engine.Init(Root, Data);
         Engine.LoadScene(0);
         Engine.RunFrames(frames);
-        return data;
+        return Data;
+    }
+
+    /// <summary>Boots and runs until LuaLoader has unpacked the scripts and main has loaded every module.</summary>
+    public static void BootLua(bool keepData = false)
+    {
+        Boot(1, keepData);
+        for (int i = 0; i < 600 && (LuaManager.Instance == null || LuaManager.Instance["main"] == null); i++) Engine.Frame(1f / 60f);
+        Assert.NotNull(LuaManager.Instance["main"]);
     }
 }
