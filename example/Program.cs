@@ -50,6 +50,15 @@ public static class Program
                 case "show":
                     Show(arg);
                     break;
+                case "type":
+                    // the phone's keyboard: the text typed into an input field (nothing after the path = cleared)
+                    string[] pt = arg.Split(new[] { ' ' }, 2);
+                    GameObject field = FindObject(pt[0]);
+                    UIInput input = field != null ? field.GetComponent<UIInput>() : null;
+                    if (input == null) Console.WriteLine("no input field " + pt[0]);
+                    else input.value = pt.Length > 1 ? pt[1] : "";
+                    Engine.Frame(Step);
+                    break;
                 case "swipe":
                     Swipe(arg);
                     break;
@@ -72,7 +81,7 @@ public static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: frames N | click NAME/PATH | show NAME/PATH | swipe left|right|up|down | tap | key NAME | pause | resume | network on|off | answer 0|1 (the native dialog) | quit");
+                    Console.WriteLine("commands: frames N | click NAME/PATH | show NAME/PATH | type NAME/PATH TEXT | swipe left|right|up|down | tap | key NAME | pause | resume | network on|off | answer 0|1 (the native dialog) | quit");
                     break;
             }
         }
@@ -85,6 +94,8 @@ public static class Program
         try
         {
             GameServer.ServerConfig c = GameServer.ServerConfig.Read(root);
+            // the time host the game's code names (config timeHost), pointed at the time stand-in (timeUrl)
+            if (!string.IsNullOrEmpty(c.TimeUrl) && !string.IsNullOrEmpty(c.TimeHost)) WWW.HostMap[c.TimeHost] = new Uri(c.TimeUrl).Authority;
             GameServer.Server.Start(c.Host, c.Port);
             if (!string.IsNullOrEmpty(c.TimeUrl)) GameServer.TimeServer.StartAt(c.TimeUrl);
         }
@@ -133,6 +144,14 @@ public static class Program
         for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Step); }
         Input.MouseUp(from + step * 3);
         Engine.Frame(Step);
+        // on a screen, the finger drags the drag area it crosses (the newest object listening for NGUI drags, not clicks)
+        GameObject area = null;
+        foreach (GameObject go in Engine.AllObjects())
+        {
+            UIEventListener[] l = go.activeInHierarchy ? go.GetComponents<UIEventListener>() : new UIEventListener[0];
+            if (l.Length > 0 && l[0].onDrag != null && l[0].onClick == null && (area == null || go.GetInstanceID() > area.GetInstanceID())) area = go;
+        }
+        if (area != null && UICamera.Drag(area, step, step, step)) Engine.RunFrames(2, Step);
     }
 
     /// <summary>The checkout: the first folder upwards that holds Resources/index.txt.</summary>

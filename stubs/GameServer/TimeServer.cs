@@ -86,6 +86,7 @@ namespace GameServer
                     string[] parts = requestLine.Split(' ');
                     lock (Requests) Requests.Add(parts.Length > 1 ? parts[1] : "");
                     string date = Now().ToUniversalTime().ToString("r", CultureInfo.InvariantCulture);
+                    Console.WriteLine("[time] " + requestLine + " -> Date: " + date);
                     byte[] body = Encoding.UTF8.GetBytes("{\"errNum\":0,\"errMsg\":\"success\"}");
                     string head = "HTTP/1.1 200 OK\r\n" +
                                   "Date: " + date + "\r\n" +
@@ -109,6 +110,8 @@ namespace GameServer
         public string Host;
         public int Port;
         public string TimeUrl;
+        /// <summary>The host name the game's code asks the time of (config timeHost), served at TimeUrl.</summary>
+        public string TimeHost;
 
         public static ServerConfig Read(string projectRoot)
         {
@@ -118,6 +121,7 @@ namespace GameServer
             c.Host = Value(text, "serverHost");
             string port = Value(text, "serverPort");
             c.TimeUrl = Value(text, "timeUrl");
+            c.TimeHost = Value(text, "timeHost");
             if (c.Host == null || port == null) throw new InvalidDataException("config.lua has no serverHost/serverPort");
             c.Port = int.Parse(port, CultureInfo.InvariantCulture);
             return c;

@@ -5,7 +5,7 @@
 Config = {
     umengAppKey = "happyrun000000000000000",
     umengchannel = "default",
-    packageName = "com.happyrun.game",
+    packageName = "com.fenvavel.happyrun",
     channel = "default",            -- must equal ld_recharge "channel" of the offers shown
     sdkpaychannelid = 0,
     otherpay = nil,                 -- nil: no payment chooser
@@ -21,7 +21,7 @@ Config = {
     bSDKLogin = true,
     bShareScreen = false,
     bShowUserId = false,
-    bSound = true,
+    bSound = false,                 -- true: the payment SDK decides the sound (isMusicEnabled), not the saved setting
     changeprice = false,
     payextra = false,
 
@@ -29,6 +29,7 @@ Config = {
     serverHost = "127.0.0.1",
     serverPort = 17890,
     timeUrl = "http://127.0.0.1:17891/time",
+    timeHost = "apistore.baidu.com",  -- the host DateManager asks the time of; the host maps it to timeUrl
 }
 
 -- value of a key, or nil

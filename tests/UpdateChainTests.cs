@@ -1,0 +1,168 @@
+// UpdateManager's start-up check and the SDK login, run against the device and server stand-ins with the real
+// Lua config and protocol helper: offline it reads the local sign cache, online the licence check is refused
+// by the server stand-in, and either way Msg_CheckUpdate lets the boot go on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameServer;
+using ICSharpCode.SharpZipLib.BZip2;
+using LuaInterface;
+using SimpleFramework;
+using SimpleFramework.Manager;
+using UnityEngine;
+using Xunit;
+
+public class UpdateChainTests : IDisposable
+{
+    readonly List<string> m_posted = new List<string>();
+    readonly UNotificationEventHandler m_observer;
+    Server m_server;
+
+    public UpdateChainTests()
+    {
+        m_observer = (name, args) => m_posted.Add(name);
+    }
+
+    void Observe(params string[] names)
+    {
+        foreach (string n in names) UNotificationCenter.sharedNotificationCenter().addObserver(n, m_observer);
+    }
+
+    public void Dispose()
+    {
+        foreach (string n in new[] { "Msg_CheckUpdate", "Msg_NetworkError", "Msg_BackButtonCannel" })
+            UNotificationCenter.sharedNotificationCenter().removeObserver(n, m_observer);
+        if (m_server != null) NetHost.Stop(m_server);
+        else if (LuaManager.Instance != null) LuaManager.Instance.Destroy();
+        UpdateManager.bDisableGame = 0;
+    }
+
+    static string SignCache { get { return Path.Combine(Application.persistentDataPath, AppConst.AppMark, "basedata.bin"); } }
+
+    [Fact]
+    public void OfflineTheCheckReadsTheLocalSignCacheAndPostsMsgCheckUpdate()
+    {
+        NetHost.StartLua();
+        Device.NetworkAvailable = false;
+        Assert.False(SystemManager.isNetworkAvailable());
+        Observe("Msg_CheckUpdate");
+        UpdateManager.bDisableGame = 1;
+
+        UpdateManager.startCheckUpdate();
+
+        Assert.Equal(new[] { "Msg_CheckUpdate" }, m_posted.ToArray());
+        Assert.Equal(0, UpdateManager.bDisableGame);          // first start: no cache, nothing to hold against
+        Assert.True(Directory.Exists(Path.GetDirectoryName(SignCache)));
+        Assert.Null(GameObject.Find(ManagerName.Network));    // no connection was tried
+    }
+
+    [Fact]
+    public void TheServerRefusesTheLicenceSoTheGameIsDisabledAndStaysSoOffline()
+    {
+        m_server = NetHost.StartLuaAndServer();
+        m_server.GiftState = 0;
+        SystemManager.DeviceIdentifier = "device-1";
+        Observe("Msg_CheckUpdate", "Msg_NetworkError");
+        Assert.True(SystemManager.isNetworkAvailable());
+
+        UpdateManager.startCheckUpdate();
+        NetHost.RunUntil(() => m_posted.Count > 0);
+
+        Assert.Equal(new[] { "Msg_CheckUpdate" }, m_posted.ToArray());
+        Assert.Equal(1, UpdateManager.bDisableGame);
+        Assert.Equal(new[] { "PackageSign", "GiftSwitch", "CheckVersion" }, m_server.Requests.ToArray());
+        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
+        Assert.Equal(false, config["bGiftUI"]);                 // the server's gift switch
+        Assert.False(NetworkManager.getInstance().IsConnected);   // closed after CheckVersion
+        Assert.True(File.Exists(SignCache));
+
+        // the next start has no network: the refusal kept in the cache still holds
+        Device.NetworkAvailable = false;
+        UpdateManager.bDisableGame = 0;
+        UpdateManager.startCheckUpdate();
+        Assert.Equal(1, UpdateManager.bDisableGame);
+        Assert.Equal(2, m_posted.Count);
+    }
+
+    [Fact]
+    public void WithNoServerTheCheckStillFinishes()
+    {
+        NetHost.StartLua();
+        NetHost.SetServerPort(NetHost.FreePort());
+        Observe("Msg_CheckUpdate");
+        UpdateManager.startCheckUpdate();
+        NetHost.RunUntil(() => m_posted.Count > 0);
+        Assert.Equal(new[] { "Msg_CheckUpdate" }, m_posted.ToArray());
+        Assert.Equal(0, UpdateManager.bDisableGame);
+    }
+
+    [Fact]
+    public void SdkLoginGetsAUserIdFromTheServerStablePerAccount()
+    {
+        m_server = NetHost.StartLuaAndServer();
+        IAPUserLogin.InitLogin();
+        List<IAPUserLogin.LoginRes> results = new List<IAPUserLogin.LoginRes>();
+        IAPUserLogin.getInstance().Login((state, info) => results.Add(state));
+        NetHost.RunUntil(() => results.Count == 1);
+        string userId = IAPUserLogin.getLoginInfo("user_id");
+        Assert.Equal(IAPUserLogin.LoginRes.Success, results[0]);
+        Assert.Equal(Device.Uin, IAPUserLogin.getLoginInfo("uin"));
+        Assert.True(Util.Int(userId) > 0);
+        Assert.Contains("SDKLogin", m_server.Requests);
+
+        IAPUserLogin.getInstance().Login((state, info) => results.Add(state));
+        NetHost.RunUntil(() => results.Count == 2);
+        Assert.Equal(userId, IAPUserLogin.getLoginInfo("user_id"));
+        Assert.False(NetworkManager.getInstance().IsConnected);
+    }
+
+    static byte[] BZip(byte[] data)
+    {
+        MemoryStream m = new MemoryStream();
+        using (BZip2OutputStream z = new BZip2OutputStream(m)) z.Write(data, 0, data.Length);
+        return m.ToArray();
+    }
+
+    static byte[] Int64(long v) { return BitConverter.GetBytes(v); }   // bsdiff's offtout for v >= 0 (little endian)
+
+    [Fact]
+    public void APatchBuildsTheNewFileFromTheOld()
+    {
+        Engine.Init(GameHost.Root, GameHost.Data);
+        Directory.CreateDirectory(AssetsManager.WritePath);
+        byte[] oldData = System.Text.Encoding.ASCII.GetBytes("hello world");
+        byte[] newData = System.Text.Encoding.ASCII.GetBytes("hello there!");
+        // one control entry: 6 bytes old+diff ("hello "), 6 bytes from the extra block ("there!"), no seek
+        MemoryStream ctrl = new MemoryStream();
+        foreach (long v in new long[] { 6, 6, 0 }) ctrl.Write(Int64(v), 0, 8);
+        byte[] c = BZip(ctrl.ToArray()), d = BZip(new byte[6]), e = BZip(System.Text.Encoding.ASCII.GetBytes("there!"));
+        MemoryStream patch = new MemoryStream();
+        patch.Write(System.Text.Encoding.ASCII.GetBytes("BSDIFF40"), 0, 8);
+        foreach (long v in new long[] { c.Length, d.Length, newData.Length }) patch.Write(Int64(v), 0, 8);
+        patch.Write(c, 0, c.Length); patch.Write(d, 0, d.Length); patch.Write(e, 0, e.Length);
+        File.WriteAllBytes(Path.Combine(AssetsManager.WritePath, "old.bin"), oldData);
+        File.WriteAllBytes(Path.Combine(AssetsManager.WritePath, "p.patch"), patch.ToArray());
+
+        AssetsManager.buildPatch("old.bin", "new.bin", "p.patch");
+
+        Assert.Equal(newData, File.ReadAllBytes(Path.Combine(AssetsManager.WritePath, "new.bin")));
+    }
+
+    [Fact]
+    public void TheBackButtonDialogIsAnsweredThroughKeyPadCallback()
+    {
+        NetHost.StartLua();
+        Observe("Msg_BackButtonCannel");
+        new GameObject("SystemManager").AddComponent<SystemManager>();
+        Engine.Frame(1f / 60);
+        Input.PressKey(KeyCode.Escape);
+        Engine.Frame(1f / 60);
+        Assert.Equal("SystemManager", Device.OpenDialog);
+        Assert.Equal(0f, Time.timeScale);
+        Device.AnswerMessageBox("1");
+        Engine.Frame(1f / 60);
+        Assert.Equal(new[] { "Msg_BackButtonCannel" }, m_posted.ToArray());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Device.QuitCalled);
+    }
+}
