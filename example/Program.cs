@@ -121,7 +121,7 @@ public static class Program
         return best;
     }
 
-    /// <summary>Prints the text of every active label under an object, with the label's path.</summary>
+    /// <summary>Prints the text of every active label under an object, with the label's path, then the named sprites and the sound players.</summary>
     static void Show(string path)
     {
         GameObject root = FindObject(path);
@@ -132,6 +132,18 @@ public static class Program
             for (Transform t = label.transform.parent; t != null && t != root.transform.parent; t = t.parent) name = t.name + "/" + name;
             Console.WriteLine(name + ": " + label.processedText);
         }
+        // sprites the code has named (a toggle's state, an icon) and sound players (the music)
+        foreach (UISprite sprite in root.GetComponentsInChildren<UISprite>())
+            if (!string.IsNullOrEmpty(sprite.spriteName)) Console.WriteLine(PathUnder(sprite.transform, root) + ": [sprite " + sprite.spriteName + "]");
+        foreach (AudioSource audio in root.GetComponentsInChildren<AudioSource>())
+            Console.WriteLine(PathUnder(audio.transform, root) + ": [sound " + (audio.isPlaying ? "playing " + audio.clip.name : "stopped") + "]");
+    }
+
+    static string PathUnder(Transform t, GameObject root)
+    {
+        string name = t.name;
+        for (Transform p = t.parent; p != null && p != root.transform.parent; p = p.parent) name = p.name + "/" + name;
+        return name;
     }
 
     /// <summary>A finger drawn across the screen over a few frames.</summary>

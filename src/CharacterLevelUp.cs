@@ -212,7 +212,7 @@ public class CharacterLevelUp : UIBase
                 LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.CurRoleLevelup");
                 UpdateAfterLevelUp();
                 int type = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_RoleUpgradeLevel")[0]);
-                LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", type, m_currentLevel);
+                LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", type, Util.Int(m_role["level"]));
                 SoundManager.Instance.PlayEffect("levelup");
                 int nextLevel = Util.Int(m_role["level"]) + 1;
                 PlayLevelUpEffect();

@@ -232,6 +232,6 @@ public class DateManager : ObjectBase {
         }
         // Called on every outcome. After a parse failure, state is still true while the date is
         // the 1970 epoch.
-        m_netcallback(state, tm);
+        NetTimeCallback cb = m_netcallback; m_netcallback = null; cb(state, tm);
     }
 }

@@ -1755,7 +1755,7 @@ public class UIHome : UIBase
                 // Transforming swaps the type stored at the current index, so browsing left or
                 // right from here starts from the transformed form. m_bianState toggles between 0
                 // (base) and 1 (transformed).
-                if (m_bianState == 0)
+                if (tmpinfo1.bianType <= 0)
                 {
                     if (tmpinfo1.nextType > 0)
                     {
@@ -1764,7 +1764,7 @@ public class UIHome : UIBase
                         bianshenPerson();
                     }
                 }
-                else if (m_bianState == 1)
+                else if (tmpinfo1.bianType > 0)
                 {
                     if (tmpinfo1.bianType > 0)
                     {

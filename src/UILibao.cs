@@ -215,7 +215,7 @@ public class UILibao : UIBase {
                 UIRewardLayer.getReward(l_drop);
                 // Registered after getReward; when the reward is closed, daojuCallback sends the
                 // guide to the "shoufeilibao" step.
-                UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
+                if(guideindex == Util.Int(table["mianfeilibao"].ToString())) UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
             } else {
                 // Purchase returns at once, the result arrives in callback, and the guide step
                 // advances before that result is known.

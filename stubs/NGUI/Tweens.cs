@@ -12,13 +12,15 @@ namespace AnimationOrTween
     public enum DisableCondition { DisableAfterReverse = -1, DoNotDisable = 0, DisableAfterForward = 1 }
 }
 
-/// <summary>A call to make later: a C# delegate, or a method named on a target component (found by name, like a message).</summary>
+/// <summary>A call to make later: a C# delegate, or a method named on a target component (found by name, like a message).
+/// In the Resources index a button's list reads "UIButton.onClick = @objectPath Method" (the first MonoBehaviour listed on that object is the target).</summary>
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
     Callback m_callback;
-    MonoBehaviour m_target;
-    string m_methodName;
+    [SerializeField] MonoBehaviour m_target;
+    [SerializeField] string m_methodName;
     public bool oneShot;
 
     public EventDelegate() { }

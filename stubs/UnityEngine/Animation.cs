@@ -197,6 +197,25 @@ namespace UnityEngine
             return new AnimatorStateInfo { m_name = m_state, m_length = stateLength, m_normalizedTime = stateLength > 0 ? m_stateTime / stateLength : 0 };
         }
         public bool IsInTransition(int layer) { return false; }
-        void Update() { m_stateTime += Time.deltaTime * speed; }
+        /// <summary>Animation events of placeholder art, "state@seconds=method(arg)": sent (SendMessage) once when
+        /// the state being played reaches that time, e.g. "role_flyin@1=personFly(1)".</summary>
+        public List<string> events = new List<string>();
+        void Update()
+        {
+            float before = m_stateTime;
+            m_stateTime += Time.deltaTime * speed;
+            foreach (string e in events.ToArray())
+            {
+                int at = e.IndexOf('@'), eq = e.IndexOf('='), open = e.IndexOf('(');
+                if (at < 0 || eq < at || e.Substring(0, at).Trim() != m_state) continue;
+                float t = float.Parse(e.Substring(at + 1, eq - at - 1), System.Globalization.CultureInfo.InvariantCulture);
+                if (before >= t || m_stateTime < t) continue;
+                string method = (open < 0 ? e.Substring(eq + 1) : e.Substring(eq + 1, open - eq - 1)).Trim();
+                string arg = open < 0 ? null : e.Substring(open + 1).TrimEnd(')', ' ');
+                int n;
+                object value = arg == null || arg.Length == 0 ? null : int.TryParse(arg, out n) ? (object)n : arg;
+                gameObject.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
+            }
+        }
     }
 }

@@ -220,7 +220,8 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        static float Norm(float a) { a = Mathf.Repeat(a, 360f); return Mathf.Abs(a - 360f) < 1e-3f ? 0f : a; }
+        // float noise of the round trip is dropped: an exact 90° turn reads back 90, not 89.99999, as in Unity
+        static float Norm(float a) { a = Mathf.Repeat(a, 360f); float r = Mathf.Round(a); if (Mathf.Abs(a - r) < 1e-3f) a = r; return a >= 360f ? 0f : a; }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static float Angle(Quaternion a, Quaternion b) { float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f); return Mathf.Acos(d) * 2f * Mathf.Rad2Deg; }

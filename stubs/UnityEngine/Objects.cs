@@ -65,6 +65,8 @@ namespace UnityEngine
         internal bool m_keep;
         internal bool m_isAsset;
         internal bool m_placeholder;
+        /// <summary>Index keyword "sealed": a lookup of an unlisted child finds nothing (no blank child is made).</summary>
+        internal bool m_sealed;
         internal string m_assetPath;
         Transform m_transform;
 

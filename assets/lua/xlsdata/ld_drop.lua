@@ -1,7 +1,7 @@
 -- ld_drop: reward lists; rows sharing an id form one drop. Every row here always drops (range 1..10000).
 -- 100-102 monster/boss coins, 201-207 sign days, 211-213 daily tasks, 221-222 achievements, 231-233 stage
--- missions, 241-244 and 5000 rank rewards, 301-304 diamond offers, 309 one-click max, 310 store pack,
--- 501-502 gift packs, 600 role pack (LocalItemInfo.Package.E_LIBAO_JIAOSE), 601 all heroes, 602 one hero.
+-- missions, 241-244 and 5000 rank rewards, 5005-5031 the task chest (UIBaoxiang), 301-304 diamond offers, 309 one-click max, 310 store pack,
+-- 501-503 gift packs, 600 role pack (LocalItemInfo.Package.E_LIBAO_JIAOSE), 601 all heroes, 602 one hero.
 LuaData_drop = CreateXlsTable(
     { "id", "item_id", "rangemin", "rangemax", "drop_num", "name" },
     {
@@ -29,6 +29,19 @@ LuaData_drop = CreateXlsTable(
         { 243, 70007, 1, 10000, 20, "钻石" },
         { 244, 70000, 1, 10000, 2000, "金币" },
         { 5000, 70000, 1, 10000, 500, "金币" },
+        { 5005, 70000, 1, 10000, 300, "金币" },
+        { 5006, 70000, 1, 10000, 600, "金币" },
+        { 5007, 70007, 1, 10000, 10, "钻石" },
+        { 5008, 70007, 1, 10000, 20, "钻石" },
+        { 5009, 70006, 1, 10000, 2, "生命药水" },
+        { 5010, 70010, 1, 10000, 2, "冲刺" },
+        { 5011, 70022, 1, 10000, 2, "护盾" },
+        { 5012, 70011, 1, 10000, 1, "超级炸弹" },
+        { 5016, 70012, 1, 10000, 2, "磁铁" },
+        { 5020, 70013, 1, 10000, 1, "火箭" },
+        { 5022, 70028, 1, 10000, 1, "接力棒" },
+        { 5030, 70000, 1, 10000, 1000, "金币" },
+        { 5031, 70007, 1, 10000, 50, "钻石" },
         { 301, 70007, 1, 10000, 60, "钻石" },
         { 302, 70007, 1, 10000, 130, "钻石" },
         { 303, 70007, 1, 10000, 350, "钻石" },
@@ -43,6 +56,8 @@ LuaData_drop = CreateXlsTable(
         { 502, 70011, 1, 10000, 3, "超级炸弹" },
         { 502, 70028, 1, 10000, 2, "接力棒" },
         { 502, 70030, 1, 10000, 1, "幸运狗" },
+        { 503, 70000, 1, 10000, 500, "金币" },
+        { 503, 70010, 1, 10000, 1, "冲刺" },
         { 600, 10010, 1, 10000, 1, "红盾侠" },
         { 600, 10020, 1, 10000, 1, "治愈侠" },
         { 601, 10010, 1, 10000, 1, "红盾侠" },

@@ -1,0 +1,203 @@
+// The run in scene 2: GameRunScene's loading screen, then the camera with the track builder ("trag"), the runner
+// and the fight screen; swipes (as the example's swipe command draws them), the track pieces and an obstacle.
+using System;
+using LuaInterface;
+using SimpleFramework;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+    const float Dt = 1f / 60f;
+
+    /// <summary>Boots to the home scene (guide done), chooses the stage as UIStageInfo does and loads
+    /// scene 2 until the fight screen is up.</summary>
+    static void StartRun(int stageId)
+    {
+        GameHost.BootToHome();
+        GameAttribute.StageId = stageId;
+        SceneController.replaceScene(2);
+        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(Dt);
+        Assert.NotNull(GameObject.Find("ui_Fight"));
+        Engine.Frame(Dt);
+    }
+
+    /// <summary>Runs until the camera intro ends (AnimationManager.Prepare gives the runner its speed and touch).</summary>
+    static void RunIntro()
+    {
+        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(Dt);
+        Assert.False(CameraFollow.instace.isFly);
+    }
+
+    static void Swipe(Vector3 step)
+    {
+        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Input.MouseDown(from);
+        Engine.Frame(Dt);
+        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Dt); }
+        Input.MouseUp(from + step * 3);
+        Engine.Frame(Dt);
+    }
+
+    static string Label(string name)
+    {
+        foreach (UILabel l in GameObject.Find("ui_Fight").GetComponentsInChildren<UILabel>()) if (l.name == name) return l.text;
+        return null;
+    }
+
+    static float Lateral(Transform player)
+    {
+        return Vector3.Dot(player.position - GameAttribute.gameAttribute.RoadPos, player.right);
+    }
+
+    [Fact]
+    public void RunStartsFromScene2WithTheStageAndRole()
+    {
+        StartRun(150000);
+        Assert.Null(GameObject.Find("ui_runloading"));
+        GameObject player = GameObject.Find("Player");
+        Assert.NotNull(player.GetComponent<playerControl>());
+        Assert.Same(player.GetComponent<playerControl>(), FightUIControll.m_instance.player);
+        Assert.Equal(1, Util.Int(FightUIControll.m_instance.m_stage["Type"]));
+        Assert.NotNull(GameObject.Find("GamerunCamera").GetComponentInChildren<CameraFollow>());
+
+        // the intro holds the runner while the camera swings round, then the stage's speed applies
+        Engine.RunFrames(30);
+        float z0 = player.transform.position.z;
+        Engine.RunFrames(30);
+        Assert.Equal(0, GameAttribute.gameAttribute.moveSpeed);
+        Assert.Equal(z0, player.transform.position.z);
+        RunIntro();
+        Assert.Equal(new DataMonsterLevel(1, 1).Speed, GameAttribute.gameAttribute.moveSpeed);
+
+        int score = int.Parse(Label("ScoreLabel"));
+        float slider = FightUIControll.m_instance.stageDistanceSlider.value;
+        float z = player.transform.position.z;
+        Engine.RunFrames(60);
+        Assert.True(player.transform.position.z > z + 10);
+        Assert.True(int.Parse(Label("ScoreLabel")) > score);
+        Assert.True(FightUIControll.m_instance.stageDistanceSlider.value > slider);
+        // the chase camera stays behind and above the runner
+        Transform cam = CameraFollow.instace.transform;
+        Assert.InRange(player.transform.position.z - cam.position.z, 5f, 9f);
+        Assert.InRange(cam.position.y - player.transform.position.y, 4f, 6f);
+
+        // coins reach the label and the stage's coin mission completes through CheckMission (1001: 100 coins)
+        int coins = FightUIControll.m_instance.Coin;
+        Assert.Equal(coins.ToString(), Label("CoinLabel"));
+        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddCoin", 100);
+        Engine.Frame(Dt);
+        Assert.Equal((coins + 100).ToString(), Label("CoinLabel"));
+        Assert.Contains(0, FightUIControll.m_instance.m_completeIndex);
+        Assert.Equal("收集100个金币", Label("MissionName"));
+    }
+
+    [Fact]
+    public void SwipesChangeLaneAndJump()
+    {
+        StartRun(150000);
+        playerControl player = GameObject.Find("Player").GetComponent<playerControl>();
+        // no touch during the intro
+        Swipe(new Vector3(-40, 0, 0));
+        Assert.Equal(playerControl.Position.Middle, player.positionStand);
+        RunIntro();
+
+        float lane = float.Parse(DataConst.getConstValue("road_width"), System.Globalization.CultureInfo.InvariantCulture) / 3 - 0.2f;
+        Swipe(new Vector3(-40, 0, 0));
+        Engine.RunFrames(20);
+        Assert.Equal(playerControl.Position.Left, player.positionStand);
+        Assert.Equal(-lane, Lateral(player.transform), 2);
+        // no lane beyond the left one
+        Swipe(new Vector3(-40, 0, 0));
+        Engine.RunFrames(20);
+        Assert.Equal(playerControl.Position.Left, player.positionStand);
+        Assert.Equal(-lane, Lateral(player.transform), 2);
+        Swipe(new Vector3(40, 0, 0));
+        Engine.RunFrames(20);
+        Assert.Equal(playerControl.Position.Middle, player.positionStand);
+        Assert.Equal(0f, Lateral(player.transform), 2);
+
+        // up jumps and lands; a second swipe up in the air does nothing for a role without the double jump
+        Swipe(new Vector3(0, 40, 0));
+        Assert.False(player.IsGround());
+        Swipe(new Vector3(0, 40, 0));
+        float top = 0;
+        for (int i = 0; i < 90 && !player.IsGround(); i++) { Engine.Frame(Dt); top = Mathf.Max(top, player.transform.position.y); }
+        Assert.InRange(top, 1.5f, player.jumpSpeed * player.jumpSpeed / (2 * player.gravity) + 0.01f);
+        Assert.True(player.IsGround());
+        Assert.Equal(0f, player.transform.position.y);
+    }
+
+    [Fact]
+    public void TrackPiecesComeThroughTurnsAndGoBackToTheCache()
+    {
+        StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;   // not to die on the random track
+        patternsystem track = GameObject.Find("trag").GetComponent<patternsystem>();
+        Assert.Equal(7, track.road_list.Count);
+        Assert.NotNull(GameObject.Find("staterplatform[0]"));
+        RunIntro();
+
+        playerControl player = GameObject.Find("Player").GetComponent<playerControl>();
+        int turns = 0;
+        playerControl.WorldDirection heading = player.curDirection;
+        for (int i = 0; i < 60 * 60 && (turns < 1 || track.road_index < 12); i++)
+        {
+            Engine.Frame(Dt);
+            if (player.curDirection != heading) { turns++; heading = player.curDirection; }
+        }
+        Assert.True(turns >= 1);
+        Assert.True(track.road_index >= 12);
+        Assert.Equal(7, track.road_list.Count);
+        Assert.Null(GameObject.Find("staterplatform[0]"));
+        // the runner is on the current piece's line, facing along it
+        Transform piece = GameObject.Find("trag").transform.parent;
+        Assert.Equal(piece.eulerAngles.y, player.transform.eulerAngles.y);
+        Assert.InRange(Mathf.Abs(Lateral(player.transform)), 0f, 0.7f);
+        // the old pieces' floor tiles wait in the cache, inactive, named by their image
+        Transform cache = GameObject.Find("GameCache").transform;
+        Assert.True(cache.childCount > 0);
+        Assert.False(cache.GetChild(0).gameObject.activeSelf);
+        Assert.True(int.Parse(cache.GetChild(0).name) > 0);
+    }
+
+    [Fact]
+    public void AnObstacleCostsItsAttackUnlessRolledUnder()
+    {
+        StartRun(150000);
+        RunIntro();
+        Transform player = GameObject.Find("Player").transform;
+        playerControl control = player.GetComponent<playerControl>();
+        int level = Util.Int(((LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", 10000)[0])["level"]);
+
+        // a road block in the runner's lane, as patternsystem places one from the preloaded props
+        float hp = GameAttribute.gameAttribute.CurRoleHP;
+        GameObject block = Place(40000, player);
+        for (int i = 0; i < 30 && block != null; i++) Engine.Frame(Dt);
+        Assert.True(block == null);
+        DataObstacle data = new DataObstacle(40000);
+        Assert.Equal(hp - (data.Attack + data.AttackGrow * level), GameAttribute.gameAttribute.CurRoleHP);
+        Assert.Equal(GameAttribute.gameAttribute.CurRoleHP / GameAttribute.gameAttribute.MaxRoleHp, FightUIControll.m_instance.hpSlider.value, 3);
+
+        // a rolling obstacle passes over a rolling runner and stays
+        hp = GameAttribute.gameAttribute.CurRoleHP;
+        Swipe(new Vector3(0, -40, 0));
+        Assert.True(control.isRoll);
+        GameObject bar = Place(40002, player);
+        Engine.RunFrames(15);
+        Assert.True(bar != null);
+        Assert.True(bar.transform.position.z < player.position.z);
+        Assert.Equal(hp, GameAttribute.gameAttribute.CurRoleHP);
+    }
+
+    /// <summary>A prop of the track 2 units ahead of the runner, with nothing else of the track near it.</summary>
+    static GameObject Place(int id, Transform player)
+    {
+        foreach (Item other in UnityEngine.Object.FindObjectsOfType(typeof(Item)))
+            if (Mathf.Abs(other.transform.position.z - player.position.z) < 8) UnityEngine.Object.Destroy(other.gameObject);
+        Engine.Frame(Dt);
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(UIGameLoading.GameObj[id]);
+        go.transform.position = player.position + player.forward * 2;
+        return go;
+    }
+}

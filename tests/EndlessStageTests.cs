@@ -1,0 +1,300 @@
+// Endless mode (supplies, start, leaderboard, naming) and the stage map (stages, stage info, start), opened
+// from the home screen by clicks, with the game server stand-in for ranks and names.
+using System;
+using System.Threading;
+using GameServer;
+using LuaInterface;
+using SimpleFramework;
+using SimpleFramework.Manager;
+using UnityEngine;
+using Xunit;
+
+public class EndlessStageTests
+{
+    static LuaTable Player() { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); }
+
+    static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no object " + path);
+        Assert.True(UICamera.Click(go), path + " takes no touch");
+        Engine.RunFrames(2);
+    }
+
+    static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+
+    static void RunUntil(Func<bool> cond)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!cond())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            Engine.Frame(1f / 60f);
+            Thread.Sleep(2);
+        }
+    }
+
+    /// <summary>Home as a new process reaches it: no observers or screen stack left from an earlier boot of the run.</summary>
+    static void Home()
+    {
+        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
+        UIController.clear();
+        GameHost.BootToHome();
+    }
+
+    /// <summary>Home with the first four stages passed (endless mode opens after them) and some coins.</summary>
+    static void HomeWithEndless()
+    {
+        Home();
+        for (int id = 150000; id <= 150003; id++) LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", id, 1, 0, 0, 0);
+        Player()["m_Coin"] = 1000;
+        Click("Button_mode2");
+        Assert.NotNull(GameObject.Find("ui_endless"));
+    }
+
+    /// <summary>A game server stand-in on a free port, which the game's Lua config then names.</summary>
+    static Server StartServer()
+    {
+        Server s = Server.Start(ServerConfig.Read(GameHost.Root).Host, 0);
+        s.Log = m => { };
+        ((LuaTable)LuaManager.callFunction("main", "getConfigTable")[0])["serverPort"] = s.Port;
+        return s;
+    }
+
+    static void Stop(Server s)
+    {
+        NetworkManager.getInstance().CloseNetwork();
+        s.Stop();
+    }
+
+    [Fact]
+    public void EndlessBuysASupplyAndStartsARunInSceneTwo()
+    {
+        HomeWithEndless();
+        Assert.Equal("0", Text("list_item/Grid/item0/Sprite_bg/Sprite/Sprite_num/Label_num"));
+        Click("list_item/Grid/item0/Sprite_bg/Button");
+        Assert.Equal(700, Util.Int(Player()["m_Coin"]));
+        Assert.Equal("1", Text("list_item/Grid/item0/Sprite_bg/Sprite/Sprite_num/Label_num"));
+        Assert.Equal(1, Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]));
+
+        int power = Util.Int(Player()["m_Power"]);
+        Click("Button_fight");
+        Assert.Equal(power - 1, Util.Int(Player()["m_Power"]));
+        Assert.Equal(DataStage.StageType.E_Endless, new DataStage(GameAttribute.StageId).SType);
+        Assert.Equal(2, Application.loadedLevel);
+        Assert.NotNull(GameObject.Find("GameRunScene"));
+    }
+
+    [Fact]
+    public void ShortOfCoinsOrDiamondsOrPowerTheEndlessScreenSaysSo()
+    {
+        HomeWithEndless();
+        Player()["m_Coin"] = 299;
+        Click("list_item/Grid/item0/Sprite_bg/Button");
+        Assert.NotNull(GameObject.Find("ui_noticecoin"));
+        Assert.Equal(299, Util.Int(Player()["m_Coin"]));
+        Click("ui_noticecoin/Anchor_center/Button_close");
+
+        Player()["m_Diamond"] = 4;
+        Click("list_item/Grid/item2/Sprite_bg/Button");
+        Assert.Equal("钻石不足,请充值", Text("ui_messagebox/Anchor_center/Label_info"));
+        Click("ui_messagebox/Anchor_center/Button_cancel");
+
+        Player()["m_Power"] = 0;
+        Click("Button_fight");
+        Assert.Equal("体力不足，请去商城购买体力", Text("ui_messagebox/Anchor_center/Label_info"));
+        Assert.Equal(1, Application.loadedLevel);
+        Click("ui_messagebox/Anchor_center/Button_cancel");
+    }
+
+    [Fact]
+    public void TheLeaderboardRanksTheSentScoresAndTakesANewName()
+    {
+        HomeWithEndless();
+        Server server = StartServer();
+        try
+        {
+            // two other players have sent their scores before
+            foreach (var other in new[] { Tuple.Create("高手", 5000), Tuple.Create("新手", 100) })
+            {
+                byte[] reg = server.Answer(Protocol.Register, new WireWriter().Str(1, other.Item1).ToArray());
+                int id = WireMessage.Decode(reg).Int(2);
+                server.Answer(Protocol.RankList, new WireWriter().Int(1, id).Int(2, other.Item2).ToArray());
+            }
+            string myName = Player()["m_name"].ToString();
+            Player()["m_MaxScore"] = 1200;
+
+            Click("Button_highscore");
+            RunUntil(() => GameObject.Find("ui_highscore") != null);
+            Engine.RunFrames(2);
+            Assert.True(Util.Int(Player()["m_userId"]) > 0);
+            Assert.Equal("2", Text("ui_highscore/Anchor_center/Node/Label_myrank"));
+            Assert.Equal("1200", Text("ui_highscore/Anchor_center/Node/Label_myscore"));
+            Assert.Equal("高手", Text("list_rank/Grid/item0/Sprite_bg/Label_name"));
+            Assert.Equal("5,000", Text("list_rank/Grid/item0/Sprite_bg/Label_score"));
+            Assert.Equal(myName, Text("list_rank/Grid/item1/Sprite_bg/Label_name"));
+            Assert.Equal("1,200", Text("list_rank/Grid/item1/Sprite_bg/Label_score"));
+            Assert.Equal("新手", Text("list_rank/Grid/item2/Sprite_bg/Label_name"));
+            Assert.Null(GameObject.Find("list_rank/Grid/item0/Sprite_bg/Button_changename"));
+
+            Click("list_rank/Grid/item1/Sprite_bg/Button_changename");
+            UIInput input = GameObject.Find("ui_inputname/Anchor_center/Input").GetComponent<UIInput>();
+
+            input.value = "一二三四五六七八九";
+            Click("Button_comit");
+            Assert.Equal("名称太长，请重新输入", Text("ui_messagebox/Anchor_center/Label_info"));
+            Click("ui_messagebox/Anchor_center/Button_submit2");
+
+            input.value = myName;
+            Click("Button_comit");
+            RunUntil(() => GameObject.Find("ui_messagebox") != null);
+            Assert.Equal("角色姓名更改失败,与原角色名称相同.", Text("ui_messagebox/Anchor_center/Label_info"));
+            Click("ui_messagebox/Anchor_center/Button_submit2");
+
+            input.value = "跑酷王";
+            Click("Button_comit");
+            RunUntil(() => GameObject.Find("ui_inputname") == null);
+            Assert.Equal("角色姓名更改成功.", Text("ui_messagebox/Anchor_center/Label_info"));
+            Click("ui_messagebox/Anchor_center/Button_submit2");
+            Assert.Equal("跑酷王", Player()["m_name"].ToString());
+            Assert.Equal("跑酷王", Text("list_rank/Grid/item1/Sprite_bg/Label_name"));
+            Assert.Null(GameObject.Find("list_rank/Grid/item1/Sprite_bg/Button_changename"));
+
+            // the server keeps the new name on its board
+            byte[] board = server.Answer(Protocol.RankList, new WireWriter().Int(1, Util.Int(Player()["m_userId"])).Int(2, 1200).ToArray());
+            Assert.Contains("跑酷王", System.Text.Encoding.UTF8.GetString(board));
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void BelowTheTopTwentyTheBoardMarksTheGapBeforeThePlayerAboveAndThePlayer()
+    {
+        HomeWithEndless();
+        Server server = StartServer();
+        try
+        {
+            for (int i = 1; i <= 22; i++)
+            {
+                int id = WireMessage.Decode(server.Answer(Protocol.Register, new WireWriter().Str(1, "p" + i).ToArray())).Int(2);
+                server.Answer(Protocol.RankList, new WireWriter().Int(1, id).Int(2, 10000 - i).ToArray());
+            }
+            Player()["m_MaxScore"] = 5;
+            Click("Button_highscore");
+            RunUntil(() => GameObject.Find("ui_highscore") != null);
+            Engine.RunFrames(2);
+            Assert.Equal("23", Text("ui_highscore/Anchor_center/Node/Label_myrank"));
+            Assert.Equal("20", Text("list_rank/Grid/item19/Sprite_bg/Label_rank"));
+            Assert.NotNull(GameObject.Find("list_rank/Grid/item20/Label_loading"));
+            Assert.Null(GameObject.Find("list_rank/Grid/item20/Sprite_bg"));
+            Assert.Equal("22", Text("list_rank/Grid/item21/Sprite_bg/Label_rank"));
+            Assert.Equal("23", Text("list_rank/Grid/item22/Sprite_bg/Label_rank"));
+            Assert.Equal(Player()["m_name"].ToString(), Text("list_rank/Grid/item22/Sprite_bg/Label_name"));
+            Assert.NotNull(GameObject.Find("list_rank/Grid/item22/Sprite_bg/Button_changename"));
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void TheWeeklyRankRewardIsGivenOncePerWeek()
+    {
+        HomeWithEndless();
+        Server server = StartServer();
+        try
+        {
+            Player()["m_MaxScore"] = 800;
+            Player()["m_firstPassStage3"] = 1;   // the first-charge offer after a reward was seen before
+            Click("Button_highscore");
+            RunUntil(() => GameObject.Find("ui_highscore") != null);
+            Engine.RunFrames(2);
+            Assert.Equal("1", Text("ui_highscore/Anchor_center/Node/Label_myrank"));
+
+            int diamonds = Util.Int(Player()["m_Diamond"]);
+            Click("Button_getreward");
+            RunUntil(() => Util.Int(Player()["m_rankrewardState"]) == -1);
+            Engine.RunFrames(2);
+            Assert.Equal(diamonds + 100, Util.Int(Player()["m_Diamond"]));   // rank 1: ld_ranking 1 -> drop 241
+            Engine.RunFrames(60);
+            Click("ui_daojureward/Anchor_center/Button_close");
+
+            Click("Button_getreward");
+            RunUntil(() => GameObject.Find("ui_tiplayer") != null);
+            Assert.Equal("本周已经领取，下周再来吧", Text("ui_tiplayer/Anchor_center/Label_info"));
+            Assert.Equal(diamonds + 100, Util.Int(Player()["m_Diamond"]));
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void WithoutTheServerTheLeaderboardSaysTheConnectionFailed()
+    {
+        HomeWithEndless();
+        Server server = StartServer();
+        Stop(server);
+        Click("Button_highscore");
+        RunUntil(() => GameObject.Find("ui_messagebox") != null);
+        Assert.Equal("网络连接失败！", Text("ui_messagebox/Anchor_center/Label_info"));
+        Assert.Null(GameObject.Find("ui_highscore"));
+        Click("ui_messagebox/Anchor_center/Button_submit2");
+    }
+
+    [Fact]
+    public void TheStageMapOpensTheFirstStageAndItsStartSpendsPowerAndLoadsSceneTwo()
+    {
+        Home();
+        Click("Button_mode1");
+        Assert.NotNull(GameObject.Find("ui_stage"));
+        Assert.Null(GameObject.Find("ui_home"));
+        Assert.Equal("StageNode0", GameObject.Find("stagesign").transform.parent.name);
+        Assert.Equal("1", Text("list_stage/Grid/item0/StageNode0/stagenum"));
+
+        // a finger drawn upwards moves the map up
+        Transform map = GameObject.Find("ui_stage/Sprite_bg").transform;
+        float y = map.localPosition.y;
+        Input.MouseDown(new Vector3(320, 480, 0));
+        Engine.Frame(1f / 60f);
+        for (int i = 1; i <= 3; i++) { Input.MouseMove(new Vector3(320, 480 + 40 * i, 0)); Engine.Frame(1f / 60f); }
+        Input.MouseUp(new Vector3(320, 600, 0));
+        Engine.Frame(1f / 60f);
+        Assert.True(map.localPosition.y > y);
+
+        Click("Button1");
+        Assert.Equal("请先通关前面的关卡", Text("ui_messagebox/Anchor_center/Label_info"));
+        Click("ui_messagebox/Anchor_center/Button_submit2");
+        Assert.Null(GameObject.Find("ui_stageinfo"));
+
+        Click("Button0");
+        Assert.Equal("第一关", Text("ui_stageinfo/Anchor_center/Sprite_bg2/text_stageinfo"));
+        Assert.Equal("1.收集100个金币", Text("ui_stageinfo/Anchor_center/Sprite_task1/desc1"));
+        Assert.Equal("100", Text("ui_stageinfo/Anchor_center/Sprite_task1/count1"));
+
+        int power = Util.Int(Player()["m_Power"]);
+        Click("Button_enterfight");
+        Assert.Equal(power - 1, Util.Int(Player()["m_Power"]));
+        Assert.Equal(150000, GameAttribute.StageId);
+        Assert.Equal(2, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void AStageNeedsItsStarsAndPower()
+    {
+        Home();
+        LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", 150000, 1, 0, 0, 0);
+        Click("Button_mode1");
+        Assert.Equal("StageNode1", GameObject.Find("stagesign").transform.parent.name);
+        Assert.Equal("获得星星数：1", Text("ui_stage/Anchor_rightbottom/Sprite/text_count"));
+
+        // stage 2 needs 2 stars
+        Assert.Equal("2", Text("list_stage/Grid/item0/StageNode1/Sprite_lock/Label_lockstar"));
+        Click("Button1");
+        Assert.Equal("请完成累计星数以解锁当前关卡", Text("ui_messagebox/Anchor_center/Label_info"));
+        Click("ui_messagebox/Anchor_center/Button_submit2");
+
+        Click("Button0");
+        Player()["m_Power"] = 0;
+        Click("Button_enterfight");
+        Assert.Equal("体力不足，请去商城购买体力", Text("ui_messagebox/Anchor_center/Label_info"));
+        Assert.Equal(1, Application.loadedLevel);
+        Click("ui_messagebox/Anchor_center/Button_cancel");
+    }
+}

@@ -1,0 +1,300 @@
+// The shop (coins and diamonds for items), BuyCoinTip, the pay screen, the gift packs, the team pack and buying a
+// role on home, played from the home screen through clicks. The device's payment SDK never pays unless a test's
+// own code says so (Device.PaySucceedsForTest).
+using System;
+using System.Reflection;
+using GameServer;
+using LuaInterface;
+using SimpleFramework;
+using SimpleFramework.Manager;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests : IDisposable
+{
+    Server m_server;
+
+    public void Dispose()
+    {
+        Device.PaySucceedsForTest = false;
+        if (m_server != null) m_server.Stop();
+    }
+
+    static LuaTable Player() { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); }
+    static int Coins() { return Util.Int(Player()["m_Coin"]); }
+    static int Diamonds() { return Util.Int(Player()["m_Diamond"]); }
+    static int ItemNum(int id) { return Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", id)[0]); }
+    static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+    static string Tip() { return Text("ui_tiplayer/Anchor_center/Label_info"); }
+    static bool Owns(int roleId)
+    {
+        LuaTable roles = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getRoles")[0];
+        for (int i = 1; i <= roles.Count; i++) if (Util.Int(((LuaTable)roles[i])["m_ObjectId"]) == roleId) return true;
+        return false;
+    }
+
+    static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no " + path);
+        Assert.True(UICamera.Click(go), path + " does not take a touch");
+        Engine.RunFrames(3);
+    }
+
+    /// <summary>Home as a new process reaches it: no observers, screen stack or message box left from an earlier boot.</summary>
+    static void Home(bool keepData = false)
+    {
+        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
+        UIController.clear();
+        typeof(UIMessagebox).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        GameHost.BootToHome(keepData);
+        Engine.RunFrames(30);
+    }
+
+    /// <summary>The shop's gift tab (home hides its own gift buttons while the config's bGiftUI is on).</summary>
+    static void GiftMenu()
+    {
+        Click("ui_home/root1/Anchor_right/Button_shop");
+        Click("ui_buy/Anchor_center/Sprite_bg3/Button_libao");
+    }
+
+    [Fact]
+    public void BuyingAnItemWithCoinsLowersTheCoinsAndRaisesTheItemOnScreenAndAfterARestart()
+    {
+        Home();
+        int coins = Coins();
+        Click("ui_home/root1/Anchor_right/Button_shop");
+        Click("ui_buy/Anchor_center/list_buy/Grid/item1/Sprite_bg/Button");   // store row 2: 生命药水 for 500 coins
+
+        Assert.Equal(coins - 500, Coins());
+        Assert.Equal(1, ItemNum(70006));
+        Assert.Equal("1", Text("ui_buy/Anchor_center/list_buy/Grid/item1/Sprite_bg/Sprite/Sprite_num/Label_num"));
+        Assert.Equal((coins - 500).ToString(), Text("ui_home/Anchor_top/Sprite_bg/Label_jinbi"));
+        Assert.Equal("购买成功", Tip());
+
+        Home(keepData: true);
+        Assert.Equal(coins - 500, Coins());
+        Assert.Equal(1, ItemNum(70006));
+    }
+
+    [Fact]
+    public void WithTooFewCoinsTheShopShowsTheCoinNoticeAndChangesNothing()
+    {
+        Home();
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeCoin", 300 - Coins());
+        Click("ui_home/root1/Anchor_right/Button_shop");
+        Click("ui_buy/Anchor_center/list_buy/Grid/item1/Sprite_bg/Button");
+
+        Assert.NotNull(GameObject.Find("ui_noticecoin"));
+        Assert.Equal(300, Coins());
+        Assert.Equal(0, ItemNum(70006));
+        Click("ui_noticecoin/Anchor_center/Button_submit");
+        Assert.Null(GameObject.Find("ui_noticecoin"));
+        Assert.NotNull(GameObject.Find("ui_buy"));
+    }
+
+    [Fact]
+    public void WithTooFewDiamondsTheShopOffersThePayScreen()
+    {
+        Home();
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", -Diamonds());
+        Click("ui_home/root1/Anchor_right/Button_shop");
+        Click("ui_buy/Anchor_center/list_buy/Grid/item4/Sprite_bg/Button");   // store row 5: 超级炸弹 for 5 diamonds
+
+        Assert.Equal("钻石不足,请充值", Text("ui_messagebox/Anchor_center/Label_info"));
+        Click("ui_messagebox/Anchor_center/Button_submit");
+        Assert.Null(GameObject.Find("ui_messagebox"));
+        Assert.Null(GameObject.Find("ui_buy"));
+        Assert.NotNull(GameObject.Find("ui_pay"));
+        Assert.Equal(0, ItemNum(70011));
+    }
+
+    [Fact]
+    public void BuyCoinTipTurnsDiamondsIntoCoinsAtTheStoreRate()
+    {
+        Home();
+        int coins = Coins(), diamonds = Diamonds();
+        UIController.pushUI("CharacterLevelUp/ui_BuyCoinTip");
+        Engine.RunFrames(2);
+        Assert.Equal("花费10钻石购买1000金币", Text("ui_BuyCoinTip/Anchor_center/Label_tip"));
+
+        Click("ui_BuyCoinTip/Anchor_center/ButtonBuy");
+        Assert.Equal(coins + 1000, Coins());
+        Assert.Equal(diamonds - 10, Diamonds());
+
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", 5 - Diamonds());
+        Click("ui_BuyCoinTip/Anchor_center/ButtonBuy");
+        Assert.Equal(coins + 1000, Coins());
+        Assert.Equal("钻石不足,请充值", Text("ui_messagebox/Anchor_center/Label_info"));
+    }
+
+    [Fact]
+    public void AMoneyPurchaseIsUnpaidShowsTheFailureAndChangesNothing()
+    {
+        Home();
+        int diamonds = Diamonds();
+        Click("ui_home/Anchor_righttop/Button_addgold");
+        Assert.Equal("钻石x60", Text("ui_pay/Anchor_center/PayItem1/Sprite_bg/Label_name"));
+        Click("ui_pay/Anchor_center/PayItem1/Button1");
+
+        Assert.Equal("P001", Device.Purchases[Device.Purchases.Count - 1]);
+        Assert.Equal("付费失败", Tip());
+        Assert.Equal(diamonds, Diamonds());
+        Assert.Null(GameObject.Find("ui_loadingLayer"));
+    }
+
+    [Fact]
+    public void APaidDiamondPackGrantsItsDiamonds()
+    {
+        Home();
+        int diamonds = Diamonds();
+        Device.PaySucceedsForTest = true;
+        Click("ui_home/Anchor_righttop/Button_addgold");
+        Click("ui_pay/Anchor_center/PayItem2/Button2");   // ld_recharge 2: drop 302, 130 diamonds
+
+        Assert.Equal(diamonds + 130, Diamonds());
+        Assert.Equal("购买成功", Tip());
+    }
+
+    [Fact]
+    public void APaidShopOfferGrantsTheFirstItemOfItsDrop()
+    {
+        Home();
+        int coins = Coins();
+        Device.PaySucceedsForTest = true;
+        Click("ui_home/root1/Anchor_right/Button_shop");
+        Click("ui_buy/Anchor_center/list_buy/Grid/item8/Sprite_bg/Button");   // store row 9: pay id 11, drop 310
+
+        Assert.Equal(5, ItemNum(70006));
+        Assert.Equal(coins, Coins());
+        Assert.Equal(1, Util.Int(Player()["m_shopBuyCoin"]));
+    }
+
+    [Fact]
+    public void APaidGiftPackGrantsItsDropAndTheNextPackComesUp()
+    {
+        Home();
+        int coins = Coins();
+        Device.PaySucceedsForTest = true;
+        GiftMenu();
+        Click("ui_libaomenu/Anchor_center/Button_daoju");   // m_libaoId 1: the first-charge pack, drop 501
+        Assert.Equal("新手礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        Click("ui_libao/Anchor_center/Button_buy");
+
+        Assert.Null(GameObject.Find("ui_libao"));
+        Assert.NotNull(GameObject.Find("ui_daojureward"));
+        Assert.Equal(coins + 2000, Coins());
+        Assert.Equal(3, ItemNum(70010));
+        Assert.Equal(1, Util.Int(Player()["m_shouchonglibao"]));
+        Assert.Equal(2, Util.Int(Player()["m_libaoId"]));
+    }
+
+    static int GuideIndex() { return Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideIndex")[0]); }
+
+    [Fact]
+    public void TheFreeGiftPackIsClaimedWithoutAPurchaseAndLeavesAFinishedGuideAlone()
+    {
+        Home();
+        int coins = Coins(), purchases = Device.Purchases.Count;
+        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", 5);   // past every step
+        GiftMenu();
+        Click("ui_libaomenu/Anchor_center/Button_daoju");
+        Click("ui_libao/Anchor_center/Button_next");
+        Click("ui_libao/Anchor_center/Button_next");   // packs 1, 2, 5: pack 5 is free
+        Assert.Equal("免费领取", Text("ui_libao/Anchor_center/Button_buy/Label"));
+        Click("ui_libao/Anchor_center/Button_buy");
+
+        Assert.Equal(purchases, Device.Purchases.Count);
+        Assert.Equal(coins + 500, Coins());
+        Assert.Equal(1, ItemNum(70010));
+        Engine.RunFrames(60);   // the reward's close takes a touch after a second
+        Click("ui_daojureward/Anchor_center/Button_close");
+        Assert.Equal(5, GuideIndex());
+        Assert.Null(GameObject.Find("ui_libao"));
+    }
+
+    [Fact]
+    public void AtTheGuidesFreePackStepTheClaimLeadsOnToThePaidPack()
+    {
+        Home();
+        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", 3);   // as UIHome.CheckShouchongShow
+        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.GuideByIndex", 3);
+        Engine.RunFrames(2);
+        Assert.Equal("免费礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        Click("ui_libao/Anchor_center/Button_buy");
+        Engine.RunFrames(60);
+        Click("ui_daojureward/Anchor_center/Button_close");
+
+        Assert.Equal(4, GuideIndex());
+        Assert.Equal("新手礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+    }
+
+    [Fact]
+    public void APaidTeamPackUnlocksItsRolesAndMarksTheTeamBought()
+    {
+        Home();
+        Device.PaySucceedsForTest = true;
+        GiftMenu();
+        Click("ui_libaomenu/Anchor_center/Button_zhandui");   // SuperteamType.BUY: package 3, drop 600
+        Assert.Equal("超人小队", Text("ui_superteam/Anchor_center/Sprite/Label"));
+        Click("ui_superteam/Anchor_center/Button_buy");
+
+        Assert.Equal((int)SuperteamType.BUY, Util.Int(Player()["m_chaorenzhandui"]));
+        Assert.True(Owns(10010) && Owns(10020));
+        Assert.NotNull(GameObject.Find("ui_rolereward"));
+    }
+
+    [Fact]
+    public void ARoleIsBoughtOnHomeWithCoinsOrDiamondsAndAMoneyRoleStaysLockedUnpaid()
+    {
+        Home();
+        int coins = Coins();
+        Click("ui_home/root1/Anchor_right/Button_right");   // 红盾侠: 2000 coins
+        Engine.RunFrames(60);
+        Click("ui_home/root1/Anchor_bottom/Sprite/Button_buy");
+        Assert.Equal(coins - 2000, Coins());
+        Assert.True(Owns(10010));
+        Assert.NotNull(GameObject.Find("ui_home/root1/Anchor_center/Sprite_lock"));   // 解锁成功
+        Assert.Null(GameObject.Find("ui_home/root1/Anchor_bottom/Sprite/Button_buy"));
+        Assert.NotNull(GameObject.Find("ui_home/root1/Anchor_bottom/Sprite/Button_levelup"));
+
+        Click("ui_home/root1/Anchor_right/Button_right");   // 治愈侠: pay id 7
+        Engine.RunFrames(60);
+        Click("ui_home/root1/Anchor_bottom/Sprite/Button_buy");
+        Assert.Equal("付费失败", Tip());
+        Assert.False(Owns(10020));
+        Assert.Equal(coins - 2000, Coins());
+
+        int diamonds = Diamonds();
+        Click("ui_home/root1/Anchor_right/Button_right");   // back to 小飞侠, whose transformed form costs 100 diamonds
+        Engine.RunFrames(60);
+        Click("ui_home/root1/Anchor_bottom/Sprite/Button_bianshen");
+        Engine.RunFrames(120);
+        Click("ui_home/root1/Anchor_bottom/Sprite/Button_buy");
+        Assert.Equal(diamonds - 100, Diamonds());
+        Assert.True(Owns(10110));
+    }
+
+    [Fact]
+    public void ABillWhoseResultNeverComesIsKeptForALaterRetry()
+    {
+        Home();
+        m_server = Server.Start("127.0.0.1", 0);
+        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
+        config["serverPort"] = m_server.Port;
+        config["limitmoney"] = "0";   // every price above the limit: billed through the game server
+        Device.NetworkAvailable = true;
+        Device.PaySucceedsForTest = true;
+        int diamonds = Diamonds();
+        Click("ui_home/Anchor_righttop/Button_addgold");
+        Click("ui_pay/Anchor_center/PayItem1/Button1");
+        NetHost.RunUntil(() => Device.Purchases.Count > 0 && Device.Purchases[Device.Purchases.Count - 1].StartsWith("P001|1|"));
+        m_server.DropConnections();
+        NetHost.RunUntil(() => Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) == 1);
+
+        object[] bill = LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillInfo");
+        Assert.Equal(301, Util.Int(bill[0]));   // the drop of pay id 1
+        Assert.Equal(diamonds, Diamonds());
+        Assert.Equal("请求支付结果超时，请去设置界面重新发起请求", Tip());
+    }
+}

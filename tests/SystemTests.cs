@@ -1,0 +1,312 @@
+// Network time and the daily reset, the back button, background and resume, sound and the log file:
+// DateManager, HttpHelper, SystemManager and SoundManager in scene 0, with the HTTP time stand-in answering
+// the host DateManager names (mapped by the config's timeHost, as the example does).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using GameServer;
+using LuaInterface;
+using SimpleFramework;
+using UnityEngine;
+using Xunit;
+
+public class SystemTests
+{
+    const string Player = "localdata/localplayerinfo";
+
+    /// <summary>The time stand-in on a free port of the config's time host, answering utc, and the host the
+    /// game's code names mapped to it.</summary>
+    sealed class TimeSource : IDisposable
+    {
+        public readonly TimeServer Server;
+        public readonly string Host;
+        public DateTime Utc;
+
+        public TimeSource(DateTime utc)
+        {
+            Utc = utc;
+            ServerConfig c = ServerConfig.Read(GameHost.Root);
+            Server = TimeServer.Start(new Uri(c.TimeUrl).Host, 0);
+            Server.Now = () => Utc;
+            Host = c.TimeHost;
+            WWW.HostMap[Host] = Server.Host + ":" + Server.Port;
+        }
+
+        public int Requests { get { lock (Server.Requests) return Server.Requests.Count; } }
+
+        public void Dispose()
+        {
+            WWW.HostMap.Remove(Host);
+            Server.Stop();
+        }
+    }
+
+    /// <summary>As a new process: no observers or time request left from an earlier boot.</summary>
+    static void NewProcess()
+    {
+        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
+        typeof(DateManager).GetField("m_netcallback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    static GameObject Home(bool keepData = false)
+    {
+        NewProcess();
+        return GameHost.BootToHome(keepData);
+    }
+
+    /// <summary>Home as BootToHome reaches it, but with the time source's answer in before home opens (asked 0.2 s
+    /// after start, it comes back long before the update check and login are done).</summary>
+    static GameObject HomeWithTime(bool keepData)
+    {
+        NewProcess();
+        UIHome.bEnterHomePage = false;
+        UIHome.SignState = 0;
+        UIHome.TaskState = 0;
+        UpdateManager.bDisableGame = 0;
+        UpdateManager.bUpdateGame = 0;
+        GameHost.Boot(1, keepData);
+        RunUntil(() => UIHome.SignState == 1);
+        Assert.Null(GameObject.Find("ui_home"));
+        RunUntil(() => LuaManager.Instance["main"] != null);
+        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_GuideStageEnd");
+        RunUntil(() => GameObject.Find("ui_home") != null, 30);
+        Engine.RunFrames(2);
+        return GameObject.Find("ui_home");
+    }
+
+    static LuaTable Info() { return LuaManager.Instance[Player].getTable("LocalPlayerInfo"); }
+    static int Power() { return Util.Int(Info()["m_Power"]); }
+    /// <summary>A stored "yyyy-MM-dd-HH:mm:ss" time is the local time of utc (DateManager takes the UTC offset from two
+    /// clock reads, so it may come out a second early).</summary>
+    static void SameTime(DateTime utc, object stored)
+    {
+        DateTime t = DateTime.ParseExact(stored.ToString(), DateManager.TimeFormat, CultureInfo.CurrentCulture);
+        Assert.InRange((utc.ToLocalTime() - t).TotalSeconds, 0, 1);
+    }
+
+    /// <summary>Frames with a little real time between them, for the loopback answers.</summary>
+    static void RunUntil(Func<bool> cond, double seconds = 10)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!cond() && DateTime.UtcNow < end) { Engine.Frame(1f / 60f); System.Threading.Thread.Sleep(2); }
+        Assert.True(cond());
+    }
+
+    /// <summary>What the host sends when the app goes to the background or comes back (as the example's pause/resume).</summary>
+    static void Background(bool paused)
+    {
+        foreach (GameObject go in Engine.AllObjects())
+        {
+            go.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnApplicationFocus", !paused, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    static void SignIn()
+    {
+        Assert.True(UICamera.Click(GameObject.Find("ui_sign/Anchor_center/Button_sign")));
+        Engine.RunFrames(2);
+    }
+
+    [Fact]
+    public void StartAsksTheTimeSourceAndANewDayBringsSignInAndDailyReset()
+    {
+        DateTime day1 = new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc);
+        using (TimeSource time = new TimeSource(day1))
+        {
+            HomeWithTime(false);
+            Assert.True(time.Requests >= 1);
+            SameTime(day1, UIHome.SignDate.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture));
+            SameTime(day1, Info()["m_newdayTime"]);
+            Assert.Equal(1, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
+            SignIn();
+            Info()["m_newDay"] = 1;
+            Info()["m_ChallengeCountReset"] = 1;
+            LuaManager.callFunction(Player, "LocalPlayerInfo.Save");
+
+            // later the same day: no sign-in, the day's state kept
+            time.Utc = day1.AddHours(3);
+            HomeWithTime(true);
+            Assert.Null(GameObject.Find("ui_sign"));
+            Assert.Equal(1, Util.Int(Info()["m_newDay"]));
+            SameTime(time.Utc, Info()["m_newdayTime"]);
+
+            // the next day: day 2 of the sign-in and the daily flags reset
+            time.Utc = day1.AddDays(1);
+            HomeWithTime(true);
+            Assert.Equal(2, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
+            Assert.Equal(0, Util.Int(Info()["m_newDay"]));
+            Assert.Equal(0, Util.Int(Info()["m_ChallengeCountReset"]));
+        }
+    }
+
+    [Fact]
+    public void ResumeReasksTheTimeAndCreditsPowerForTheTimeAway()
+    {
+        DateTime day1 = new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc);
+        using (TimeSource time = new TimeSource(day1))
+        {
+            Home();
+            RunUntil(() => time.Requests == 1 && UIHome.SignState != 0);
+            LuaManager.callFunction(Player, "LocalPlayerInfo.ChangePower", -10, true);
+            int before = Power();
+
+            Background(true);
+            // the last-seen time is saved on the way out; the app then stays away 20 minutes
+            DateTime saved = DateTime.ParseExact(Info()["m_time"].ToString(), DateManager.TimeFormat, CultureInfo.CurrentCulture);
+            Assert.InRange((DateTime.Now - saved).TotalSeconds, -1, 2);
+            saved = saved.AddMinutes(-20);
+            Info()["m_time"] = saved.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture);
+            time.Utc = day1.AddDays(1);
+            long from = Marks(DateTime.Now);
+            Background(false);
+            long to = Marks(DateTime.Now);
+
+            // one point per 5-minute mark passed since the saved time
+            Assert.InRange(Power() - before, from - Marks(saved), to - Marks(saved));
+            Assert.Equal(0, UIHome.SignState);
+            RunUntil(() => time.Requests == 2 && UIHome.SignState == 1);
+            SameTime(day1.AddDays(1), UIHome.SignDate.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture));
+        }
+    }
+
+    static long Marks(DateTime local) { return (long)(local - new DateTime(1970, 1, 1)).TotalSeconds / 300; }
+
+    [Fact]
+    public void BackButtonShowsTheExitPromptCancelResumesAndOkQuits()
+    {
+        Home();
+        int cancels = 0;
+        UNotificationEventHandler count = (m, p) => cancels++;
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_BackButtonCannel", count);
+        for (int i = 0; i < 2; i++)
+        {
+            Input.PressKey(KeyCode.Escape);
+            Engine.Frame(1f / 60f);
+            Input.ReleaseKey(KeyCode.Escape);
+        }
+        Assert.Equal("SystemManager", Device.OpenDialog);
+        Assert.Equal(new[] { "警告", "是否退出游戏?", "是", "取消" }, Device.OpenDialogTexts);
+        Assert.Single(Device.Calls.FindAll(c => c.Contains("showMessageBox")));
+        Assert.Equal(0f, Time.timeScale);
+
+        Device.AnswerMessageBox("1");
+        Engine.Frame(1f / 60f);
+        Assert.Equal(1, cancels);
+        Assert.Equal(1f, Time.timeScale);
+        float t = Time.time;
+        Engine.RunFrames(30);
+        Assert.True(Time.time > t + 0.4f);
+        Assert.False(Device.QuitCalled);
+        UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BackButtonCannel", count);
+
+        // the prompt comes again; OK saves the last-seen time and quits 0.2 s later
+        Info()["m_time"] = "";
+        Input.PressKey(KeyCode.Escape);
+        Engine.Frame(1f / 60f);
+        Input.ReleaseKey(KeyCode.Escape);
+        Device.AnswerMessageBox("0");
+        Engine.Frame(1f / 60f);
+        Assert.NotEqual("", Info()["m_time"].ToString());
+        Assert.False(Device.QuitCalled);
+        Engine.RunFrames(15);
+        Assert.True(Device.QuitCalled);
+        Assert.True(Application.QuitRequested);
+    }
+
+    /// <summary>Home, then the first stage entered from its info popup; the music source on the boot scene's SoundManager.</summary>
+    static AudioSource HomeThenRun(Action<AudioSource> atHome)
+    {
+        Home();
+        AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
+        atHome(music);
+        UIController.pushUI("stage/ui_stageinfo", 150000);
+        Engine.RunFrames(2);
+        Assert.True(UICamera.Click(GameObject.Find("ui_stageinfo/Anchor_center/Button_enterfight")));
+        RunUntil(() => GameObject.Find("ui_Fight") != null);
+        Engine.RunFrames(2);
+        return music;
+    }
+
+    static void Click(string path)
+    {
+        Assert.True(UICamera.Click(GameObject.Find(path)), path);
+        Engine.RunFrames(2);
+    }
+
+    [Fact]
+    public void MusicChangesFromHomeToRunAndIsSilentWithSoundOff()
+    {
+        AudioSource music = HomeThenRun(m => Assert.False(m.isPlaying));
+        Assert.True(music.isPlaying);
+        Assert.Equal("stage", music.clip.name);
+        Assert.True(music.loop);
+
+        try
+        {
+            // sound turned off in the settings: saved, and the next run is silent
+            music = HomeThenRun(m =>
+            {
+                Click("ui_home/root1/Anchor_right/Button_setting");
+                Click("ui_setting/Anchor_center/Sprite_bg1/Button_sound");
+                Click("ui_setting/Anchor_center/Button_close");
+                Assert.False(SoundManager.SoundEnable);
+                Assert.Equal(0, Util.Int(Info()["m_soundState"]));
+            });
+            Assert.False(music.isPlaying);
+        }
+        finally { SoundManager.SoundEnable = true; }
+    }
+
+    [Fact]
+    public void LogFileIsRestartedAndFilledOnceTheHomeBackdoorOpensIt()
+    {
+        Directory.CreateDirectory(GameHost.Data);
+        File.WriteAllText(Path.Combine(GameHost.Data, "app.log"), "last run\n");
+        GameObject home = Home(true);
+        string log = Path.Combine(Application.persistentDataPath, "app.log");
+        Assert.Equal("", File.ReadAllText(log));
+        try
+        {
+            foreach (string b in new[] { "Anchor_lefttop/Button_blackdoor1", "Anchor_top/Button_blackdoor2", "Anchor_righttop/Button_blackdoor3" })
+                for (int i = 0; i < 3; i++) Assert.True(UICamera.Click(home.transform.Find(b).gameObject));
+            Assert.True(UICamera.Click(home.transform.Find("root1/Anchor_right/Button_setting").gameObject));
+            Assert.True(UICamera.Click(home.transform.Find("Anchor_top/Button_LogState").gameObject));
+            Assert.True(AppConst.ShowLog);
+            Debug.Log("a line");
+            Debug.LogError("a fault");
+            string text = File.ReadAllText(log);
+            Assert.Matches(@"(?m)^\[happyrun\]\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d:\d{3}\]\[Log\]:a line\n", text);
+            Assert.Contains("[Error]:a fault\n\t", text);
+        }
+        finally { AppConst.ShowLog = false; }
+    }
+
+    [Fact]
+    public void HttpHelperAnswersLuaWithBodyAndHeadersAndDropsASecondRequestWhileBusy()
+    {
+        using (TimeSource time = new TimeSource(new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc)))
+        {
+            UIHome.SignState = 0;
+            NewProcess();
+            GameHost.BootLua();
+            RunUntil(() => UIHome.SignState == 1);
+            LuaScriptMgr lua = LuaManager.Instance.getMgr();
+            string ask = "HttpHelper.Instance:Request('http://" + time.Host + "/city', function(ok, t) answers[#answers + 1] = { ok = ok, text = t.text, date = t.DATE } end)";
+            lua.DoString("answers = {} " + ask + " " + ask);
+            RunUntil(() => Convert.ToDouble(lua.DoString("return #answers")[0]) == 1);
+            Engine.RunFrames(30);
+            Assert.Equal(1.0, Convert.ToDouble(lua.DoString("return #answers")[0]));
+            Assert.Equal(2, time.Requests);
+            object[] a = lua.DoString("return answers[1].ok, answers[1].text, answers[1].date");
+            Assert.Equal(true, a[0]);
+            Assert.Contains("errNum", a[1].ToString());
+            Assert.Equal("Mon, 06 May 2030 04:00:00 GMT", a[2]);
+
+            // free again once answered
+            lua.DoString(ask);
+            RunUntil(() => Convert.ToDouble(lua.DoString("return #answers")[0]) == 2);
+        }
+    }
+}
