@@ -50,6 +50,13 @@ public static class Program
                 case "show":
                     Show(arg);
                     break;
+                case "listen":
+                    // the speaker: every sound source playing now, with its clip
+                    foreach (GameObject go in Engine.AllObjects())
+                        foreach (AudioSource a in go.GetComponents<AudioSource>())
+                            if (a.isPlaying) Console.WriteLine("playing " + go.name + ": " + a.clip.name + (a.loop ? " (loop)" : ""));
+                    Console.WriteLine("listen done");
+                    break;
                 case "type":
                     // the phone's keyboard: the text typed into an input field (nothing after the path = cleared)
                     string[] pt = arg.Split(new[] { ' ' }, 2);
@@ -81,7 +88,7 @@ public static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: frames N | click NAME/PATH | show NAME/PATH | type NAME/PATH TEXT | swipe left|right|up|down | tap | key NAME | pause | resume | network on|off | answer 0|1 (the native dialog) | quit");
+                    Console.WriteLine("commands: frames N | click NAME/PATH | show NAME/PATH | listen | type NAME/PATH TEXT | swipe left|right|up|down | tap | key NAME | pause | resume | network on|off | answer 0|1 (the native dialog) | quit");
                     break;
             }
         }
@@ -135,6 +142,9 @@ public static class Program
         // sprites the code has named (a toggle's state, an icon) and sound players (the music)
         foreach (UISprite sprite in root.GetComponentsInChildren<UISprite>())
             if (!string.IsNullOrEmpty(sprite.spriteName)) Console.WriteLine(PathUnder(sprite.transform, root) + ": [sprite " + sprite.spriteName + "]");
+        // bars and sliders (HP, stage progress, loading)
+        foreach (UIProgressBar bar in root.GetComponentsInChildren<UIProgressBar>())
+            Console.WriteLine(PathUnder(bar.transform, root) + ": [bar " + bar.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "]");
         foreach (AudioSource audio in root.GetComponentsInChildren<AudioSource>())
             Console.WriteLine(PathUnder(audio.transform, root) + ": [sound " + (audio.isPlaying ? "playing " + audio.clip.name : "stopped") + "]");
     }
