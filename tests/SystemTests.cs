@@ -42,10 +42,11 @@ public class SystemTests
         }
     }
 
-    /// <summary>As a new process: no observers or time request left from an earlier boot.</summary>
+    /// <summary>As a new process: no observers, screen stack or time request left from an earlier boot.</summary>
     static void NewProcess()
     {
         UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
+        UIController.clear();
         typeof(DateManager).GetField("m_netcallback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
