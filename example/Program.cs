@@ -160,7 +160,8 @@ public static class Program
     static void Swipe(string dir)
     {
         Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Vector3 step = dir == "left" ? new Vector3(-40, 0, 0) : dir == "right" ? new Vector3(40, 0, 0) : dir == "up" ? new Vector3(0, 40, 0) : new Vector3(0, -40, 0);
+        // a finger never moves quite straight: a few pixels across the stroke
+        Vector3 step = dir == "left" ? new Vector3(-40, 3, 0) : dir == "right" ? new Vector3(40, 3, 0) : dir == "up" ? new Vector3(3, 40, 0) : new Vector3(3, -40, 0);
         Input.MouseDown(from);
         Engine.Frame(Step);
         for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Step); }

@@ -2301,7 +2301,7 @@ public class UIHome : UIBase
             print("NetTimeCallback success!");
             SignState = 1;
             TaskState = 1;
-            SignDate = date;
+            SignDate = date; GameObject home = GameObject.Find("ui_home"); if (home != null) { home.GetComponent<UIHome>().Invoke("TaskCallback", 0f); home.GetComponent<UIHome>().Invoke("SignCallback", 0f); }
         }else
         {
             print("NetTimeCallback fail!");

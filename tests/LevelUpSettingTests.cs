@@ -1,8 +1,10 @@
 // Role level-up and skills (CharacterLevelUp/ui_CharacterLevelUp) and the settings screen (setting/ui_setting),
 // opened from the home screen as a player does.
 using System;
+using GameServer;
 using LuaInterface;
 using SimpleFramework;
+using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 
@@ -111,7 +113,7 @@ public class LevelUpSettingTests
     public void SkillUpgradeShowsTheNewLevelUntilMax()
     {
         OpenLevelUp(2000);
-        Assert.StartsWith("[20ff02]火球[-][ffff00]Lv1", Text("Skill1Name"));
+        Assert.Equal("[20ff02]火球[-][ffff00]Lv1", Text("Skill1Name"));
         Click("Skill1LevelUp");
         Assert.Equal("[20ff02]火球[-][ffff00]Lv2", Text("Skill1Name"));
         Assert.Equal("1000", Text("upgrade1Money"));
@@ -190,5 +192,40 @@ public class LevelUpSettingTests
         Assert.Equal("没有网络，请打开网络后重试", Text("Label_info"));
         Assert.Equal(1, Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]));
         Assert.Equal(10000, Util.Int(Player["m_CurRoleId"]));
+    }
+
+    [Fact]
+    public void UnconfirmedBillIsConfirmedByTheServerAndRewarded()
+    {
+        GameHost.BootToHome();
+        Server server = Server.Start(ServerConfig.Read(GameHost.Root).Host, 0);
+        server.Log = m => { };
+        ((LuaTable)LuaManager.callFunction("main", "getConfigTable")[0])["serverPort"] = server.Port;
+        try
+        {
+            // a bill the server gave out for the one-click max offer (pay id 9, drop 309: 100 coins) whose result never came
+            byte[] reply = server.Answer(LuaManager.getProtoId("ReqBill"), LuaManager.getLuaSendData("ReqBill", 9, 1, 600, 1, 0));
+            string bill = LuaManager.getLuaReceiveData("ReqBill", reply)["bill_id"].ToString();
+            LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.addBill", 9, bill, DateManager.getInstance().getTotalSeconds().ToString());
+            Player["m_Coin"] = 0;
+            Device.NetworkAvailable = true;
+            Click("Button_setting");
+            Click("Button_dingdan");
+            DateTime end = DateTime.UtcNow.AddSeconds(10);
+            while (Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) > 0 && DateTime.UtcNow < end)
+            {
+                Engine.Frame(1f / 60f);
+                System.Threading.Thread.Sleep(1);
+            }
+            Engine.RunFrames(2);
+            Assert.Equal(0, Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]));
+            Assert.Equal(100, Util.Int(Player["m_Coin"]));
+            Assert.Null(Find("Button_dingdan"));
+        }
+        finally
+        {
+            NetworkManager.getInstance().CloseNetwork();
+            server.Stop();
+        }
     }
 }

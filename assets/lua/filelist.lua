@@ -45,6 +45,7 @@ FileList = {
     "localdata/localsystemdata",
     "ui/enterloading/enterloading",
     "ui/guide/guide",
+    "ui/fight/stagepass",
     "filelist",
     "config/config",
     "main",

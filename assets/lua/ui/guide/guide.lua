@@ -4,8 +4,8 @@
 --     Msg_GuideTeach (home starts the teach stage 149999);
 --   Msg_GuideStageEnd (the teach stage's result screen) -> guide moves on to the sign-in step.
 -- Guide.showStep(n) (LocalGuideInfo.GuideByIndex): jiaocheng -> Msg_GuideTeach, qiandao ->
--- Msg_GuideSign, mianfeilibao -> the free gift pack (none in ld_package: straight on to the paid
--- one), shoufeilibao -> the first-charge pack 1. Also usable as an ObjectBase module (no callbacks).
+-- Msg_GuideSign, mianfeilibao -> the free gift pack (without one in ld_package: straight on to the
+-- paid one), shoufeilibao -> the first-charge pack 1. Also usable as an ObjectBase module (no callbacks).
 
 Guide = Guide or {}
 
@@ -20,12 +20,12 @@ local function steps()
     return LocalGuideInfo.getGuideTable()
 end
 
--- the first free (price <= 0) gift pack of the gift screen, or nil
+-- the first free (price <= 0) gift pack, or nil
 local function freePack()
     if LuaData_package == nil then return nil end
     for _, id in ipairs({ LuaData_package.getIds() }) do
         local p = LuaData_package.getValueTable(id)
-        if p ~= nil and tonumber(p.Type) == 2 and (tonumber(p.price) or 0) <= 0 then return id end
+        if p ~= nil and (tonumber(p.price) or 0) <= 0 then return id end
     end
     return nil
 end
