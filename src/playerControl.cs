@@ -367,6 +367,7 @@ public class playerControl : ObjectBase
         }
         m_lane = lane;
         positionStand = LaneToPosition(m_lane);
+        print("playerControl lane " + positionStand);
         if (IsGround() && !isRoll)
         {
             animationManager.animationState = step < 0 ? (AnimationManager.AnimationHandle)animationManager.TurnLeft : animationManager.TurnRight;
@@ -405,6 +406,7 @@ public class playerControl : ObjectBase
         m_yaw = (m_yaw + (ga.Dir == GameAttribute.TurnDir.E_Right ? 90 : 270)) % 360;
         curDirection = YawToDirection(m_yaw);
         transform.eulerAngles = new Vector3(0, m_yaw, 0);
+        print("playerControl turn " + ga.Dir + ", heading " + curDirection);
 
         Vector3 pos = ga.RoadPos + Forward() * (-ahead) + Right() * (m_lane * m_laneWidth);
         pos.y = transform.position.y;
@@ -458,6 +460,7 @@ public class playerControl : ObjectBase
             m_verticalSpeed = 0;
             m_isGround = true;
             m_jumpCount = 0;
+            print("playerControl landed");
         }
         transform.position = pos;
     }
@@ -535,6 +538,7 @@ public class playerControl : ObjectBase
         {
             CameraFollow.instace.isJump = true;
         }
+        print("playerControl jump");
     }
 
     /// <summary>
@@ -587,6 +591,7 @@ public class playerControl : ObjectBase
         isRoll = true;
         AnimationStateChange();
         animationManager.animationState = animationManager.Roll;
+        print("playerControl roll");
     }
 
     /// <summary>
