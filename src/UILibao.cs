@@ -215,7 +215,7 @@ public class UILibao : UIBase {
                 UIRewardLayer.getReward(l_drop);
                 // Registered after getReward; when the reward is closed, daojuCallback sends the
                 // guide to the "shoufeilibao" step.
-                if(guideindex == Util.Int(table["mianfeilibao"].ToString())) UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
+                UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
             } else {
                 // Purchase returns at once, the result arrives in callback, and the guide step
                 // advances before that result is known.
@@ -275,7 +275,7 @@ public class UILibao : UIBase {
                 LuaTable local_playerinfo_table = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
                 // Pack id 1 sets the first-purchase and stage-3 flags and refreshes the home
                 // button if ui_home exists.
-                if(Util.Int(Data[0].ToString())==1) {
+                if(Util.Int(data["id"].ToString())==1) {
                     local_playerinfo_table["m_shouchonglibao"] = "1";
                     local_playerinfo_table["m_firstPassStage3"] = "1";
                     LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.Save");

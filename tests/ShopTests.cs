@@ -144,15 +144,15 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
-    public void APaidDiamondPackGrantsItsDiamonds()
+    public void TheSameMoneyPurchasePaidGrantsItsDiamonds()
     {
         Home();
         int diamonds = Diamonds();
         Device.PaySucceedsForTest = true;
         Click("ui_home/Anchor_righttop/Button_addgold");
-        Click("ui_pay/Anchor_center/PayItem2/Button2");   // ld_recharge 2: drop 302, 130 diamonds
+        Click("ui_pay/Anchor_center/PayItem1/Button1");   // ld_recharge 1: drop 301, 60 diamonds
 
-        Assert.Equal(diamonds + 130, Diamonds());
+        Assert.Equal(diamonds + 60, Diamonds());
         Assert.Equal("购买成功", Tip());
     }
 
@@ -178,7 +178,11 @@ public class ShopTests : IDisposable
         Device.PaySucceedsForTest = true;
         GiftMenu();
         Click("ui_libaomenu/Anchor_center/Button_daoju");   // m_libaoId 1: the first-charge pack, drop 501
+        Click("ui_libao/Anchor_center/Button_next");
+        Assert.Equal("超值礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        Click("ui_libao/Anchor_center/Button_next");   // wraps round to the first pack of the sequence
         Assert.Equal("新手礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        Assert.Equal("1元购买", Text("ui_libao/Anchor_center/Button_buy/Label"));
         Click("ui_libao/Anchor_center/Button_buy");
 
         Assert.Null(GameObject.Find("ui_libao"));
@@ -192,15 +196,31 @@ public class ShopTests : IDisposable
     static int GuideIndex() { return Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideIndex")[0]); }
 
     [Fact]
-    public void TheFreeGiftPackIsClaimedWithoutAPurchaseAndLeavesAFinishedGuideAlone()
+    public void BuyingTheSecondPackOfTheSequenceLeavesTheFirstChargePackOnOffer()
     {
         Home();
-        int coins = Coins(), purchases = Device.Purchases.Count;
-        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", 5);   // past every step
+        Device.PaySucceedsForTest = true;
         GiftMenu();
-        Click("ui_libaomenu/Anchor_center/Button_daoju");
+        Click("ui_libaomenu/Anchor_center/Button_shouchong");   // the first-charge pack 1
         Click("ui_libao/Anchor_center/Button_next");
-        Click("ui_libao/Anchor_center/Button_next");   // packs 1, 2, 5: pack 5 is free
+        Assert.Equal("超值礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        int diamonds = Diamonds();
+        Click("ui_libao/Anchor_center/Button_buy");   // pack 2: drop 502, 100 diamonds
+
+        Assert.Equal(diamonds + 100, Diamonds());
+        Assert.Equal(0, Util.Int(Player()["m_shouchonglibao"]));
+    }
+
+    [Fact]
+    public void TheGuidesFreePackIsClaimedWithoutAPurchaseAndThePaidPackFollows()
+    {
+        Home();   // the guide on its sign-in step
+        int coins = Coins(), purchases = Device.Purchases.Count;
+        for (int id = 150000; id <= 150001; id++) LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", id, 1, 0, 0, 0);
+        UIHome.CheckShouchongShow();   // as a reward screen's close does: two stages passed, no first charge yet
+        Engine.RunFrames(2);
+        Assert.Equal(3, GuideIndex());
+        Assert.Equal("免费礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
         Assert.Equal("免费领取", Text("ui_libao/Anchor_center/Button_buy/Label"));
         Click("ui_libao/Anchor_center/Button_buy");
 
@@ -209,24 +229,11 @@ public class ShopTests : IDisposable
         Assert.Equal(1, ItemNum(70010));
         Engine.RunFrames(60);   // the reward's close takes a touch after a second
         Click("ui_daojureward/Anchor_center/Button_close");
-        Assert.Equal(5, GuideIndex());
-        Assert.Null(GameObject.Find("ui_libao"));
-    }
-
-    [Fact]
-    public void AtTheGuidesFreePackStepTheClaimLeadsOnToThePaidPack()
-    {
-        Home();
-        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", 3);   // as UIHome.CheckShouchongShow
-        LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.GuideByIndex", 3);
-        Engine.RunFrames(2);
-        Assert.Equal("免费礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
-        Click("ui_libao/Anchor_center/Button_buy");
-        Engine.RunFrames(60);
-        Click("ui_daojureward/Anchor_center/Button_close");
-
         Assert.Equal(4, GuideIndex());
         Assert.Equal("新手礼包", Text("ui_libao/Anchor_center/Sprite_title/Label_title"));
+        Click("ui_libao/Anchor_center/Button_close");
+        Assert.Equal(5, GuideIndex());
+        Assert.Null(GameObject.Find("ui_libao"));
     }
 
     [Fact]
