@@ -10,8 +10,9 @@ using SimpleFramework;
 /// a legacy Animation, a trigger collider, tag "Player"). It runs forward along its heading at
 /// GameAttribute.moveSpeed, keeps one of three lanes, jumps, rolls, turns 90° at the corners that
 /// tigger reports (GameAttribute.Dir / RoadPos), touches track items (Item.ItemGet), shoots, carries
-/// effects and power-ups, and posts Msg_GameOver when HP reaches zero. The move loop is the
-/// coroutine "UpdateAction", so FightUIControll.StageWin can stop it by name.
+/// effects and power-ups, posts Msg_GameOver when HP reaches zero and Msg_StageFinish at a normal
+/// stage's length. The move loop is the coroutine "UpdateAction", so FightUIControll.StageWin can
+/// stop it by name.
 /// </summary>
 public class playerControl : ObjectBase
 {
@@ -62,6 +63,7 @@ public class playerControl : ObjectBase
     public float flyHeight = 4;             //飞行高度（风、火箭）
     public float windFlyTime = 3;           //风道具的飞行时间
     public float rocketTime = 5;            //火箭道具的飞行时间
+    public float rocketFlyHeight = 2;       //火箭时间（传送门到终点门）的飞行高度，空中金币在 2.5
     public float reviveClearTime = 3;       //复活后清除障碍的时间
     /// <summary>
     /// Fractional bonus on monster kill score (0.25 gives +25%), read by MonsterControl.
@@ -110,6 +112,9 @@ public class playerControl : ObjectBase
     private GameObject m_magnet;
     private GameObject m_reviveClear;
     private Transform m_attackBar;
+    private int m_stageLength;              //普通关卡的长度（其它模式为 0）
+    private bool m_rocketFlight;            //火箭时间
+    private int m_lastDistance;
     private Dictionary<string, GameObject> m_effects = new Dictionary<string, GameObject>();
 
     void Awake()
@@ -197,6 +202,12 @@ public class playerControl : ObjectBase
             m_turnedRoadPos = new Vector3(float.MaxValue, 0, 0);
         }
 
+        DataStage stage = new DataStage(GameAttribute.StageId);
+        m_stageLength = stage.SType == DataStage.StageType.E_Stage ? stage.Length : 0;
+        m_lastDistance = GameAttribute.Distance;
+
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_RocketTime", RocketCallback);
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_RocketTimeEnd", RocketCallback);
         StartCoroutine("UpdateAction");
     }
 
@@ -206,6 +217,8 @@ public class playerControl : ObjectBase
         {
             instance = null;
         }
+        UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_RocketTime", RocketCallback);
+        UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_RocketTimeEnd", RocketCallback);
     }
 
     /// <summary>
@@ -279,11 +292,27 @@ public class playerControl : ObjectBase
                     MoveForward();
                     CheckTurn();
                     MoveLane();
+                    CheckStageFinish();
                 }
             }
             UpdateVertical();
             yield return 0;
         }
+    }
+
+    /// <summary>
+    /// A normal stage is run once the distance (GameAttribute.Distance, kept by the fight screen)
+    /// passes its length: Msg_StageFinish lets the track (DataLevels) bring the home, and leaving
+    /// the home's back door ends the stage.
+    /// </summary>
+    private void CheckStageFinish()
+    {
+        int distance = GameAttribute.Distance;
+        if (m_stageLength > 0 && m_lastDistance < m_stageLength && distance >= m_stageLength)
+        {
+            UNotificationCenter.sharedNotificationCenter().postNotification("Msg_StageFinish");
+        }
+        m_lastDistance = distance;
     }
 
     /// <summary>
@@ -607,13 +636,19 @@ public class playerControl : ObjectBase
     }
 
     /// <summary>
-    /// HP reached zero: no more input or running; the death clip ends in SendPlayerDieMessage
+    /// HP reached zero: no more input or running; the role leaves GameAttribute.leftRoleId (the
+    /// roles a baton revive draws from); the death clip ends in SendPlayerDieMessage
     /// (AnimationManager.Die), the knock-fly clip does not, so it is waited for here.
     /// </summary>
     private void PlayerDie()
     {
         m_isDead = true;
         SetTouchEnabel(false);
+        // 最后一个角色留着，接力棒总有角色可换
+        if (GameAttribute.gameAttribute.leftRoleId.Count > 1)
+        {
+            GameAttribute.gameAttribute.RemoveLeftRoleId(GetRoleId());
+        }
         m_canMove = false;
         isRoll = false;
         GameAttribute.gameAttribute.moveSpeed = 0;
@@ -984,6 +1019,45 @@ public class playerControl : ObjectBase
         while (!m_isDead && time > 0)
         {
             time -= Time.deltaTime;
+            yield return 0;
+        }
+        m_isFly = false;
+        if (!m_isDead)
+        {
+            animationManager.animationState = animationManager.Jump;
+        }
+    }
+
+    /// <summary>
+    /// Rocket time, from the portal (70013, whose effect "portal_02" ends in Msg_RocketTime) to the
+    /// gate (70025, Msg_RocketTimeEnd): the runner flies at rocketFlyHeight over the rocket pieces,
+    /// whose floors are hidden, through their coins, and comes down after the gate.
+    /// </summary>
+    private void RocketCallback(string msg, params object[] param)
+    {
+        if (msg == "Msg_RocketTime")
+        {
+            m_rocketFlight = true;
+            StartCoroutine(RocketFlight());
+        }
+        else
+        {
+            m_rocketFlight = false;
+            DestroyEffect("portal_02");
+        }
+    }
+
+    private IEnumerator RocketFlight()
+    {
+        m_isFly = true;
+        m_isGround = false;
+        m_verticalSpeed = 0;
+        animationManager.animationState = animationManager.Fly;
+        while (!m_isDead && m_rocketFlight)
+        {
+            Vector3 pos = transform.position;
+            pos.y = Mathf.MoveTowards(pos.y, rocketFlyHeight, jumpSpeed * Time.deltaTime);
+            transform.position = pos;
             yield return 0;
         }
         m_isFly = false;
