@@ -181,9 +181,10 @@ public class playerControl : ObjectBase
             if (!ga.isTeachMode)
             {
                 SetTouchEnabel(true);
+                // 复活才清障碍；教学的变身不清（变身后的技能教学要打前面的怪）
+                StartReborn();
             }
             Invoke("ChangedPlayerRun", 0);
-            StartReborn();
         }
         else
         {

@@ -1,0 +1,320 @@
+// In the run (scene 2): track pickups (coins, the magnet), the item buttons of the fight screen, the tap attack on a
+// monster, the boss fight, the stage missions starred on the fight screen, and a new player's tutorial run.
+using System;
+using LuaInterface;
+using SimpleFramework;
+using UnityEngine;
+using Xunit;
+
+public class RunActorsTests
+{
+    const float Dt = 1f / 60f;
+
+    /// <summary>Boots to home (guide done), gives the saved items, chooses the stage as UIStageInfo does and
+    /// loads scene 2 until the camera intro has ended.</summary>
+    static playerControl StartRun(int stageId, params int[] items)
+    {
+        GameHost.BootToHome();
+        for (int i = 0; i + 1 < items.Length; i += 2)
+            LuaManager.callFunction("localdata/localitemlist", "LocalItemList.ItemChange", items[i], items[i + 1]);
+        GameAttribute.StageId = stageId;
+        SceneController.replaceScene(2);
+        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(Dt);
+        Assert.NotNull(GameObject.Find("ui_Fight"));
+        Engine.Frame(Dt);
+        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(Dt);
+        Assert.False(CameraFollow.instace.isFly);
+        return playerControl.instance;
+    }
+
+    static string Label(string name)
+    {
+        foreach (UILabel l in GameObject.Find("ui_Fight").GetComponentsInChildren<UILabel>(true)) if (l.name == name) return l.text;
+        return null;
+    }
+
+    static int ItemNum(int id) { return Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", id)[0]); }
+
+    static int ItemValue(int id) { return Util.Int(((LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", id)[0])["value"]); }
+
+    /// <summary>Takes the track's props within the given distance of the runner away.</summary>
+    static void Clear(Transform player, float distance)
+    {
+        foreach (Item other in UnityEngine.Object.FindObjectsOfType(typeof(Item)))
+            if (Vector3.Distance(other.transform.position, player.position) < distance) UnityEngine.Object.Destroy(other.gameObject);
+        Engine.Frame(Dt);
+    }
+
+    /// <summary>A prop of the track (the loading screen's preloaded prefab) ahead of the runner, in lane -1/0/1.</summary>
+    static GameObject Place(int id, Transform player, float ahead, int lane = 0)
+    {
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(UIGameLoading.GameObj[id]);
+        float w = float.Parse(DataConst.getConstValue("road_width"), System.Globalization.CultureInfo.InvariantCulture) / 3 - 0.2f;
+        go.transform.position = player.position + player.forward * ahead + player.right * (w * lane);
+        return go;
+    }
+
+    [Fact]
+    public void PassingACoinRaisesTheCoinLabelByItsValue()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        int coins = int.Parse(Label("CoinLabel"));
+        Clear(player.transform, 20);
+        GameObject coin = Place(70000, player.transform, 3);
+        for (int i = 0; i < 30 && coin != null; i++) Engine.Frame(Dt);
+        Assert.True(coin == null);
+        Assert.Equal((coins + ItemValue(70000)).ToString(), Label("CoinLabel"));
+    }
+
+    [Fact]
+    public void AMagnetPickupPullsCoinsFromTheOtherLanes()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        Clear(player.transform, 40);
+        int coins = int.Parse(Label("CoinLabel"));
+        // without the magnet, coins in the other lanes stay on the track as the runner passes them
+        GameObject left = Place(70000, player.transform, 5, -1);
+        for (int i = 0; i < 30; i++) Engine.Frame(Dt);
+        Assert.True(left != null);
+        Assert.Equal(coins.ToString(), Label("CoinLabel"));
+
+        GameObject magnet = Place(70012, player.transform, 2);
+        GameObject a = Place(70000, player.transform, 12, -1), b = Place(70000, player.transform, 14, 1);
+        for (int i = 0; i < 60 && (a != null || b != null); i++) Engine.Frame(Dt);
+        Assert.True(magnet == null && a == null && b == null);
+        Assert.Equal((coins + 2 * ItemValue(70000)).ToString(), Label("CoinLabel"));
+        Assert.NotNull(player.transform.Find("magnet"));
+    }
+
+    static void Click(string name)
+    {
+        Assert.True(UICamera.Click(GameObject.Find(name)), name + " takes no touch");
+        Engine.Frame(Dt);
+    }
+
+    [Fact]
+    public void TheHpButtonSpendsASavedPotionAndRaisesHp()
+    {
+        playerControl player = StartRun(150000, 70006, 1);
+        Assert.Equal("1", Label("HPNum"));
+        // full HP: the press is refused and the potion kept
+        Click("ItemHp");
+        Assert.Equal(1, ItemNum(70006));
+
+        Clear(player.transform, 20);
+        GameObject block = Place(40000, player.transform, 2);
+        for (int i = 0; i < 30 && block != null; i++) Engine.Frame(Dt);
+        float hp = GameAttribute.gameAttribute.CurRoleHP;
+        Assert.True(hp < GameAttribute.gameAttribute.MaxRoleHp);
+        Click("ItemHp");
+        Assert.Equal(Math.Min(hp + ItemValue(70006), GameAttribute.gameAttribute.MaxRoleHp), GameAttribute.gameAttribute.CurRoleHP);
+        Assert.True(GameAttribute.gameAttribute.CurRoleHP > hp);
+        Assert.Equal(0, ItemNum(70006));
+        Assert.Equal("0", Label("HPNum"));
+        Assert.NotNull(player.transform.Find("HP"));
+
+        // none left: after the cooldown the press does nothing
+        for (int i = 0; i < 6 * 60; i++) Engine.Frame(Dt);
+        GameAttribute.gameAttribute.CurRoleHP -= 20;
+        hp = GameAttribute.gameAttribute.CurRoleHP;
+        Click("ItemHp");
+        Assert.Equal(hp, GameAttribute.gameAttribute.CurRoleHP);
+        Assert.Equal(0, ItemNum(70006));
+    }
+
+    static void Tap()
+    {
+        Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Input.MouseDown(at);
+        Engine.Frame(Dt);
+        Input.MouseUp(at);
+        Engine.Frame(Dt);
+    }
+
+    /// <summary>Once attacks are open: a monster of the track (id and grade as patternsystem sets them) ahead in the
+    /// runner's lane.</summary>
+    static MonsterControl PlaceMonster(playerControl player, float ahead)
+    {
+        for (int i = 0; i < 120 && !FightUIControll.m_instance.m_enableattack; i++) Engine.Frame(Dt);
+        Clear(player.transform, ahead + 20);
+        MonsterControl monster = Place(30000, player.transform, ahead).GetComponent<MonsterControl>();
+        monster.MonsterId = 30000;
+        monster.Grade = 1;
+        Engine.Frame(Dt);
+        return monster;
+    }
+
+    /// <summary>Taps, then runs until the monster is dead.</summary>
+    static void ShootDown(MonsterControl monster)
+    {
+        Tap();
+        for (int i = 0; i < 30 && !monster.IsDead(); i++) Engine.Frame(Dt);
+    }
+
+    [Fact]
+    public void ATapAttackKillsAMonsterInReachAndPaysItsScore()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        MonsterControl monster = PlaceMonster(player, 15);
+        int score = GameAttribute.gameAttribute.OtherScore, kills = GameAttribute.gameAttribute.MonsterNum;
+        int coins = FightUIControll.m_instance.Coin;
+        ShootDown(monster);
+        Assert.True(monster.IsDead());
+        Assert.True(Vector3.Dot(monster.transform.position - player.transform.position, player.transform.forward) > 3);
+        DataMonster data = new DataMonster(30000);
+        Assert.Equal(score + data.Score, GameAttribute.gameAttribute.OtherScore);
+        Assert.Equal(kills + 1, GameAttribute.gameAttribute.MonsterNum);
+        Assert.Equal(coins + new DataDrops(data.RewardId).getItemAtIndex(0).Number, FightUIControll.m_instance.Coin);
+        Assert.NotNull(GameObject.Find("Score_Icon(Clone)"));
+        // the dead monster goes after its clip and does not hurt the runner passing it
+        float hp = GameAttribute.gameAttribute.CurRoleHP;
+        for (int i = 0; i < 90; i++) Engine.Frame(Dt);
+        Assert.True(monster == null);
+        Assert.Equal(hp, GameAttribute.gameAttribute.CurRoleHP);
+    }
+
+    [Fact]
+    public void AStageMissionMetDuringTheRunIsStarredOnce()
+    {
+        // stage 150000: 收集100个金币, 击败5个怪物, 到达宅博士家
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        Assert.Equal("击败5个怪物", new DataStageMission(1004).Name);
+        for (int kill = 1; kill <= 6; kill++)
+        {
+            ShootDown(PlaceMonster(player, 15));
+            Engine.Frame(Dt);
+            Assert.Equal(kill >= 5, FightUIControll.m_instance.m_completeIndex.Contains(1));
+            if (kill == 5) Assert.Equal("击败5个怪物", Label("MissionName"));
+        }
+        Assert.Single(FightUIControll.m_instance.m_completeIndex.FindAll(i => i == 1));
+        Assert.Equal(FightUIControll.m_instance.m_completeIndex.Count, FightUIControll.m_instance.GetStarNum());
+        Assert.DoesNotContain(2, FightUIControll.m_instance.m_completeIndex);
+    }
+
+    [Fact]
+    public void ABossAppearsAtItsRoadTakesHitsDiesAndIsCountedOnce()
+    {
+        playerControl player = StartRun(150001);
+        GameAttribute.gameAttribute.MaxRoleHp = GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        int appear = 0, deaths = 0;
+        object[] dead = null;
+        UNotificationEventHandler onBoss = (msg, param) => { if (msg == "Msg_BossAppear") appear++; else { deaths++; dead = param; } };
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_BossAppear", onBoss);
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_BossDead", onBoss);
+        try
+        {
+            // the boss piece is built ahead with the boss hidden under the road; entering that piece brings it up
+            for (int i = 0; i < 60 * 60 && appear == 0; i++) Engine.Frame(Dt);
+            BossControl boss = (BossControl)UnityEngine.Object.FindObjectOfType(typeof(BossControl));
+            Assert.False(boss.transform.Find("boss").gameObject.activeSelf);
+            Engine.RunFrames(185);
+            Assert.True(boss.transform.Find("boss").gameObject.activeSelf);
+            Assert.Null(GameObject.Find("Boss_AppearEffect"));
+            // ahead of the runner on its road, in one of the lanes
+            Transform p = player.transform;
+            Assert.InRange(Vector3.Dot(boss.transform.position - p.position, p.forward), 30f, 40f);
+            Assert.InRange(Mathf.Abs(Vector3.Dot(boss.transform.position - GameAttribute.gameAttribute.RoadPos, p.right)), 0f, 1.1f);
+            Assert.Equal(0f, boss.transform.position.y, 1);
+
+            UIProgressBar bar = boss.transform.Find("boss_progress/Progress Bar").GetComponent<UIProgressBar>();
+            int score = GameAttribute.gameAttribute.OtherScore;
+            for (int i = 0; i < 60 * 90 && boss != null && !boss.m_isDead; i++)
+            {
+                if (FightUIControll.m_instance.m_enableattack && Time.timeScale == 1) Tap();
+                else Engine.Frame(Dt);
+                if (i == 600) Assert.InRange(bar.value, 0.01f, 0.99f);
+            }
+            Assert.True(boss.m_isDead);
+            Assert.Equal(1, deaths);
+            Assert.Equal(31000, Convert.ToInt32(dead[0]));
+            Assert.Equal(1, GameAttribute.gameAttribute.BossNum);
+            Assert.True(GameAttribute.gameAttribute.OtherScore >= score + new DataMonster(31000).Score);
+            // stage 150001's second mission is "击败1个首领"
+            Engine.Frame(Dt);
+            Assert.Contains(1, FightUIControll.m_instance.m_completeIndex);
+            // the dead boss takes no more hits and goes after its death clip
+            for (int i = 0; i < 200; i++) { if (FightUIControll.m_instance.m_enableattack) Tap(); else Engine.Frame(Dt); }
+            Assert.True(boss == null);
+            Assert.Equal(1, deaths);
+            Assert.Equal(1, GameAttribute.gameAttribute.BossNum);
+        }
+        finally
+        {
+            UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BossAppear", onBoss);
+            UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BossDead", onBoss);
+        }
+    }
+
+    /// <summary>A finger drawn over four frames, as the example's swipe command draws it.</summary>
+    static void Swipe(float x, float y)
+    {
+        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0), step = new Vector3(x, y, 0);
+        Input.MouseDown(from);
+        Engine.Frame(Dt);
+        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Dt); }
+        Input.MouseUp(from + step * 3);
+        Engine.Frame(Dt);
+    }
+
+    [Fact]
+    public void ANewPlayersTutorialRunTeachesEachMoveAndTransformsTheRunner()
+    {
+        // a new player, offline: home sends the guide's teach stage (149999) after a moment
+        foreach (GameObject go in Engine.AllObjects()) if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
+        UIHome.bEnterHomePage = false;
+        UpdateManager.bDisableGame = 0;
+        UpdateManager.bUpdateGame = 0;
+        GameHost.Boot(1);
+        Device.NetworkAvailable = false;
+        DateTime end = DateTime.UtcNow.AddSeconds(30);
+        while (GameObject.Find("ui_Fight") == null && DateTime.UtcNow < end) { Engine.Frame(Dt); System.Threading.Thread.Sleep(1); }
+        Assert.Equal(149999, GameAttribute.StageId);
+        Assert.True(GameAttribute.gameAttribute.isTeachMode);
+        playerControl first = playerControl.instance;
+
+        // each prompt freezes the run until its move: left, right, down, up, a tap, the skill
+        string[] prompts = { "向左躲避~", "向右躲避~", "蹲下~", "跳起来~", "有坏蛋！点击屏幕打败它~", "这只怪物好强大，看我的开心铁拳！" };
+        for (int step = 0; step < prompts.Length; step++)
+        {
+            for (int i = 0; i < 60 * 30 && Time.timeScale > 0; i++) Engine.Frame(Dt);
+            Assert.Equal(0, Time.timeScale);
+            Assert.Equal(prompts[step], Label(step < 4 ? "teachName" : "teachAttackName"));
+            if (step == 0) Swipe(-40, 3);
+            else if (step == 1) Swipe(40, 3);
+            else if (step == 2) Swipe(3, -40);
+            else if (step == 3) Swipe(3, 40);
+            else if (step == 4) Tap();
+            else Click("Skill1");
+            Engine.Frame(Dt);
+            Assert.True(Time.timeScale == 1, "step " + step);
+        }
+        // the teach track's obstacles and monsters lie after their prompts: each move avoids or clears its one
+        Assert.Equal(GameAttribute.gameAttribute.MaxRoleHp, GameAttribute.gameAttribute.CurRoleHP);
+        // at the transform the runner becomes the tutorial's hero, with its full HP; its skill clears the three
+        // monsters ahead as an area hit, then the hero double-jumps and the run goes on to the home
+        for (int i = 0; i < 60 * 30 && Time.timeScale > 0; i++) Engine.Frame(Dt);
+        Assert.Equal(10110, GameAttribute.gameAttribute.TeachRoleId);
+        Assert.Equal(300, GameAttribute.gameAttribute.MaxRoleHp);
+        Assert.True(first == null);
+        Assert.Same(playerControl.instance, FightUIControll.m_instance.player);
+        Assert.Null(GameObject.Find("jijia"));
+        string[] more = { "看我的！开心铁拳—白刃式！", "开心机甲可以二段跳", "继续跳" };
+        for (int step = 0; step < more.Length; step++)
+        {
+            for (int i = 0; i < 60 * 30 && Time.timeScale > 0; i++) Engine.Frame(Dt);
+            Assert.Equal(more[step], Label(step == 0 ? "teachAttackName" : "teachName"));
+            if (step == 0) Click("Skill1");
+            else Swipe(3, 40);
+            Engine.Frame(Dt);
+        }
+        Assert.True(GameAttribute.gameAttribute.SkillKill >= 3);
+        Assert.True(GameAttribute.gameAttribute.MonsterNum >= 5);
+        for (int i = 0; i < 60 * 60 && GameObject.Find("ui_SettlementWin") == null; i++) Engine.Frame(Dt);
+        Assert.NotNull(GameObject.Find("ui_SettlementWin"));
+    }
+}
