@@ -5,29 +5,11 @@ using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class BattleTests
 {
     const float Dt = 1f / 60f;
-
-    /// <summary>Boots to the home scene (guide done), chooses the stage as UIStageInfo does and loads
-    /// scene 2 until the fight screen is up.</summary>
-    static void StartRun(int stageId)
-    {
-        GameHost.BootToHome();
-        GameAttribute.StageId = stageId;
-        SceneController.replaceScene(2);
-        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(Dt);
-        Assert.NotNull(GameObject.Find("ui_Fight"));
-        Engine.Frame(Dt);
-    }
-
-    /// <summary>Runs until the camera intro ends (AnimationManager.Prepare gives the runner its speed and touch).</summary>
-    static void RunIntro()
-    {
-        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(Dt);
-        Assert.False(CameraFollow.instace.isFly);
-    }
 
     /// <summary>A finger drawn over four frames, as the example's swipe command draws it.</summary>
     static void Swipe(Vector3 step)

@@ -1,70 +1,24 @@
 // Endless mode (supplies, start, leaderboard, naming) and the stage map (stages, stage info, start), opened
 // from the home screen by clicks, with the game server stand-in for ranks and names.
 using System;
-using System.Threading;
 using GameServer;
 using LuaInterface;
 using SimpleFramework;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class EndlessStageTests
 {
-    static LuaTable Player() { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); }
-
-    static void Click(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        Assert.True(go != null, "no object " + path);
-        Assert.True(UICamera.Click(go), path + " takes no touch");
-        Engine.RunFrames(2);
-    }
-
-    static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
-
-    static void RunUntil(Func<bool> cond)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (!cond())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            Engine.Frame(1f / 60f);
-            Thread.Sleep(2);
-        }
-    }
-
-    /// <summary>Home as a new process reaches it: no observers or screen stack left from an earlier boot of the run.</summary>
-    static void Home()
-    {
-        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
-        UIController.clear();
-        GameHost.BootToHome();
-    }
-
     /// <summary>Home with the first four stages passed (endless mode opens after them) and some coins.</summary>
     static void HomeWithEndless()
     {
-        Home();
+        GameHost.BootToHome();
         for (int id = 150000; id <= 150003; id++) LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", id, 1, 0, 0, 0);
         Player()["m_Coin"] = 1000;
         Click("Button_mode2");
         Assert.NotNull(GameObject.Find("ui_endless"));
-    }
-
-    /// <summary>A game server stand-in on a free port, which the game's Lua config then names.</summary>
-    static Server StartServer()
-    {
-        Server s = Server.Start(ServerConfig.Read(GameHost.Root).Host, 0);
-        s.Log = m => { };
-        ((LuaTable)LuaManager.callFunction("main", "getConfigTable")[0])["serverPort"] = s.Port;
-        return s;
-    }
-
-    static void Stop(Server s)
-    {
-        NetworkManager.getInstance().CloseNetwork();
-        s.Stop();
     }
 
     [Fact]
@@ -73,9 +27,9 @@ public class EndlessStageTests
         HomeWithEndless();
         Assert.Equal("0", Text("list_item/Grid/item0/Sprite_bg/Sprite/Sprite_num/Label_num"));
         Click("list_item/Grid/item0/Sprite_bg/Button");
-        Assert.Equal(700, Util.Int(Player()["m_Coin"]));
+        Assert.Equal(700, Coins());
         Assert.Equal("1", Text("list_item/Grid/item0/Sprite_bg/Sprite/Sprite_num/Label_num"));
-        Assert.Equal(1, Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]));
+        Assert.Equal(1, ItemNum(70006));
 
         int power = Util.Int(Player()["m_Power"]);
         Click("Button_fight");
@@ -92,7 +46,7 @@ public class EndlessStageTests
         Player()["m_Coin"] = 299;
         Click("list_item/Grid/item0/Sprite_bg/Button");
         Assert.NotNull(GameObject.Find("ui_noticecoin"));
-        Assert.Equal(299, Util.Int(Player()["m_Coin"]));
+        Assert.Equal(299, Coins());
         Click("ui_noticecoin/Anchor_center/Button_close");
 
         Player()["m_Diamond"] = 4;
@@ -164,7 +118,7 @@ public class EndlessStageTests
             byte[] board = server.Answer(Protocol.RankList, new WireWriter().Int(1, Util.Int(Player()["m_userId"])).Int(2, 1200).ToArray());
             Assert.Contains("跑酷王", System.Text.Encoding.UTF8.GetString(board));
         }
-        finally { Stop(server); }
+        finally { StopServer(server); }
     }
 
     [Fact]
@@ -192,7 +146,7 @@ public class EndlessStageTests
             Assert.Equal(Player()["m_name"].ToString(), Text("list_rank/Grid/item22/Sprite_bg/Label_name"));
             Assert.NotNull(GameObject.Find("list_rank/Grid/item22/Sprite_bg/Button_changename"));
         }
-        finally { Stop(server); }
+        finally { StopServer(server); }
     }
 
     [Fact]
@@ -222,7 +176,7 @@ public class EndlessStageTests
             Assert.Equal("本周已经领取，下周再来吧", Text("ui_tiplayer/Anchor_center/Label_info"));
             Assert.Equal(diamonds + 100, Util.Int(Player()["m_Diamond"]));
         }
-        finally { Stop(server); }
+        finally { StopServer(server); }
     }
 
     [Fact]
@@ -230,7 +184,7 @@ public class EndlessStageTests
     {
         HomeWithEndless();
         Server server = StartServer();
-        Stop(server);
+        StopServer(server);
         Click("Button_highscore");
         RunUntil(() => GameObject.Find("ui_messagebox") != null);
         Assert.Equal("网络连接失败！", Text("ui_messagebox/Anchor_center/Label_info"));
@@ -241,7 +195,7 @@ public class EndlessStageTests
     [Fact]
     public void TheStageMapOpensTheFirstStageAndItsStartSpendsPowerAndLoadsSceneTwo()
     {
-        Home();
+        GameHost.BootToHome();
         Click("Button_mode1");
         Assert.NotNull(GameObject.Find("ui_stage"));
         Assert.Null(GameObject.Find("ui_home"));
@@ -278,7 +232,7 @@ public class EndlessStageTests
     [Fact]
     public void AStageNeedsItsStarsAndPower()
     {
-        Home();
+        GameHost.BootToHome();
         LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", 150000, 1, 0, 0, 0);
         Click("Button_mode1");
         Assert.Equal("StageNode1", GameObject.Find("stagesign").transform.parent.name);

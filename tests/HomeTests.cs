@@ -5,19 +5,12 @@ using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class HomeTests
 {
-    static LuaTable Player { get { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); } }
-    static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
     static string RoleName { get { return Text("ui_home/root1/Anchor_bottom/role/UI Root/Offset/Label"); } }
     static int InitValue(string key) { return Util.Int(((LuaTable)LuaManager.callFunction("xlsdata/ld_init", "LuaData_init.seekValue", 1, key)[0])[1]); }
-
-    static void Click(string name, int frames = 2)
-    {
-        Assert.True(UICamera.Click(GameObject.Find(name)), name + " takes no touch");
-        Engine.RunFrames(frames);
-    }
 
     [Fact]
     public void FirstEntryShowsTheNewPlayersCoinsDiamondsAndStaminaAndCountsDownWhenStaminaIsSpent()
@@ -26,8 +19,8 @@ public class HomeTests
         Assert.Equal(InitValue("coin").ToString(), Text("ui_home/Anchor_top/Sprite_bg/Label_jinbi"));
         Assert.Equal(InitValue("Diamond").ToString(), Text("ui_home/Anchor_righttop/Sprite_bg/Label_zuanshi"));
         Assert.Equal(InitValue("vitality") + " / " + InitValue("vitmax"), Text("ui_home/Anchor_lefttop/Sprite_bg/Label_tili"));
-        Assert.Equal(InitValue("role_id"), Util.Int(Player["m_CurRoleId"]));
-        Assert.NotEqual("", Player["m_name"].ToString());
+        Assert.Equal(InitValue("role_id"), Util.Int(Player()["m_CurRoleId"]));
+        Assert.NotEqual("", Player()["m_name"].ToString());
         Assert.True(LocalDataManager.haveKey("LocalPlayerInfo") && LocalDataManager.haveKey("LocalAchievementData") && LocalDataManager.haveKey("LocalDailyTask"));
         Assert.Equal("小飞侠", RoleName);
 
@@ -47,7 +40,7 @@ public class HomeTests
         GameHost.BootToHome();
         Click("Button_right", 60);
         Assert.Equal("红盾侠", RoleName);
-        Assert.Equal(10010, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10010, Util.Int(Player()["m_CurRoleId"]));
         Assert.Null(GameObject.Find("oldrole"));
         Assert.Equal("自带天心护罩2000金币解锁。", Text("ui_home/root1/Anchor_bottom/Sprite/Label_mandes"));
         GameObject dragArea = GameObject.Find("Button_qiehuan");
@@ -68,7 +61,7 @@ public class HomeTests
         Click("Button_bianshen", 100);
         Assert.Equal("红盾侠", RoleName);
         Assert.Null(GameObject.Find("oldrole"));
-        Assert.Equal(10010, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10010, Util.Int(Player()["m_CurRoleId"]));
     }
 
     [Fact]
@@ -76,7 +69,7 @@ public class HomeTests
     {
         GameHost.BootToHome();
         Click("Button_right", 60);
-        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeCoin", 1999 - Util.Int(Player["m_Coin"]), true);
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeCoin", 1999 - Coins(), true);
         Click("Button_buy");
         Assert.Equal("金币不足，等不及就到商店买金币吧", Text("ui_tiplayer/Anchor_center/Label_info"));
         Assert.Null(GameObject.Find("Button_levelup"));
@@ -111,7 +104,6 @@ public class HomeTests
         Assert.Equal("支持正版游戏，请到合法渠道上下载！", Text("ui_messagebox/Anchor_center/Label_info"));
         Click("ui_messagebox/Anchor_center/Button_submit2");
         Assert.Null(GameObject.Find("ui_messagebox"));
-        UpdateManager.bDisableGame = 0;
     }
 
     [Fact]
@@ -121,34 +113,30 @@ public class HomeTests
         List<string> changes = new List<string>();
         UNotificationEventHandler onChange = (name, args) => changes.Add(args[0] + ">" + args[1] + ":" + args[2]);
         UNotificationCenter.sharedNotificationCenter().addObserver("Msg_UIChange", onChange);
-        try
-        {
-            UIBase about = UIController.pushUI("homepage/ui_guanyu", 7, "x");
-            Engine.RunFrames(2);
-            Assert.Equal(new object[] { 7, "x" }, about.Data.ToArray());
-            Assert.Equal(5, about.GetComponent<UIPanel>().depth);
-            Transform mask = home.transform.FindChild("ui_mask");
-            Assert.True(mask.gameObject.activeSelf);
-            Assert.Equal(100, mask.GetComponent<UISprite>().depth);
-            GameObject renwu = home.transform.FindChild("root1/Anchor_right/Button_renwu").gameObject;
-            Assert.False(UICamera.Click(renwu));
+        UIBase about = UIController.pushUI("homepage/ui_guanyu", 7, "x");
+        Engine.RunFrames(2);
+        Assert.Equal(new object[] { 7, "x" }, about.Data.ToArray());
+        Assert.Equal(5, about.GetComponent<UIPanel>().depth);
+        Transform mask = home.transform.FindChild("ui_mask");
+        Assert.True(mask.gameObject.activeSelf);
+        Assert.Equal(100, mask.GetComponent<UISprite>().depth);
+        GameObject renwu = home.transform.FindChild("root1/Anchor_right/Button_renwu").gameObject;
+        Assert.False(UICamera.Click(renwu));
 
-            UIController.runUI("exchangecode/ui_exchangecode");
-            UIBase code = GameObject.Find("ui_exchangecode").GetComponent<UIBase>();
-            Engine.RunFrames(2);
-            Assert.Null(GameObject.Find("ui_guanyu"));
-            Assert.Null(code.Data);
-            Assert.Equal(5, code.GetComponent<UIPanel>().depth);
-            Assert.False(UICamera.Click(renwu));
+        UIController.runUI("exchangecode/ui_exchangecode");
+        UIBase code = GameObject.Find("ui_exchangecode").GetComponent<UIBase>();
+        Engine.RunFrames(2);
+        Assert.Null(GameObject.Find("ui_guanyu"));
+        Assert.Null(code.Data);
+        Assert.Equal(5, code.GetComponent<UIPanel>().depth);
+        Assert.False(UICamera.Click(renwu));
 
-            UIController.popUI();
-            Engine.RunFrames(2);
-            Assert.Null(GameObject.Find("ui_exchangecode"));
-            Assert.False(mask.gameObject.activeSelf);
-            Assert.Same(mask, home.transform.FindChild("ui_mask"));
-            Assert.Equal(new[] { "ui_home>ui_guanyu:1", "ui_guanyu>ui_home:0", "ui_home>ui_exchangecode:1", "ui_exchangecode>ui_home:0" }, changes.ToArray());
-            Assert.True(UICamera.Click(renwu));
-        }
-        finally { UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_UIChange", onChange); }
+        UIController.popUI();
+        Engine.RunFrames(2);
+        Assert.Null(GameObject.Find("ui_exchangecode"));
+        Assert.False(mask.gameObject.activeSelf);
+        Assert.Same(mask, home.transform.FindChild("ui_mask"));
+        Assert.Equal(new[] { "ui_home>ui_guanyu:1", "ui_guanyu>ui_home:0", "ui_home>ui_exchangecode:1", "ui_exchangecode>ui_home:0" }, changes.ToArray());
+        Assert.True(UICamera.Click(renwu));
     }
 }

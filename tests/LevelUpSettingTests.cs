@@ -7,11 +7,13 @@ using SimpleFramework;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class LevelUpSettingTests
 {
-    static LuaTable Player { get { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); } }
-
+    /// <summary>The newest active object of the name (unlike GameObject.Find, which gives the first one made): the
+    /// level-up and settings screens' names are plain ("LevelUp", "Label_info", "Button_close"), so this file's
+    /// Click and Text look them up this way.</summary>
     static GameObject Find(string name)
     {
         GameObject best = null;
@@ -34,7 +36,7 @@ public class LevelUpSettingTests
     static GameObject OpenLevelUp(int coins)
     {
         GameHost.BootToHome();
-        Player["m_Coin"] = coins;
+        Player()["m_Coin"] = coins;
         Click("Button_levelup");
         GameObject ui = GameObject.Find("ui_CharacterLevelUp");
         Assert.NotNull(ui);
@@ -52,8 +54,8 @@ public class LevelUpSettingTests
 
         Click("LevelUp");
 
-        Assert.Equal(10001, Util.Int(Player["m_CurRoleId"]));
-        Assert.Equal(900, Util.Int(Player["m_Coin"]));
+        Assert.Equal(10001, Util.Int(Player()["m_CurRoleId"]));
+        Assert.Equal(900, Coins());
         Assert.Equal("Lv2", Text("CurrentLevel"));
         Assert.Equal("12", Text("CurrentAttack"));
         Assert.Equal("120", Text("CurrentLife"));
@@ -68,15 +70,15 @@ public class LevelUpSettingTests
         OpenLevelUp(300);
         Click("LevelUp");
         Click("LevelUp");                       // within the 2 s tip: ignored
-        Assert.Equal(10001, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10001, Util.Int(Player()["m_CurRoleId"]));
         Engine.RunFrames(130);
         Click("LevelUp");                       // 200 of 200 left
-        Assert.Equal(10002, Util.Int(Player["m_CurRoleId"]));
-        Assert.Equal(0, Util.Int(Player["m_Coin"]));
+        Assert.Equal(10002, Util.Int(Player()["m_CurRoleId"]));
+        Assert.Equal(0, Coins());
         Engine.RunFrames(130);
         Click("LevelUp");                       // 300 needed
         Assert.NotNull(GameObject.Find("ui_BuyCoinTip"));
-        Assert.Equal(10002, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10002, Util.Int(Player()["m_CurRoleId"]));
     }
 
     [Fact]
@@ -84,15 +86,15 @@ public class LevelUpSettingTests
     {
         OpenLevelUp(1000);
         for (int i = 0; i < 4; i++) { Click("LevelUp"); Engine.RunFrames(130); }
-        Assert.Equal(10004, Util.Int(Player["m_CurRoleId"]));
-        Assert.Equal(0, Util.Int(Player["m_Coin"]));
+        Assert.Equal(10004, Util.Int(Player()["m_CurRoleId"]));
+        Assert.Equal(0, Coins());
         Assert.Null(Find("LevelUp"));
         Assert.Null(Find("MaxLevelUp"));
         Assert.NotNull(Find("LevelMax"));
         Assert.Equal("Lv5", Text("CurrentLevel"));
         Assert.Equal("18", Text("CurrentAttack"));
         Assert.Equal("180", Text("CurrentLife"));
-        LuaTable row = (LuaTable)((LuaTable)LuaManager.Instance["localdata/localachievementdata"].getTable("LocalAchievementData")["m_achieves"])[1];
+        LuaTable row = (LuaTable)((LuaTable)Table("localdata/localachievementdata", "LocalAchievementData")["m_achieves"])[1];
         Assert.Equal(5, Util.Int(row["m_value"]));
     }
 
@@ -104,7 +106,7 @@ public class LevelUpSettingTests
         Click("MaxLevelUp");
         Engine.RunFrames(60);
         Assert.Equal("付费失败", Text("Label_info"));
-        Assert.Equal(10000, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10000, Util.Int(Player()["m_CurRoleId"]));
         Assert.Equal("Lv1", Text("CurrentLevel"));
         Assert.NotNull(Find("MaxLevelUp"));
     }
@@ -117,10 +119,10 @@ public class LevelUpSettingTests
         Click("Skill1LevelUp");
         Assert.Equal("[20ff02]火球[-][ffff00]Lv2", Text("Skill1Name"));
         Assert.Equal("1000", Text("upgrade1Money"));
-        Assert.Equal(1500, Util.Int(Player["m_Coin"]));
+        Assert.Equal(1500, Coins());
         Click("Skill1LevelUp");
         Assert.Equal("[20ff02]火球[-][ffff00]Lv3", Text("Skill1Name"));
-        Assert.Equal(500, Util.Int(Player["m_Coin"]));
+        Assert.Equal(500, Coins());
         Engine.RunFrames(1);
         Assert.Null(Find("Skill1LevelUp"));
         LuaTable cur = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole")[0];
@@ -144,7 +146,6 @@ public class LevelUpSettingTests
     [Fact]
     public void SoundOffInSettingsStopsTheMusicAndSurvivesARestart()
     {
-        SoundManager.SoundEnable = true;
         GameHost.BootToHome();
         AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
         SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);     // as a run's music plays it
@@ -158,20 +159,19 @@ public class LevelUpSettingTests
         Assert.Equal("setting_frame1", setting.mSoundBg.GetComponent<UISprite>().spriteName);
         Assert.False(SoundManager.SoundEnable);
         Assert.False(music.isPlaying);
-        Assert.Equal(0, Util.Int(Player["m_soundState"]));
+        Assert.Equal(0, Util.Int(Player()["m_soundState"]));
 
         SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);
         Assert.False(music.isPlaying);
 
-        SoundManager.SoundEnable = true;                                        // a new process
-        GameHost.BootToHome(keepData: true);
+        GameHost.BootToHome(keepData: true);                                    // a new process: SoundEnable true until the save is read
         Assert.False(SoundManager.SoundEnable);
         SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);
         Assert.False(SoundManager.Instance.GetComponent<AudioSource>().isPlaying);
         Click("Button_setting");
         Click("Button_sound");
         Assert.True(SoundManager.SoundEnable);
-        Assert.Equal(1, Util.Int(Player["m_soundState"]));
+        Assert.Equal(1, Util.Int(Player()["m_soundState"]));
     }
 
     [Fact]
@@ -191,41 +191,30 @@ public class LevelUpSettingTests
         Click("Button_dingdan");                // offline: a tip, the bill stays
         Assert.Equal("没有网络，请打开网络后重试", Text("Label_info"));
         Assert.Equal(1, Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]));
-        Assert.Equal(10000, Util.Int(Player["m_CurRoleId"]));
+        Assert.Equal(10000, Util.Int(Player()["m_CurRoleId"]));
     }
 
     [Fact]
     public void UnconfirmedBillIsConfirmedByTheServerAndRewarded()
     {
         GameHost.BootToHome();
-        Server server = Server.Start(ServerConfig.Read(GameHost.Root).Host, 0);
-        server.Log = m => { };
-        ((LuaTable)LuaManager.callFunction("main", "getConfigTable")[0])["serverPort"] = server.Port;
+        Server server = StartServer();
         try
         {
             // a bill the server gave out for the one-click max offer (pay id 9, drop 309: 100 coins) whose result never came
             byte[] reply = server.Answer(LuaManager.getProtoId("ReqBill"), LuaManager.getLuaSendData("ReqBill", 9, 1, 600, 1, 0));
             string bill = LuaManager.getLuaReceiveData("ReqBill", reply)["bill_id"].ToString();
             LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.addBill", 9, bill, DateManager.getInstance().getTotalSeconds().ToString());
-            Player["m_Coin"] = 0;
+            Player()["m_Coin"] = 0;
             Device.NetworkAvailable = true;
             Click("Button_setting");
             Click("Button_dingdan");
-            DateTime end = DateTime.UtcNow.AddSeconds(10);
-            while (Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) > 0 && DateTime.UtcNow < end)
-            {
-                Engine.Frame(1f / 60f);
-                System.Threading.Thread.Sleep(1);
-            }
+            RunUntil(() => Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) == 0);
             Engine.RunFrames(2);
             Assert.Equal(0, Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]));
-            Assert.Equal(100, Util.Int(Player["m_Coin"]));
+            Assert.Equal(100, Coins());
             Assert.Null(Find("Button_dingdan"));
         }
-        finally
-        {
-            NetworkManager.getInstance().CloseNetwork();
-            server.Stop();
-        }
+        finally { StopServer(server); }
     }
 }

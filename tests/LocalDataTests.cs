@@ -3,17 +3,16 @@ using System.IO;
 using LuaInterface;
 using SimpleFramework;
 using Xunit;
+using static GameHost;
 
 public class LocalDataTests
 {
-    static LuaTable PlayerInfo { get { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); } }
-
     [Fact]
     public void ACoinChangeSurvivesARestartInAnEncryptedFile()
     {
         GameHost.BootLua();
         int initCoin = Util.Int(LuaManager.callFunction("xlsdata/ld_init", "LuaData_init.seekValue", 1, "coin")[0] is LuaTable t ? t[1] : null);
-        Assert.Equal(initCoin, Util.Int(PlayerInfo["m_Coin"]));
+        Assert.Equal(initCoin, Coins());
 
         LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeCoin", 250, true);
         string file = Util.LuaPath() + "localdata/localdata.lua";
@@ -21,7 +20,7 @@ public class LocalDataTests
         Assert.NotEqual((byte)'<', saved[0]);
 
         GameHost.BootLua(keepData: true);
-        Assert.Equal(initCoin + 250, Util.Int(PlayerInfo["m_Coin"]));
+        Assert.Equal(initCoin + 250, Coins());
     }
 
     [Fact]

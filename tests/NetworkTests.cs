@@ -13,6 +13,7 @@ using SimpleFramework;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 /// <summary>A fresh engine with the game's Lua tree unpacked and loaded (filelist, config, main, the protocol
 /// helper), and the game server stand-in on a free loopback port written into the Lua config.</summary>
@@ -20,9 +21,8 @@ public static class NetHost
 {
     public static void StartLua()
     {
-        // the run's device storage (the game keeps its save path in statics), emptied: a new player
-        if (Directory.Exists(GameHost.Data)) Directory.Delete(GameHost.Data, true);
-        Engine.Init(GameHost.Root, GameHost.Data);
+        // as a new process, on the run's device storage (the game keeps its save path in statics), emptied: a new player
+        GameHost.NewProcess();
         string src = Path.Combine(GameHost.Root, "assets", "lua");
         foreach (string f in Directory.GetFiles(src, "*.lua", SearchOption.AllDirectories))
         {
@@ -42,29 +42,15 @@ public static class NetHost
     public static Server StartLuaAndServer()
     {
         StartLua();
-        ServerConfig c = ServerConfig.Read(GameHost.Root);
-        Server s = Server.Start(c.Host, 0);
-        SetServerPort(s.Port);
+        Server s = GameHost.StartServer();
+        Assert.Equal(s.Port.ToString(), LuaManager.getConfigData("serverPort"));
         return s;
     }
 
     public static void SetServerPort(int port)
     {
-        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
-        config["serverPort"] = port;
+        GameHost.LuaConfig()["serverPort"] = port;
         Assert.Equal(port.ToString(), LuaManager.getConfigData("serverPort"));
-    }
-
-    /// <summary>Runs frames (with a little real time between them, for the sockets) until cond holds.</summary>
-    public static void RunUntil(Func<bool> cond, double seconds = 10)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!cond())
-        {
-            if (DateTime.UtcNow > end) throw new TimeoutException("condition not met in " + seconds + " s");
-            Engine.Frame(1f / 60);
-            Thread.Sleep(2);
-        }
     }
 
     public static int FreePort()
@@ -76,10 +62,10 @@ public static class NetHost
         return port;
     }
 
+    /// <summary>The server stopped and the Lua state ended.</summary>
     public static void Stop(Server s)
     {
-        NetworkManager.getInstance().CloseNetwork();
-        s.Stop();
+        GameHost.StopServer(s);
         if (LuaManager.Instance != null) LuaManager.Instance.Destroy();
     }
 }
@@ -97,7 +83,7 @@ public class NetworkTests
             Assert.Same(nm, GameObject.Find(ManagerName.Network).GetComponent<NetworkManager>());
             int ret = 0, thread = 0;
             nm.ConnectNetwork(r => { ret = r; thread = Thread.CurrentThread.ManagedThreadId; });
-            NetHost.RunUntil(() => ret != 0);
+            RunUntil(() => ret != 0);
             Assert.Equal(1, ret);
             Assert.Equal(mainThread, thread);
 
@@ -109,7 +95,7 @@ public class NetworkTests
             };
             nm.SendMessage(LuaManager.getProtoId("Register"), LuaManager.getLuaSendData("Register", "王小明", "test", "1"), onReply);
             nm.SendMessage(LuaManager.getProtoId("Register"), LuaManager.getLuaSendData("Register", "李大壮"), onReply);
-            NetHost.RunUntil(() => replies.Count == 2);
+            RunUntil(() => replies.Count == 2);
             Assert.Equal("Register", replies[0].Key);
             Assert.Equal(true, ((LuaTable)replies[0].Value["res"])["succeed"]);
             int me = Util.Int(replies[0].Value["userid"]), other = Util.Int(replies[1].Value["userid"]);
@@ -117,7 +103,7 @@ public class NetworkTests
 
             nm.SendMessage(LuaManager.getProtoId("RankList"), LuaManager.getLuaSendData("RankList", other, 900), onReply);
             nm.SendMessage(LuaManager.getProtoId("RankList"), LuaManager.getLuaSendData("RankList", me, 1200), onReply);
-            NetHost.RunUntil(() => replies.Count == 4);
+            RunUntil(() => replies.Count == 4);
             LuaTable rankList = replies[3].Value;
             Assert.Equal("RankList", replies[3].Key);
             Assert.Equal(1, Util.Int(rankList["myrank"]));
@@ -145,7 +131,7 @@ public class NetworkTests
             nm.CloseNetwork();   // safe when not connected
             int ret = 0;
             nm.ConnectNetwork(r => ret = r);
-            NetHost.RunUntil(() => ret != 0);
+            RunUntil(() => ret != 0);
             Assert.Equal(-2, ret);
             Assert.False(nm.IsConnected);
         }
@@ -164,12 +150,12 @@ public class NetworkTests
             NetworkManager nm = NetworkManager.getInstance();
             int ret = 0;
             nm.ConnectNetwork(r => ret = r);
-            NetHost.RunUntil(() => ret != 0);
+            RunUntil(() => ret != 0);
             Assert.Equal(1, ret);
             bool answered = false;
             server.DropConnections();
             nm.SendMessage(LuaManager.getProtoId("ServerTime"), LuaManager.getLuaSendData("ServerTime"), (p, b) => answered = true);
-            NetHost.RunUntil(() => errors.Count > 0);
+            RunUntil(() => errors.Count > 0);
             Engine.RunFrames(3);
             Assert.Single(errors);
             Assert.False(answered);
@@ -180,10 +166,6 @@ public class NetworkTests
             Engine.RunFrames(2);
             Assert.Equal(2, errors.Count);
         }
-        finally
-        {
-            UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_NetworkError", onError);
-            NetHost.Stop(server);
-        }
+        finally { NetHost.Stop(server); }
     }
 }

@@ -6,45 +6,23 @@ using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class PauseReviveSettlementTests
 {
     const float Dt = 1f / 60f;
 
-    /// <summary>Boots to the home scene (guide done), runs the given setup, chooses the stage as the stage screen
-    /// does and plays past the camera intro.</summary>
-    static playerControl StartRun(int stageId, Action setup = null)
+    /// <summary>StartRun (with the given setup), then the camera intro played through; the runner.</summary>
+    static playerControl StartRunPastIntro(int stageId, Action setup = null)
     {
-        GameHost.BootToHome();
-        if (setup != null) setup();
-        GameAttribute.StageId = stageId;
-        SceneController.replaceScene(2);
-        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(Dt);
-        Engine.Frame(Dt);
-        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(Dt);
-        Assert.False(CameraFollow.instace.isFly);
+        StartRun(stageId, setup);
+        RunIntro();
         return playerControl.instance;
-    }
-
-    static LuaTable PlayerInfo()
-    {
-        return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
     }
 
     static int Saved(string field)
     {
-        return Util.Int(PlayerInfo()[field]);
-    }
-
-    static bool Click(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        return go != null && UICamera.Click(go);
-    }
-
-    static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<UILabel>().text;
+        return Util.Int(Player()[field]);
     }
 
     static GameObject WaitFor(string name, int frames)
@@ -82,10 +60,10 @@ public class PauseReviveSettlementTests
     [Fact]
     public void PauseStopsTheRunShowsTheMissionsAndContinueCountsDown()
     {
-        playerControl player = StartRun(150000);
+        playerControl player = StartRunPastIntro(150000);
         Engine.RunFrames(30);
         int speed = GameAttribute.gameAttribute.moveSpeed;
-        Assert.True(Click("PauseButton"));
+        Assert.True(TryClick("PauseButton", 0));
         Engine.Frame(Dt);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("收集100个金币", Text("Mission1Name"));
@@ -96,7 +74,7 @@ public class PauseReviveSettlementTests
         Assert.Equal(z, player.transform.position.z);
 
         // the panel goes and the fight screen counts 3-2-1 while time stays stopped, then the run goes on
-        Assert.True(Click("ButtonContinue"));
+        Assert.True(TryClick("ButtonContinue", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_PauseGame"));
         UISprite count = GameObject.Find("PauseTime").GetComponent<UISprite>();
@@ -115,19 +93,19 @@ public class PauseReviveSettlementTests
     [Fact]
     public void HomeFromThePauseAsksFirstThenLeavesTheRun()
     {
-        StartRun(150000);
-        Click("PauseButton");
+        StartRunPastIntro(150000);
+        TryClick("PauseButton", 0);
         Engine.Frame(Dt);
-        Assert.True(Click("ButtonHome"));
+        Assert.True(TryClick("ButtonHome", 0));
         Assert.Equal("还未记录分数，是否返回主界面？", Text("Label_info"));
-        Assert.True(Click("Button_cancel"));
+        Assert.True(TryClick("Button_cancel", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_messagebox"));
         Assert.NotNull(GameObject.Find("ui_PauseGame"));
         Assert.Equal(0f, Time.timeScale);
 
-        Click("ButtonHome");
-        Assert.True(Click("Button_submit"));
+        TryClick("ButtonHome", 0);
+        Assert.True(TryClick("Button_submit", 0));
         WaitFor("ui_home", 300);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(FightUIControll.m_isGamePaused);
@@ -136,7 +114,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void TheBackButtonStopsTheRunAndCancellingItWhilePausedKeepsThePause()
     {
-        StartRun(150000);
+        StartRunPastIntro(150000);
         Input.PressKey(KeyCode.Escape);
         Engine.Frame(Dt);
         Assert.Equal(0f, Time.timeScale);
@@ -144,7 +122,7 @@ public class PauseReviveSettlementTests
         Engine.Frame(Dt);
         Assert.Equal(1f, Time.timeScale);
 
-        Click("PauseButton");
+        TryClick("PauseButton", 0);
         Engine.Frame(Dt);
         Input.PressKey(KeyCode.Escape);
         Engine.Frame(Dt);
@@ -157,7 +135,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void DeathOffersARevivalThatDiamondsBuyWithFullHp()
     {
-        playerControl player = StartRun(150000);
+        playerControl player = StartRunPastIntro(150000);
         int diamonds = Saved("m_Diamond");
         Die();
         Assert.Equal(0, GameAttribute.gameAttribute.moveSpeed);
@@ -165,7 +143,7 @@ public class PauseReviveSettlementTests
         Assert.Equal("x10", Text("CostNum"));
         Assert.Equal("( 剩余钻石：" + diamonds + " )", Text("LeftNum"));
 
-        Assert.True(Click("ButtonRevive"));
+        Assert.True(TryClick("ButtonRevive", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_Revive"));
         Assert.Equal(diamonds - 10, Saved("m_Diamond"));
@@ -184,7 +162,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void ABatonSwapsInAnotherRole()
     {
-        StartRun(150000, () =>
+        StartRunPastIntro(150000, () =>
         {
             LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", 10010, true);
             LuaManager.callFunction("localdata/localitemlist", "LocalItemList.ItemChange", 70028, 1);
@@ -196,10 +174,10 @@ public class PauseReviveSettlementTests
         Assert.Equal("x1", Text("CostNum"));
         Assert.Equal("( 剩余接力棒：1 )", Text("LeftNum"));
 
-        Assert.True(Click("ButtonRevive"));
+        Assert.True(TryClick("ButtonRevive", 0));
         Engine.RunFrames(2);
         Assert.Null(GameObject.Find("ui_Revive"));
-        Assert.Equal(0, LuaInt("localdata/localitemlist", "LocalItemList.getItemNum", 70028));
+        Assert.Equal(0, ItemNum(70028));
         Assert.Equal(diamonds, Saved("m_Diamond"));
         playerControl player = playerControl.instance;
         Assert.True(old == null);
@@ -215,10 +193,10 @@ public class PauseReviveSettlementTests
     [Fact]
     public void GivingUpLosesTheStageAndLeadsBackToTheStageMap()
     {
-        StartRun(150000);
+        StartRunPastIntro(150000);
         Engine.RunFrames(60);
         Die();
-        Assert.True(Click("ButtonClose"));
+        Assert.True(TryClick("ButtonClose", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_Revive"));
         Assert.NotNull(GameObject.Find("ui_SettlementLost"));
@@ -226,14 +204,14 @@ public class PauseReviveSettlementTests
         // coins not yet taken home are lost with the run
         Assert.Equal("0", Text("Coin"));
 
-        Assert.True(Click("ButtonContinue"));
+        Assert.True(TryClick("ButtonContinue", 0));
         WaitFor("ui_stage", 300);
     }
 
     [Fact]
     public void TheRevivalCountdownRunningOutLosesTheStage()
     {
-        StartRun(150000);
+        StartRunPastIntro(150000);
         Revive revive = Die();
         Engine.RunFrames(250);
         Assert.InRange(revive.m_cover.fillAmount, 0.4f, 0.6f);
@@ -246,17 +224,17 @@ public class PauseReviveSettlementTests
     [Fact]
     public void ShortOfDiamondsTheRevivalOffersThePayScreenAndTheCountdownGoesOn()
     {
-        StartRun(150000, () => LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", -100000));
+        StartRunPastIntro(150000, () => LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", -100000));
         Die();
         Assert.Equal("( 剩余钻石：0 )", Text("LeftNum"));
-        Assert.True(Click("ButtonRevive"));
+        Assert.True(TryClick("ButtonRevive", 0));
         Assert.Equal("钻石不足,请充值！", Text("Label_info"));
-        Assert.True(Click("Button_submit"));
+        Assert.True(TryClick("Button_submit", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_messagebox"));
         Assert.NotNull(GameObject.Find("ui_pay"));
 
-        Assert.True(Click("Button_close"));
+        Assert.True(TryClick("Button_close", 0));
         Engine.Frame(Dt);
         Assert.Null(GameObject.Find("ui_pay"));
         Assert.NotNull(GameObject.Find("ui_Revive"));
@@ -267,7 +245,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void LeavingTheHomeWinsTheStageWithItsStarsAndPaysTheRewards()
     {
-        playerControl player = StartRun(150000);
+        playerControl player = StartRunPastIntro(150000);
         int coins = Saved("m_Coin");
         int diamonds = Saved("m_Diamond");
         // the coin mission (100 coins), as picked-up coins post it
@@ -304,9 +282,9 @@ public class PauseReviveSettlementTests
         Assert.Equal(diamonds + 5, Saved("m_Diamond"));
 
         // on to the stage map: two stars on the first stage, the second one open
-        Assert.True(Click("Button_close"));
+        Assert.True(TryClick("Button_close", 0));
         Engine.Frame(Dt);
-        Assert.True(Click("ButtonContinue"));
+        Assert.True(TryClick("ButtonContinue", 0));
         Transform grid = WaitFor("ui_stage", 300).transform.Find("Sprite_bg/list_stage/Grid/item0");
         Engine.Frame(Dt);
         Assert.True(grid.Find("StageNode0/star2").gameObject.activeSelf);
@@ -318,7 +296,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void AStageWonAgainKeepsItsBestStarsAndPaysNoRewardTwice()
     {
-        playerControl player = StartRun(150000, () => LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", 150000, 3, 1, 0, 1));
+        playerControl player = StartRunPastIntro(150000, () => LuaManager.callFunction("localdata/localstagedata", "LocalStageData.StagePass", 150000, 3, 1, 0, 1));
         int diamonds = Saved("m_Diamond");
         PlaceHome(player);
         WaitFor("ui_SettlementWin", 360);
@@ -334,7 +312,7 @@ public class PauseReviveSettlementTests
     [Fact]
     public void AStageIsOverAtItsLength()
     {
-        StartRun(150000);
+        StartRunPastIntro(150000);
         int posts = 0;
         UNotificationCenter.sharedNotificationCenter().addObserver("Msg_StageFinish", (msg, p) => posts++);
         FightUIControll.m_instance.m_distance = 990;
@@ -348,27 +326,27 @@ public class PauseReviveSettlementTests
     [Fact]
     public void AnEndlessRunSavesAndShowsANewBestScore()
     {
-        StartRun(160000);
+        StartRunPastIntro(160000);
         Engine.RunFrames(120);
         Die();
         int score = GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore;
-        Assert.True(Click("ButtonClose"));
+        Assert.True(TryClick("ButtonClose", 0));
         Engine.Frame(Dt);
         Assert.NotNull(GameObject.Find("ui_SettlementEndless"));
         Assert.Equal("0", Text("MaxScore"));
         Assert.NotNull(GameObject.Find("BestScore"));
         Assert.Equal(score, Saved("m_MaxScore"));
-        Assert.True(Click("ButtonContinue"));
+        Assert.True(TryClick("ButtonContinue", 0));
         WaitFor("ui_home", 300);
     }
 
     [Fact]
     public void AnEndlessRunBelowTheBestKeepsIt()
     {
-        StartRun(160000, () => PlayerInfo()["m_MaxScore"] = 100000);
+        StartRunPastIntro(160000, () => Player()["m_MaxScore"] = 100000);
         Engine.RunFrames(60);
         Die();
-        Click("ButtonClose");
+        TryClick("ButtonClose", 0);
         Engine.Frame(Dt);
         Assert.Equal("100000", Text("MaxScore"));
         Assert.Null(GameObject.Find("BestScore"));

@@ -7,6 +7,7 @@ using LuaInterface;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class PaymentTests : IDisposable
 {
@@ -16,7 +17,6 @@ public class PaymentTests : IDisposable
     {
         if (m_server != null) NetHost.Stop(m_server);
         else if (LuaManager.Instance != null) LuaManager.Instance.Destroy();
-        UpdateManager.bDisableGame = 0;
     }
 
     static IAPPayment Payment()
@@ -34,7 +34,7 @@ public class PaymentTests : IDisposable
         NetHost.StartLua();
         List<IAPPayment.PayRes> results = new List<IAPPayment.PayRes>();
         Payment().Purchase(1, 1, (state, info) => results.Add(state));
-        NetHost.RunUntil(() => results.Count > 0);
+        RunUntil(() => results.Count > 0);
         Assert.Equal(new[] { IAPPayment.PayRes.Fail }, results.ToArray());
         Assert.Equal(new[] { "P001" }, Device.Purchases.ToArray());
     }
@@ -43,12 +43,11 @@ public class PaymentTests : IDisposable
     public void AServerBilledPurchaseThatTheTestPaysIsConfirmedByTheServer()
     {
         m_server = NetHost.StartLuaAndServer();
-        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
-        config["limitmoney"] = "0";       // every price above the limit: the server bill path
+        LuaConfig()["limitmoney"] = "0";   // every price above the limit: the server bill path
         Device.PaySucceedsForTest = true;
         List<IAPPayment.PayRes> results = new List<IAPPayment.PayRes>();
         Payment().Purchase(2, 1, (state, info) => results.Add(state));
-        NetHost.RunUntil(() => results.Count > 0);
+        RunUntil(() => results.Count > 0);
 
         Assert.Equal(new[] { IAPPayment.PayRes.Success }, results.ToArray());
         Assert.Equal(new[] { "ReqBill", "BillResult" }, m_server.Requests.ToArray());
@@ -61,11 +60,10 @@ public class PaymentTests : IDisposable
     public void AnUnpaidServerBillEndsAsAFailureWithoutAskingTheServerForTheResult()
     {
         m_server = NetHost.StartLuaAndServer();
-        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
-        config["limitmoney"] = "0";
+        LuaConfig()["limitmoney"] = "0";
         List<IAPPayment.PayRes> results = new List<IAPPayment.PayRes>();
         Payment().Purchase(2, 1, (state, info) => results.Add(state));
-        NetHost.RunUntil(() => results.Count > 0);
+        RunUntil(() => results.Count > 0);
 
         Assert.Equal(new[] { IAPPayment.PayRes.Fail }, results.ToArray());
         Assert.Equal(new[] { "ReqBill" }, m_server.Requests.ToArray());

@@ -317,4 +317,15 @@ public class RunActorsTests
         for (int i = 0; i < 60 * 60 && GameObject.Find("ui_SettlementWin") == null; i++) Engine.Frame(Dt);
         Assert.NotNull(GameObject.Find("ui_SettlementWin"));
     }
+
+    [Fact]
+    public void LeavingTheHomeInEndlessStepsTheSpeedToTheTracksGrade()
+    {
+        StartRun(160000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        GameAttribute.gameAttribute.moveSpeed = 1;
+        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_Settlement");
+        Engine.Frame(Dt);
+        Assert.Equal(new DataMonsterLevel(Math.Max(DataLevels.Grade, 1), 1).Speed, GameAttribute.gameAttribute.moveSpeed);
+    }
 }

@@ -2,13 +2,13 @@
 // role on home, played from the home screen through clicks. The device's payment SDK never pays unless a test's
 // own code says so (Device.PaySucceedsForTest).
 using System;
-using System.Reflection;
 using GameServer;
 using LuaInterface;
 using SimpleFramework;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class ShopTests : IDisposable
 {
@@ -16,15 +16,10 @@ public class ShopTests : IDisposable
 
     public void Dispose()
     {
-        Device.PaySucceedsForTest = false;
         if (m_server != null) m_server.Stop();
     }
 
-    static LuaTable Player() { return LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo"); }
-    static int Coins() { return Util.Int(Player()["m_Coin"]); }
     static int Diamonds() { return Util.Int(Player()["m_Diamond"]); }
-    static int ItemNum(int id) { return Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", id)[0]); }
-    static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
     static string Tip() { return Text("ui_tiplayer/Anchor_center/Label_info"); }
     static bool Owns(int roleId)
     {
@@ -33,20 +28,9 @@ public class ShopTests : IDisposable
         return false;
     }
 
-    static void Click(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        Assert.True(go != null, "no " + path);
-        Assert.True(UICamera.Click(go), path + " does not take a touch");
-        Engine.RunFrames(3);
-    }
-
-    /// <summary>Home as a new process reaches it: no observers, screen stack or message box left from an earlier boot.</summary>
+    /// <summary>Home as a new process reaches it, then half a second.</summary>
     static void Home(bool keepData = false)
     {
-        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
-        UIController.clear();
-        typeof(UIMessagebox).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         GameHost.BootToHome(keepData);
         Engine.RunFrames(30);
     }
@@ -193,8 +177,6 @@ public class ShopTests : IDisposable
         Assert.Equal(2, Util.Int(Player()["m_libaoId"]));
     }
 
-    static int GuideIndex() { return Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideIndex")[0]); }
-
     [Fact]
     public void BuyingTheSecondPackOfTheSequenceLeavesTheFirstChargePackOnOffer()
     {
@@ -286,18 +268,16 @@ public class ShopTests : IDisposable
     public void ABillWhoseResultNeverComesIsKeptForALaterRetry()
     {
         Home();
-        m_server = Server.Start("127.0.0.1", 0);
-        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
-        config["serverPort"] = m_server.Port;
-        config["limitmoney"] = "0";   // every price above the limit: billed through the game server
+        m_server = StartServer();
+        LuaConfig()["limitmoney"] = "0";   // every price above the limit: billed through the game server
         Device.NetworkAvailable = true;
         Device.PaySucceedsForTest = true;
         int diamonds = Diamonds();
         Click("ui_home/Anchor_righttop/Button_addgold");
         Click("ui_pay/Anchor_center/PayItem1/Button1");
-        NetHost.RunUntil(() => Device.Purchases.Count > 0 && Device.Purchases[Device.Purchases.Count - 1].StartsWith("P001|1|"));
+        RunUntil(() => Device.Purchases.Count > 0 && Device.Purchases[Device.Purchases.Count - 1].StartsWith("P001|1|"));
         m_server.DropConnections();
-        NetHost.RunUntil(() => Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) == 1);
+        RunUntil(() => Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) == 1);
 
         object[] bill = LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillInfo");
         Assert.Equal(301, Util.Int(bill[0]));   // the drop of pay id 1

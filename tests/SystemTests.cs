@@ -4,68 +4,19 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using GameServer;
 using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class SystemTests
 {
-    const string Player = "localdata/localplayerinfo";
-
-    /// <summary>The time stand-in on a free port of the config's time host, answering utc, and the host the
-    /// game's code names mapped to it.</summary>
-    sealed class TimeSource : IDisposable
-    {
-        public readonly TimeServer Server;
-        public readonly string Host;
-        public DateTime Utc;
-
-        public TimeSource(DateTime utc)
-        {
-            Utc = utc;
-            ServerConfig c = ServerConfig.Read(GameHost.Root);
-            Server = TimeServer.Start(new Uri(c.TimeUrl).Host, 0);
-            Server.Now = () => Utc;
-            Host = c.TimeHost;
-            WWW.HostMap[Host] = Server.Host + ":" + Server.Port;
-        }
-
-        public int Requests { get { lock (Server.Requests) return Server.Requests.Count; } }
-
-        public void Dispose()
-        {
-            WWW.HostMap.Remove(Host);
-            Server.Stop();
-        }
-    }
-
-    /// <summary>As a new process: no observers, screen stack or time request left from an earlier boot.</summary>
-    static void NewProcess()
-    {
-        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
-        UIController.clear();
-        typeof(DateManager).GetField("m_netcallback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
-    static GameObject Home(bool keepData = false)
-    {
-        NewProcess();
-        return GameHost.BootToHome(keepData);
-    }
-
     /// <summary>Home as BootToHome reaches it, but with the time source's answer in before home opens (asked 0.2 s
     /// after start, it comes back long before the update check and login are done).</summary>
     static GameObject HomeWithTime(bool keepData)
     {
-        NewProcess();
-        UIHome.bEnterHomePage = false;
-        UIHome.SignState = 0;
-        UIHome.TaskState = 0;
-        UpdateManager.bDisableGame = 0;
-        UpdateManager.bUpdateGame = 0;
         GameHost.Boot(1, keepData);
         RunUntil(() => UIHome.SignState == 1);
         Assert.Null(GameObject.Find("ui_home"));
@@ -76,22 +27,13 @@ public class SystemTests
         return GameObject.Find("ui_home");
     }
 
-    static LuaTable Info() { return LuaManager.Instance[Player].getTable("LocalPlayerInfo"); }
-    static int Power() { return Util.Int(Info()["m_Power"]); }
+    static int Power() { return Util.Int(Player()["m_Power"]); }
     /// <summary>A stored "yyyy-MM-dd-HH:mm:ss" time is the local time of utc (DateManager takes the UTC offset from two
     /// clock reads, so it may come out a second early).</summary>
     static void SameTime(DateTime utc, object stored)
     {
         DateTime t = DateTime.ParseExact(stored.ToString(), DateManager.TimeFormat, CultureInfo.CurrentCulture);
         Assert.InRange((utc.ToLocalTime() - t).TotalSeconds, 0, 1);
-    }
-
-    /// <summary>Frames with a little real time between them, for the loopback answers.</summary>
-    static void RunUntil(Func<bool> cond, double seconds = 10)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!cond() && DateTime.UtcNow < end) { Engine.Frame(1f / 60f); System.Threading.Thread.Sleep(2); }
-        Assert.True(cond());
     }
 
     /// <summary>What the host sends when the app goes to the background or comes back (as the example's pause/resume).</summary>
@@ -104,12 +46,6 @@ public class SystemTests
         }
     }
 
-    static void SignIn()
-    {
-        Assert.True(UICamera.Click(GameObject.Find("ui_sign/Anchor_center/Button_sign")));
-        Engine.RunFrames(2);
-    }
-
     [Fact]
     public void StartAsksTheTimeSourceAndANewDayBringsSignInAndDailyReset()
     {
@@ -119,26 +55,26 @@ public class SystemTests
             HomeWithTime(false);
             Assert.True(time.Requests >= 1);
             SameTime(day1, UIHome.SignDate.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture));
-            SameTime(day1, Info()["m_newdayTime"]);
+            SameTime(day1, Player()["m_newdayTime"]);
             Assert.Equal(1, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
-            SignIn();
-            Info()["m_newDay"] = 1;
-            Info()["m_ChallengeCountReset"] = 1;
-            LuaManager.callFunction(Player, "LocalPlayerInfo.Save");
+            Click("ui_sign/Anchor_center/Button_sign");
+            Player()["m_newDay"] = 1;
+            Player()["m_ChallengeCountReset"] = 1;
+            LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.Save");
 
             // later the same day: no sign-in, the day's state kept
             time.Utc = day1.AddHours(3);
             HomeWithTime(true);
             Assert.Null(GameObject.Find("ui_sign"));
-            Assert.Equal(1, Util.Int(Info()["m_newDay"]));
-            SameTime(time.Utc, Info()["m_newdayTime"]);
+            Assert.Equal(1, Util.Int(Player()["m_newDay"]));
+            SameTime(time.Utc, Player()["m_newdayTime"]);
 
             // the next day: day 2 of the sign-in and the daily flags reset
             time.Utc = day1.AddDays(1);
             HomeWithTime(true);
             Assert.Equal(2, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
-            Assert.Equal(0, Util.Int(Info()["m_newDay"]));
-            Assert.Equal(0, Util.Int(Info()["m_ChallengeCountReset"]));
+            Assert.Equal(0, Util.Int(Player()["m_newDay"]));
+            Assert.Equal(0, Util.Int(Player()["m_ChallengeCountReset"]));
         }
     }
 
@@ -148,17 +84,17 @@ public class SystemTests
         DateTime day1 = new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc);
         using (TimeSource time = new TimeSource(day1))
         {
-            Home();
+            GameHost.BootToHome();
             RunUntil(() => time.Requests == 1 && UIHome.SignState != 0);
-            LuaManager.callFunction(Player, "LocalPlayerInfo.ChangePower", -10, true);
+            LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower", -10, true);
             int before = Power();
 
             Background(true);
             // the last-seen time is saved on the way out; the app then stays away 20 minutes
-            DateTime saved = DateTime.ParseExact(Info()["m_time"].ToString(), DateManager.TimeFormat, CultureInfo.CurrentCulture);
+            DateTime saved = DateTime.ParseExact(Player()["m_time"].ToString(), DateManager.TimeFormat, CultureInfo.CurrentCulture);
             Assert.InRange((DateTime.Now - saved).TotalSeconds, -1, 2);
             saved = saved.AddMinutes(-20);
-            Info()["m_time"] = saved.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture);
+            Player()["m_time"] = saved.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture);
             time.Utc = day1.AddDays(1);
             long from = Marks(DateTime.Now);
             Background(false);
@@ -177,7 +113,7 @@ public class SystemTests
     [Fact]
     public void BackButtonShowsTheExitPromptCancelResumesAndOkQuits()
     {
-        Home();
+        GameHost.BootToHome();
         int cancels = 0;
         UNotificationEventHandler count = (m, p) => cancels++;
         UNotificationCenter.sharedNotificationCenter().addObserver("Msg_BackButtonCannel", count);
@@ -203,13 +139,13 @@ public class SystemTests
         UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BackButtonCannel", count);
 
         // the prompt comes again; OK saves the last-seen time and quits 0.2 s later
-        Info()["m_time"] = "";
+        Player()["m_time"] = "";
         Input.PressKey(KeyCode.Escape);
         Engine.Frame(1f / 60f);
         Input.ReleaseKey(KeyCode.Escape);
         Device.AnswerMessageBox("0");
         Engine.Frame(1f / 60f);
-        Assert.NotEqual("", Info()["m_time"].ToString());
+        Assert.NotEqual("", Player()["m_time"].ToString());
         Assert.False(Device.QuitCalled);
         Engine.RunFrames(15);
         Assert.True(Device.QuitCalled);
@@ -219,7 +155,7 @@ public class SystemTests
     /// <summary>Home, then the first stage entered from its info popup; the music source on the boot scene's SoundManager.</summary>
     static AudioSource HomeThenRun(Action<AudioSource> atHome)
     {
-        Home();
+        GameHost.BootToHome();
         AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
         atHome(music);
         UIController.pushUI("stage/ui_stageinfo", 150000);
@@ -230,12 +166,6 @@ public class SystemTests
         return music;
     }
 
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(GameObject.Find(path)), path);
-        Engine.RunFrames(2);
-    }
-
     [Fact]
     public void MusicChangesFromHomeToRunAndIsSilentWithSoundOff()
     {
@@ -244,20 +174,16 @@ public class SystemTests
         Assert.Equal("stage", music.clip.name);
         Assert.True(music.loop);
 
-        try
+        // sound turned off in the settings: saved, and the next run is silent
+        music = HomeThenRun(m =>
         {
-            // sound turned off in the settings: saved, and the next run is silent
-            music = HomeThenRun(m =>
-            {
-                Click("ui_home/root1/Anchor_right/Button_setting");
-                Click("ui_setting/Anchor_center/Sprite_bg1/Button_sound");
-                Click("ui_setting/Anchor_center/Button_close");
-                Assert.False(SoundManager.SoundEnable);
-                Assert.Equal(0, Util.Int(Info()["m_soundState"]));
-            });
-            Assert.False(music.isPlaying);
-        }
-        finally { SoundManager.SoundEnable = true; }
+            Click("ui_home/root1/Anchor_right/Button_setting");
+            Click("ui_setting/Anchor_center/Sprite_bg1/Button_sound");
+            Click("ui_setting/Anchor_center/Button_close");
+            Assert.False(SoundManager.SoundEnable);
+            Assert.Equal(0, Util.Int(Player()["m_soundState"]));
+        });
+        Assert.False(music.isPlaying);
     }
 
     [Fact]
@@ -265,23 +191,19 @@ public class SystemTests
     {
         Directory.CreateDirectory(GameHost.Data);
         File.WriteAllText(Path.Combine(GameHost.Data, "app.log"), "last run\n");
-        GameObject home = Home(true);
+        GameObject home = GameHost.BootToHome(true);
         string log = Path.Combine(Application.persistentDataPath, "app.log");
         Assert.Equal("", File.ReadAllText(log));
-        try
-        {
-            foreach (string b in new[] { "Anchor_lefttop/Button_blackdoor1", "Anchor_top/Button_blackdoor2", "Anchor_righttop/Button_blackdoor3" })
-                for (int i = 0; i < 3; i++) Assert.True(UICamera.Click(home.transform.Find(b).gameObject));
-            Assert.True(UICamera.Click(home.transform.Find("root1/Anchor_right/Button_setting").gameObject));
-            Assert.True(UICamera.Click(home.transform.Find("Anchor_top/Button_LogState").gameObject));
-            Assert.True(AppConst.ShowLog);
-            Debug.Log("a line");
-            Debug.LogError("a fault");
-            string text = File.ReadAllText(log);
-            Assert.Matches(@"(?m)^\[happyrun\]\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d:\d{3}\]\[Log\]:a line\n", text);
-            Assert.Contains("[Error]:a fault\n\t", text);
-        }
-        finally { AppConst.ShowLog = false; }
+        foreach (string b in new[] { "Anchor_lefttop/Button_blackdoor1", "Anchor_top/Button_blackdoor2", "Anchor_righttop/Button_blackdoor3" })
+            for (int i = 0; i < 3; i++) Assert.True(UICamera.Click(home.transform.Find(b).gameObject));
+        Assert.True(UICamera.Click(home.transform.Find("root1/Anchor_right/Button_setting").gameObject));
+        Assert.True(UICamera.Click(home.transform.Find("Anchor_top/Button_LogState").gameObject));
+        Assert.True(AppConst.ShowLog);
+        Debug.Log("a line");
+        Debug.LogError("a fault");
+        string text = File.ReadAllText(log);
+        Assert.Matches(@"(?m)^\[happyrun\]\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d:\d{3}\]\[Log\]:a line\n", text);
+        Assert.Contains("[Error]:a fault\n\t", text);
     }
 
     [Fact]
@@ -289,8 +211,6 @@ public class SystemTests
     {
         using (TimeSource time = new TimeSource(new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc)))
         {
-            UIHome.SignState = 0;
-            NewProcess();
             GameHost.BootLua();
             RunUntil(() => UIHome.SignState == 1);
             LuaScriptMgr lua = LuaManager.Instance.getMgr();

@@ -11,6 +11,7 @@ using SimpleFramework;
 using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class UpdateChainTests : IDisposable
 {
@@ -30,11 +31,8 @@ public class UpdateChainTests : IDisposable
 
     public void Dispose()
     {
-        foreach (string n in new[] { "Msg_CheckUpdate", "Msg_NetworkError", "Msg_BackButtonCannel" })
-            UNotificationCenter.sharedNotificationCenter().removeObserver(n, m_observer);
         if (m_server != null) NetHost.Stop(m_server);
         else if (LuaManager.Instance != null) LuaManager.Instance.Destroy();
-        UpdateManager.bDisableGame = 0;
     }
 
     static string SignCache { get { return Path.Combine(Application.persistentDataPath, AppConst.AppMark, "basedata.bin"); } }
@@ -66,13 +64,12 @@ public class UpdateChainTests : IDisposable
         Assert.True(SystemManager.isNetworkAvailable());
 
         UpdateManager.startCheckUpdate();
-        NetHost.RunUntil(() => m_posted.Count > 0);
+        RunUntil(() => m_posted.Count > 0);
 
         Assert.Equal(new[] { "Msg_CheckUpdate" }, m_posted.ToArray());
         Assert.Equal(1, UpdateManager.bDisableGame);
         Assert.Equal(new[] { "PackageSign", "GiftSwitch", "CheckVersion" }, m_server.Requests.ToArray());
-        LuaTable config = (LuaTable)LuaManager.callFunction("main", "getConfigTable")[0];
-        Assert.Equal(false, config["bGiftUI"]);                 // the server's gift switch
+        Assert.Equal(false, LuaConfig()["bGiftUI"]);   // the server's gift switch
         Assert.False(NetworkManager.getInstance().IsConnected);   // closed after CheckVersion
         Assert.True(File.Exists(SignCache));
 
@@ -91,7 +88,7 @@ public class UpdateChainTests : IDisposable
         NetHost.SetServerPort(NetHost.FreePort());
         Observe("Msg_CheckUpdate");
         UpdateManager.startCheckUpdate();
-        NetHost.RunUntil(() => m_posted.Count > 0);
+        RunUntil(() => m_posted.Count > 0);
         Assert.Equal(new[] { "Msg_CheckUpdate" }, m_posted.ToArray());
         Assert.Equal(0, UpdateManager.bDisableGame);
     }
@@ -103,7 +100,7 @@ public class UpdateChainTests : IDisposable
         IAPUserLogin.InitLogin();
         List<IAPUserLogin.LoginRes> results = new List<IAPUserLogin.LoginRes>();
         IAPUserLogin.getInstance().Login((state, info) => results.Add(state));
-        NetHost.RunUntil(() => results.Count == 1);
+        RunUntil(() => results.Count == 1);
         string userId = IAPUserLogin.getLoginInfo("user_id");
         Assert.Equal(IAPUserLogin.LoginRes.Success, results[0]);
         Assert.Equal(Device.Uin, IAPUserLogin.getLoginInfo("uin"));
@@ -111,7 +108,7 @@ public class UpdateChainTests : IDisposable
         Assert.Contains("SDKLogin", m_server.Requests);
 
         IAPUserLogin.getInstance().Login((state, info) => results.Add(state));
-        NetHost.RunUntil(() => results.Count == 2);
+        RunUntil(() => results.Count == 2);
         Assert.Equal(userId, IAPUserLogin.getLoginInfo("user_id"));
         Assert.False(NetworkManager.getInstance().IsConnected);
     }

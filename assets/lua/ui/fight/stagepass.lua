@@ -1,7 +1,8 @@
 -- ui/fight/stagepass: arriving at the home (宅博士家) in a run. Loaded by main; it listens from then on:
 --   Msg_Settlement (the runner leaves the home's back door, ZhaiHomeController) -> posts Msg_StagePass, which the
 --     fight screen takes as "arrived home": in a normal stage (Type 1) that is the win (FightUIControll.StageWin
---     -> settlement/ui_SettlementWin), in the other modes only the arrived-home flag.
+--     -> settlement/ui_SettlementWin), in the other modes only the arrived-home flag; then Msg_SaveTrophy (the
+--     trophy bar fills) and Msg_ChangeHard (endless: the track's grade changed at the home, the speed follows).
 
 StagePass = StagePass or {}
 
@@ -16,6 +17,8 @@ end
 local function onSettlement()
     print("StagePass: home reached")
     post("Msg_StagePass")
+    post("Msg_SaveTrophy")
+    post("Msg_ChangeHard")
 end
 
 if not StagePass.listening and UNotificationCenter ~= nil then
