@@ -16,6 +16,14 @@ public static class Program
         // the phone: online unless GAME_NETWORK=off; its app version from GAME_APP_VERSION
         Device.NetworkAvailable = Environment.GetEnvironmentVariable("GAME_NETWORK") != "off";
         Device.AppVersion = Environment.GetEnvironmentVariable("GAME_APP_VERSION") ?? Device.AppVersion;
+        // the game's debug obstacle set (GamePlugin.BarriersId) for the first pieces of the next run's track, e.g.
+        // GAME_TRACK_SET=190020 (the rocket portal set); once that track is built it draws its own sets again
+        int trackSet;
+        if (int.TryParse(Environment.GetEnvironmentVariable("GAME_TRACK_SET"), out trackSet))
+        {
+            GamePlugin.BarriersId = trackSet;
+            Engine.BeforeFrame += () => { if (GamePlugin.BarriersId > 0 && GameObject.Find("GameCache") != null) GamePlugin.BarriersId = 0; };
+        }
         if (Device.NetworkAvailable) StartServers(root);
         Engine.LoadScene(0);
         string line;

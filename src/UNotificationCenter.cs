@@ -169,7 +169,7 @@ public class UNotificationCenter
         // The count is taken up front. A handler that removes an observer by handler shrinks the
         // list during the loop and can cause an index error or skip entries.
         int count = m_observers.Count;
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < count && i < m_observers.Count; i++)
         {
             UNotificationObserver observer = m_observers[i];
             if (observer.getName() == name)

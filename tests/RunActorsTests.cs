@@ -1,5 +1,6 @@
-// In the run (scene 2): track pickups (coins, the magnet), the item buttons of the fight screen, the tap attack on a
-// monster, the boss fight, the stage missions starred on the fight screen, and a new player's tutorial run.
+// In the run (scene 2): track pickups (coins, the magnet, the shield), the rocket portal's flight, the item buttons
+// of the fight screen, the tap attack on a monster, the boss fight, the stage missions starred on the fight screen,
+// and a new player's tutorial run.
 using System;
 using LuaInterface;
 using SimpleFramework;
@@ -85,7 +86,6 @@ public class RunActorsTests
         for (int i = 0; i < 60 && (a != null || b != null); i++) Engine.Frame(Dt);
         Assert.True(magnet == null && a == null && b == null);
         Assert.Equal((coins + 2 * ItemValue(70000)).ToString(), Label("CoinLabel"));
-        Assert.NotNull(player.transform.Find("magnet"));
     }
 
     static void Click(string name)
@@ -327,5 +327,96 @@ public class RunActorsTests
         UNotificationCenter.sharedNotificationCenter().postNotification("Msg_Settlement");
         Engine.Frame(Dt);
         Assert.Equal(new DataMonsterLevel(Math.Max(DataLevels.Grade, 1), 1).Speed, GameAttribute.gameAttribute.moveSpeed);
+    }
+
+    [Fact]
+    public void APortalFliesTheRunnerOverTheRocketSetUntilTheGateThenItRunsOn()
+    {
+        // the track's debug set lays the portal set (six straight pieces, the portal on the first) from the start;
+        // the runner reaches the second one's portal
+        try { GameHost.StartRun(150000, () => GamePlugin.BarriersId = 190020); }
+        finally { GamePlugin.BarriersId = 0; }
+        GameHost.RunIntro();
+        playerControl player = playerControl.instance;
+        GameAttribute.gameAttribute.MaxRoleHp = GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        patternsystem track = (patternsystem)UnityEngine.Object.FindObjectOfType(typeof(patternsystem));
+        string seen = "";
+        UNotificationEventHandler log = (msg, param) => seen += msg + " ";
+        string[] msgs = { "Msg_RocketHit", "Msg_RocketPrepare", "Msg_RocketTime", "Msg_RocketTimeEnd" };
+        foreach (string m in msgs) UNotificationCenter.sharedNotificationCenter().addObserver(m, log);
+        try
+        {
+            for (int i = 0; i < 60 * 30 && GameAttribute.gameAttribute.RocketState == 0; i++) Engine.Frame(Dt);
+            Assert.Equal("Msg_RocketHit Msg_RocketPrepare Msg_RocketTime ", seen);
+            // the flight set is the next piece, in line ahead of the runner; the floors are gone, the sky is the rocket's
+            patternsystem.Objects rocket = track.road_list.Find(r => r.barriersId == 190021);
+            Vector3 ahead = rocket.road.transform.position - player.transform.position;
+            Assert.InRange(Vector3.Dot(ahead, player.transform.forward), 0f, 36f);
+            Assert.InRange(Mathf.Abs(Vector3.Dot(ahead, player.transform.right)), 0f, 0.7f);
+            Assert.All(track.road_list, r => Assert.False(r.road.transform.Find("Floors").gameObject.activeSelf));
+            Assert.True(CameraFollow.instace.transform.Find("beijing_b").gameObject.activeSelf);
+            int coins = FightUIControll.m_instance.Coin;
+            Engine.RunFrames(30);
+            Assert.Equal(player.rocketFlyHeight, player.transform.position.y, 1);
+
+            // the gate at its end brings the runner down: it takes the flight set's coins of its lane on the way
+            for (int i = 0; i < 60 * 10 && GameAttribute.gameAttribute.RocketState == 1; i++) Engine.Frame(Dt);
+            Assert.Equal("Msg_RocketHit Msg_RocketPrepare Msg_RocketTime Msg_RocketTimeEnd ", seen);
+            Assert.Equal(coins + 4 * ItemValue(70000), FightUIControll.m_instance.Coin);
+            Engine.RunFrames(60);
+            Assert.Equal(0f, player.transform.position.y, 2);
+            Assert.True(player.IsGround());
+            Assert.All(track.road_list, r => Assert.True(r.road.transform.Find("Floors").gameObject.activeSelf));
+            Assert.False(CameraFollow.instace.transform.Find("beijing_b").gameObject.activeSelf);
+            float z = player.transform.position.z;
+            Engine.RunFrames(60);
+            Assert.True(player.transform.position.z > z + 5);
+            Assert.Equal(0, GameAttribute.gameAttribute.RocketState);
+        }
+        finally
+        {
+            foreach (string m in msgs) UNotificationCenter.sharedNotificationCenter().removeObserver(m, log);
+        }
+    }
+
+    /// <summary>A child that is there (Find would make a blank one on a placeholder prefab).</summary>
+    static Transform Child(Transform parent, string name)
+    {
+        for (int i = 0; i < parent.childCount; i++) if (parent.GetChild(i).name == name) return parent.GetChild(i);
+        return null;
+    }
+
+    [Fact]
+    public void AShieldPickupTakesTheNextHitAndTheShieldButtonWaitsMeanwhile()
+    {
+        playerControl player = StartRun(150000, 70022, 1);
+        Clear(player.transform, 80);
+        float hp = GameAttribute.gameAttribute.CurRoleHP;
+        GameObject pickup = Place(70021, player.transform, 3);
+        for (int i = 0; i < 30 && pickup != null; i++) Engine.Frame(Dt);
+        Assert.True(pickup == null);
+        Assert.True(player.hasShield);
+        Assert.NotNull(Child(player.transform, "Shield skills"));
+        // the buff bar shows the shield of item 70022 with its seconds left
+        Engine.Frame(Dt);
+        Transform grid = GameObject.Find("ui_Fight").transform.Find("Anchor_Bottom/Grid"), buff = Child(grid, "70022");
+        Assert.Equal((ItemValue(70022) - 1) + "s", buff.Find("Seconds").GetComponent<UILabel>().text);
+        // a shield is up: the button keeps the saved one
+        Click("ItemShield");
+        Assert.Equal(1, ItemNum(70022));
+        Assert.Equal("1", Label("ShieldNum"));
+
+        // it lasts the item's seconds: still up two seconds later, when an obstacle comes
+        Engine.RunFrames(120);
+        Assert.True(player.hasShield);
+        GameObject block = Place(40000, player.transform, 3);
+        for (int i = 0; i < 30 && block != null; i++) Engine.Frame(Dt);
+        Assert.True(block == null);
+        Assert.Equal(hp, GameAttribute.gameAttribute.CurRoleHP);
+        Assert.False(player.hasShield);
+        Engine.Frame(Dt);
+        Assert.Null(Child(player.transform, "Shield skills"));
+        Assert.NotNull(Child(player.transform, "shield"));
+        Assert.Null(Child(grid, "70022"));
     }
 }

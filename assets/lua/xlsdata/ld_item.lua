@@ -2,6 +2,7 @@
 -- 10 shield, 11 relive, 12 diamond, 13 passive bonus, 14 coin bonus; 4 = stamina, no ItemType member).
 -- Currency items for LocalItemList.addDrop: Type 1 -> coins (value = coins per item), Type 12 -> diamonds.
 -- image = prefab Prefabs/daoju/daoju_<image> on the track and card sprite card<image>; angle_* = spin speed.
+-- 70021 is the shield pickup on the track; it gives the shield of 70022, whose value is the shield's seconds.
 LuaData_item = CreateXlsTable(
     { "id", "Type", "name", "value", "cd", "image", "angle_x", "angle_y", "angle_z" },
     {
@@ -16,7 +17,8 @@ LuaData_item = CreateXlsTable(
         { 70012, 8, "磁铁", 5, 0, 70012, 0, 0, 0 },
         { 70013, 9, "火箭", 5, 0, 70013, 0, 0, 0 },
         { 70018, 14, "许愿", 2, 0, 70018, 0, 0, 0 },
-        { 70022, 10, "护盾", 1, 10, 70022, 0, 0, 0 },
+        { 70021, 10, "护盾", 1, 0, 70021, 0, 0, 0 },
+        { 70022, 10, "护盾", 10, 10, 70022, 0, 0, 0 },
         { 70023, 4, "体力", 1, 0, 70023, 0, 0, 0 },
         { 70025, 9, "火箭终点", 0, 0, 70025, 0, 0, 0 },
         { 70028, 11, "接力棒", 1, 0, 70028, 0, 0, 0 },

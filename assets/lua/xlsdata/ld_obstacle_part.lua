@@ -1,6 +1,7 @@
 -- ld_obstacle_part: obstacle sets laid on the track, one row per distance step (1..obstracle_count) with the
 -- prop id on the left / middle / right lane (7xxxx item, 4xxxx obstacle, 30xxx monster, 31xxx boss, 0 empty)
--- and each lane's position offset. Every set here is one piece long (36 rows).
+-- and each lane's position offset. Every set here is one piece long (36 rows), but the portal set 190020: six pieces,
+-- so that the road is held straight over the pieces that are ahead when the portal is reached (patternsystem.RocketTime).
 -- 190101-190104 normal sets (190104 = home piece), 190000 diamond set, 190020 rocket portal set,
 -- 190021 rocket flight set (the scene's rocket_obstacle_id), 190200 boss set; 190300 the tutorial's set, twelve
 -- pieces from the first (distance 37 = z 0), each prompt's obstacle or monster a few units after its prompt.
@@ -15,6 +16,7 @@ LuaData_obstacle_part = CreateXlsTable(
         { 190101, 16, 70000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190101, 18, 70000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190101, 24, 0, 30000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
+        { 190101, 28, 0, 70021, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190101, 30, 0, 0, 70006, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190101, 34, 0, 40002, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190102, 3, 0, 0, 70000, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
@@ -38,6 +40,7 @@ LuaData_obstacle_part = CreateXlsTable(
         { 190020, 4, 0, 70000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190020, 8, 0, 70000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190020, 18, 0, 70013, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
+        { 190020, 216, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
         { 190021, 4, 70000, 70000, 70000, 0, 2.5, 0, 0, 2.5, 0, 0, 2.5, 0 },
         { 190021, 12, 70000, 70000, 70000, 0, 2.5, 0, 0, 2.5, 0, 0, 2.5, 0 },
         { 190021, 20, 70000, 70000, 70000, 0, 2.5, 0, 0, 2.5, 0, 0, 2.5, 0 },
