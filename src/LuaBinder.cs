@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// Binds the game's C# classes into a new Lua state: LuaScriptMgr's constructor calls Bind(L). The
 /// base types the wraps name (System.Object, UnityEngine.Object, Component, Behaviour, MonoBehaviour)
-/// and GameObject come first, then every *Wrap of the game.
+/// come first, then every *Wrap of the game. Members no wrap lists are reached through LuaScriptMgr's
+/// reflection.
 /// </summary>
 public static class LuaBinder
 {
@@ -18,12 +19,11 @@ public static class LuaBinder
 		ComponentWrap.Register(L);
 		BehaviourWrap.Register(L);
 		MonoBehaviourWrap.Register(L);
-		GameObjectWrap.Register(L);
 
 		HashSet<Type> done = new HashSet<Type>
 		{
 			typeof(System_ObjectWrap), typeof(UnityEngine_ObjectWrap), typeof(ComponentWrap),
-			typeof(BehaviourWrap), typeof(MonoBehaviourWrap), typeof(GameObjectWrap),
+			typeof(BehaviourWrap), typeof(MonoBehaviourWrap),
 		};
 
 		LuaHelperWrap.Register(L);
@@ -63,62 +63,10 @@ public class System_ObjectWrap
 	{
 		LuaMethod[] regs = new LuaMethod[]
 		{
-			new LuaMethod("Equals", Equals),
-			new LuaMethod("GetHashCode", GetHashCode),
-			new LuaMethod("GetType", GetType),
-			new LuaMethod("ToString", ToString),
-			new LuaMethod("ReferenceEquals", ReferenceEquals),
 			new LuaMethod("__tostring", Lua_ToString),
 		};
 
 		LuaScriptMgr.RegisterLib(L, "object", typeof(object), regs, new LuaField[0], null);
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int Equals(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 2);
-		object obj = LuaScriptMgr.GetNetObjectSelf(L, 1, "object");
-		object arg0 = LuaScriptMgr.GetVarObject(L, 2);
-		LuaScriptMgr.Push(L, obj.Equals(arg0));
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int GetHashCode(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		object obj = LuaScriptMgr.GetNetObjectSelf(L, 1, "object");
-		LuaScriptMgr.Push(L, obj.GetHashCode());
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int GetType(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		object obj = LuaScriptMgr.GetNetObjectSelf(L, 1, "object");
-		LuaScriptMgr.Push(L, obj.GetType());
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int ToString(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		object obj = LuaScriptMgr.GetNetObjectSelf(L, 1, "object");
-		LuaScriptMgr.Push(L, obj.ToString());
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int ReferenceEquals(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 2);
-		object arg0 = LuaScriptMgr.GetVarObject(L, 1);
-		object arg1 = LuaScriptMgr.GetVarObject(L, 2);
-		LuaScriptMgr.Push(L, object.ReferenceEquals(arg0, arg1));
-		return 1;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -130,18 +78,13 @@ public class System_ObjectWrap
 	}
 }
 
-/// <summary>UnityEngine.Object as "Object": name, and the static Destroy/Instantiate/DontDestroyOnLoad.</summary>
+/// <summary>UnityEngine.Object as "Object": name, and == for two objects.</summary>
 public class UnityEngine_ObjectWrap
 {
 	public static void Register(IntPtr L)
 	{
 		LuaMethod[] regs = new LuaMethod[]
 		{
-			new LuaMethod("Destroy", Destroy),
-			new LuaMethod("DestroyImmediate", DestroyImmediate),
-			new LuaMethod("Instantiate", Instantiate),
-			new LuaMethod("DontDestroyOnLoad", DontDestroyOnLoad),
-			new LuaMethod("GetInstanceID", GetInstanceID),
 			new LuaMethod("__eq", Lua_Eq),
 		};
 
@@ -167,64 +110,6 @@ public class UnityEngine_ObjectWrap
 		UnityEngine.Object obj = (UnityEngine.Object)LuaScriptMgr.GetUnityObjectSelf(L, 1, "name");
 		obj.name = LuaScriptMgr.GetString(L, 3);
 		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int Destroy(IntPtr L)
-	{
-		int count = LuaDLL.lua_gettop(L);
-		UnityEngine.Object arg0 = LuaScriptMgr.GetUnityObject(L, 1, typeof(UnityEngine.Object));
-		if (count == 1)
-		{
-			UnityEngine.Object.Destroy(arg0);
-			return 0;
-		}
-		else if (count == 2)
-		{
-			float arg1 = (float)LuaScriptMgr.GetNumber(L, 2);
-			UnityEngine.Object.Destroy(arg0, arg1);
-			return 0;
-		}
-
-		LuaDLL.luaL_error(L, "invalid arguments to method: Object.Destroy");
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int DestroyImmediate(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		UnityEngine.Object arg0 = LuaScriptMgr.GetUnityObject(L, 1, typeof(UnityEngine.Object));
-		UnityEngine.Object.DestroyImmediate(arg0);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int Instantiate(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		UnityEngine.Object arg0 = LuaScriptMgr.GetUnityObject(L, 1, typeof(UnityEngine.Object));
-		UnityEngine.Object o = UnityEngine.Object.Instantiate(arg0);
-		LuaScriptMgr.Push(L, o);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int DontDestroyOnLoad(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		UnityEngine.Object arg0 = LuaScriptMgr.GetUnityObject(L, 1, typeof(UnityEngine.Object));
-		UnityEngine.Object.DontDestroyOnLoad(arg0);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int GetInstanceID(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		UnityEngine.Object obj = (UnityEngine.Object)LuaScriptMgr.GetUnityObjectSelf(L, 1, "Object");
-		LuaScriptMgr.Push(L, obj.GetInstanceID());
-		return 1;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -299,153 +184,11 @@ public class BehaviourWrap
 	}
 }
 
-/// <summary>UnityEngine.MonoBehaviour: Invoke, InvokeRepeating, CancelInvoke, IsInvoking, print.</summary>
+/// <summary>UnityEngine.MonoBehaviour: the base the game's script wraps name.</summary>
 public class MonoBehaviourWrap
 {
 	public static void Register(IntPtr L)
 	{
-		LuaMethod[] regs = new LuaMethod[]
-		{
-			new LuaMethod("Invoke", Invoke),
-			new LuaMethod("InvokeRepeating", InvokeRepeating),
-			new LuaMethod("CancelInvoke", CancelInvoke),
-			new LuaMethod("IsInvoking", IsInvoking),
-			new LuaMethod("print", print),
-		};
-
-		LuaScriptMgr.RegisterLib(L, "MonoBehaviour", typeof(MonoBehaviour), regs, new LuaField[0], typeof(Behaviour));
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int Invoke(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 3);
-		MonoBehaviour obj = (MonoBehaviour)LuaScriptMgr.GetUnityObjectSelf(L, 1, "MonoBehaviour");
-		string arg0 = LuaScriptMgr.GetLuaString(L, 2);
-		float arg1 = (float)LuaScriptMgr.GetNumber(L, 3);
-		obj.Invoke(arg0, arg1);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int InvokeRepeating(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 4);
-		MonoBehaviour obj = (MonoBehaviour)LuaScriptMgr.GetUnityObjectSelf(L, 1, "MonoBehaviour");
-		string arg0 = LuaScriptMgr.GetLuaString(L, 2);
-		float arg1 = (float)LuaScriptMgr.GetNumber(L, 3);
-		float arg2 = (float)LuaScriptMgr.GetNumber(L, 4);
-		obj.InvokeRepeating(arg0, arg1, arg2);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int CancelInvoke(IntPtr L)
-	{
-		int count = LuaDLL.lua_gettop(L);
-		MonoBehaviour obj = (MonoBehaviour)LuaScriptMgr.GetUnityObjectSelf(L, 1, "MonoBehaviour");
-		if (count == 1)
-		{
-			obj.CancelInvoke();
-			return 0;
-		}
-		string arg0 = LuaScriptMgr.GetLuaString(L, 2);
-		obj.CancelInvoke(arg0);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int IsInvoking(IntPtr L)
-	{
-		int count = LuaDLL.lua_gettop(L);
-		MonoBehaviour obj = (MonoBehaviour)LuaScriptMgr.GetUnityObjectSelf(L, 1, "MonoBehaviour");
-		bool o = count == 1 ? obj.IsInvoking() : obj.IsInvoking(LuaScriptMgr.GetLuaString(L, 2));
-		LuaScriptMgr.Push(L, o);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int print(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		object arg0 = LuaScriptMgr.GetVarObject(L, 1);
-		MonoBehaviour.print(arg0);
-		return 0;
-	}
-}
-
-/// <summary>UnityEngine.GameObject: New(name), Find, SetActive, activeSelf, transform.</summary>
-public class GameObjectWrap
-{
-	public static void Register(IntPtr L)
-	{
-		LuaMethod[] regs = new LuaMethod[]
-		{
-			new LuaMethod("New", _CreateGameObject),
-			new LuaMethod("Find", Find),
-			new LuaMethod("SetActive", SetActive),
-		};
-
-		LuaField[] fields = new LuaField[]
-		{
-			new LuaField("transform", get_transform, null),
-			new LuaField("activeSelf", get_activeSelf, null),
-			new LuaField("gameObject", get_gameObject, null),
-		};
-
-		LuaScriptMgr.RegisterLib(L, "GameObject", typeof(GameObject), regs, fields, typeof(UnityEngine.Object));
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int _CreateGameObject(IntPtr L)
-	{
-		int count = LuaDLL.lua_gettop(L);
-		GameObject obj = count == 0 ? new GameObject() : new GameObject(LuaScriptMgr.GetLuaString(L, 1));
-		LuaScriptMgr.Push(L, obj);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int Find(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 1);
-		string arg0 = LuaScriptMgr.GetLuaString(L, 1);
-		GameObject o = GameObject.Find(arg0);
-		LuaScriptMgr.Push(L, o);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int SetActive(IntPtr L)
-	{
-		LuaScriptMgr.CheckArgsCount(L, 2);
-		GameObject obj = (GameObject)LuaScriptMgr.GetUnityObjectSelf(L, 1, "GameObject");
-		bool arg0 = LuaScriptMgr.GetBoolean(L, 2);
-		obj.SetActive(arg0);
-		return 0;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int get_transform(IntPtr L)
-	{
-		GameObject obj = (GameObject)LuaScriptMgr.GetUnityObjectSelf(L, 1, "transform");
-		LuaScriptMgr.Push(L, obj.transform);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int get_activeSelf(IntPtr L)
-	{
-		GameObject obj = (GameObject)LuaScriptMgr.GetUnityObjectSelf(L, 1, "activeSelf");
-		LuaScriptMgr.Push(L, obj.activeSelf);
-		return 1;
-	}
-
-	[MonoPInvokeCallback(typeof(LuaCSFunction))]
-	static int get_gameObject(IntPtr L)
-	{
-		GameObject obj = (GameObject)LuaScriptMgr.GetUnityObjectSelf(L, 1, "gameObject");
-		LuaScriptMgr.Push(L, obj);
-		return 1;
+		LuaScriptMgr.RegisterLib(L, "MonoBehaviour", typeof(MonoBehaviour), new LuaMethod[0], new LuaField[0], typeof(Behaviour));
 	}
 }

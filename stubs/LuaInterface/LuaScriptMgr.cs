@@ -57,7 +57,7 @@ public class LuaScriptMgr
     readonly Dictionary<Type, ClassInfo> m_classCache = new Dictionary<Type, ClassInfo>();
     readonly HashSet<string> m_loaded = new HashSet<string>();
     readonly ConcurrentQueue<int> m_pendingUnrefs = new ConcurrentQueue<int>();
-    int m_helpersRef, m_wrapRef, m_tracebackRef, m_uboxRef, m_getRef, m_setRef, m_findRef, m_assignRef, m_rcacheRef;
+    int m_helpersRef, m_wrapRef, m_tracebackRef, m_uboxRef, m_getRef, m_setRef, m_findRef, m_rcacheRef;
 
     sealed class ClassInfo
     {
@@ -163,17 +163,6 @@ function H.find(name)
   end
   return v
 end
-function H.assign(name, value)
-  local t = _G
-  local parts = {}
-  for part in string.gmatch(name, '[^%.]+') do parts[#parts + 1] = part end
-  for i = 1, #parts - 1 do
-    local n = t[parts[i]]
-    if n == nil then n = {} t[parts[i]] = n end
-    t = n
-  end
-  t[parts[#parts]] = value
-end
 function H.makeprint(log)
   return function(...)
     local n = select('#', ...)
@@ -208,7 +197,6 @@ return H
         m_getRef = FieldRef(h, "get");
         m_setRef = FieldRef(h, "set");
         m_findRef = FieldRef(h, "find");
-        m_assignRef = FieldRef(h, "assign");
         m_uboxRef = FieldRef(h, "ubox");
         m_rcacheRef = FieldRef(h, "rcache");
         // print goes to the engine's log, as uLua's does.
@@ -1022,48 +1010,6 @@ return H
         object r = lua.Type(-1) == LuaType.Function ? ToObject(lua, -1) : null;
         lua.Pop(1);
         return (LuaFunction)r;
-    }
-
-    public LuaTable GetLuaTable(string name)
-    {
-        if (!PushPath(name)) return null;
-        object r = lua.Type(-1) == LuaType.Table ? ToObject(lua, -1) : null;
-        lua.Pop(1);
-        return (LuaTable)r;
-    }
-
-    /// <summary>A global by dotted path; setting creates the intermediate tables.</summary>
-    public object this[string name]
-    {
-        get
-        {
-            if (!PushPath(name)) return null;
-            object r = ToObject(lua, -1);
-            lua.Pop(1);
-            return r;
-        }
-        set
-        {
-            if (!m_alive || string.IsNullOrEmpty(name)) return;
-            lua.RawGetInteger(LuaRegistry.Index, m_assignRef);
-            PushStr(lua, name);
-            PushAny(lua, value);
-            if (lua.PCall(2, 0, 0) != LuaStatus.OK) { UnityEngine.Debug.LogError("LuaScriptMgr set " + name + ": " + ToStr(lua, -1)); lua.Pop(1); }
-        }
-    }
-
-    /// <summary>Calls the global function at a dotted path; its results, or null.</summary>
-    public object[] CallLuaFunction(string name, params object[] args)
-    {
-        LuaFunction f = GetLuaFunction(name);
-        if (f == null)
-        {
-            UnityEngine.Debug.LogError("LuaScriptMgr.CallLuaFunction: no function " + name);
-            return null;
-        }
-        object[] r = f.Call(args);
-        f.Dispose();
-        return r;
     }
 
     /// <summary>A full garbage collection.</summary>

@@ -26,10 +26,8 @@ namespace UnityEngine
             Vector3 pos = position; Quaternion rot = rotation;
             bool was = m_gameObject.activeInHierarchy;
             if (m_parent != null) m_parent.m_children.Remove(this);
-            else Engine.Unroot(m_gameObject);
             m_parent = p;
             if (p != null) p.m_children.Add(this);
-            else Engine.Reroot(m_gameObject);
             if (worldPositionStays) { position = pos; rotation = rot; }
             bool now = m_gameObject.activeInHierarchy;
             if (was != now && !m_gameObject.m_isAsset) Engine.ActiveChanged(m_gameObject, now);
