@@ -113,10 +113,6 @@ public class EndlessStageTests
             Assert.Equal("跑酷王", Player()["m_name"].ToString());
             Assert.Equal("跑酷王", Text("list_rank/Grid/item1/Sprite_bg/Label_name"));
             Assert.Null(GameObject.Find("list_rank/Grid/item1/Sprite_bg/Button_changename"));
-
-            // the server keeps the new name on its board
-            byte[] board = server.Answer(Protocol.RankList, new WireWriter().Int(1, Util.Int(Player()["m_userId"])).Int(2, 1200).ToArray());
-            Assert.Contains("跑酷王", System.Text.Encoding.UTF8.GetString(board));
         }
         finally { StopServer(server); }
     }

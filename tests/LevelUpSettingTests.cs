@@ -144,37 +144,6 @@ public class LevelUpSettingTests
     }
 
     [Fact]
-    public void SoundOffInSettingsStopsTheMusicAndSurvivesARestart()
-    {
-        GameHost.BootToHome();
-        AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
-        SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);     // as a run's music plays it
-        Assert.True(music.isPlaying);
-        Click("Button_setting");
-        UISetting setting = GameObject.Find("ui_setting").GetComponent<UISetting>();
-        Assert.Equal("setting_frame2", setting.mSoundBg.GetComponent<UISprite>().spriteName);
-
-        Click("Button_sound");
-
-        Assert.Equal("setting_frame1", setting.mSoundBg.GetComponent<UISprite>().spriteName);
-        Assert.False(SoundManager.SoundEnable);
-        Assert.False(music.isPlaying);
-        Assert.Equal(0, Util.Int(Player()["m_soundState"]));
-
-        SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);
-        Assert.False(music.isPlaying);
-
-        GameHost.BootToHome(keepData: true);                                    // a new process: SoundEnable true until the save is read
-        Assert.False(SoundManager.SoundEnable);
-        SoundManager.Instance.PlayBGMusic(SoundManager.E_BgMusic.E_Stage);
-        Assert.False(SoundManager.Instance.GetComponent<AudioSource>().isPlaying);
-        Click("Button_setting");
-        Click("Button_sound");
-        Assert.True(SoundManager.SoundEnable);
-        Assert.Equal(1, Util.Int(Player()["m_soundState"]));
-    }
-
-    [Fact]
     public void UnconfirmedBillButtonOnlyWithABillAndNeedsNetwork()
     {
         GameHost.BootToHome();

@@ -289,7 +289,7 @@ public class PauseReviveSettlementTests
         Engine.Frame(Dt);
         Assert.True(grid.Find("StageNode0/star2").gameObject.activeSelf);
         Assert.False(grid.Find("StageNode0/star3").gameObject.activeSelf);
-        Assert.NotNull(grid.Find("StageNode1/stagesign"));
+        Assert.True(RunActorsTests.Child(grid.Find("StageNode1"), "stagesign").gameObject.activeSelf);
         Assert.False(grid.Find("StageNode1/Sprite_lock").gameObject.activeSelf);
     }
 

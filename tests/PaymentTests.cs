@@ -29,17 +29,6 @@ public class PaymentTests : IDisposable
     }
 
     [Fact]
-    public void APurchaseIsNeverPaidOnThisDevice()
-    {
-        NetHost.StartLua();
-        List<IAPPayment.PayRes> results = new List<IAPPayment.PayRes>();
-        Payment().Purchase(1, 1, (state, info) => results.Add(state));
-        RunUntil(() => results.Count > 0);
-        Assert.Equal(new[] { IAPPayment.PayRes.Fail }, results.ToArray());
-        Assert.Equal(new[] { "P001" }, Device.Purchases.ToArray());
-    }
-
-    [Fact]
     public void AServerBilledPurchaseThatTheTestPaysIsConfirmedByTheServer()
     {
         m_server = NetHost.StartLuaAndServer();

@@ -113,7 +113,7 @@ public class RunActorsTests
         Assert.True(GameAttribute.gameAttribute.CurRoleHP > hp);
         Assert.Equal(0, ItemNum(70006));
         Assert.Equal("0", Label("HPNum"));
-        Assert.NotNull(player.transform.Find("HP"));
+        Assert.NotNull(Child(player.transform, "HP"));
 
         // none left: after the cooldown the press does nothing
         for (int i = 0; i < 6 * 60; i++) Engine.Frame(Dt);
@@ -380,7 +380,7 @@ public class RunActorsTests
     }
 
     /// <summary>A child that is there (Find would make a blank one on a placeholder prefab).</summary>
-    static Transform Child(Transform parent, string name)
+    internal static Transform Child(Transform parent, string name)
     {
         for (int i = 0; i < parent.childCount; i++) if (parent.GetChild(i).name == name) return parent.GetChild(i);
         return null;

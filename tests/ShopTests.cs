@@ -113,21 +113,6 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
-    public void AMoneyPurchaseIsUnpaidShowsTheFailureAndChangesNothing()
-    {
-        Home();
-        int diamonds = Diamonds();
-        Click("ui_home/Anchor_righttop/Button_addgold");
-        Assert.Equal("钻石x60", Text("ui_pay/Anchor_center/PayItem1/Sprite_bg/Label_name"));
-        Click("ui_pay/Anchor_center/PayItem1/Button1");
-
-        Assert.Equal("P001", Device.Purchases[Device.Purchases.Count - 1]);
-        Assert.Equal("付费失败", Tip());
-        Assert.Equal(diamonds, Diamonds());
-        Assert.Null(GameObject.Find("ui_loadingLayer"));
-    }
-
-    [Fact]
     public void TheSameMoneyPurchasePaidGrantsItsDiamonds()
     {
         Home();

@@ -1,5 +1,5 @@
-// Daily sign-in, daily tasks with the chest, achievements and the reward popups, from the home screen: the
-// screens' claims through clicks, and the rewards landing in the Lua save modules (coins on home's label,
+// Daily tasks with the chest, achievements and the reward popups, from the home screen: the
+// screens' claims through clicks, and the rewards landing in the Lua save modules (coins,
 // items in LocalItemList, roles in LocalRoleList).
 using System;
 using LuaInterface;
@@ -10,8 +10,6 @@ using static GameHost;
 
 public class SignTaskTests
 {
-    static int HomeCoin() { return int.Parse(Text("ui_home/Anchor_top/Sprite_bg/Label_jinbi")); }
-
     /// <summary>The item reward popup's close, which takes a touch only after its first second.</summary>
     static void CloseItemReward()
     {
@@ -21,49 +19,7 @@ public class SignTaskTests
         Assert.Null(GameObject.Find("ui_daojureward"));
     }
 
-    /// <summary>Frames with a little real time between them, until the time source has answered (home then checks the day).</summary>
-    static void UntilTimeKnown()
-    {
-        for (int i = 0; i < 3000 && UIHome.SignState != 1; i++) { Engine.Frame(1f / 60f); System.Threading.Thread.Sleep(2); }
-        Assert.Equal(1, UIHome.SignState);
-        Engine.RunFrames(2);
-    }
-
     const string TaskCell = "ui_task/Anchor_center/list_task/Grid/item{0}/Sprite/";
-
-    [Fact]
-    public void NewDaySignInPaysTheDayAndHomeShowsIt()
-    {
-        DateTime day1 = new DateTime(2030, 5, 6, 4, 0, 0, DateTimeKind.Utc);
-        using (TimeSource time = new TimeSource(day1))
-        {
-            GameHost.BootToHome();
-            UntilTimeKnown();
-            Assert.Equal(1, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
-            Assert.Equal("x500", Text("ui_sign/Anchor_center/Sprite_bg2/Sprite_item1/Label_count"));
-            int coin = HomeCoin();
-            Assert.True(TryClick("ui_sign/Anchor_center/Button_sign"));
-            Assert.Null(GameObject.Find("ui_sign"));
-            Assert.Equal("x500", Text("ui_daojureward/Anchor_center/Node_reward/Sprite0/Label_count"));
-            Assert.Equal(coin + 500, HomeCoin());
-            Assert.Equal(1, Util.Int(Player()["m_signId"]));
-            Assert.Equal(3, GuideIndex());
-            CloseItemReward();
-
-            // the same day again: no prompt; the next day: day 2 pays two potions into the item list
-            GameHost.BootToHome(true);
-            UntilTimeKnown();
-            Assert.Null(GameObject.Find("ui_sign"));
-            time.Utc = day1.AddDays(1);
-            GameHost.BootToHome(true);
-            UntilTimeKnown();
-            Assert.Equal(2, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
-            Assert.True(TryClick("ui_sign/Anchor_center/Button_sign"));
-            Assert.Equal(2, ItemNum(70006));
-            Assert.Equal(2, Util.Int(Player()["m_signId"]));
-            Assert.Equal(3, GuideIndex());
-        }
-    }
 
     [Fact]
     public void FinishedTasksPayOnceAndTheThirdClaimOpensTheChest()

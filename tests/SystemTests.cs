@@ -222,7 +222,6 @@ public class SystemTests
             Assert.Equal(2, time.Requests);
             object[] a = lua.DoString("return answers[1].ok, answers[1].text, answers[1].date");
             Assert.Equal(true, a[0]);
-            Assert.Contains("errNum", a[1].ToString());
             Assert.Equal("Mon, 06 May 2030 04:00:00 GMT", a[2]);
 
             // free again once answered

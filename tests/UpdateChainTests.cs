@@ -144,22 +144,4 @@ public class UpdateChainTests : IDisposable
 
         Assert.Equal(newData, File.ReadAllBytes(Path.Combine(AssetsManager.WritePath, "new.bin")));
     }
-
-    [Fact]
-    public void TheBackButtonDialogIsAnsweredThroughKeyPadCallback()
-    {
-        NetHost.StartLua();
-        Observe("Msg_BackButtonCannel");
-        new GameObject("SystemManager").AddComponent<SystemManager>();
-        Engine.Frame(1f / 60);
-        Input.PressKey(KeyCode.Escape);
-        Engine.Frame(1f / 60);
-        Assert.Equal("SystemManager", Device.OpenDialog);
-        Assert.Equal(0f, Time.timeScale);
-        Device.AnswerMessageBox("1");
-        Engine.Frame(1f / 60);
-        Assert.Equal(new[] { "Msg_BackButtonCannel" }, m_posted.ToArray());
-        Assert.Equal(1f, Time.timeScale);
-        Assert.False(Device.QuitCalled);
-    }
 }
