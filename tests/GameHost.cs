@@ -165,12 +165,13 @@ public static class GameHost
 
     // ---- the stand-in servers ----
 
-    /// <summary>A quiet game server stand-in on a free port of the config's host, which the game's Lua config then names.</summary>
+    /// <summary>A quiet game server stand-in on a free port of the config's host, which the game's Lua config then names
+    /// (config/config's table, there from the boot's first frame, before main).</summary>
     public static Server StartServer()
     {
         Server s = Server.Start(ServerConfig.Read(Root).Host, 0);
         s.Log = m => { };
-        LuaConfig()["serverPort"] = s.Port;
+        Table("config/config", "Config")["serverPort"] = s.Port;
         return s;
     }
 

@@ -1,6 +1,7 @@
 // UpdateManager's start-up check and the SDK login, run against the device and server stand-ins with the real
 // Lua config and protocol helper: offline it reads the local sign cache, online the licence check is refused
-// by the server stand-in, and either way Msg_CheckUpdate lets the boot go on.
+// by the server stand-in, and either way Msg_CheckUpdate lets the boot go on; an old app version gets the
+// forced or the optional update prompt.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -111,6 +112,47 @@ public class UpdateChainTests : IDisposable
         RunUntil(() => results.Count == 2);
         Assert.Equal(userId, IAPUserLogin.getLoginInfo("user_id"));
         Assert.False(NetworkManager.getInstance().IsConnected);
+    }
+
+    /// <summary>A boot online with the server stand-in at the given versions and the device reporting appVersion,
+    /// run until the update check's prompt is up.</summary>
+    void BootToUpdatePrompt(int current, int min, string appVersion)
+    {
+        GameHost.Boot();
+        m_server = StartServer();
+        m_server.CurrentVersion = current;
+        m_server.MinVersion = min;
+        Device.AppVersion = appVersion;
+        RunUntil(() => GameObject.Find("ui_messagebox") != null);
+        Assert.Equal(new[] { "PackageSign", "GiftSwitch", "CheckVersion" }, m_server.Requests.ToArray());
+    }
+
+    [Fact]
+    public void BelowTheMinimumVersionTheUpdateIsForcedAboveItOptional()
+    {
+        // below the minimum: one button, which opens the download page and then asks to quit
+        BootToUpdatePrompt(3, 2, "1");
+        Assert.Equal("亲，有新版本喔！更多好玩的内容，点击更新吧。", Text("ui_messagebox/Anchor_center/Label_info"));
+        Assert.Null(GameObject.Find("ui_messagebox/Anchor_center/Button_cancel"));
+        Click("ui_messagebox/Anchor_center/Button_submit2");
+        Assert.Equal(1, UpdateManager.bUpdateGame);
+        Assert.Equal(new[] { string.Format(UpdateManager.PackageDownUrl, "default") }, Device.OpenedWebpages.ToArray());
+        Assert.Equal("正在更新中，请退出游戏。", Text("ui_messagebox/Anchor_center/Label_info"));
+        Click("ui_messagebox/Anchor_center/Button_submit2");
+        Assert.True(Device.QuitCalled);
+        Assert.DoesNotContain("SDKLogin", m_server.Requests);
+        StopServer(m_server);
+
+        // at the minimum but below the current version: 更新 or 稍后; later lets the boot go on to the login
+        BootToUpdatePrompt(3, 2, "2");
+        Assert.Equal("亲，有新版本喔！更多好玩的闯关冒险，想挑战吗？", Text("ui_messagebox/Anchor_center/Label_info"));
+        Assert.Equal("更  新", Text("ui_messagebox/Anchor_center/Button_submit/Label"));
+        Assert.Equal("稍  后", Text("ui_messagebox/Anchor_center/Button_cancel/Label"));
+        Click("ui_messagebox/Anchor_center/Button_cancel");
+        RunUntil(() => m_server.Requests.Contains("SDKLogin"));
+        Assert.Equal(0, UpdateManager.bUpdateGame);
+        Assert.Empty(Device.OpenedWebpages);
+        Assert.False(Device.QuitCalled);
     }
 
     static byte[] BZip(byte[] data)
