@@ -85,7 +85,7 @@ namespace SimpleFramework {
         /// HashToMD5Hex
         /// </summary>
         public static string md5(string source) {
-            byte[] data = MD5.HashData(Encoding.UTF8.GetBytes(source));
+            byte[] data = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(source));
             StringBuilder sb = new StringBuilder();
             foreach (byte b in data) sb.Append(b.ToString("x2"));
             return sb.ToString();
