@@ -39,6 +39,7 @@ public static class GameHost
         UIController.clear();
         SetStatic(typeof(UIMessagebox), "m_instance", null);
         SetStatic(typeof(DateManager), "m_netcallback", null);
+        SetStatic(typeof(NetworkManager), "m_instance", null);
         UIHome.bEnterHomePage = false;
         UIHome.SignState = 0;
         UIHome.TaskState = 0;

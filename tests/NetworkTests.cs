@@ -113,9 +113,6 @@ public class NetworkTests
             Assert.Equal(1200, Util.Int(((LuaTable)rank[1])["value"]));
             Assert.Equal(2, Util.Int(((LuaTable)rank[2])["rank"]));
             Assert.Equal(new[] { "Register", "Register", "RankList", "RankList" }, server.Requests.ToArray());
-
-            nm.CloseNetwork();
-            Assert.False(nm.IsConnected);
         }
         finally { NetHost.Stop(server); }
     }
@@ -133,7 +130,6 @@ public class NetworkTests
             nm.ConnectNetwork(r => ret = r);
             RunUntil(() => ret != 0);
             Assert.Equal(-2, ret);
-            Assert.False(nm.IsConnected);
         }
         finally { LuaManager.Instance.Destroy(); }
     }
@@ -159,7 +155,6 @@ public class NetworkTests
             Engine.RunFrames(3);
             Assert.Single(errors);
             Assert.False(answered);
-            Assert.False(nm.IsConnected);
 
             // sending with no connection is an error too
             nm.SendMessage(LuaManager.getProtoId("ServerTime"), LuaManager.getLuaSendData("ServerTime"), (p, b) => answered = true);

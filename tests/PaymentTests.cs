@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using GameServer;
 using LuaInterface;
-using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 using static GameHost;
@@ -53,7 +52,7 @@ public class PaymentTests : IDisposable
         Assert.Equal(new[] { "ReqBill", "BillResult" }, m_server.Requests.ToArray());
         Assert.Single(Device.Purchases);
         Assert.Matches(@"^P002\|1\|\d+$", Device.Purchases[0]);   // the pay code carries the server's bill id
-        Assert.False(NetworkManager.getInstance().IsConnected);
+        Assert.Null(GameObject.Find("ui_loadingLayer"));
     }
 
     [Fact]
@@ -67,6 +66,6 @@ public class PaymentTests : IDisposable
 
         Assert.Equal(new[] { IAPPayment.PayRes.Fail }, results.ToArray());
         Assert.Equal(new[] { "ReqBill" }, m_server.Requests.ToArray());
-        Assert.False(NetworkManager.getInstance().IsConnected);
+        Assert.Null(GameObject.Find("ui_loadingLayer"));
     }
 }

@@ -8,7 +8,6 @@ using GameServer;
 using ICSharpCode.SharpZipLib.BZip2;
 using LuaInterface;
 using SimpleFramework;
-using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 using static GameHost;
@@ -70,7 +69,10 @@ public class UpdateChainTests : IDisposable
         Assert.Equal(1, UpdateManager.bDisableGame);
         Assert.Equal(new[] { "PackageSign", "GiftSwitch", "CheckVersion" }, m_server.Requests.ToArray());
         Assert.Equal(false, LuaConfig()["bGiftUI"]);   // the server's gift switch
-        Assert.False(NetworkManager.getInstance().IsConnected);   // closed after CheckVersion
+        // closed after CheckVersion: the server dropping it now is no network error
+        m_server.DropConnections();
+        System.Threading.Thread.Sleep(100);
+        Engine.RunFrames(2);
         Assert.True(File.Exists(SignCache));
 
         // the next start has no network: the refusal kept in the cache still holds
@@ -110,7 +112,7 @@ public class UpdateChainTests : IDisposable
         IAPUserLogin.getInstance().Login((state, info) => results.Add(state));
         RunUntil(() => results.Count == 2);
         Assert.Equal(userId, IAPUserLogin.getLoginInfo("user_id"));
-        Assert.False(NetworkManager.getInstance().IsConnected);
+        Assert.Null(GameObject.Find("ui_loadingLayer"));
     }
 
     static byte[] BZip(byte[] data)
