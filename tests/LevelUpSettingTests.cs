@@ -204,6 +204,7 @@ public class LevelUpSettingTests
             // a bill the server gave out for the one-click max offer (pay id 9, drop 309: 100 coins) whose result never came
             byte[] reply = server.Answer(LuaManager.getProtoId("ReqBill"), LuaManager.getLuaSendData("ReqBill", 9, 1, 600, 1, 0));
             string bill = LuaManager.getLuaReceiveData("ReqBill", reply)["bill_id"].ToString();
+            server.PayBillForTest(bill);
             LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.addBill", 9, bill, DateManager.getInstance().getTotalSeconds().ToString());
             Player()["m_Coin"] = 0;
             Device.NetworkAvailable = true;

@@ -47,6 +47,8 @@ public class PaymentTests : IDisposable
         Device.PaySucceedsForTest = true;
         List<IAPPayment.PayRes> results = new List<IAPPayment.PayRes>();
         Payment().Purchase(2, 1, (state, info) => results.Add(state));
+        RunUntil(() => Device.Purchases.Count > 0);
+        m_server.PayBillForTest(Device.Purchases[0].Split('|')[2]);   // the pay code carries the server's bill id
         RunUntil(() => results.Count > 0);
 
         Assert.Equal(new[] { IAPPayment.PayRes.Success }, results.ToArray());

@@ -11,7 +11,8 @@
 //   ServerTime   the time now, unix seconds
 //   ChangeName   extra 0 unknown user / 1 longer than MaxNameLength / 2 same as the current name; else renames
 //   ReqBill      a new bill id per request
-//   BillResult   acknowledges a bill id this server gave out
+//   BillResult   the billing side: a bill it gave out is unpaid (succeed=false) unless a test's own call set it
+//                paid (PayBillForTest)
 // State lives in memory for the life of the Server object.
 using System;
 using System.Collections.Generic;
@@ -32,6 +33,7 @@ namespace GameServer
         readonly Dictionary<string, int> m_byUin = new Dictionary<string, int>();
         readonly Dictionary<int, User> m_users = new Dictionary<int, User>();
         readonly Dictionary<string, int> m_bills = new Dictionary<string, int>();
+        readonly HashSet<string> m_paidBills = new HashSet<string>();
         readonly List<TcpClient> m_clients = new List<TcpClient>();
         int m_nextUser = 10001, m_nextBill = 1;
         long m_stamp;
@@ -42,6 +44,8 @@ namespace GameServer
         public string Host { get; private set; }
         /// <summary>The port listened on (the one asked for, or the one the system gave for 0).</summary>
         public int Port { get; private set; }
+        /// <summary>Whether it listens now (Start, until Stop).</summary>
+        public bool Running { get; private set; }
 
         // ---- server settings ----
         /// <summary>The current app version (integer); older clients are told to update.</summary>
@@ -83,6 +87,8 @@ namespace GameServer
             m_listener = new TcpListener(addr, Port);
             m_listener.Start();
             Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
+            m_stopping = false;
+            Running = true;
             m_acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = "game server" };
             m_acceptThread.Start();
             Log("listening on " + Host + ":" + Port);
@@ -91,6 +97,7 @@ namespace GameServer
         public void Stop()
         {
             m_stopping = true;
+            Running = false;
             try { if (m_listener != null) m_listener.Stop(); } catch (Exception) { }
             lock (m_clients)
             {
@@ -231,13 +238,25 @@ namespace GameServer
                         }
 
                     case Protocol.BillResult:
-                        return new WireWriter().Message(1, Res(m_bills.ContainsKey(q.Str(1)))).ToArray();
+                        {
+                            string bill = q.Str(1);
+                            bool paid = m_bills.ContainsKey(bill) && m_paidBills.Contains(bill);
+                            Log("BillResult " + bill + ": " + (paid ? "paid" : "unpaid"));
+                            return new WireWriter().Message(1, Res(paid)).ToArray();
+                        }
 
                     default:
                         Log("unknown proto " + protoId);
                         return new WireWriter().Message(1, Res(false)).ToArray();
                 }
             }
+        }
+
+        /// <summary>Sets a bill as paid. Nobody pays here: only a test's own code may call this (internal: no host,
+        /// setting or config can).</summary>
+        internal void PayBillForTest(string billId)
+        {
+            lock (m_lock) m_paidBills.Add(billId);
         }
 
         User NewUser(string name)
