@@ -281,7 +281,8 @@ public class PauseReviveSettlementTests
         Assert.Equal(coins + GameAttribute.gameAttribute.Coin + 100, Saved("m_Coin"));
         Assert.Equal(diamonds + 5, Saved("m_Diamond"));
 
-        // on to the stage map: two stars on the first stage, the second one open
+        // on to the stage map: two stars on the first stage, the second one open (the reward closes after a second)
+        Engine.RunFrames(65);
         Assert.True(TryClick("Button_close", 0));
         Engine.Frame(Dt);
         Assert.True(TryClick("ButtonContinue", 0));

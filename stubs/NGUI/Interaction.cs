@@ -105,6 +105,8 @@ public class UICamera : MonoBehaviour
     /// <summary>Host side: a tap on the object (press, release, click). Returns false when the touch cannot reach it.</summary>
     public static bool Click(GameObject go)
     {
+        // a touch reaches the scripts only after the Start of those enabled since the last frame
+        Engine.RunStarts();
         if (!CanTouch(go)) return false;
         currentTouched = go;
         Press(go, true);
@@ -134,6 +136,7 @@ public class UICamera : MonoBehaviour
     /// <summary>Host side: a whole drag over the object: press, drag start, one drag step per delta, drag end, release.</summary>
     public static bool Drag(GameObject go, params Vector2[] deltas)
     {
+        Engine.RunStarts();
         if (!CanTouch(go)) return false;
         currentTouched = go;
         isDragging = true;
