@@ -24,7 +24,9 @@ public static class Program
             GamePlugin.BarriersId = trackSet;
             Engine.BeforeFrame += () => { if (GamePlugin.BarriersId > 0 && GameObject.Find("GameCache") != null) GamePlugin.BarriersId = 0; };
         }
-        if (Device.NetworkAvailable) StartServers(root);
+        // the servers are other machines, reachable while the phone has network
+        ReadServerConfig(root);
+        if (Device.NetworkAvailable) StartServers();
         Engine.LoadScene(0);
         string line;
         while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
@@ -44,6 +46,8 @@ public static class Program
                 case "network":
                     Device.NetworkAvailable = arg != "off";
                     Console.WriteLine("network " + (Device.NetworkAvailable ? "on" : "off"));
+                    if (Device.NetworkAvailable) StartServers();
+                    else StopServers();
                     break;
                 case "answer":
                     Device.AnswerMessageBox(arg);
@@ -103,21 +107,54 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The game server and the HTTP time source, on the addresses of the game's Lua config.</summary>
-    static void StartServers(string root)
+    static GameServer.ServerConfig s_config;
+    static GameServer.Server s_server;
+    static GameServer.TimeServer s_time;
+
+    /// <summary>The addresses of the game's Lua config; the time host the game's code names (config timeHost) is
+    /// pointed at the time stand-in (timeUrl) for the whole run, so no run asks a host outside this machine.</summary>
+    static void ReadServerConfig(string root)
     {
         try
         {
-            GameServer.ServerConfig c = GameServer.ServerConfig.Read(root);
-            // the time host the game's code names (config timeHost), pointed at the time stand-in (timeUrl)
-            if (!string.IsNullOrEmpty(c.TimeUrl) && !string.IsNullOrEmpty(c.TimeHost)) WWW.HostMap[c.TimeHost] = new Uri(c.TimeUrl).Authority;
-            GameServer.Server.Start(c.Host, c.Port);
-            if (!string.IsNullOrEmpty(c.TimeUrl)) GameServer.TimeServer.StartAt(c.TimeUrl);
+            s_config = GameServer.ServerConfig.Read(root);
+            if (!string.IsNullOrEmpty(s_config.TimeUrl) && !string.IsNullOrEmpty(s_config.TimeHost)) WWW.HostMap[s_config.TimeHost] = new Uri(s_config.TimeUrl).Authority;
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("no server config: " + e.Message);
+        }
+    }
+
+    /// <summary>The game server and the HTTP time source, when they are not running. The game server is one machine
+    /// for the whole run: it keeps its players, ranks and bills while the phone is offline. GAME_SERVER_VERSION
+    /// sets its current app version (older apps down to its minimum version get the optional update).</summary>
+    static void StartServers()
+    {
+        if (s_config == null) return;
+        try
+        {
+            if (s_server == null)
+            {
+                s_server = new GameServer.Server(s_config.Host, s_config.Port);
+                int version;
+                if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_VERSION"), out version)) s_server.CurrentVersion = version;
+            }
+            if (!s_server.Running) s_server.Start();
+            if (s_time == null && !string.IsNullOrEmpty(s_config.TimeUrl)) s_time = GameServer.TimeServer.StartAt(s_config.TimeUrl);
         }
         catch (Exception e)
         {
             Console.WriteLine("servers not started: " + e.Message);
         }
+    }
+
+    /// <summary>The phone lost its network: the servers can no longer be reached.</summary>
+    static void StopServers()
+    {
+        if (s_server != null && s_server.Running) s_server.Stop();
+        if (s_time != null) s_time.Stop();
+        s_time = null;
     }
 
     /// <summary>An active object by name or by a path's end; the newest one when several match (the top screen).</summary>
