@@ -232,6 +232,8 @@ public class DateManager : ObjectBase {
         }
         // Called on every outcome. After a parse failure, state is still true while the date is
         // the 1970 epoch.
-        NetTimeCallback cb = m_netcallback; m_netcallback = null; cb(state, tm);
+        NetTimeCallback cb = m_netcallback;
+        m_netcallback = null;
+        cb(state, tm);
     }
 }

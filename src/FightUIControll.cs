@@ -3062,7 +3062,7 @@ public class FightUIControll : UIBase {
             {
                 if (!isStartCor)
                 {
-                    m_TeachNode.SetActive(true); SetTeachNode(TouchDirection.Left);
+                    m_TeachNode.SetActive(true);
                     isStartCor = true;
                     // The prompt runs at 0.1 speed for a moment, then SetTimeScale freezes the
                     // game fully, 0.1 scaled seconds later, until the swipe coroutine restores

@@ -1753,8 +1753,9 @@ public class UIHome : UIBase
                 int type1 = DataRole.getRoleType(curId1);
                 UIHome.RoleInfo tmpinfo1 = m_rolesInfo[type1];
                 // Transforming swaps the type stored at the current index, so browsing left or
-                // right from here starts from the transformed form. m_bianState toggles between 0
-                // (base) and 1 (transformed).
+                // right from here starts from the transformed form. The current role's own
+                // bianType decides the way: a base form (no bianType) turns into its nextType with
+                // m_bianState 1, a transformed form back into its bianType with m_bianState 0.
                 if (tmpinfo1.bianType <= 0)
                 {
                     if (tmpinfo1.nextType > 0)
@@ -2301,7 +2302,7 @@ public class UIHome : UIBase
             print("NetTimeCallback success!");
             SignState = 1;
             TaskState = 1;
-            SignDate = date; GameObject home = GameObject.Find("ui_home"); if (home != null) { home.GetComponent<UIHome>().Invoke("TaskCallback", 0f); home.GetComponent<UIHome>().Invoke("SignCallback", 0f); }
+            SignDate = date;
         }else
         {
             print("NetTimeCallback fail!");

@@ -167,7 +167,7 @@ public class UNotificationCenter
     public void postNotification(string name, params object[] param)
     {
         // The count is taken up front. A handler that removes an observer by handler shrinks the
-        // list during the loop and can cause an index error or skip entries.
+        // list during the loop, so the loop also stops at the list's end; an entry can be skipped.
         int count = m_observers.Count;
         for (int i = 0; i < count && i < m_observers.Count; i++)
         {

@@ -778,7 +778,8 @@ public class patternsystem : ObjectBase
                     boss.RoadIndex = road_index;
                     boss.Grade = m_Grade;
                     // A boss is placed at the local origin and ignores the lane slot.
-                    prefabs.transform.parent = road.transform; prefabs.transform.localPosition = Vector3.zero;
+                    prefabs.transform.parent = road.transform;
+                    prefabs.transform.localPosition = Vector3.zero;
                 }
                    
                 

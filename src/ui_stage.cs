@@ -408,7 +408,7 @@ public class UIStage : UIBase
                     int stageAllNum = stageDataAll.Count;
                     // Once every stage is passed there is no open stage left, so the flag is
                     // hidden.
-                    if (tableTmp.Count >= stageAllNum)
+                    if (passStageNum >= stageAllNum)
                     {
                         stagesign.gameObject.SetActive(false);
                     }

@@ -200,7 +200,8 @@ public class EndlessStageTests
         Assert.NotNull(GameObject.Find("ui_stage"));
         Assert.Null(GameObject.Find("ui_home"));
         Assert.Equal("StageNode0", GameObject.Find("stagesign").transform.parent.name);
-        Assert.Equal("1", Text("list_stage/Grid/item0/StageNode0/stagenum"));
+        // three chapters, the first one in the last cell
+        Assert.Equal("1", Text("list_stage/Grid/item2/StageNode0/stagenum"));
 
         // a finger drawn upwards moves the map up
         Transform map = GameObject.Find("ui_stage/Sprite_bg").transform;
@@ -212,12 +213,12 @@ public class EndlessStageTests
         Engine.Frame(1f / 60f);
         Assert.True(map.localPosition.y > y);
 
-        Click("Button1");
+        Click("item2/StageNode1/Button1");
         Assert.Equal("请先通关前面的关卡", Text("ui_messagebox/Anchor_center/Label_info"));
         Click("ui_messagebox/Anchor_center/Button_submit2");
         Assert.Null(GameObject.Find("ui_stageinfo"));
 
-        Click("Button0");
+        Click("item2/StageNode0/Button0");
         Assert.Equal("第一关", Text("ui_stageinfo/Anchor_center/Sprite_bg2/text_stageinfo"));
         Assert.Equal("1.收集100个金币", Text("ui_stageinfo/Anchor_center/Sprite_task1/desc1"));
         Assert.Equal("100", Text("ui_stageinfo/Anchor_center/Sprite_task1/count1"));
@@ -230,6 +231,45 @@ public class EndlessStageTests
     }
 
     [Fact]
+    public void AStageRunFromTheMapEndsAtItsHomeWithTheBarFull()
+    {
+        GameHost.BootToHome();
+        Click("Button_mode1");
+        Click("item2/StageNode0/Button0");
+        Click("Button_enterfight");
+        RunUntil(() => GameObject.Find("ui_Fight") != null);
+        Engine.Frame(1f / 60f);
+        RunIntro();
+        float bar = 0;
+        int distance = 0;
+        UNotificationEventHandler onHome = (msg, p) => { bar = FightUIControll.m_instance.stageDistanceSlider.value; distance = GameAttribute.Distance; };
+        UNotificationCenter.sharedNotificationCenter().addObserver("Msg_StagePass", onHome);
+        try
+        {
+            // the runner is kept alive on the random track and taps down the bosses its road brings
+            Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+            for (int i = 0; i < 60 * 300 && GameObject.Find("ui_SettlementWin") == null; i++)
+            {
+                GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
+                if (FightUIControll.m_instance.m_enableattack && Time.timeScale == 1)
+                {
+                    Input.MouseDown(at);
+                    Engine.Frame(1f / 60f);
+                    Input.MouseUp(at);
+                }
+                Engine.Frame(1f / 60f);
+            }
+        }
+        finally
+        {
+            UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_StagePass", onHome);
+        }
+        Assert.NotNull(GameObject.Find("ui_SettlementWin"));
+        Assert.True(distance >= 1000, "home at " + distance);
+        Assert.Equal(1f, bar);
+    }
+
+    [Fact]
     public void AStageNeedsItsStarsAndPower()
     {
         GameHost.BootToHome();
@@ -239,12 +279,12 @@ public class EndlessStageTests
         Assert.Equal("获得星星数：1", Text("ui_stage/Anchor_rightbottom/Sprite/text_count"));
 
         // stage 2 needs 2 stars
-        Assert.Equal("2", Text("list_stage/Grid/item0/StageNode1/Sprite_lock/Label_lockstar"));
-        Click("Button1");
+        Assert.Equal("2", Text("list_stage/Grid/item2/StageNode1/Sprite_lock/Label_lockstar"));
+        Click("item2/StageNode1/Button1");
         Assert.Equal("请完成累计星数以解锁当前关卡", Text("ui_messagebox/Anchor_center/Label_info"));
         Click("ui_messagebox/Anchor_center/Button_submit2");
 
-        Click("Button0");
+        Click("item2/StageNode0/Button0");
         Player()["m_Power"] = 0;
         Click("Button_enterfight");
         Assert.Equal("体力不足，请去商城购买体力", Text("ui_messagebox/Anchor_center/Label_info"));

@@ -285,8 +285,10 @@ public class PauseReviveSettlementTests
         Assert.True(TryClick("Button_close", 0));
         Engine.Frame(Dt);
         Assert.True(TryClick("ButtonContinue", 0));
-        Transform grid = WaitFor("ui_stage", 300).transform.Find("Sprite_bg/list_stage/Grid/item0");
+        GameObject map = WaitFor("ui_stage", 300);
         Engine.Frame(Dt);
+        // three chapters, the first one in the last cell
+        Transform grid = map.transform.Find("Sprite_bg/list_stage/Grid/item2");
         Assert.True(grid.Find("StageNode0/star2").gameObject.activeSelf);
         Assert.False(grid.Find("StageNode0/star3").gameObject.activeSelf);
         Assert.NotNull(grid.Find("StageNode1/stagesign"));

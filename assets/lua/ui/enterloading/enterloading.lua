@@ -9,7 +9,7 @@ local HOME_SCENE = 1
 
 local left = false
 
--- once only; the observer stays (removing one while C# dispatches breaks its loop)
+-- once only: a later Msg_LoginFinish does nothing; the observer is removed in OnDestroy
 local function onLoginFinish()
     if left then return end
     left = true
