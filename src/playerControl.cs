@@ -122,6 +122,9 @@ public class playerControl : ObjectBase
         // ObjectBase.Awake binds the Lua hooks; it is hidden here, so call it.
         bindLuaFunc();
         instance = this;
+        // The runner runs in the frame of the chase camera (GamerunCamera), which turns with it at the
+        // corners: CameraFollow places the camera at the runner's local position plus its offset.
+        transform.parent = GameObject.Find("GamerunCamera").transform;
         animationManager = GetComponent<AnimationManager>();
         Magnet[] magnets = GetComponentsInChildren<Magnet>(true);
         if (magnets.Length > 0 && magnets[0].gameObject != gameObject)
@@ -416,7 +419,8 @@ public class playerControl : ObjectBase
     /// <summary>
     /// tigger sets Dir and RoadPos when the runner enters the next road piece. RoadPos is that
     /// piece's origin: on the current centre line and, after a 90° piece, the corner. Once the runner
-    /// reaches it, the heading turns and the runner is put on the new centre line in the same lane.
+    /// reaches it, the heading turns (the runner's frame with it, so the chase camera comes round
+    /// behind) and the runner is put on the new centre line in the same lane.
     /// </summary>
     private void CheckTurn()
     {
@@ -435,6 +439,7 @@ public class playerControl : ObjectBase
         m_turnedRoadPos = ga.RoadPos;
         m_yaw = (m_yaw + (ga.Dir == GameAttribute.TurnDir.E_Right ? 90 : 270)) % 360;
         curDirection = YawToDirection(m_yaw);
+        transform.parent.eulerAngles = new Vector3(0, m_yaw, 0);
         transform.eulerAngles = new Vector3(0, m_yaw, 0);
         print("playerControl turn " + ga.Dir + ", heading " + curDirection);
 

@@ -156,6 +156,40 @@ public class BattleTests
     }
 
     [Fact]
+    public void AfterARightAndALeftCornerTheCameraFollowsBehindAlongTheNewHeading()
+    {
+        // stage 1's second grade: a right corner piece is always followed by a left one, before the boss comes
+        StartRun(150000);
+        GamePlugin.UnDead = true;   // no hit, so no camera shake, on the random track
+        try
+        {
+            RunIntro();
+            playerControl player = playerControl.instance;
+            CameraFollow follow = CameraFollow.instace;
+            string turns = "";
+            playerControl.WorldDirection heading = player.curDirection;
+            for (int i = 0; i < 60 * 60 && turns.Length < 2; i++)
+            {
+                Engine.Frame(Dt);
+                if (player.curDirection == heading) continue;
+                heading = player.curDirection;
+                turns += GameAttribute.gameAttribute.Dir == GameAttribute.TurnDir.E_Right ? "R" : "L";
+                Engine.RunFrames(30);
+                Transform p = player.transform, cam = follow.transform;
+                Vector3 offset = cam.position - p.position;
+                Assert.Equal(follow.m_distance, Vector3.Dot(offset, p.forward), 2);
+                Assert.Equal(0f, Vector3.Dot(offset, p.right), 2);
+                Assert.Equal(follow.m_height, offset.y, 2);
+                Vector3 look = cam.forward;
+                look.y = 0;
+                Assert.InRange(Vector3.Angle(look, p.forward), 0f, 1f);
+            }
+            Assert.Equal("RL", turns);
+        }
+        finally { GamePlugin.UnDead = false; }
+    }
+
+    [Fact]
     public void AnObstacleCostsItsAttackUnlessRolledUnder()
     {
         StartRun(150000);
