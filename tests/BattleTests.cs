@@ -144,8 +144,10 @@ public class BattleTests
         Assert.True(track.road_index >= 12);
         Assert.Equal(7, track.road_list.Count);
         Assert.Null(GameObject.Find("staterplatform[0]"));
-        // the runner is on the current piece's line, facing along it
-        Transform piece = GameObject.Find("trag").transform.parent;
+        // the runner is on the current piece's line, facing along it (on a corner piece, once past its corner)
+        Transform trag = GameObject.Find("trag").transform;
+        for (int i = 0; i < 120 && trag.parent.eulerAngles.y != player.transform.eulerAngles.y; i++) Engine.Frame(Dt);
+        Transform piece = trag.parent;
         Assert.Equal(piece.eulerAngles.y, player.transform.eulerAngles.y);
         Assert.InRange(Mathf.Abs(Lateral(player.transform)), 0f, 0.7f);
         // the old pieces' floor tiles wait in the cache, inactive, named by their image

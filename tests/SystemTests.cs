@@ -57,7 +57,10 @@ public class SystemTests
             SameTime(day1, UIHome.SignDate.ToString(DateManager.TimeFormat, CultureInfo.CurrentCulture));
             SameTime(day1, Player()["m_newdayTime"]);
             Assert.Equal(1, GameObject.Find("ui_sign").GetComponent<UISign>().daycount);
+            int coin = Coins();
             Click("ui_sign/Anchor_center/Button_sign");
+            Assert.Equal(coin + 500, Coins());
+            Assert.Equal(1, Util.Int(Player()["m_signId"]));
             Player()["m_newDay"] = 1;
             Player()["m_ChallengeCountReset"] = 1;
             LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.Save");
