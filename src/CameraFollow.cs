@@ -200,20 +200,21 @@ public class CameraFollow : ObjectBase {
 	IEnumerator ShakeCamera(){
 		float count = 0f;
         Vector3 pos = Vector3.zero;
-        // Jitters x by up to ±0.05 each frame for about 0.2 s of smoothed time.
+        // Jitters the local x (across the runner's heading) by up to ±0.05 each frame for about 0.2 s
+        // of smoothed time, in the same frame as the follow branch.
         while (count <= 0.2f){
             count += 1 * Time.smoothDeltaTime;
-			Vector3 targetAngle = target.transform.eulerAngles;
-            Vector3 currentAngle = transform.eulerAngles;
+			Vector3 targetAngle = target.transform.localEulerAngles;
+            Vector3 currentAngle = transform.localEulerAngles;
             float yAngle = Mathf.SmoothDampAngle(currentAngle.y, targetAngle.y, ref yVelocity, 0.5f);
 
             Vector3 posititon = target.transform.localPosition;
             posititon += new Vector3(0, m_height, 0);
             posititon += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, m_distance);
-			pos.x = transform.position.x + Random.Range (-0.05f,0.05f);
+			pos.x = transform.localPosition.x + Random.Range (-0.05f,0.05f);
 			pos.y = posititon.y;
 			pos.z = posititon.z;
-			transform.position = pos;
+			transform.localPosition = pos;
 			yield return 0;	
 		}
 		move = false;

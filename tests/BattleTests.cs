@@ -185,6 +185,20 @@ public class BattleTests
                 Vector3 look = cam.forward;
                 look.y = 0;
                 Assert.InRange(Vector3.Angle(look, p.forward), 0f, 1f);
+                // a hit shakes the camera (ActiveShake); through the shake it stays behind the runner,
+                // moving sideways only by the jitter of at most 0.05 a frame
+                follow.ActiveShake();
+                float side = 0;
+                for (int f = 0; f < 60 && follow.shake; f++)
+                {
+                    offset = cam.position - p.position;
+                    Assert.Equal(follow.m_distance, Vector3.Dot(offset, p.forward), 2);
+                    Assert.InRange(Vector3.Dot(offset, p.right) - side, -0.051f, 0.051f);
+                    side = Vector3.Dot(offset, p.right);
+                    Assert.Equal(follow.m_height, offset.y, 2);
+                    Engine.Frame(Dt);
+                }
+                Assert.False(follow.shake);
             }
             Assert.Equal("RL", turns);
         }
