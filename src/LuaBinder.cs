@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using LuaInterface;
 
@@ -14,25 +13,11 @@ public static class LuaBinder
 	{
 		System_ObjectWrap.Register(L);
 
-		HashSet<Type> done = new HashSet<Type>();
-		done.Add(typeof(System_ObjectWrap));
-
-		LuaHelperWrap.Register(L);
-		LuaDataWrap.Register(L);
-		LuaManagerWrap.Register(L);
-		UNotificationCenterWrap.Register(L);
-		done.Add(typeof(LuaHelperWrap));
-		done.Add(typeof(LuaDataWrap));
-		done.Add(typeof(LuaManagerWrap));
-		done.Add(typeof(UNotificationCenterWrap));
-
-		// The other wraps of the game (ObjectBase, LocalDataManager, HttpHelper, IAPPayment, IAPUserLogin,
-		// PluginUmeng, SystemManager, UIBase, UIController, TableView, TableViewCell): every class named
-		// *Wrap in this assembly with a static Register(IntPtr). Base classes may come after their
-		// subclasses: lookups resolve the base chain when they run.
+		// The game's wraps: every other class named *Wrap in this assembly with a static Register(IntPtr).
+		// Base classes may come after their subclasses: lookups resolve the base chain when they run.
 		foreach (Type t in typeof(LuaBinder).Assembly.GetTypes())
 		{
-			if (done.Contains(t) || !t.Name.EndsWith("Wrap", StringComparison.Ordinal)) continue;
+			if (t == typeof(System_ObjectWrap) || !t.Name.EndsWith("Wrap", StringComparison.Ordinal)) continue;
 			MethodInfo register = t.GetMethod("Register", BindingFlags.Public | BindingFlags.Static, null, new Type[] { typeof(IntPtr) }, null);
 			if (register == null) continue;
 			try

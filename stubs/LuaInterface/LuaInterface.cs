@@ -5,7 +5,6 @@
 // LuaMethod and LuaField. LuaScriptMgr (global) is in LuaScriptMgr.cs.
 using System;
 using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using KeraLua;
 
@@ -84,30 +83,14 @@ namespace LuaInterface
     public static class LuaDLL
     {
         public static int lua_gettop(IntPtr L) { return LuaScriptMgr.GetLua(L).GetTop(); }
-        public static void lua_settop(IntPtr L, int top) { LuaScriptMgr.GetLua(L).SetTop(top); }
         public static LuaTypes lua_type(IntPtr L, int index) { return (LuaTypes)(int)LuaScriptMgr.GetLua(L).Type(index); }
         public static double lua_tonumber(IntPtr L, int index) { return LuaScriptMgr.GetLua(L).ToNumber(index); }
-        public static bool lua_toboolean(IntPtr L, int index) { return LuaScriptMgr.GetLua(L).ToBoolean(index); }
-        public static string lua_tostring(IntPtr L, int index) { return LuaScriptMgr.GetLuaString(L, index); }
-        public static bool lua_isnil(IntPtr L, int index) { return LuaScriptMgr.GetLua(L).Type(index) == LuaType.Nil; }
-        public static bool lua_isnumber(IntPtr L, int index) { return LuaScriptMgr.GetLua(L).IsNumber(index); }
-        public static bool lua_isstring(IntPtr L, int index) { return LuaScriptMgr.GetLua(L).IsString(index); }
         public static void lua_pushnil(IntPtr L) { LuaScriptMgr.GetLua(L).PushNil(); }
-        public static void lua_pushnumber(IntPtr L, double n) { LuaScriptMgr.Push(L, n); }
-        public static void lua_pushboolean(IntPtr L, bool b) { LuaScriptMgr.GetLua(L).PushBoolean(b); }
-        public static void lua_pushstring(IntPtr L, string s) { LuaScriptMgr.Push(L, s); }
-        public static void lua_pop(IntPtr L, int n) { LuaScriptMgr.GetLua(L).Pop(n); }
 
         /// <summary>Raises a Lua error with the message; does not return.</summary>
         public static int luaL_error(IntPtr L, string message)
         {
             throw new LuaScriptException(message);
-        }
-
-        public static int luaL_typerror(IntPtr L, int narg, string tname)
-        {
-            string got = LuaScriptMgr.GetLua(L).TypeName(LuaScriptMgr.GetLua(L).Type(narg));
-            throw new LuaScriptException(string.Format("bad argument #{0} ({1} expected, got {2})", narg, tname, got));
         }
     }
 
@@ -119,12 +102,6 @@ namespace LuaInterface
         public LuaStringBuffer(byte[] buf)
         {
             buffer = buf;
-        }
-
-        public LuaStringBuffer(IntPtr source, int len)
-        {
-            buffer = new byte[len];
-            System.Runtime.InteropServices.Marshal.Copy(source, buffer, 0, len);
         }
     }
 
@@ -244,29 +221,9 @@ namespace LuaInterface
             get { return m_mgr == null ? new ArrayList() : m_mgr.TableKeys(this); }
         }
 
-        public ICollection Values
-        {
-            get
-            {
-                ArrayList values = new ArrayList();
-                if (m_mgr == null) return values;
-                foreach (DictionaryEntry e in m_mgr.TableEntries(this)) values.Add(e.Value);
-                return values;
-            }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return (m_mgr == null ? new List<DictionaryEntry>() : m_mgr.TableEntries(this)).GetEnumerator();
-        }
-
-        /// <summary>The 1..Count values as an array.</summary>
-        public object[] ToArray()
-        {
-            int n = Count;
-            object[] r = new object[n];
-            for (int i = 0; i < n; i++) r[i] = this[i + 1];
-            return r;
         }
 
         public override string ToString() { return "table"; }

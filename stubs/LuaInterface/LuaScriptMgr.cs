@@ -86,9 +86,6 @@ public class LuaScriptMgr
 
     internal bool IsAlive { get { return m_alive; } }
 
-    /// <summary>The raw state pointer the wraps receive.</summary>
-    public IntPtr GetL() { return m_L; }
-
     internal static Lua GetLua(IntPtr L)
     {
         LuaScriptMgr m;
@@ -389,14 +386,19 @@ return H
         return d.ToString(CultureInfo.InvariantCulture);
     }
 
+    /// <summary>The handle id in a userdata this bridge made; 0 (no object's id) for any other value.</summary>
+    static int UserdataId(Lua l, int index)
+    {
+        if (l.Type(index) != LuaType.UserData || l.RawLen(index) < 8) return 0;
+        IntPtr p = l.ToUserData(index);
+        if (p == IntPtr.Zero || Marshal.ReadInt32(p) != UserdataMagic) return 0;
+        return Marshal.ReadInt32(p, 4);
+    }
+
     object GetUserdataObject(Lua l, int index)
     {
-        if (l.Type(index) != LuaType.UserData) return null;
-        if (l.RawLen(index) < 8) return null;
-        IntPtr p = l.ToUserData(index);
-        if (p == IntPtr.Zero || Marshal.ReadInt32(p) != UserdataMagic) return null;
         object o;
-        return m_objects.TryGetValue(Marshal.ReadInt32(p, 4), out o) ? o : null;
+        return m_objects.TryGetValue(UserdataId(l, index), out o) ? o : null;
     }
 
     /// <summary>uLua's GetVarObject: the C# value of the Lua value at index.</summary>
@@ -480,13 +482,6 @@ return H
     {
         LuaScriptMgr m = GetMgr(L);
         m.RegisterLib(libName, t, regs, fields, baseType);
-    }
-
-    /// <summary>Without a base type (uLua's short form).</summary>
-    public static void RegisterLib(IntPtr L, string libName, LuaMethod[] regs)
-    {
-        LuaScriptMgr m = GetMgr(L);
-        m.RegisterLib(libName, null, regs, new LuaField[0], null);
     }
 
     void RegisterLib(string libName, Type t, LuaMethod[] regs, LuaField[] fields, Type baseType)
@@ -574,22 +569,8 @@ return H
         }
         if (kt != LuaType.String) { l.PushNil(); return 1; }
         string key = ToStr(l, 2);
-        for (ClassInfo c = ci; c != null; c = BaseOf(c))
-        {
-            if (c.libRef != 0)
-            {
-                l.RawGetInteger(LuaRegistry.Index, c.libRef);
-                l.PushCopy(2);
-                if (l.RawGet(-2) != LuaType.Nil) { l.Remove(-2); return 1; }
-                l.Pop(2);
-            }
-            LuaField f;
-            if (c.fields.TryGetValue(key, out f) && f.getter != null)
-            {
-                l.SetTop(2);
-                return f.getter(L);
-            }
-        }
+        int n;
+        if (IndexChain(L, l, ci, key, null, out n)) return n;
         if (obj != null && ReflectGet(l, obj, key)) return 1;
         l.PushNil();
         return 1;
@@ -610,16 +591,8 @@ return H
             return 0;
         }
         string key = ToStr(l, 2);
-        for (ClassInfo c = ci; c != null; c = BaseOf(c))
-        {
-            LuaField f;
-            if (c.fields.TryGetValue(key, out f))
-            {
-                if (f.setter == null) throw new LuaScriptException("field " + key + " of " + c.name + " is read-only");
-                l.SetTop(3);
-                return f.setter(L);
-            }
-        }
+        int n;
+        if (NewIndexChain(L, l, ci, key, out n)) return n;
         if (obj != null && ReflectSet(l, obj, key, 3)) return 0;
         throw new LuaScriptException(string.Format("field or property '{0}' does not exist on {1}", key, obj == null ? ci.name : obj.GetType().Name));
     }
@@ -629,22 +602,8 @@ return H
         Lua l = GetLua(L);
         if (l.Type(2) != LuaType.String) { l.PushNil(); return 1; }
         string key = ToStr(l, 2);
-        for (ClassInfo c = ci; c != null; c = BaseOf(c))
-        {
-            if (c != ci && c.libRef != 0)
-            {
-                l.RawGetInteger(LuaRegistry.Index, c.libRef);
-                l.PushCopy(2);
-                if (l.RawGet(-2) != LuaType.Nil) { l.Remove(-2); return 1; }
-                l.Pop(2);
-            }
-            LuaField f;
-            if (c.fields.TryGetValue(key, out f) && f.getter != null)
-            {
-                l.SetTop(2);
-                return f.getter(L);
-            }
-        }
+        int n;
+        if (IndexChain(L, l, ci, key, ci, out n)) return n;
         l.PushNil();
         return 1;
     }
@@ -652,33 +611,63 @@ return H
     int StaticNewIndex(IntPtr L, ClassInfo ci)
     {
         Lua l = GetLua(L);
-        if (l.Type(2) == LuaType.String)
-        {
-            string key = ToStr(l, 2);
-            for (ClassInfo c = ci; c != null; c = BaseOf(c))
-            {
-                LuaField f;
-                if (c.fields.TryGetValue(key, out f))
-                {
-                    if (f.setter == null) throw new LuaScriptException("field " + key + " of " + c.name + " is read-only");
-                    l.SetTop(3);
-                    return f.setter(L);
-                }
-            }
-        }
+        int n;
+        if (l.Type(2) == LuaType.String && NewIndexChain(L, l, ci, ToStr(l, 2), out n)) return n;
         l.SetTop(3);
         l.RawSet(1);
         return 0;
+    }
+
+    /// <summary>
+    /// Looks key (stack slot 2) up from ci along its base chain: each class table (but skipLib's), then
+    /// the field getter. True when found: its value pushed, results the count to return.
+    /// </summary>
+    bool IndexChain(IntPtr L, Lua l, ClassInfo ci, string key, ClassInfo skipLib, out int results)
+    {
+        results = 0;
+        for (ClassInfo c = ci; c != null; c = BaseOf(c))
+        {
+            if (c != skipLib && c.libRef != 0)
+            {
+                l.RawGetInteger(LuaRegistry.Index, c.libRef);
+                l.PushCopy(2);
+                if (l.RawGet(-2) != LuaType.Nil) { l.Remove(-2); results = 1; return true; }
+                l.Pop(2);
+            }
+            LuaField f;
+            if (c.fields.TryGetValue(key, out f) && f.getter != null)
+            {
+                l.SetTop(2);
+                results = f.getter(L);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>Runs key's field setter (value at stack slot 3) from ci along its base chain; false when no class has the field.</summary>
+    bool NewIndexChain(IntPtr L, Lua l, ClassInfo ci, string key, out int results)
+    {
+        results = 0;
+        for (ClassInfo c = ci; c != null; c = BaseOf(c))
+        {
+            LuaField f;
+            if (c.fields.TryGetValue(key, out f))
+            {
+                if (f.setter == null) throw new LuaScriptException("field " + key + " of " + c.name + " is read-only");
+                l.SetTop(3);
+                results = f.setter(L);
+                return true;
+            }
+        }
+        return false;
     }
 
     static int GcUserdata(IntPtr L)
     {
         LuaScriptMgr m = GetMgr(L);
         Lua l = GetLua(L);
-        if (l.Type(1) != LuaType.UserData || l.RawLen(1) < 8) return 0;
-        IntPtr p = l.ToUserData(1);
-        if (Marshal.ReadInt32(p) != UserdataMagic) return 0;
-        int id = Marshal.ReadInt32(p, 4);
+        int id = UserdataId(l, 1);
         object o;
         if (m.m_objects.TryGetValue(id, out o))
         {
@@ -1107,29 +1096,14 @@ return H
 
     // ------------------------------------------------------------------ static push API (the wraps)
 
-    public static void Push(IntPtr L, object o) { PushVarObject(L, o); }
     public static void Push(IntPtr L, string s) { PushStr(GetLua(L), s); }
     public static void Push(IntPtr L, bool b) { GetLua(L).PushBoolean(b); }
     public static void Push(IntPtr L, int n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, uint n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, long n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, ulong n) { PushNumber(GetLua(L), n); }
-    public static void Push(IntPtr L, short n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, ushort n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, byte n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, sbyte n) { GetLua(L).PushInteger(n); }
-    public static void Push(IntPtr L, char c) { GetLua(L).PushInteger(c); }
-    public static void Push(IntPtr L, float n) { PushNumber(GetLua(L), n); }
-    public static void Push(IntPtr L, double n) { PushNumber(GetLua(L), n); }
-    public static void Push(IntPtr L, decimal n) { PushNumber(GetLua(L), (double)n); }
     public static void Push(IntPtr L, Type t) { PushVarObject(L, t); }
-    public static void Push(IntPtr L, Array a) { PushArray(L, a); }
     public static void Push(IntPtr L, UnityEngine.Object o) { PushVarObject(L, o); }
     public static void Push(IntPtr L, LuaFunction f) { PushVarObject(L, f); }
     public static void Push(IntPtr L, LuaTable t) { PushVarObject(L, t); }
     public static void Push(IntPtr L, LuaStringBuffer sb) { PushVarObject(L, sb); }
-    public static void Push(IntPtr L, LuaCSFunction f) { PushVarObject(L, f); }
-    public static void Push(IntPtr L, IntPtr p) { GetLua(L).PushLightUserData(p); }
 
     /// <summary>A C# object as userdata (strings, numbers and Lua values go as themselves; null as nil).</summary>
     public static void PushObject(IntPtr L, object o)
@@ -1153,8 +1127,6 @@ return H
     {
         GetMgr(L).PushAny(GetLua(L), o);
     }
-
-    public static void PushValue(IntPtr L, object o) { PushVarObject(L, o); }
 
     // ------------------------------------------------------------------ static check API
 
@@ -1221,7 +1193,6 @@ return H
     static string TypeNameAt(Lua l, int index) { return l.TypeName(l.Type(index)); }
 
     public static object GetLuaObject(IntPtr L, int index) { return GetMgr(L).ToObject(GetLua(L), index); }
-    public static object GetVarObject(IntPtr L, int index) { return GetLuaObject(L, index); }
 
     public static object GetNetObjectSelf(IntPtr L, int index, string typeName)
     {
@@ -1238,8 +1209,6 @@ return H
             throw new LuaScriptException(string.Format("attempt to index {0} on a nil value", typeName));
         return o;
     }
-
-    public static object GetTrueNetObject(IntPtr L, int index, Type t) { return GetNetObject(L, index, t); }
 
     public static object GetNetObject(IntPtr L, int index, Type t)
     {
@@ -1325,8 +1294,6 @@ return H
         return (LuaTable)GetMgr(L).ToObject(l, index);
     }
 
-    public static LuaTable ToLuaTable(IntPtr L, int index) { return GetLuaTable(L, index); }
-
     public static UnityEngine.Vector2 GetVector2(IntPtr L, int index)
     {
         object o = GetLuaObject(L, index);
@@ -1335,15 +1302,6 @@ return H
         if (o is UnityEngine.Vector3) { UnityEngine.Vector3 v = (UnityEngine.Vector3)o; return new UnityEngine.Vector2(v.x, v.y); }
         if (o != null && GetMgr(L).ConvertTo(o, typeof(UnityEngine.Vector2), out r)) return (UnityEngine.Vector2)r;
         throw new LuaScriptException(string.Format("bad argument #{0} (Vector2 expected, got {1})", index, TypeNameAt(GetLua(L), index)));
-    }
-
-    public static UnityEngine.Vector3 GetVector3(IntPtr L, int index)
-    {
-        object o = GetLuaObject(L, index);
-        object r;
-        if (o is UnityEngine.Vector3) return (UnityEngine.Vector3)o;
-        if (o != null && GetMgr(L).ConvertTo(o, typeof(UnityEngine.Vector3), out r)) return (UnityEngine.Vector3)r;
-        throw new LuaScriptException(string.Format("bad argument #{0} (Vector3 expected, got {1})", index, TypeNameAt(GetLua(L), index)));
     }
 
     /// <summary>count values from index start (none when count &lt;= 0).</summary>
@@ -1403,31 +1361,5 @@ return H
             }
         }
         throw new LuaScriptException(string.Format("bad argument #{0} (array of {1} expected, got {2})", index, typeof(T).Name, TypeNameAt(l, index)));
-    }
-
-    public static string[] GetArrayString(IntPtr L, int index)
-    {
-        LuaTable t = GetLuaTable(L, index);
-        if (t == null) return null;
-        object[] a = t.ToArray();
-        t.Dispose();
-        return a.Select(x => x == null ? null : (x is double ? ((double)x).ToString(CultureInfo.InvariantCulture) : x.ToString())).ToArray();
-    }
-
-    public static T[] GetArrayObject<T>(IntPtr L, int index)
-    {
-        LuaScriptMgr m = GetMgr(L);
-        Lua l = GetLua(L);
-        LuaType lt = l.Type(index);
-        if (lt == LuaType.Nil || lt == LuaType.None) return null;
-        object o = m.ToObject(l, index);
-        if (o is T[]) return (T[])o;
-        LuaTable t = o as LuaTable;
-        if (t == null) throw new LuaScriptException(string.Format("bad argument #{0} (array expected, got {1})", index, TypeNameAt(l, index)));
-        object[] a = t.ToArray();
-        t.Dispose();
-        T[] r = new T[a.Length];
-        for (int i = 0; i < a.Length; i++) { object v; if (m.ConvertTo(a[i], typeof(T), out v)) r[i] = (T)v; }
-        return r;
     }
 }
