@@ -37,7 +37,7 @@ public class UIEventListener : MonoBehaviour
     /// <summary>The listener on the object, added when it has none.</summary>
     public static UIEventListener Get(GameObject go)
     {
-        UIEventListener l = go.FindOwnComponent<UIEventListener>();
+        UIEventListener l = go.FindOwn<UIEventListener>();
         if (l == null) l = go.AddComponent<UIEventListener>();
         return l;
     }
@@ -95,9 +95,9 @@ public class UICamera : MonoBehaviour
     public static bool CanTouch(GameObject go)
     {
         if (go == null || !go.activeInHierarchy) return false;
-        Collider c = go.FindOwnComponent<Collider>();
+        Collider c = go.FindOwn<Collider>();
         if (c != null && !c.enabled) return false;
-        UIButton b = go.FindOwnComponent<UIButton>();
+        UIButton b = go.FindOwn<UIButton>();
         if (b != null && !b.isEnabled) return false;
         return true;
     }
@@ -149,9 +149,6 @@ public class UICamera : MonoBehaviour
         currentTouched = null;
         return true;
     }
-
-    /// <summary>Host side: a key for the selected object (NGUI's OnKey).</summary>
-    public static void Key(KeyCode key) { if (selectedObject != null) Notify(selectedObject, "OnKey", key); }
 }
 
 /// <summary>Button colour states (no drawing: the state and the target's sprite names are kept).</summary>
@@ -191,13 +188,13 @@ public class UIButton : UIButtonColor
         get
         {
             if (!enabled || !mEnabled) return false;
-            Collider c = gameObject.FindOwnComponent<Collider>();
+            Collider c = gameObject.FindOwn<Collider>();
             return c == null || c.enabled;
         }
         set
         {
             mEnabled = value;
-            Collider c = gameObject.FindOwnComponent<Collider>();
+            Collider c = gameObject.FindOwn<Collider>();
             if (c != null) c.enabled = value;
             SetState(value ? State.Normal : State.Disabled, false);
         }
@@ -211,7 +208,7 @@ public class UIButton : UIButtonColor
         get
         {
             GameObject t = tweenTarget != null ? tweenTarget : gameObject;
-            return t.FindOwnComponent<UISprite>();
+            return t.FindOwn<UISprite>();
         }
     }
     void ShowSprite(string sprite)
@@ -240,14 +237,7 @@ public class UIButton : UIButtonColor
     }
 }
 
-public class UIImageButton : MonoBehaviour
-{
-    public UISprite target;
-    public string normalSprite, hoverSprite, pressedSprite, disabledSprite;
-    public bool isEnabled { get { Collider c = gameObject.FindOwnComponent<Collider>(); return c == null || c.enabled; } set { Collider c = gameObject.FindOwnComponent<Collider>(); if (c != null) c.enabled = value; if (target != null) target.spriteName = value ? normalSprite : disabledSprite; } }
-}
-
-/// <summary>A text field: value is the typed text (the host sets it), onChange/onSubmit run when it changes or is submitted.</summary>
+/// <summary>A text field: value is the typed text (the host sets it), onChange runs when it changes.</summary>
 public class UIInput : MonoBehaviour
 {
     public enum InputType { Standard, AutoCorrect, Password }
@@ -268,7 +258,6 @@ public class UIInput : MonoBehaviour
     [SerializeField] string mDefaultText = "";
 
     public string defaultText { get { return mDefaultText; } set { mDefaultText = value ?? ""; } }
-    public bool isSelected { get { return UICamera.selectedObject == gameObject; } set { UICamera.selectedObject = value ? gameObject : null; } }
     public string value
     {
         get { return mValue; }
@@ -285,13 +274,6 @@ public class UIInput : MonoBehaviour
         }
     }
     public string text { get { return value; } set { this.value = value; } }
-    public void Submit()
-    {
-        current = this;
-        try { EventDelegate.Execute(onSubmit); }
-        finally { current = null; }
-    }
-    public void RemoveFocus() { isSelected = false; }
 }
 
 /// <summary>A bar whose value is 0..1; a value change sizes its filled foreground sprite and runs onChange.</summary>
@@ -352,7 +334,6 @@ public class UIScrollView : MonoBehaviour
     public enum ShowCondition { Always, OnlyIfNeeded, WhenDragging }
     public delegate void OnDragNotification();
 
-    public static List<UIScrollView> list = new List<UIScrollView>();
     public Movement movement = Movement.Horizontal;
     public DragEffect dragEffect = DragEffect.MomentumAndSpring;
     public bool restrictWithinPanel = true;
@@ -369,38 +350,18 @@ public class UIScrollView : MonoBehaviour
     public OnDragNotification onStoppedMoving;
     public Vector3 currentMomentum = Vector3.zero;
 
-    Vector3 m_startPos;
-    Vector2 m_startOffset;
-    bool m_recorded, m_pressed, m_dragging;
+    bool m_pressed, m_dragging;
 
     public UIPanel panel { get { return UIPanel.Find(transform); } }
     public bool isDragging { get { return m_pressed && m_dragging; } }
-    public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted || movement == Movement.Custom && customMovement.x != 0f; } }
-    public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted || movement == Movement.Custom && customMovement.y != 0f; } }
-
-    void Record() { if (!m_recorded) { m_recorded = true; m_startPos = transform.localPosition; UIPanel p = panel; m_startOffset = p == null ? Vector2.zero : p.clipOffset; } }
-    void Awake() { Record(); if (!list.Contains(this)) list.Add(this); }
-    void OnDestroy() { list.Remove(this); }
 
     /// <summary>Moves the content by a local offset: the transform moves, the panel's clip window the other way.</summary>
     public void MoveRelative(Vector3 relative)
     {
-        Record();
         transform.localPosition += relative;
         UIPanel p = panel;
         if (p != null) p.clipOffset = p.clipOffset - new Vector2(relative.x, relative.y);
     }
-    public void MoveAbsolute(Vector3 absolute) { MoveRelative(transform.InverseTransformPoint(absolute) - transform.InverseTransformPoint(Vector3.zero)); }
-    /// <summary>Back to where the view started (the top/left of its content).</summary>
-    public void ResetPosition()
-    {
-        Record();
-        transform.localPosition = m_startPos;
-        UIPanel p = panel;
-        if (p != null) p.clipOffset = m_startOffset;
-        currentMomentum = Vector3.zero;
-    }
-    public void SetDragAmount(float x, float y, bool updateScrollbars) { if (x == 0f && y == 0f) ResetPosition(); }
     public void InvalidateBounds() { }
     public bool RestrictWithinBounds(bool instant) { return false; }
     public bool RestrictWithinBounds(bool instant, bool horizontal, bool vertical) { return false; }
@@ -439,15 +400,14 @@ public class UIScrollView : MonoBehaviour
 public class UIDragScrollView : MonoBehaviour
 {
     public UIScrollView scrollView;
-    UIScrollView Target { get { if (scrollView == null) scrollView = GetComponentInParentOnly<UIScrollView>(transform); return scrollView; } }
-    static T GetComponentInParentOnly<T>(Transform t) { for (; t != null; t = t.parent) { T c = t.gameObject.FindOwnComponent<T>(); if (c != null) return c; } return default(T); }
+    UIScrollView Target { get { if (scrollView == null) scrollView = GetComponentInParent<UIScrollView>(); return scrollView; } }
     void OnPress(bool pressed) { if (enabled && Target != null) Target.Press(pressed); }
     void OnDrag(Vector2 delta) { if (enabled && Target != null) Target.Drag(delta); }
     void OnScroll(float delta) { if (enabled && Target != null) Target.Scroll(delta); }
 }
 
 /// <summary>Lays its children out in cells of cellWidth x cellHeight: along x (Horizontal) or down y (Vertical),
-/// maxPerLine per line, then offsets the block for its pivot. Start, repositionNow, Reposition and AddChild lay out.</summary>
+/// maxPerLine per line, then offsets the block for its pivot. Start, repositionNow, Reposition, AddChild and RemoveChild lay out.</summary>
 public class UIGrid : UIWidgetContainer
 {
     public enum Arrangement { Horizontal, Vertical, CellSnap }
@@ -485,9 +445,8 @@ public class UIGrid : UIWidgetContainer
         return l;
     }
     public Transform GetChild(int index) { List<Transform> l = GetChildList(); return index >= 0 && index < l.Count ? l[index] : null; }
-    public int GetIndex(Transform t) { return GetChildList().IndexOf(t); }
     public void AddChild(Transform t) { AddChild(t, true); }
-    /// <summary>Parents the object under the grid and repositions (sort: lay everything out now).</summary>
+    /// <summary>Parents the object under the grid and lays the children out (whatever sort says).</summary>
     public void AddChild(Transform t, bool sort)
     {
         if (t == null) return;

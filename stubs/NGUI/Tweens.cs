@@ -1,16 +1,8 @@
-// Stand-in for NGUI's tweens (UITweener, TweenPosition/Scale/Rotation/Alpha/Color), EventDelegate and AnimationOrTween.
+// Stand-in for NGUI's tweens (UITweener, TweenPosition) and EventDelegate.
 // A tween runs over its duration in Update (real time unless ignoreTimeScale is off), then fires onFinished.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-
-namespace AnimationOrTween
-{
-    public enum Trigger { OnClick, OnHover, OnPress, OnHoverTrue, OnHoverFalse, OnPressTrue, OnPressFalse, OnActivate, OnActivateTrue, OnActivateFalse, OnDoubleClick, OnSelect, OnSelectTrue, OnSelectFalse }
-    public enum Direction { Reverse = -1, Toggle = 0, Forward = 1 }
-    public enum EnableCondition { DoNothing = 0, EnableThenPlay, IgnoreDisabledState }
-    public enum DisableCondition { DisableAfterReverse = -1, DoNotDisable = 0, DisableAfterForward = 1 }
-}
 
 /// <summary>A call to make later: a C# delegate, or a method named on a target component (found by name, like a message).
 /// In the Resources index a button's list reads "UIButton.onClick = @objectPath Method" (the first MonoBehaviour listed on that object is the target).</summary>
@@ -78,38 +70,6 @@ public class EventDelegate
             i++;
         }
     }
-    public static bool IsValid(List<EventDelegate> list) { if (list != null) foreach (EventDelegate d in list) if (d != null && d.isValid) return true; return false; }
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback) { if (list == null) return null; EventDelegate d = new EventDelegate(callback); list.Clear(); list.Add(d); return d; }
-    public static void Set(List<EventDelegate> list, EventDelegate del) { if (list == null) return; list.Clear(); list.Add(del); }
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-    {
-        if (list == null) return null;
-        foreach (EventDelegate d in list) if (d != null && d.Equals(callback)) return d;
-        EventDelegate n = new EventDelegate(callback) { oneShot = oneShot };
-        list.Add(n);
-        return n;
-    }
-    public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev != null && ev.oneShot); }
-    public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-    {
-        if (list == null || ev == null) return;
-        foreach (EventDelegate d in list) if (d != null && d.Equals(ev)) return;
-        EventDelegate copy = new EventDelegate { m_callback = ev.m_callback, m_target = ev.m_target, m_methodName = ev.m_methodName, oneShot = oneShot };
-        list.Add(copy);
-    }
-    public static bool Remove(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++) if (list[i] != null && list[i].Equals(callback)) { list.RemoveAt(i); return true; }
-        return false;
-    }
-    public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++) if (list[i] != null && list[i].Equals(ev)) { list.RemoveAt(i); return true; }
-        return false;
-    }
 }
 
 /// <summary>Base of the tweens. A tween plays from its start (factor 0) to its end (factor 1) over duration seconds after
@@ -135,18 +95,13 @@ public abstract class UITweener : MonoBehaviour
     bool m_started;
     float m_startTime;
     float m_factor;
-    float m_amountPerDelta = 1000f;
     float m_direction = 1f;
 
     protected UITweener() { if (Engine.MakingBlank) m_enabled = false; }
 
     /// <summary>Fraction per second, signed by the direction.</summary>
     public float amountPerDelta { get { float a = duration > 0f ? 1f / duration : 1000f; return a * m_direction; } }
-    public float tweenFactor { get { return m_factor; } set { m_factor = Mathf.Clamp01(value); } }
-    public AnimationOrTween.Direction direction { get { return m_direction < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
     bool AtEnd { get { return m_direction > 0f ? m_factor >= 1f : m_factor <= 0f; } }
-
-    void Reset() { if (!m_started) { SetStartToCurrentValue(); SetEndToCurrentValue(); } }
 
     void OnEnable()
     {
@@ -189,12 +144,6 @@ public abstract class UITweener : MonoBehaviour
         finally { current = before; }
     }
 
-    public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-    public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-    public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-    public void RemoveOnFinished(EventDelegate del) { EventDelegate.Remove(onFinished, del); }
-
     /// <summary>Puts the value at factor f through the easing method.</summary>
     public void Sample(float factor, bool isFinished)
     {
@@ -217,44 +166,7 @@ public abstract class UITweener : MonoBehaviour
         v -= 2.625f / 2.75f; return 7.5625f * v * v + 0.984375f;
     }
 
-    /// <summary>Plays toward the end (forward) or the start; a finished tween plays again.</summary>
-    public void Play(bool forward)
-    {
-        m_direction = forward ? 1f : -1f;
-        if (enabled && style == Style.Once && AtEnd && m_started) { m_factor = forward ? 0f : 1f; m_started = false; }
-        enabled = true;
-    }
-    public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
-    public void Play() { Play(true); }
-    public void Toggle() { if (m_factor > 0f) m_direction = -1f; else m_direction = 1f; Play(m_direction > 0f); }
-    /// <summary>Back to the start of the current direction; the value is put there at once.</summary>
-    public void ResetToBeginning()
-    {
-        m_started = false;
-        m_factor = m_direction < 0f ? 1f : 0f;
-        Sample(m_factor, false);
-    }
-
     protected abstract void OnUpdate(float factor, bool isFinished);
-    public virtual void SetStartToCurrentValue() { }
-    public virtual void SetEndToCurrentValue() { }
-
-    /// <summary>Gets or adds the tween on the object and starts it from the beginning over the duration.</summary>
-    public static T Begin<T>(GameObject go, float duration) where T : UITweener
-    {
-        T comp = go.FindOwnComponent<T>();
-        if (comp == null) comp = go.AddComponent<T>();
-        comp.m_started = false;
-        comp.m_factor = 0f;
-        comp.m_direction = 1f;
-        comp.duration = duration;
-        comp.style = Style.Once;
-        comp.eventReceiver = null;
-        comp.callWhenFinished = null;
-        comp.enabled = true;
-        return comp;
-    }
 }
 
 public class TweenPosition : UITweener
@@ -268,154 +180,4 @@ public class TweenPosition : UITweener
         set { if (worldSpace) transform.position = value; else transform.localPosition = value; }
     }
     protected override void OnUpdate(float f, bool isFinished) { value = from * (1f - f) + to * f; }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
-    {
-        TweenPosition c = Begin<TweenPosition>(go, duration);
-        c.worldSpace = worldSpace;
-        c.from = c.value;
-        c.to = pos;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
-}
-
-public class TweenScale : UITweener
-{
-    public Vector3 from = Vector3.one;
-    public Vector3 to = Vector3.one;
-    public bool updateTable;
-    public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-    protected override void OnUpdate(float f, bool isFinished) { value = from * (1f - f) + to * f; }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
-    public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-    {
-        TweenScale c = Begin<TweenScale>(go, duration);
-        c.from = c.value;
-        c.to = scale;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
-}
-
-public class TweenRotation : UITweener
-{
-    public Vector3 from;
-    public Vector3 to;
-    public bool quaternionLerp;
-    public Quaternion value { get { return transform.localRotation; } set { transform.localRotation = value; } }
-    protected override void OnUpdate(float f, bool isFinished)
-    {
-        value = quaternionLerp ? Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), f)
-            : Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, f), Mathf.Lerp(from.y, to.y, f), Mathf.Lerp(from.z, to.z, f)));
-    }
-    public override void SetStartToCurrentValue() { from = value.eulerAngles; }
-    public override void SetEndToCurrentValue() { to = value.eulerAngles; }
-    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
-    {
-        TweenRotation c = Begin<TweenRotation>(go, duration);
-        c.from = c.value.eulerAngles;
-        c.to = rot.eulerAngles;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
-}
-
-/// <summary>Tweens the alpha of the object's widget or panel (or its renderer's material colour).</summary>
-public class TweenAlpha : UITweener
-{
-    public float from = 1f;
-    public float to = 1f;
-    public float value
-    {
-        get
-        {
-            UIRect r = gameObject.FindOwnComponent<UIRect>();
-            if (r != null) return r.alpha;
-            Renderer ren = gameObject.FindOwnComponent<Renderer>();
-            return ren != null ? ren.material.color.a : 1f;
-        }
-        set
-        {
-            UIRect r = gameObject.FindOwnComponent<UIRect>();
-            if (r != null) { r.alpha = value; return; }
-            Renderer ren = gameObject.FindOwnComponent<Renderer>();
-            if (ren != null) { Color c = ren.material.color; c.a = value; ren.material.color = c; }
-        }
-    }
-    protected override void OnUpdate(float f, bool isFinished) { value = Mathf.Lerp(from, to, f); }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
-    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-    {
-        TweenAlpha c = Begin<TweenAlpha>(go, duration);
-        c.from = c.value;
-        c.to = alpha;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
-}
-
-/// <summary>Tweens the colour of the object's widget (or light, or renderer material).</summary>
-public class TweenColor : UITweener
-{
-    public Color from = Color.white;
-    public Color to = Color.white;
-    public Color value
-    {
-        get
-        {
-            UIWidget w = gameObject.FindOwnComponent<UIWidget>();
-            if (w != null) return w.color;
-            Light l = gameObject.FindOwnComponent<Light>();
-            if (l != null) return l.color;
-            Renderer r = gameObject.FindOwnComponent<Renderer>();
-            return r != null ? r.material.color : Color.white;
-        }
-        set
-        {
-            UIWidget w = gameObject.FindOwnComponent<UIWidget>();
-            if (w != null) { w.color = value; return; }
-            Light l = gameObject.FindOwnComponent<Light>();
-            if (l != null) { l.color = value; return; }
-            Renderer r = gameObject.FindOwnComponent<Renderer>();
-            if (r != null) r.material.color = value;
-        }
-    }
-    protected override void OnUpdate(float f, bool isFinished) { value = Color.Lerp(from, to, f); }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor c = Begin<TweenColor>(go, duration);
-        c.from = c.value;
-        c.to = color;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
-}
-
-/// <summary>Tweens a widget's width.</summary>
-public class TweenWidth : UITweener
-{
-    public int from = 100;
-    public int to = 100;
-    public int value { get { UIWidget w = gameObject.FindOwnComponent<UIWidget>(); return w != null ? w.width : 0; } set { UIWidget w = gameObject.FindOwnComponent<UIWidget>(); if (w != null) w.width = value; } }
-    protected override void OnUpdate(float f, bool isFinished) { value = Mathf.RoundToInt(from * (1f - f) + to * f); }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
-}
-
-/// <summary>Tweens a widget's height.</summary>
-public class TweenHeight : UITweener
-{
-    public int from = 100;
-    public int to = 100;
-    public int value { get { UIWidget w = gameObject.FindOwnComponent<UIWidget>(); return w != null ? w.height : 0; } set { UIWidget w = gameObject.FindOwnComponent<UIWidget>(); if (w != null) w.height = value; } }
-    protected override void OnUpdate(float f, bool isFinished) { value = Mathf.RoundToInt(from * (1f - f) + to * f); }
-    public override void SetStartToCurrentValue() { from = value; }
-    public override void SetEndToCurrentValue() { to = value; }
 }

@@ -7,11 +7,8 @@ using UnityEngine;
 public abstract class UIRect : MonoBehaviour
 {
     public abstract float alpha { get; set; }
-    public virtual float finalAlpha { get { return alpha; } }
     public GameObject cachedGameObject { get { return gameObject; } }
     public Transform cachedTransform { get { return transform; } }
-    /// <summary>The nearest UIRoot above (or on) this object.</summary>
-    public UIRoot root { get { for (Transform t = transform; t != null; t = t.parent) { UIRoot r = t.gameObject.FindOwnComponent<UIRoot>(); if (r != null) return r; } return null; } }
     public bool isAnchored { get { return false; } }
     public virtual void Invalidate(bool includeChildren) { }
     public void UpdateAnchors() { }
@@ -36,15 +33,6 @@ public class UIWidget : UIRect
 
     public Color color { get { return mColor; } set { mColor = value; } }
     public override float alpha { get { return mColor.a; } set { Color c = mColor; c.a = value; mColor = c; } }
-    public override float finalAlpha
-    {
-        get
-        {
-            float a = mColor.a;
-            for (Transform t = transform.parent; t != null; t = t.parent) { UIPanel p = t.gameObject.FindOwnComponent<UIPanel>(); if (p != null) { a *= p.alpha; break; } }
-            return a;
-        }
-    }
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
     public Pivot rawPivot { get { return mPivot; } set { mPivot = value; } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
@@ -54,23 +42,8 @@ public class UIWidget : UIRect
     public virtual int minWidth { get { return 2; } }
     public virtual int minHeight { get { return 2; } }
     public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-    public void SetDimensions(int w, int h) { mWidth = Math.Max(w, minWidth); mHeight = Math.Max(h, minHeight); Changed(); }
     void Changed() { if (onChange != null) onChange(); }
 
-    public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
-    /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
-    public Vector3[] localCorners
-    {
-        get
-        {
-            Vector2 o = pivotOffset;
-            float x0 = -o.x * mWidth, y0 = -o.y * mHeight, x1 = x0 + mWidth, y1 = y0 + mHeight;
-            return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
-        }
-    }
-    public Vector3[] worldCorners { get { Vector3[] c = localCorners; for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]); return c; } }
-    public Vector4 drawingDimensions { get { Vector3[] c = localCorners; return new Vector4(c[0].x, c[0].y, c[2].x, c[2].y); } }
-    public bool isVisible { get { return enabled && gameObject.activeInHierarchy && finalAlpha > 0.001f; } }
     public UIPanel panel { get { return UIPanel.Find(transform); } }
 
     public virtual Texture mainTexture { get; set; }
@@ -133,7 +106,6 @@ public class UILabel : UIWidget
         set { mTrueTypeFont = value; }
     }
     public UnityEngine.Object ambigiousFont { get { return trueTypeFont; } set { trueTypeFont = value as Font; } }
-    public Vector2 printedSize { get { return new Vector2(processedText.Length * fontSize * 0.5f, fontSize); } }
     public override Material material { get { return trueTypeFont.material; } set { trueTypeFont.material = value; } }
     public override void MakePixelPerfect() { base.MakePixelPerfect(); }
     public void AssumeNaturalSize() { }
@@ -167,16 +139,6 @@ public class UISpriteData
     public int borderLeft, borderRight, borderTop, borderBottom;
     public int paddingLeft, paddingRight, paddingTop, paddingBottom;
     public bool hasBorder { get { return (borderLeft | borderRight | borderTop | borderBottom) != 0; } }
-    public bool hasPadding { get { return (paddingLeft | paddingRight | paddingTop | paddingBottom) != 0; } }
-    public void SetRect(int x, int y, int width, int height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public void SetPadding(int left, int bottom, int right, int top) { paddingLeft = left; paddingBottom = bottom; paddingRight = right; paddingTop = top; }
-    public void SetBorder(int left, int bottom, int right, int top) { borderLeft = left; borderBottom = bottom; borderRight = right; borderTop = top; }
-    public void CopyFrom(UISpriteData sd)
-    {
-        name = sd.name; x = sd.x; y = sd.y; width = sd.width; height = sd.height;
-        borderLeft = sd.borderLeft; borderRight = sd.borderRight; borderTop = sd.borderTop; borderBottom = sd.borderBottom;
-        paddingLeft = sd.paddingLeft; paddingRight = sd.paddingRight; paddingTop = sd.paddingTop; paddingBottom = sd.paddingBottom;
-    }
 }
 
 /// <summary>An atlas of sprites. With an empty spriteList it is placeholder art that has every sprite asked for
@@ -213,19 +175,6 @@ public class UIAtlas : MonoBehaviour
         if (mSprites.Count == 0) return new UISpriteData { name = name, width = 100, height = 100 };
         return null;
     }
-    public List<string> GetListOfSprites()
-    {
-        List<string> l = new List<string>();
-        foreach (UISpriteData sd in spriteList) l.Add(sd.name);
-        return l;
-    }
-    public List<string> GetListOfSprites(string match)
-    {
-        List<string> l = new List<string>();
-        foreach (string n in GetListOfSprites()) if (string.IsNullOrEmpty(match) || n.IndexOf(match, StringComparison.OrdinalIgnoreCase) >= 0) l.Add(n);
-        return l;
-    }
-    public void SortAlphabetically() { spriteList.Sort((a, b) => string.CompareOrdinal(a.name, b.name)); }
     public void MarkAsChanged() { }
 
     /// <summary>The atlas sprites use when none was given: one shared placeholder atlas (an asset, not a scene object).</summary>
@@ -235,7 +184,7 @@ public class UIAtlas : MonoBehaviour
         {
             if (s_placeholder == null)
             {
-                GameObject go = NGUIAssets.NewAsset("Placeholder Atlas");
+                GameObject go = new GameObject("Placeholder Atlas", true);
                 s_placeholder = go.AddComponent<UIAtlas>();
             }
             return s_placeholder;
@@ -297,7 +246,6 @@ public class UIPanel : UIRect
 {
     public enum RenderQueue { Automatic, StartAt, Explicit }
     public delegate void OnClippingMoved(UIPanel panel);
-    static readonly List<UIPanel> s_list = new List<UIPanel>();
 
     [SerializeField] float mAlpha = 1f;
     [SerializeField] int mDepth;
@@ -313,50 +261,33 @@ public class UIPanel : UIRect
     public bool alwaysOnScreen;
     public OnClippingMoved onClipMove;
 
-    public static List<UIPanel> list { get { s_list.RemoveAll(p => p == null); return s_list; } }
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
     public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }
-    public bool hasClipping { get { return mClipping == UIDrawCall.Clipping.SoftClip || mClipping == UIDrawCall.Clipping.TextureMask; } }
     /// <summary>How far the clipped view is scrolled; the scroll view moves it opposite to the panel's transform.</summary>
     public Vector2 clipOffset { get { return mClipOffset; } set { if (mClipOffset != value) { mClipOffset = value; if (onClipMove != null) onClipMove(this); } } }
     public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
     public Vector4 clipRange { get { return baseClipRegion; } set { baseClipRegion = value; } }
-    public Vector4 finalClipRegion { get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); } }
-    public Vector2 GetViewSize() { return hasClipping ? new Vector2(mClipRange.z, mClipRange.w) : new Vector2(Screen.width, Screen.height); }
-    public Vector3[] worldCorners
-    {
-        get
-        {
-            Vector4 r = finalClipRegion;
-            float x0 = r.x - r.z * 0.5f, y0 = r.y - r.w * 0.5f, x1 = x0 + r.z, y1 = y0 + r.w;
-            return new[] { transform.TransformPoint(new Vector3(x0, y0)), transform.TransformPoint(new Vector3(x0, y1)), transform.TransformPoint(new Vector3(x1, y1)), transform.TransformPoint(new Vector3(x1, y0)) };
-        }
-    }
     public void Refresh() { }
     public void RebuildAllDrawCalls() { }
     public void SetDirty() { }
     public void SortWidgets() { }
-    public bool IsVisible(UIWidget w) { return w != null && w.isVisible; }
     public static int CompareFunc(UIPanel a, UIPanel b) { return a.depth.CompareTo(b.depth); }
 
     /// <summary>The panel that draws the object: the nearest UIPanel on it or above it.</summary>
     public static UIPanel Find(Transform trans) { return Find(trans, false); }
     public static UIPanel Find(Transform trans, bool createIfMissing)
     {
-        for (Transform t = trans; t != null; t = t.parent) { UIPanel p = t.gameObject.FindOwnComponent<UIPanel>(); if (p != null) return p; }
+        UIPanel p = trans != null ? trans.GetComponentInParent<UIPanel>() : null;
+        if (p != null) return p;
         return createIfMissing && trans != null ? trans.gameObject.AddComponent<UIPanel>() : null;
     }
-
-    void OnEnable() { if (!s_list.Contains(this)) s_list.Add(this); }
-    void OnDisable() { s_list.Remove(this); }
 }
 
-/// <summary>Scales the UI to the screen. manualWidth/manualHeight default to the game's 640x960 design size.</summary>
+/// <summary>The UI's root (it scales nothing here). manualWidth/manualHeight default to the game's 640x960 design size.</summary>
 public class UIRoot : MonoBehaviour
 {
     public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles, PixelPerfect = Flexible, FixedSize = Constrained, FixedSizeOnMobiles = ConstrainedOnMobiles }
-    static readonly List<UIRoot> s_list = new List<UIRoot>();
     public Scaling scalingStyle = Scaling.Constrained;
     public int manualWidth = 640;
     public int manualHeight = 960;
@@ -366,32 +297,6 @@ public class UIRoot : MonoBehaviour
     public bool fitHeight = true;
     public bool adjustByDPI;
     public bool shrinkPortraitUI;
-
-    public static List<UIRoot> list { get { s_list.RemoveAll(r => r == null); return s_list; } }
-    public Scaling activeScaling { get { return scalingStyle == Scaling.ConstrainedOnMobiles ? Scaling.Constrained : scalingStyle; } }
-
-    /// <summary>The virtual screen height the UI is laid out for (Constrained: fitted by width, height or both).</summary>
-    public int activeHeight
-    {
-        get
-        {
-            if (activeScaling == Scaling.Flexible) return Mathf.Clamp(Screen.height, minimumHeight, maximumHeight);
-            float aspect = Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
-            float design = (float)manualWidth / manualHeight;
-            if (fitWidth && fitHeight) return aspect < design ? Mathf.RoundToInt(manualWidth / aspect) : manualHeight;
-            if (fitWidth) return Mathf.RoundToInt(manualWidth / aspect);
-            return manualHeight;
-        }
-    }
-    public float pixelSizeAdjustment { get { return Screen.height > 0 ? (float)activeHeight / Screen.height : 1f; } }
-    public static float GetPixelSizeAdjustment(GameObject go) { UIRoot r = go == null ? null : go.GetComponentInParent<UIRoot>(); return r == null ? 1f : r.pixelSizeAdjustment; }
-    public void UpdateScale() { UpdateScale(true); }
-    public void UpdateScale(bool updateAnchors) { float s = 2f / activeHeight; transform.localScale = new Vector3(s, s, s); }
-    public static void Broadcast(string funcName) { foreach (UIRoot r in list) if (r != null) r.BroadcastMessage(funcName, null, SendMessageOptions.DontRequireReceiver); }
-    public static void Broadcast(string funcName, object param) { foreach (UIRoot r in list) if (r != null) r.BroadcastMessage(funcName, param, SendMessageOptions.DontRequireReceiver); }
-
-    void Awake() { if (!s_list.Contains(this)) s_list.Add(this); }
-    void OnDestroy() { s_list.Remove(this); }
 }
 
 /// <summary>NGUI's text helpers the widgets use.</summary>
@@ -424,7 +329,6 @@ public static class NGUIText
         if (l.Length == 6 || l.Length == 8) { foreach (char ch in l) if (!Uri.IsHexDigit(ch)) return false; return true; }
         return false;
     }
-    public static string EncodeColor(Color c) { Color32 c32 = c; return c32.r.ToString("X2") + c32.g.ToString("X2") + c32.b.ToString("X2"); }
 }
 
 public static class NGUIMath
@@ -439,19 +343,4 @@ public static class NGUIMath
         else if (pv == UIWidget.Pivot.TopLeft || pv == UIWidget.Pivot.Top || pv == UIWidget.Pivot.TopRight) v.y = 1f;
         return v;
     }
-    public static float Lerp(float from, float to, float factor) { return from * (1f - factor) + to * factor; }
-    public static int ClampIndex(int val, int max) { return val < 0 ? 0 : (val < max ? val : max - 1); }
-    public static Color HexToColor(uint val) { return new Color(((val >> 24) & 0xFF) / 255f, ((val >> 16) & 0xFF) / 255f, ((val >> 8) & 0xFF) / 255f, (val & 0xFF) / 255f); }
-}
-
-/// <summary>Stand-in helpers shared by the NGUI files.</summary>
-static class NGUIAssets
-{
-    /// <summary>An object that is not part of any scene (like a prefab or atlas asset).</summary>
-    internal static GameObject NewAsset(string name)
-    {
-        return new GameObject(name, true);
-    }
-    /// <summary>The component of that type already on the object (never a blank placeholder one).</summary>
-    internal static T FindOwnComponent<T>(this GameObject go) { return go.FindOwn<T>(); }
 }

@@ -1,9 +1,8 @@
-// Stand-in for iTween (the tweening library): Hash and the called tweens (MoveTo/MoveBy/ScaleTo/ScaleBy/RotateTo/RotateBy/
-// ValueTo, Stop/Pause/Resume). Each tween is an iTween component on the object, run over its time by the frame loop;
+// Stand-in for iTween (the tweening library): Hash and the called tweens (MoveTo/MoveBy/ScaleTo/ScaleBy/RotateBy,
+// Stop/Pause/Resume). Each tween is an iTween component on the object, run over its time by the frame loop;
 // when it ends, oncomplete is sent with SendMessage (and oncompleteparams) to oncompletetarget, or to the tweened object.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -19,7 +18,6 @@ public class iTween : MonoBehaviour
         easeInOutElastic, punch
     }
     public enum LoopType { none, loop, pingPong }
-    public enum NamedValueColor { _Color, _SpecColor, _Emission, _ReflectColor }
 
     public static class Defaults
     {
@@ -32,21 +30,18 @@ public class iTween : MonoBehaviour
     }
 
     // ---- the tween this component runs ----
-    public string id = "";
     public string type = "";
     public string method = "";
-    public string _name = "";
     public float time, delay;
     public EaseType easeType;
     public LoopType loopType;
-    public bool isRunning, isPaused;
+    public bool isPaused;
 
     Hashtable m_args;
     bool m_started, m_stopped, m_reverse, m_ignoreTimeScale, m_local;
     float m_delayLeft, m_running;
     Space m_space;
     Vector3 m_from, m_to, m_appliedBy;
-    object m_valueFrom, m_valueTo;
 
     // ---- statics: argument table ----
     /// <summary>Pairs of name, value into a Hashtable (names lower-cased, as iTween reads them).</summary>
@@ -59,65 +54,28 @@ public class iTween : MonoBehaviour
     }
 
     // ---- statics: the tweens ----
-    public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, "move", "to"); }
-    public static void MoveBy(GameObject target, Vector3 amount, float time) { MoveBy(target, Hash("amount", amount, "time", time)); }
     public static void MoveBy(GameObject target, Hashtable args) { Launch(target, args, "move", "by"); }
-    public static void MoveAdd(GameObject target, Hashtable args) { Launch(target, args, "move", "by"); }
-    public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, "scale", "to"); }
-    public static void ScaleBy(GameObject target, Vector3 amount, float time) { ScaleBy(target, Hash("amount", amount, "time", time)); }
     public static void ScaleBy(GameObject target, Hashtable args) { Launch(target, args, "scale", "by"); }
-    public static void ScaleAdd(GameObject target, Hashtable args) { Launch(target, args, "scale", "add"); }
-    public static void RotateTo(GameObject target, Vector3 rotation, float time) { RotateTo(target, Hash("rotation", rotation, "time", time)); }
-    public static void RotateTo(GameObject target, Hashtable args) { Launch(target, args, "rotate", "to"); }
-    public static void RotateBy(GameObject target, Vector3 amount, float time) { RotateBy(target, Hash("amount", amount, "time", time)); }
     public static void RotateBy(GameObject target, Hashtable args) { Launch(target, args, "rotate", "by"); }
-    public static void RotateAdd(GameObject target, Hashtable args) { Launch(target, args, "rotate", "add"); }
-    /// <summary>Tweens a value ("from"/"to": float, Vector2, Vector3, Color or Rect) and sends each step to "onupdate".</summary>
-    public static void ValueTo(GameObject target, Hashtable args)
-    {
-        if (args == null || !args.Contains("onupdate") || !args.Contains("from") || !args.Contains("to")) { Debug.LogError("iTween Error: ValueTo() requires an 'onupdate' callback function and a 'from' and 'to' property."); return; }
-        Launch(target, args, "value", "to");
-    }
 
     static void Launch(GameObject target, Hashtable args, string type, string method)
     {
         if (target == null || args == null) return;
         // A new tween of a kind replaces a running (not paused) one of the same kind on the object.
-        if (type != "value")
-            foreach (iTween t in target.GetComponents<iTween>())
-                if (!t.m_stopped && !t.isPaused && t.type == type) t.Dispose();
+        foreach (iTween t in target.GetComponents<iTween>())
+            if (!t.m_stopped && !t.isPaused && t.type == type) t.Dispose();
         iTween tw = target.AddComponent<iTween>();
         tw.Setup(args, type, method);
     }
 
     // ---- statics: control ----
-    static IEnumerable<iTween> On(GameObject go, bool children)
-    {
-        if (go == null) return new iTween[0];
-        return children ? go.GetComponentsInChildren<iTween>(true) : go.GetComponents<iTween>();
-    }
-    static IEnumerable<iTween> All() { return (iTween[])Array.ConvertAll(FindObjectsOfType(typeof(iTween)), o => (iTween)o); }
+    static iTween[] On(GameObject go) { return go == null ? new iTween[0] : go.GetComponents<iTween>(); }
 
-    public static void Stop() { foreach (iTween t in All()) t.Dispose(); }
-    public static void Stop(string type) { foreach (iTween t in All()) if (t.type == type.ToLowerInvariant() || t.type + t.method == type.ToLowerInvariant()) t.Dispose(); }
-    public static void Stop(GameObject target) { Stop(target, false); }
-    public static void Stop(GameObject target, bool includechildren) { foreach (iTween t in On(target, includechildren)) t.Dispose(); }
-    public static void Stop(GameObject target, string type) { foreach (iTween t in On(target, false)) if (t.type == type.ToLowerInvariant()) t.Dispose(); }
-    public static void StopByName(string name) { foreach (iTween t in All()) if (t._name == name) t.Dispose(); }
-    public static void StopByName(GameObject target, string name) { foreach (iTween t in On(target, false)) if (t._name == name) t.Dispose(); }
-    public static void Pause() { foreach (iTween t in All()) t.isPaused = true; }
-    public static void Pause(GameObject target) { Pause(target, false); }
-    public static void Pause(GameObject target, bool includechildren) { foreach (iTween t in On(target, includechildren)) if (!t.m_stopped) t.isPaused = true; }
-    public static void Pause(GameObject target, string type) { foreach (iTween t in On(target, false)) if (t.type == type.ToLowerInvariant()) t.isPaused = true; }
-    public static void Resume() { foreach (iTween t in All()) t.isPaused = false; }
-    public static void Resume(GameObject target) { Resume(target, false); }
-    public static void Resume(GameObject target, bool includechildren) { foreach (iTween t in On(target, includechildren)) t.isPaused = false; }
-    public static void Resume(GameObject target, string type) { foreach (iTween t in On(target, false)) if (t.type == type.ToLowerInvariant()) t.isPaused = false; }
-    public static int Count() { int n = 0; foreach (iTween t in All()) if (!t.m_stopped) n++; return n; }
-    public static int Count(GameObject target) { int n = 0; foreach (iTween t in On(target, false)) if (!t.m_stopped) n++; return n; }
-    public static int Count(GameObject target, string type) { int n = 0; foreach (iTween t in On(target, false)) if (!t.m_stopped && t.type == type.ToLowerInvariant()) n++; return n; }
+    public static void Stop(GameObject target) { foreach (iTween t in On(target)) t.Dispose(); }
+    public static void Pause(GameObject target) { foreach (iTween t in On(target)) if (!t.m_stopped) t.isPaused = true; }
+    public static void Resume(GameObject target) { foreach (iTween t in On(target)) t.isPaused = false; }
 
     // ---- one tween ----
     void Setup(Hashtable args, string type, string method)
@@ -125,8 +83,6 @@ public class iTween : MonoBehaviour
         m_args = args;
         this.type = type;
         this.method = method;
-        id = Guid.NewGuid().ToString("N");
-        _name = args.Contains("name") ? args["name"].ToString() : "";
         delay = args.Contains("delay") ? F(args["delay"]) : Defaults.delay;
         m_delayLeft = delay;
         easeType = args.Contains("easetype") ? ParseEase(args["easetype"]) : Defaults.easeType;
@@ -135,7 +91,6 @@ public class iTween : MonoBehaviour
         m_local = args.Contains("islocal") ? (bool)args["islocal"] : Defaults.isLocal;
         m_space = args.Contains("space") ? (Space)args["space"] : Defaults.space;
         time = args.Contains("time") ? F(args["time"]) : Defaults.time;
-        isRunning = false;
     }
 
     static float F(object o)
@@ -163,9 +118,8 @@ public class iTween : MonoBehaviour
         {
             switch (type)
             {
-                case "move": return m_local || method == "by" ? transform.localPosition : transform.position;
+                case "move": return m_local ? transform.localPosition : transform.position;
                 case "scale": return transform.localScale;
-                case "rotate": return m_local ? transform.localEulerAngles : transform.eulerAngles;
             }
             return Vector3.zero;
         }
@@ -188,9 +142,9 @@ public class iTween : MonoBehaviour
         return v;
     }
 
-    Vector3 Amount(Vector3 zero)
+    Vector3 Amount(Vector3 start)
     {
-        Vector3 a = zero;
+        Vector3 a = start;
         if (m_args.Contains("amount")) a = (Vector3)m_args["amount"];
         if (m_args.Contains("x")) a.x = F(m_args["x"]);
         if (m_args.Contains("y")) a.y = F(m_args["y"]);
@@ -202,7 +156,6 @@ public class iTween : MonoBehaviour
     void Begin()
     {
         m_started = true;
-        isRunning = true;
         m_appliedBy = Vector3.zero;
         float distance = 0f;
         switch (type + method)
@@ -223,25 +176,9 @@ public class iTween : MonoBehaviour
                 distance = (m_to - m_from).magnitude;
                 break;
             case "scaleby":
+                // the factor: "amount", else a Vector3 "scale", else one; x/y/z override it
                 m_from = Current;
-                {
-                    Vector3 f = m_args.Contains("amount") ? (Vector3)m_args["amount"] : m_args.Contains("scale") && m_args["scale"] is Vector3 ? (Vector3)m_args["scale"] : Vector3.one;
-                    if (m_args.Contains("x")) f.x = F(m_args["x"]);
-                    if (m_args.Contains("y")) f.y = F(m_args["y"]);
-                    if (m_args.Contains("z")) f.z = F(m_args["z"]);
-                    m_to = Vector3.Scale(m_from, f);
-                }
-                distance = (m_to - m_from).magnitude;
-                break;
-            case "scaleadd":
-                m_from = Current;
-                m_to = m_from + Amount(Vector3.zero);
-                distance = (m_to - m_from).magnitude;
-                break;
-            case "rotateto":
-                m_from = Current;
-                m_to = Target(m_from, "rotation", t => m_local ? t.localEulerAngles : t.eulerAngles);
-                m_to = new Vector3(m_from.x + Mathf.DeltaAngle(m_from.x, m_to.x), m_from.y + Mathf.DeltaAngle(m_from.y, m_to.y), m_from.z + Mathf.DeltaAngle(m_from.z, m_to.z));
+                m_to = Vector3.Scale(m_from, Amount(m_args["scale"] is Vector3 ? (Vector3)m_args["scale"] : Vector3.one));
                 distance = (m_to - m_from).magnitude;
                 break;
             case "rotateby":
@@ -250,31 +187,10 @@ public class iTween : MonoBehaviour
                 m_to = Amount(Vector3.zero) * 360f;
                 distance = m_to.magnitude;
                 break;
-            case "rotateadd":
-                m_from = Vector3.zero;
-                m_to = Amount(Vector3.zero);
-                distance = m_to.magnitude;
-                break;
-            case "valueto":
-                m_valueFrom = m_args["from"];
-                m_valueTo = m_args["to"];
-                distance = ValueDistance(m_valueFrom, m_valueTo);
-                break;
         }
         if (m_args.Contains("speed")) time = distance / F(m_args["speed"]);
         Callback("onstart");
     }
-
-    static float ValueDistance(object a, object b)
-    {
-        if (a is Vector3) return ((Vector3)b - (Vector3)a).magnitude;
-        if (a is Vector2) return ((Vector2)b - (Vector2)a).magnitude;
-        if (a is Color) { Color x = (Color)a, y = (Color)b; return Mag4(y.r - x.r, y.g - x.g, y.b - x.b, y.a - x.a); }
-        if (a is Rect) { Rect x = (Rect)a, y = (Rect)b; return Mag4(y.x - x.x, y.y - x.y, y.width - x.width, y.height - x.height); }
-        return Math.Abs(F(b) - F(a));
-    }
-
-    static float Mag4(float a, float b, float c, float d) { return Mathf.Sqrt(a * a + b * b + c * c + d * d); }
 
     void Update()
     {
@@ -304,7 +220,7 @@ public class iTween : MonoBehaviour
         {
             case LoopType.loop:
                 m_running = 0f;
-                if (method == "by" || method == "add") m_appliedBy = Vector3.zero;
+                if (method == "by") m_appliedBy = Vector3.zero;
                 else Apply(0f);
                 Callback("oncomplete");
                 return;
@@ -314,15 +230,13 @@ public class iTween : MonoBehaviour
                 Callback("oncomplete");
                 return;
         }
-        isRunning = false;
         Dispose();
         Callback("oncomplete");
     }
 
-    /// <summary>Puts the tweened property at eased fraction e (by/add tweens move by the change since the last step).</summary>
+    /// <summary>Puts the tweened property at eased fraction e (by tweens move by the change since the last step).</summary>
     void Apply(float e)
     {
-        if (type == "value") return;
         Vector3 v = m_from + (m_to - m_from) * e;
         switch (type + method)
         {
@@ -335,31 +249,13 @@ public class iTween : MonoBehaviour
                 break;
             case "scaleto":
             case "scaleby":
-            case "scaleadd":
                 transform.localScale = v;
                 break;
-            case "rotateto":
-                if (m_local) transform.localEulerAngles = v; else transform.eulerAngles = v;
-                break;
             case "rotateby":
-            case "rotateadd":
                 transform.Rotate(v - m_appliedBy, m_space);
                 m_appliedBy = v;
                 break;
         }
-    }
-
-    object CurrentValue()
-    {
-        float p = time == 0f ? 1f : Mathf.Min(m_running / time, 1f);
-        float e = p >= 1f ? 1f : Ease(easeType, m_reverse ? 1f - p : p);
-        if (m_reverse && p >= 1f) e = 0f;
-        object a = m_valueFrom, b = m_valueTo;
-        if (a is Vector3) return (Vector3)a + ((Vector3)b - (Vector3)a) * e;
-        if (a is Vector2) return (Vector2)a + ((Vector2)b - (Vector2)a) * e;
-        if (a is Color) { Color x = (Color)a, y = (Color)b; return new Color(x.r + (y.r - x.r) * e, x.g + (y.g - x.g) * e, x.b + (y.b - x.b) * e, x.a + (y.a - x.a) * e); }
-        if (a is Rect) { Rect x = (Rect)a, y = (Rect)b; return new Rect(x.x + (y.x - x.x) * e, x.y + (y.y - x.y) * e, x.width + (y.width - x.width) * e, x.height + (y.height - x.height) * e); }
-        return F(a) + (F(b) - F(a)) * e;
     }
 
     /// <summary>Sends a callback named in the arguments: SendMessage to its target (default: the tweened object) with its params.</summary>
@@ -367,15 +263,13 @@ public class iTween : MonoBehaviour
     {
         if (m_args == null || !m_args.Contains(which)) return;
         object fn = m_args[which];
-        object param = which == "onupdate" && type == "value" ? CurrentValue() : (m_args.Contains(which + "params") ? m_args[which + "params"] : null);
+        object param = m_args.Contains(which + "params") ? m_args[which + "params"] : null;
         GameObject target = m_args.Contains(which + "target") ? m_args[which + "target"] as GameObject : null;
         if (target == null) target = gameObject;
         if (fn is string)
         {
             if (target != null) target.SendMessage((string)fn, param, SendMessageOptions.DontRequireReceiver);
         }
-        else if (fn is Action<object>) ((Action<object>)fn)(param);
-        else if (fn is Action) ((Action)fn)();
         else Debug.LogError("iTween Error: Callback method references must be passed as a String!");
     }
 
@@ -383,7 +277,6 @@ public class iTween : MonoBehaviour
     {
         if (m_stopped) return;
         m_stopped = true;
-        isRunning = false;
         Destroy(this);
     }
 
