@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum JavaCallKind { New, CallStatic, GetStatic, SetStatic, Call, Get, Set }
+    public enum JavaCallKind { CallStatic, GetStatic, Call, Get }
 
     /// <summary>One call into "Java": what a registered handler receives.</summary>
     public sealed class JavaCall
@@ -14,12 +14,12 @@ namespace UnityEngine
         public JavaCallKind Kind { get; internal set; }
         /// <summary>The Java class name, e.g. "platform.system.manager.SystemManager".</summary>
         public string ClassName { get; internal set; }
-        /// <summary>Method or field name ("" for New).</summary>
+        /// <summary>Method or field name.</summary>
         public string Member { get; internal set; }
         public object[] Args { get; internal set; }
         /// <summary>The C# type the caller wants back (typeof(void) for a void call).</summary>
         public Type ReturnType { get; internal set; }
-        /// <summary>The object for Call/Get/Set/New (New: the object being constructed; a handler may set its Tag).</summary>
+        /// <summary>The object for Call/Get (null for the static kinds).</summary>
         public AndroidJavaObject Instance { get; internal set; }
         public override string ToString() { return Kind + " " + ClassName + "." + Member + "(" + string.Join(", ", Array.ConvertAll(Args ?? new object[0], a => a == null ? "null" : a.ToString())) + ")"; }
     }
@@ -30,7 +30,6 @@ namespace UnityEngine
     public class AndroidJavaException : Exception
     {
         public AndroidJavaException(string message) : base(message) { }
-        public string javaStackTrace { get { return ""; } }
     }
 
     public class AndroidJavaObject : IDisposable
@@ -41,13 +40,7 @@ namespace UnityEngine
             m_class = className;
             AndroidJavaClass.Handler(className);
         }
-        /// <summary>new ClassName(args) in Java: the class's handler gets a New call.</summary>
-        public AndroidJavaObject(string className, params object[] args) : this(className, false)
-        {
-            AndroidJavaClass.Dispatch(JavaCallKind.New, className, "", args, typeof(void), this);
-        }
-
-        /// <summary>Makes a Java object of a registered class without calling New (handlers use it for results).</summary>
+        /// <summary>Makes a Java object of a registered class (handlers use it for results).</summary>
         public static AndroidJavaObject Wrap(string className, object tag)
         {
             AndroidJavaObject o = new AndroidJavaObject(className, false);
@@ -55,21 +48,15 @@ namespace UnityEngine
             return o;
         }
 
-        /// <summary>The Java class this object is an instance of.</summary>
-        public string JavaClassName { get { return m_class; } }
         /// <summary>Host-side state a handler keeps with the object (not a Unity member).</summary>
         public object Tag { get; set; }
 
         public void Call(string method, params object[] args) { AndroidJavaClass.Dispatch(JavaCallKind.Call, m_class, method, args, typeof(void), this); }
         public T Call<T>(string method, params object[] args) { return AndroidJavaClass.Convert<T>(AndroidJavaClass.Dispatch(JavaCallKind.Call, m_class, method, args, typeof(T), this)); }
         public T Get<T>(string field) { return AndroidJavaClass.Convert<T>(AndroidJavaClass.Dispatch(JavaCallKind.Get, m_class, field, new object[0], typeof(T), this)); }
-        public void Set<T>(string field, T value) { AndroidJavaClass.Dispatch(JavaCallKind.Set, m_class, field, new object[] { value }, typeof(void), this); }
         public void CallStatic(string method, params object[] args) { AndroidJavaClass.Dispatch(JavaCallKind.CallStatic, m_class, method, args, typeof(void), null); }
         public T CallStatic<T>(string method, params object[] args) { return AndroidJavaClass.Convert<T>(AndroidJavaClass.Dispatch(JavaCallKind.CallStatic, m_class, method, args, typeof(T), null)); }
         public T GetStatic<T>(string field) { return AndroidJavaClass.Convert<T>(AndroidJavaClass.Dispatch(JavaCallKind.GetStatic, m_class, field, new object[0], typeof(T), null)); }
-        public void SetStatic<T>(string field, T value) { AndroidJavaClass.Dispatch(JavaCallKind.SetStatic, m_class, field, new object[] { value }, typeof(void), null); }
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
         public void Dispose() { }
         public override string ToString() { return m_class + (Tag == null ? "" : " " + Tag); }
     }
@@ -87,10 +74,8 @@ namespace UnityEngine
         /// <summary>Registers (or replaces) the handler that answers for a Java class (device stand-in side).</summary>
         public static void Register(string javaClass, JavaClassHandler handler)
         {
-            lock (s_lock) { if (handler == null) s_handlers.Remove(javaClass); else s_handlers[javaClass] = handler; }
+            lock (s_lock) s_handlers[javaClass] = handler;
         }
-        public static void Unregister(string javaClass) { Register(javaClass, null); }
-        public static bool IsRegistered(string javaClass) { lock (s_lock) return s_handlers.ContainsKey(javaClass); }
 
         internal static JavaClassHandler Handler(string className)
         {
@@ -133,9 +118,6 @@ namespace UnityEngine
                 if (!s_hooked) { s_hooked = true; Engine.BeforeFrame += DeliverMessages; Engine.Resetting += ClearMessages; }
             }
         }
-        /// <summary>Messages queued by UnitySendMessage and not yet delivered.</summary>
-        public static int PendingMessages { get { lock (s_lock) return s_messages.Count; } }
-
         static void ClearMessages() { lock (s_lock) s_messages.Clear(); }
 
         static void DeliverMessages()
@@ -149,11 +131,5 @@ namespace UnityEngine
                 go.SendMessage(m[1], m[2], SendMessageOptions.DontRequireReceiver);
             }
         }
-    }
-
-    public static class AndroidJNI
-    {
-        public static int AttachCurrentThread() { return 0; }
-        public static int DetachCurrentThread() { return 0; }
     }
 }

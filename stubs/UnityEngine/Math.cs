@@ -82,9 +82,6 @@ namespace UnityEngine
         {
             return SmoothDamp(current, current + DeltaAngle(current, target), ref currentVelocity, smoothTime);
         }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
     }
 
     public struct Vector2

@@ -198,14 +198,8 @@ namespace UnityEngine
 
         // Unity 4 shortcut properties (GetComponent of each kind).
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
     }
 
     public class Component : Object
@@ -234,14 +228,8 @@ namespace UnityEngine
 
         // Unity 4 shortcut properties (GetComponent of each kind).
         public Renderer renderer { get { return m_gameObject.renderer; } }
-        public Collider collider { get { return m_gameObject.collider; } }
         public Animation animation { get { return m_gameObject.animation; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
-        public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
-        public Camera camera { get { return m_gameObject.camera; } }
-        public Light light { get { return m_gameObject.light; } }
         public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
-        public GUIText guiText { get { return m_gameObject.guiText; } }
     }
 
     public class Behaviour : Component

@@ -1,7 +1,7 @@
-// Stand-in for Unity 4's physics: Collider kinds, Rigidbody, CharacterController, Bounds, Ray, RaycastHit, LayerMask and
-// Physics. Colliders are boxes in world space (their world bounds); Engine.Frame calls Physics.Step after Update, which
+// Stand-in for Unity 4's physics: Collider kinds, Rigidbody, Bounds, Ray, RaycastHit, LayerMask and Physics.
+// Colliders are boxes in world space (their world bounds); Engine.Frame calls Physics.Step after Update, which
 // sends OnTriggerEnter/OnTriggerExit(Collider) between overlapping colliders of which at least one is a trigger.
-// Physics.Raycast tests rays against the same boxes. Nothing falls or bounces: Rigidbody holds state only.
+// Physics.RaycastAll tests rays against the same boxes. Nothing falls or bounces: Rigidbody holds no state.
 using System;
 using System.Collections.Generic;
 
@@ -17,23 +17,11 @@ namespace UnityEngine
         public Vector3 min { get { return m_center - m_extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return m_center + m_extents; } set { SetMinMax(min, value); } }
         public void SetMinMax(Vector3 mn, Vector3 mx) { m_extents = (mx - mn) * 0.5f; m_center = mn + m_extents; }
-        public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) { m_extents += new Vector3(amount, amount, amount) * 0.5f; }
-        public void Expand(Vector3 amount) { m_extents += amount * 0.5f; }
-        public bool Contains(Vector3 p)
-        {
-            Vector3 a = min, b = max;
-            return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
-        }
         public bool Intersects(Bounds o)
         {
             Vector3 a = min, b = max, c = o.min, d = o.max;
             return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
         }
-        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
-        public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
         /// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
         public bool IntersectRay(Ray ray, out float distance)
         {
@@ -72,10 +60,6 @@ namespace UnityEngine
             b.SetMinMax(mn, mx);
             return b;
         }
-        public static bool operator ==(Bounds a, Bounds b) { return a.m_center == b.m_center && a.m_extents == b.m_extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
-        public override bool Equals(object o) { return o is Bounds && this == (Bounds)o; }
-        public override int GetHashCode() { return m_center.GetHashCode() ^ (m_extents.GetHashCode() << 2); }
         public override string ToString() { return "Center: " + m_center + ", Extents: " + m_extents; }
     }
 
@@ -96,36 +80,14 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return m_collider == null ? null : m_collider.transform; } }
-        public Rigidbody rigidbody { get { return m_collider == null ? null : m_collider.attachedRigidbody; } }
     }
 
     public struct LayerMask
     {
-        static readonly string[] s_names = new string[32];
-        static LayerMask() { s_names[0] = "Default"; s_names[1] = "TransparentFX"; s_names[2] = "Ignore Raycast"; s_names[4] = "Water"; s_names[5] = "UI"; }
         int m_mask;
         public int value { get { return m_mask; } set { m_mask = value; } }
         public static implicit operator int(LayerMask m) { return m.m_mask; }
         public static implicit operator LayerMask(int i) { return new LayerMask { m_mask = i }; }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_names[layer] ?? "" : ""; }
-        public static int NameToLayer(string name) { return Array.IndexOf(s_names, name); }
-        /// <summary>Names a user layer, as the project's Tags and Layers settings would (host side).</summary>
-        public static void DefineLayer(int layer, string name) { s_names[layer] = name; }
-        public static int GetMask(params string[] names) { int m = 0; foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
-    }
-
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-
-    public sealed class PhysicMaterial : Object
-    {
-        public float bounciness { get; set; }
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
     }
 
     /// <summary>A collider is the box of its world bounds. Its fields can be set from the Resources index.</summary>
@@ -134,8 +96,6 @@ namespace UnityEngine
         internal bool m_enabled = true;
         public bool isTrigger;
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
         /// <summary>The Rigidbody on this object or the nearest parent.</summary>
         public Rigidbody attachedRigidbody
         {
@@ -149,15 +109,6 @@ namespace UnityEngine
         internal virtual void LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
         public Bounds bounds { get { Vector3 c, s; LocalBox(out c, out s); return Bounds.Transformed(transform, c, s); } }
         internal bool Live { get { return m_enabled && !m_destroyed && gameObject != null && gameObject.activeInHierarchy; } }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
-        {
-            hit = new RaycastHit();
-            float d;
-            if (!Live || !bounds.IntersectRay(ray, out d) || d > maxDistance) return false;
-            hit = Physics.MakeHit(this, ray, d);
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
@@ -189,96 +140,19 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
-        internal override void LocalBox(out Vector3 c, out Vector3 s)
-        {
-            MeshFilter mf = gameObject.FindOwn<MeshFilter>();
-            Mesh m = sharedMesh ?? (mf == null ? null : mf.sharedMesh);
-            if (m == null) { c = Vector3.zero; s = Vector3.one; return; }
-            c = m.bounds.center; s = m.bounds.size;
-        }
-    }
-
-    /// <summary>A capsule that moves by Move without being blocked (nothing solid is simulated).</summary>
-    public class CharacterController : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public float slopeLimit = 45f;
-        public float stepOffset = 0.3f;
-        public bool detectCollisions { get; set; } = true;
-        public Vector3 velocity { get; private set; }
-        public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
-        internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; float d = radius * 2f; s = new Vector3(d, Mathf.Max(height, d), d); }
-        public CollisionFlags Move(Vector3 motion)
-        {
-            transform.position += motion;
-            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-            isGrounded = motion.y <= 0f;
-            collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
-            return collisionFlags;
-        }
-        public bool SimpleMove(Vector3 speed) { Move(new Vector3(speed.x, 0, speed.z) * Time.deltaTime); return true; }
-    }
-
-    /// <summary>State only: velocity and forces are kept, nothing is integrated.</summary>
-    public sealed class Rigidbody : Component
-    {
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
-        public bool freezeRotation { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-        public void AddForce(Vector3 f, ForceMode mode) { if (mode == ForceMode.Impulse && mass > 0) velocity += f / mass; else if (mode == ForceMode.VelocityChange) velocity += f; }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddTorque(Vector3 t) { }
-        public void AddExplosionForce(float force, Vector3 position, float radius) { }
-        bool m_sleeping;
-        public void Sleep() { m_sleeping = true; }
-        public void WakeUp() { m_sleeping = false; }
-        public bool IsSleeping() { return m_sleeping; }
-    }
+    /// <summary>No state: a body's colliders also send their trigger messages to its object.</summary>
+    public sealed class Rigidbody : Component { }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        /// <summary>When set, a trigger pair also needs a Rigidbody (or CharacterController) on one side, as in Unity.
-        /// Off by default: the placeholder prefabs need not list their rigidbodies.</summary>
-        public static bool triggersNeedRigidbody;
 
-        static readonly HashSet<long> s_ignoredPairs = new HashSet<long>();
-        static readonly HashSet<long> s_ignoredLayers = new HashSet<long>();
         static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_touching = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
         static long Key(Object a, Object b) { int x = a.GetInstanceID(), y = b.GetInstanceID(); if (x > y) { int t = x; x = y; y = t; } return ((long)x << 32) | (uint)y; }
-        public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore) { if (ignore) s_ignoredPairs.Add(Key(a, b)); else s_ignoredPairs.Remove(Key(a, b)); }
-        public static void IgnoreLayerCollision(int a, int b) { IgnoreLayerCollision(a, b, true); }
-        public static void IgnoreLayerCollision(int a, int b, bool ignore) { long k = Math.Min(a, b) * 32L + Math.Max(a, b); if (ignore) s_ignoredLayers.Add(k); else s_ignoredLayers.Remove(k); }
-        public static bool GetIgnoreLayerCollision(int a, int b) { return s_ignoredLayers.Contains(Math.Min(a, b) * 32L + Math.Max(a, b)); }
 
-        /// <summary>Forgets trigger contacts and ignore settings (Engine.Reset).</summary>
-        internal static void ResetState() { s_ignoredPairs.Clear(); s_ignoredLayers.Clear(); s_touching.Clear(); }
+        /// <summary>Forgets trigger contacts (Engine.Reset).</summary>
+        internal static void ResetState() { s_touching.Clear(); }
 
         internal static List<Collider> LiveColliders()
         {
@@ -294,8 +168,6 @@ namespace UnityEngine
             }
             return l;
         }
-
-        static bool HasBody(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
 
         /// <summary>One physics step: finds overlapping pairs with a trigger side, sends OnTriggerEnter to both sides of a
         /// new pair and OnTriggerExit when a pair stops overlapping (a pair whose collider went away ends silently).</summary>
@@ -322,10 +194,8 @@ namespace UnityEngine
                     if (a.gameObject == c.gameObject) continue;
                     Rigidbody ra = a.attachedRigidbody, rc = c.attachedRigidbody;
                     if (ra != null && ra == rc) continue;
-                    if (triggersNeedRigidbody && !HasBody(a) && !HasBody(c)) continue;
                     if (!b[i].Intersects(b[j])) continue;
                     long k = Key(a, c);
-                    if (s_ignoredPairs.Contains(k) || GetIgnoreLayerCollision(a.gameObject.layer, c.gameObject.layer)) continue;
                     if (a.GetInstanceID() > c.GetInstanceID()) { Collider t = a; a = c; c = t; }
                     now[k] = new KeyValuePair<Collider, Collider>(a, c);
                     if (!s_touching.ContainsKey(k)) entered.Add(k);
@@ -387,39 +257,5 @@ namespace UnityEngine
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance) { RaycastHit h; return Raycast(ray, out h, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit h; return Raycast(ray, out h, maxDistance, layerMask); }
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
-        {
-            RaycastHit[] all = RaycastAll(ray, maxDistance, layerMask);
-            hit = all.Length > 0 ? all[0] : new RaycastHit();
-            return all.Length > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(new Ray(origin, direction)); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(new Ray(origin, direction), maxDistance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(new Ray(origin, direction), out hit); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) { return Raycast(new Ray(origin, direction), out hit, maxDistance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask); }
-        public static bool Linecast(Vector3 start, Vector3 end) { RaycastHit h; return Linecast(start, end, out h); }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Raycast(new Ray(start, end - start), out hit, (end - start).magnitude); }
-
-        /// <summary>Colliders whose world box comes within radius of the point.</summary>
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            List<Collider> l = new List<Collider>();
-            foreach (Collider c in LiveColliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(position) <= radius * radius) l.Add(c);
-            return l.ToArray();
-        }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) { return OverlapSphere(position, radius, layerMask).Length > 0; }
     }
 }
