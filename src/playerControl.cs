@@ -277,7 +277,7 @@ public class playerControl : ObjectBase
     /// <summary>
     /// The action loop, one pass per frame (also while Time.timeScale is 0, so a tutorial swipe made
     /// in frozen time is taken): death check, touch, the pending input, forward run, corner turn,
-    /// lane slide, then gravity.
+    /// lane slide, stage length, then gravity.
     /// </summary>
     IEnumerator UpdateAction()
     {
@@ -508,8 +508,8 @@ public class playerControl : ObjectBase
     }
 
     /// <summary>
-    /// Stops the forward run and the input (death, boss-fight result, win pose). The speed is
-    /// zeroed too, because FightUIControll counts distance from it.
+    /// Stops the forward run and drops a press in progress (death, boss-fight result, win pose). The
+    /// speed is zeroed too, because FightUIControll counts distance from it.
     /// </summary>
     public void StopMove()
     {

@@ -70,7 +70,7 @@ namespace SimpleFramework {
                 Debug.LogError("Util.CallMethod: no Lua state for " + module + "." + func);
                 return null;
             }
-            string funcName = (module + "." + func).Replace("(Clone)", "");
+            string funcName = module + "." + func;
             LuaInterface.LuaFunction f = manager.getMgr().GetLuaFunction(funcName);
             if (f == null) {
                 Debug.LogError("Util.CallMethod: no Lua function " + funcName);
