@@ -173,17 +173,13 @@ public static class Program
         return best;
     }
 
-    /// <summary>Prints the text of every active label under an object, with the label's path, then the named sprites and the sound players.</summary>
+    /// <summary>Prints the text of every active label under an object, with the label's path, then the named sprites, the bars and the sound players.</summary>
     static void Show(string path)
     {
         GameObject root = FindObject(path);
         if (root == null) { Console.WriteLine("no object " + path); return; }
         foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
-        {
-            string name = label.name;
-            for (Transform t = label.transform.parent; t != null && t != root.transform.parent; t = t.parent) name = t.name + "/" + name;
-            Console.WriteLine(name + ": " + label.processedText);
-        }
+            Console.WriteLine(PathUnder(label.transform, root) + ": " + label.processedText);
         // sprites the code has named (a toggle's state, an icon) and sound players (the music)
         foreach (UISprite sprite in root.GetComponentsInChildren<UISprite>())
             if (!string.IsNullOrEmpty(sprite.spriteName)) Console.WriteLine(PathUnder(sprite.transform, root) + ": [sprite " + sprite.spriteName + "]");

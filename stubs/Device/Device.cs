@@ -50,7 +50,7 @@ public static class Device
     /// <summary>Pay codes passed to IAPPayment.Purchase, in order.</summary>
     public static readonly List<string> Purchases = new List<string>();
     public static readonly List<string> Calls = new List<string>();
-    public static int MoreGameCount, ShareScreenCount, LoginCount;
+    public static int MoreGameCount;
     public static bool QuitCalled;
 
     // ---- native dialogs ----
@@ -141,7 +141,7 @@ public static class Device
         OpenedWebpages.Clear();
         Purchases.Clear();
         Calls.Clear();
-        MoreGameCount = ShareScreenCount = LoginCount = 0;
+        MoreGameCount = 0;
         QuitCalled = false;
         OpenDialog = null;
         OpenDialogTexts = null;

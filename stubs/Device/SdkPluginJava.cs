@@ -34,7 +34,7 @@ static class SdkPluginJava
             case "Purchase":
                 {
                     Device.Record(call);
-                    string paycode = call.Args.Length > 0 && call.Args[0] != null ? call.Args[0].ToString() : "";
+                    string paycode = SystemManagerJava.Arg(call, 0);
                     Device.Purchases.Add(paycode);
                     // the pay code's first piece is the SDK's item code; the rest is the game's own data
                     string item = paycode.Split('|')[0];
@@ -59,7 +59,6 @@ static class SdkPluginJava
                 return Device.MusicEnabled;
             case "ShareScreen":
                 Device.Record(call);
-                Device.ShareScreenCount++;
                 return null;
             default:
                 throw Device.NoSuchMember(call);
@@ -74,7 +73,6 @@ static class SdkPluginJava
             case "Login":
                 {
                     Device.Record(call);
-                    Device.LoginCount++;
                     string answer;
                     if (Device.LoginState == 1)
                         answer = string.Format("state:1|uin:{0}|token:{1}|extra:|app_data:", Device.Uin, Guid.NewGuid().ToString("N"));

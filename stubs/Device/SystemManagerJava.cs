@@ -50,9 +50,6 @@ static class SystemManagerJava
             case "getExternDataPath": return Device.ExternDataPath;
             case "getSimOperatorName": return Device.SimOperatorName;
             case "getSimState": return Device.SimState;
-            case "getMobileMark": return Device.MobileMark;
-            case "isMusicEnabled": return Device.MusicEnabled;
-            case "isNetworkAvailable": return Device.NetworkAvailable;
             case "Quit":
                 Device.Record(call);
                 Device.QuitCalled = true;
@@ -115,7 +112,6 @@ static class SystemManagerJava
     {
         if (call.Kind == JavaCallKind.Get && call.Member == "signatures")
             return new AndroidJavaObject[] { AndroidJavaObject.Wrap("android.content.pm.Signature", "cert") };
-        if (call.Kind == JavaCallKind.Get && call.Member == "packageName") return Device.PackageName;
         throw Device.NoSuchMember(call);
     }
 
@@ -133,8 +129,6 @@ static class SystemManagerJava
                 AndroidJavaObject.Wrap("android.net.NetworkInfo", "WIFI"),
                 AndroidJavaObject.Wrap("android.net.NetworkInfo", "MOBILE"),
             };
-        if (call.Member == "getActiveNetworkInfo")
-            return Device.NetworkAvailable ? AndroidJavaObject.Wrap("android.net.NetworkInfo", "WIFI") : null;
         throw Device.NoSuchMember(call);
     }
 
@@ -146,14 +140,13 @@ static class SystemManagerJava
         {
             case "getTypeName": return type;
             case "getState": return AndroidJavaObject.Wrap("android.net.NetworkInfo$State", connected ? "CONNECTED" : "DISCONNECTED");
-            case "isConnected": return connected;
             default: throw Device.NoSuchMember(call);
         }
     }
 
     static object NetworkState(JavaCall call)
     {
-        if (call.Member == "name" || call.Member == "toString") return (string)call.Instance.Tag;
+        if (call.Member == "name") return (string)call.Instance.Tag;
         throw Device.NoSuchMember(call);
     }
 
@@ -197,7 +190,7 @@ static class SystemManagerJava
         public readonly MemoryStream Data = new MemoryStream();
     }
 
-    static string Arg(JavaCall call, int i)
+    internal static string Arg(JavaCall call, int i)
     {
         return call.Args.Length > i && call.Args[i] != null ? call.Args[i].ToString() : "";
     }

@@ -73,13 +73,6 @@ namespace GameServer
             return s;
         }
 
-        /// <summary>Started on the host and port of the game's Lua config (see ServerConfig).</summary>
-        public static Server StartFromConfig(string projectRoot)
-        {
-            ServerConfig c = ServerConfig.Read(projectRoot);
-            return Start(c.Host, c.Port);
-        }
-
         public void Start()
         {
             IPAddress addr;

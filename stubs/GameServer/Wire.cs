@@ -37,26 +37,14 @@ namespace GameServer
         public static Frame Read(Stream s)
         {
             byte[] head = new byte[8];
-            int got = ReadFully(s, head, 0, 8);
+            int got = s.ReadAtLeast(head, 8, false);
             if (got == 0) return null;
             if (got < 8) throw new EndOfStreamException("frame header cut");
             int len = ReadInt(head, 0);
             if (len < 0 || len > MaxBody) throw new InvalidDataException("bad frame length " + len);
             byte[] body = new byte[len];
-            if (ReadFully(s, body, 0, len) < len) throw new EndOfStreamException("frame body cut");
+            if (s.ReadAtLeast(body, len, false) < len) throw new EndOfStreamException("frame body cut");
             return new Frame(ReadInt(head, 4), body);
-        }
-
-        static int ReadFully(Stream s, byte[] b, int off, int n)
-        {
-            int total = 0;
-            while (total < n)
-            {
-                int r = s.Read(b, off + total, n - total);
-                if (r <= 0) break;
-                total += r;
-            }
-            return total;
         }
 
         static void WriteInt(byte[] b, int off, int v)
@@ -105,29 +93,12 @@ namespace GameServer
             return m;
         }
 
-        public bool Has(int field) { return m_fields.ContainsKey(field); }
         object Last(int field) { List<object> l; return m_fields.TryGetValue(field, out l) ? l[l.Count - 1] : null; }
 
         public long Long(int field) { object v = Last(field); return v is ulong ? (long)(ulong)v : 0; }
         public int Int(int field) { return (int)Long(field); }
-        public bool Bool(int field) { return Long(field) != 0; }
         public byte[] Bytes(int field) { return Last(field) as byte[] ?? new byte[0]; }
         public string Str(int field) { return Encoding.UTF8.GetString(Bytes(field)); }
-        public WireMessage Message(int field) { return Decode(Bytes(field)); }
-        public List<string> Strings(int field)
-        {
-            List<string> r = new List<string>();
-            List<object> l;
-            if (m_fields.TryGetValue(field, out l)) foreach (object o in l) if (o is byte[]) r.Add(Encoding.UTF8.GetString((byte[])o));
-            return r;
-        }
-        public List<WireMessage> Messages(int field)
-        {
-            List<WireMessage> r = new List<WireMessage>();
-            List<object> l;
-            if (m_fields.TryGetValue(field, out l)) foreach (object o in l) if (o is byte[]) r.Add(Decode((byte[])o));
-            return r;
-        }
 
         internal static ulong ReadVarint(byte[] data, ref int pos)
         {
@@ -158,7 +129,6 @@ namespace GameServer
         }
         public WireWriter Str(int field, string v) { return Bytes(field, Encoding.UTF8.GetBytes(v ?? "")); }
         public WireWriter Message(int field, WireWriter m) { return Bytes(field, m.ToArray()); }
-        public WireWriter Message(int field, Action<WireWriter> build) { WireWriter m = new WireWriter(); build(m); return Message(field, m); }
         public byte[] ToArray() { return m_out.ToArray(); }
 
         void Key(int field, int type) { Varint((ulong)((field << 3) | type)); }

@@ -83,7 +83,6 @@ namespace Umeng
         }
 
         public static void StartWithAppKeyAndChannelId(string appKey, string channelId) { Record("StartWithAppKeyAndChannelId", appKey, channelId); }
-        public static void SetLogEnabled(bool value) { Record("SetLogEnabled", value); }
         public static void Event(string eventId) { Record("Event", eventId); }
         public static void Event(string eventId, string label) { Record("Event", eventId, label); }
         public static void Event(string eventId, Dictionary<string, string> attributes) { Record("Event", eventId, attributes); }
@@ -106,21 +105,13 @@ namespace Umeng
             AppStore = 1, Alipay = 2, NetBank = 3, Tenpay = 4, ChinaMobile = 5, ChinaUnicom = 6, ChinaTelecom = 7, Paypal = 8,
             Source9, Source10, Source11, Source12, Source13, Source14, Source15, Source16, Source17, Source18, Source19, Source20
         }
-        public enum BonusSource { SystemReward = 1, Source2, Source3, Source4, Source5, Source6, Source7, Source8, Source9, Source10 }
-        public enum Gender { Unknown, Male, Female }
 
-        public static void Pay(double cash, PaySource source, double coin) { Record("Pay", cash, (int)source, coin); }
         public static void Pay(double cash, int source, double coin) { Record("Pay", cash, source, coin); }
         public static void Pay(double cash, PaySource source, string item, int amount, double price) { Record("Pay", cash, (int)source, item, amount, price); }
-        public static void Pay(double cash, int source, string item, int amount, double price) { Record("Pay", cash, source, item, amount, price); }
         public static void Buy(string item, int amount, double price) { Record("Buy", item, amount, price); }
         public static void Use(string item, int amount, double price) { Record("Use", item, amount, price); }
-        public static void Bonus(double coin, BonusSource source) { Record("Bonus", coin, (int)source); }
-        public static void Bonus(string item, int amount, double price, BonusSource source) { Record("Bonus", item, amount, price, (int)source); }
         public static void StartLevel(string level) { Record("StartLevel", level); }
         public static void FinishLevel(string level) { Record("FinishLevel", level); }
         public static void FailLevel(string level) { Record("FailLevel", level); }
-        public static void SetUserLevel(int level) { Record("SetUserLevel", level); }
-        public static void SetUserInfo(string userId, Gender gender, int age, string platform) { Record("SetUserInfo", userId, gender.ToString(), age, platform); }
     }
 }
