@@ -26,15 +26,11 @@ local function getTableArrayCount(t)
     return #t
 end
 
-local function cloneTable(t)
+local function CloneSimpleTable(t)
     if type(t) ~= "table" then return t end
     local c = {}
-    for k, v in pairs(t) do c[k] = cloneTable(v) end
+    for k, v in pairs(t) do c[k] = CloneSimpleTable(v) end
     return c
-end
-
-local function CloneSimpleTable(t)
-    return cloneTable(t)
 end
 
 local function NewTable()

@@ -21,8 +21,6 @@ local function newRow(id)
     return { m_ObjectId = num(id), m_Skill1 = num(r.skill_1), m_Skill2 = num(r.skill_2) }
 end
 
-local TEMPLATE = { m_ObjectId = 0, m_Skill1 = 0, m_Skill2 = 0 }
-
 LocalRoleList = {
     m_roles = {},
 }
@@ -37,7 +35,7 @@ function LocalRoleList.readData()
     if not LocalDataManager.haveKey(SAVE_NAME) then return false end
     local roles = LocalRoleList.m_roles
     for i = #roles, 1, -1 do roles[i] = nil end
-    roles[1] = { m_ObjectId = TEMPLATE.m_ObjectId, m_Skill1 = TEMPLATE.m_Skill1, m_Skill2 = TEMPLATE.m_Skill2 }
+    roles[1] = { m_ObjectId = 0, m_Skill1 = 0, m_Skill2 = 0 }
     local ok = LocalDataManager.readData(LocalRoleList, SAVE_NAME)
     -- drop the template row when nothing was saved over it
     for i = #roles, 1, -1 do

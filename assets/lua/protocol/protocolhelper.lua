@@ -236,10 +236,10 @@ function ProtoHelper.getProtoName(id)
 end
 
 -- Encodes a request from its arguments (in schema order, or a table by field name) and returns the bytes.
-function ProtoHelper.encode(name, args, part)
+function ProtoHelper.encode(name, args)
     local p = Protos[name]
     if p == nil then error("protocol: unknown message " .. tostring(name)) end
-    local schema = p[part or "send"]
+    local schema = p.send
     local tbl = args or {}
     if tbl[1] ~= nil or next(tbl) == nil then
         tbl = {}
@@ -248,16 +248,16 @@ function ProtoHelper.encode(name, args, part)
     return encodeMessage(schema, tbl)
 end
 
--- Decodes a message body (a binary Lua string) into a table; part "recv" (the reply, default) or "send".
-function ProtoHelper.decode(name, bytes, part)
+-- Decodes a reply body (a binary Lua string) into a table.
+function ProtoHelper.decode(name, bytes)
     local p = Protos[name]
     if p == nil then error("protocol: unknown message " .. tostring(name)) end
-    return decodeMessage(p[part or "recv"], bytes or "")
+    return decodeMessage(p.recv, bytes or "")
 end
 
 -- getLuaSendData: encodes the request and leaves the bytes in LuaHelper.StringBuffer for C# to read.
 function ProtoHelper.getSendPbData(name, params)
-    local bytes = ProtoHelper.encode(name, toList(params), "send")
+    local bytes = ProtoHelper.encode(name, toList(params))
     LuaHelper.StringBuffer = bytes
     return bytes
 end
@@ -265,7 +265,7 @@ end
 -- getLuaReceiveData: the reply's fields as a table.
 function ProtoHelper.getReceiveMsgData(name, bytes)
     if type(bytes) ~= "string" then bytes = bytes ~= nil and tostring(bytes) or "" end
-    return ProtoHelper.decode(name, bytes, "recv")
+    return ProtoHelper.decode(name, bytes)
 end
 
 RegisterLuaData("protocol/protocolhelper", { ProtoHelper = ProtoHelper })
