@@ -1,6 +1,5 @@
 // The run in scene 2: GameRunScene's loading screen, then the camera with the track builder ("trag"), the runner
 // and the fight screen; swipes (as the example's swipe command draws them), the track pieces and an obstacle.
-using System;
 using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
@@ -10,17 +9,6 @@ using static GameHost;
 public class BattleTests
 {
     const float Dt = 1f / 60f;
-
-    /// <summary>A finger drawn over four frames, as the example's swipe command draws it.</summary>
-    static void Swipe(Vector3 step)
-    {
-        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Input.MouseDown(from);
-        Engine.Frame(Dt);
-        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Dt); }
-        Input.MouseUp(from + step * 3);
-        Engine.Frame(Dt);
-    }
 
     static string Label(string name)
     {
@@ -81,29 +69,29 @@ public class BattleTests
         StartRun(150000);
         playerControl player = GameObject.Find("Player").GetComponent<playerControl>();
         // no touch during the intro
-        Swipe(new Vector3(-40, 3, 0));
+        Swipe(-40, 3);
         Assert.Equal(playerControl.Position.Middle, player.positionStand);
         RunIntro();
 
         float lane = float.Parse(DataConst.getConstValue("road_width"), System.Globalization.CultureInfo.InvariantCulture) / 3 - 0.2f;
-        Swipe(new Vector3(-40, 3, 0));
+        Swipe(-40, 3);
         Engine.RunFrames(20);
         Assert.Equal(playerControl.Position.Left, player.positionStand);
         Assert.Equal(-lane, Lateral(player.transform), 2);
         // no lane beyond the left one
-        Swipe(new Vector3(-40, 3, 0));
+        Swipe(-40, 3);
         Engine.RunFrames(20);
         Assert.Equal(playerControl.Position.Left, player.positionStand);
         Assert.Equal(-lane, Lateral(player.transform), 2);
-        Swipe(new Vector3(40, 3, 0));
+        Swipe(40, 3);
         Engine.RunFrames(20);
         Assert.Equal(playerControl.Position.Middle, player.positionStand);
         Assert.Equal(0f, Lateral(player.transform), 2);
 
         // up jumps and lands; a second swipe up in the air does nothing for a role without the double jump
-        Swipe(new Vector3(3, 40, 0));
+        Swipe(3, 40);
         Assert.False(player.IsGround());
-        Swipe(new Vector3(3, 40, 0));
+        Swipe(3, 40);
         float top = 0;
         for (int i = 0; i < 90 && !player.IsGround(); i++) { Engine.Frame(Dt); top = Mathf.Max(top, player.transform.position.y); }
         Assert.InRange(top, 1.5f, player.jumpSpeed * player.jumpSpeed / (2 * player.gravity) + 0.01f);
@@ -113,11 +101,7 @@ public class BattleTests
         // a tap (no stroke) shoots once attacks are open, then waits for the cooldown
         Engine.RunFrames(60);
         Assert.True(FightUIControll.m_instance.m_enableattack);
-        Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Input.MouseDown(at);
-        Engine.Frame(Dt);
-        Input.MouseUp(at);
-        Engine.Frame(Dt);
+        Tap();
         Assert.NotNull(GameObject.Find("Bullet"));
         Assert.False(FightUIControll.m_instance.m_enableattack);
     }
@@ -225,7 +209,7 @@ public class BattleTests
 
         // a rolling obstacle passes over a rolling runner and stays
         hp = GameAttribute.gameAttribute.CurRoleHP;
-        Swipe(new Vector3(3, -40, 0));
+        Swipe(3, -40);
         Assert.True(control.isRoll);
         GameObject bar = Place(40002, player);
         Engine.RunFrames(15);

@@ -1,8 +1,6 @@
 // The boss challenge (stage 170000, type 3): the boss killed before the countdown ends opens the win result with the
 // time used, the countdown running out opens the lost result, both back home; and the leaderboard's rules screen.
-using System;
 using GameServer;
-using LuaInterface;
 using UnityEngine;
 using Xunit;
 using static GameHost;
@@ -17,22 +15,6 @@ public class BossChallengeTests
         StartRun(170000);
         RunIntro();
         GameAttribute.gameAttribute.MaxRoleHp = GameAttribute.gameAttribute.CurRoleHP = 1e6f;
-    }
-
-    static GameObject WaitFor(string name, int frames)
-    {
-        for (int i = 0; i < frames && GameObject.Find(name) == null; i++) Engine.Frame(Dt);
-        Assert.NotNull(GameObject.Find(name));
-        return GameObject.Find(name);
-    }
-
-    static void Tap()
-    {
-        Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Input.MouseDown(at);
-        Engine.Frame(Dt);
-        Input.MouseUp(at);
-        Engine.Frame(Dt);
     }
 
     [Fact]

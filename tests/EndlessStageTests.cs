@@ -2,9 +2,7 @@
 // from the home screen by clicks, with the game server stand-in for ranks and names.
 using System;
 using GameServer;
-using LuaInterface;
 using SimpleFramework;
-using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 using static GameHost;
@@ -243,17 +241,11 @@ public class EndlessStageTests
         try
         {
             // the runner is kept alive on the random track and taps down the bosses its road brings
-            Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
             for (int i = 0; i < 60 * 300 && GameObject.Find("ui_SettlementWin") == null; i++)
             {
                 GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
-                if (FightUIControll.m_instance.m_enableattack && Time.timeScale == 1)
-                {
-                    Input.MouseDown(at);
-                    Engine.Frame(1f / 60f);
-                    Input.MouseUp(at);
-                }
-                Engine.Frame(1f / 60f);
+                if (FightUIControll.m_instance.m_enableattack && Time.timeScale == 1) Tap();
+                else Engine.Frame(1f / 60f);
             }
         }
         finally

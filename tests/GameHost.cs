@@ -1,6 +1,6 @@
 // Test helper: starts the engine stand-in on the test run's data folder, as the example does, each boot as a new
-// process; and the small helpers the test files share (clicks and labels by path, frames until a condition, the
-// Lua save's tables, a run in scene 2, the game server and time source stand-ins).
+// process; and the small helpers the test files share (clicks, taps, swipes and labels by path, frames until a
+// condition or an object, the Lua save's tables, a run in scene 2, the game server and time source stand-ins).
 using System;
 using System.IO;
 using System.Reflection;
@@ -105,8 +105,7 @@ public static class GameHost
         if (setup != null) setup();
         GameAttribute.StageId = stageId;
         SceneController.replaceScene(2);
-        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(1f / 60f);
-        Assert.NotNull(GameObject.Find("ui_Fight"));
+        WaitFor("ui_Fight", 600);
         Engine.Frame(1f / 60f);
     }
 
@@ -135,6 +134,36 @@ public static class GameHost
         bool ok = go != null && UICamera.Click(go);
         Engine.RunFrames(frames);
         return ok;
+    }
+
+    /// <summary>A tap at the screen's middle, as the example's tap command: down, a frame, up, a frame.</summary>
+    public static void Tap()
+    {
+        Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Input.MouseDown(at);
+        Engine.Frame(1f / 60f);
+        Input.MouseUp(at);
+        Engine.Frame(1f / 60f);
+    }
+
+    /// <summary>A finger drawn from the screen's middle over four frames, (x, y) pixels a frame, as the example's swipe
+    /// command draws it.</summary>
+    public static void Swipe(float x, float y)
+    {
+        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0), step = new Vector3(x, y, 0);
+        Input.MouseDown(from);
+        Engine.Frame(1f / 60f);
+        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(1f / 60f); }
+        Input.MouseUp(from + step * 3);
+        Engine.Frame(1f / 60f);
+    }
+
+    /// <summary>Frames (at most the given number) until the object at name/path is there, which must come; returns it.</summary>
+    public static GameObject WaitFor(string name, int frames)
+    {
+        for (int i = 0; i < frames && GameObject.Find(name) == null; i++) Engine.Frame(1f / 60f);
+        Assert.NotNull(GameObject.Find(name));
+        return GameObject.Find(name);
     }
 
     /// <summary>The text of the label at path.</summary>

@@ -1,10 +1,8 @@
 // Role level-up and skills (CharacterLevelUp/ui_CharacterLevelUp) and the settings screen (setting/ui_setting),
 // opened from the home screen as a player does.
-using System;
 using GameServer;
 using LuaInterface;
 using SimpleFramework;
-using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 using static GameHost;

@@ -1,7 +1,6 @@
 // NetworkManager with the game server stand-in: connect answers, a message round trip through the real Lua
 // protocol helper, and the network error a lost connection posts. Callbacks arrive on the main thread, from
 // the frames the test runs.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;

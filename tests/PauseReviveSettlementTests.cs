@@ -2,7 +2,6 @@
 // offer (diamonds, the baton, its countdown, giving up), the stage won at the home with its stars and rewards, the
 // stage lost, and the endless result with the best score.
 using System;
-using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
@@ -23,13 +22,6 @@ public class PauseReviveSettlementTests
     static int Saved(string field)
     {
         return Util.Int(Player()[field]);
-    }
-
-    static GameObject WaitFor(string name, int frames)
-    {
-        for (int i = 0; i < frames && GameObject.Find(name) == null; i++) Engine.Frame(Dt);
-        Assert.NotNull(GameObject.Find(name));
-        return GameObject.Find(name);
     }
 
     /// <summary>HP to zero as a deadly obstacle leaves it (Item: CurRoleHP, Msg_SubHp): the runner's death clip

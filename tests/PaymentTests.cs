@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using GameServer;
-using LuaInterface;
 using UnityEngine;
 using Xunit;
 using static GameHost;

@@ -6,6 +6,7 @@ using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 public class RunActorsTests
 {
@@ -15,16 +16,12 @@ public class RunActorsTests
     /// loads scene 2 until the camera intro has ended.</summary>
     static playerControl StartRun(int stageId, params int[] items)
     {
-        GameHost.BootToHome();
-        for (int i = 0; i + 1 < items.Length; i += 2)
-            LuaManager.callFunction("localdata/localitemlist", "LocalItemList.ItemChange", items[i], items[i + 1]);
-        GameAttribute.StageId = stageId;
-        SceneController.replaceScene(2);
-        for (int i = 0; i < 600 && GameObject.Find("ui_Fight") == null; i++) Engine.Frame(Dt);
-        Assert.NotNull(GameObject.Find("ui_Fight"));
-        Engine.Frame(Dt);
-        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(Dt);
-        Assert.False(CameraFollow.instace.isFly);
+        GameHost.StartRun(stageId, () =>
+        {
+            for (int i = 0; i + 1 < items.Length; i += 2)
+                LuaManager.callFunction("localdata/localitemlist", "LocalItemList.ItemChange", items[i], items[i + 1]);
+        });
+        GameHost.RunIntro();
         return playerControl.instance;
     }
 
@@ -33,8 +30,6 @@ public class RunActorsTests
         foreach (UILabel l in GameObject.Find("ui_Fight").GetComponentsInChildren<UILabel>(true)) if (l.name == name) return l.text;
         return null;
     }
-
-    static int ItemNum(int id) { return Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", id)[0]); }
 
     static int ItemValue(int id) { return Util.Int(((LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", id)[0])["value"]); }
 
@@ -122,15 +117,6 @@ public class RunActorsTests
         Click("ItemHp");
         Assert.Equal(hp, GameAttribute.gameAttribute.CurRoleHP);
         Assert.Equal(0, ItemNum(70006));
-    }
-
-    static void Tap()
-    {
-        Vector3 at = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Input.MouseDown(at);
-        Engine.Frame(Dt);
-        Input.MouseUp(at);
-        Engine.Frame(Dt);
     }
 
     /// <summary>Once attacks are open: a monster of the track (id and grade as patternsystem sets them) ahead in the
@@ -249,26 +235,10 @@ public class RunActorsTests
         }
     }
 
-    /// <summary>A finger drawn over four frames, as the example's swipe command draws it.</summary>
-    static void Swipe(float x, float y)
-    {
-        Vector3 from = new Vector3(Screen.width / 2, Screen.height / 2, 0), step = new Vector3(x, y, 0);
-        Input.MouseDown(from);
-        Engine.Frame(Dt);
-        for (int i = 1; i <= 3; i++) { Input.MouseMove(from + step * i); Engine.Frame(Dt); }
-        Input.MouseUp(from + step * 3);
-        Engine.Frame(Dt);
-    }
-
     [Fact]
     public void ANewPlayersTutorialRunTeachesEachMoveAndTransformsTheRunner()
     {
         // a new player, offline: home sends the guide's teach stage (149999) after a moment
-        foreach (GameObject go in Engine.AllObjects()) if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-        UNotificationCenter.sharedNotificationCenter().purgeNotificationCenter();
-        UIHome.bEnterHomePage = false;
-        UpdateManager.bDisableGame = 0;
-        UpdateManager.bUpdateGame = 0;
         GameHost.Boot(1);
         Device.NetworkAvailable = false;
         DateTime end = DateTime.UtcNow.AddSeconds(30);

@@ -5,7 +5,6 @@ using System;
 using GameServer;
 using LuaInterface;
 using SimpleFramework;
-using SimpleFramework.Manager;
 using UnityEngine;
 using Xunit;
 using static GameHost;

@@ -1,7 +1,6 @@
 // Daily tasks with the chest, achievements and the reward popups, from the home screen: the
 // screens' claims through clicks, and the rewards landing in the Lua save modules (coins,
 // items in LocalItemList, roles in LocalRoleList).
-using System;
 using LuaInterface;
 using SimpleFramework;
 using UnityEngine;

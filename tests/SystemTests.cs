@@ -4,8 +4,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using GameServer;
-using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using GameServer;
 using ICSharpCode.SharpZipLib.BZip2;
-using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
