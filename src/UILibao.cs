@@ -15,6 +15,8 @@ public class UILibao : UIBase {
     //所有礼包的ids
     public List<int> Ids=null;
     protected Transform[] stars;
+    //礼包角色模型
+    protected GameObject roleModel;
 
     /// <summary>
     /// Gift-pack screen; the pack id arrives as Data[0] from pushUI.
@@ -124,6 +126,13 @@ public class UILibao : UIBase {
             close_button.gameObject.SetActive(false);
 
             desc.GetComponent<UILabel>().text = data["explain"].ToString();
+        } else {
+            // A paid pack reached by Button_next after a free one shows them again.
+            center.FindChild("Button_buy/Sprite_price").gameObject.SetActive(true);
+            center.FindChild("Button_close").gameObject.SetActive(true);
+            if(SimpleFramework.AppConst.AppName == "happyrun") {
+                center.FindChild("Button_buy/libao_button").gameObject.SetActive(true);
+            }
         }
 
         Transform Grid = center.FindChild("Grid");
@@ -131,7 +140,7 @@ public class UILibao : UIBase {
         Transform item = grid.GetChild(0);
         DataDrops dropinfo = new DataDrops(Util.Int(data["drop"]));
         // Grows the grid until it has itemCount-1 cells, since item 0 is shown separately; cells
-        // are never removed when a later pack has fewer items.
+        // left from a pack with more items are hidden below.
         for(int i = 1; i < dropinfo.getItemCount(); i++) {
             if(dropinfo.getItemCount()-1 > grid.GetChildList().Count) {
                 GameObject clone = (GameObject)GameObject.Instantiate(item.gameObject);
@@ -145,6 +154,10 @@ public class UILibao : UIBase {
             DataDrop drop = dropinfo.getItemAtIndex(i);
             if(i == 0) {
                 Transform item1 = center.FindChild("Item" + i.ToString());
+                // The role model of the pack shown before Button_next is removed.
+                if(roleModel != null) {
+                    Destroy(roleModel);
+                }
                 // Drop ids from 10000 up to 19999 are roles: a role model with an effect replaces
                 // the first item slot.
                 if(drop.Id >= 10000 && drop.Id<20000) {
@@ -153,6 +166,7 @@ public class UILibao : UIBase {
                     DataRole dr = new DataRole(drop.Id);
                     UnityEngine.Object roles = AssetsManager.Load("Prefabs/rolers/role_" + dr.ImageId);
                     GameObject obj = (GameObject)GameObject.Instantiate(roles);
+                    roleModel = obj;
                     obj.transform.parent = role.parent;
                     obj.transform.localScale = role.localScale;
                     obj.transform.localPosition = role.localPosition;
@@ -171,6 +185,8 @@ public class UILibao : UIBase {
 
                     item1.gameObject.SetActive(false);
                 } else {
+                    item1.gameObject.SetActive(true);
+                    center.FindChild("Sprite").gameObject.SetActive(false);
                     Transform iconPostion1 = item1.FindChild("cardhead");
                     Transform count1 = item1.FindChild("Label_count");
                     CardHead.setHead(iconPostion1.gameObject, drop.Id);
@@ -181,6 +197,7 @@ public class UILibao : UIBase {
             } else {
                 // Item i fills grid cell i-1 because item 0 has its own slot.
                 Transform itemVar = grid.GetChild(i-1);
+                itemVar.gameObject.SetActive(true);
                 Transform iconPostion = itemVar.transform.FindChild("cardhead");
                 Transform count = itemVar.transform.FindChild("Label_count");
                 CardHead.setHead(iconPostion.gameObject, drop.Id);
@@ -189,6 +206,9 @@ public class UILibao : UIBase {
                 Transform text1 = itemVar.transform.FindChild("Label_name");
                 text1.GetComponent<UILabel>().text = drop.Name;
             }
+        }
+        for(int i = Mathf.Max(dropinfo.getItemCount() - 1, 0); i < grid.GetChildList().Count; i++) {
+            grid.GetChild(i).gameObject.SetActive(false);
         }
         
     }
@@ -213,9 +233,11 @@ public class UILibao : UIBase {
                 }
                 UIController.popUI();
                 UIRewardLayer.getReward(l_drop);
-                // Registered after getReward; when the reward is closed, daojuCallback sends the
-                // guide to the "shoufeilibao" step.
-                UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
+                // Registered after getReward, only at the "mianfeilibao" guide step; when the
+                // reward is closed, daojuCallback sends the guide to the "shoufeilibao" step.
+                if(guideindex == Util.Int(table["mianfeilibao"].ToString())) {
+                    UIDaojuReward.setCallBack(new UIDaojuReward.DaojuRewardCallback(daojuCallback));
+                }
             } else {
                 // Purchase returns at once, the result arrives in callback, and the guide step
                 // advances before that result is known.
