@@ -107,8 +107,10 @@ public class UIDaojuReward : UIBase {
             LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideDonext", 0);
             UIController.popUI();
             if(Callback != null) {
-                Callback(0);
+                // Cleared before the call, so a callback that registers the next one keeps it.
+                DaojuRewardCallback callback = Callback;
                 Callback = null;
+                callback(0);
             }
             int index = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideIndex", 0)[0]);
             LuaTable table = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable", 0)[0];

@@ -46,10 +46,15 @@ public class UIRewardLayer : UIBase
                 for (int i = 1; i < param.Length; i++)
                 {
                     DataDrops dDrops = new DataDrops((int)param[i]);
-                    // If the first drop has no items the inner loop never runs, so nothing from
-                    // the later ids is added.
                     for (int j = 0; j < dDrops.Items.Count; j++)
                     {
+                        // While the merged list is empty the inner loop cannot run, so the item is
+                        // appended here.
+                        if (dataDrops.Items.Count == 0)
+                        {
+                            dataDrops.Items.Add(dDrops.Items[j]);
+                            continue;
+                        }
                         for (int k = 0; k < dataDrops.Items.Count; k++)
                         {
                             if (dataDrops.Items[k].Id == dDrops.Items[j].Id)
@@ -148,8 +153,13 @@ public class UIRewardLayer : UIBase
             {
                 DataDrop temp = data_role[i];
                 int roleType = DataRole.getRoleType(temp.Id);
-                // When no roles are owned, roleInfo is empty, this loop never runs and the new
-                // character is not added.
+                // When no roles are owned, roleInfo is empty and the loop below cannot run, so the
+                // new character is added here.
+                if (roleInfo.Count == 0)
+                {
+                    LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", temp.Id, true);
+                    continue;
+                }
                 for (int j = 0; j < roleInfo.Count; j++)
                 {
                     if (roleInfo.ContainsKey(roleType))
