@@ -64,7 +64,7 @@ public class CharacterLevelUp : UIBase
     private void ListenNotification()
     {
         string name = AppConst.AppName;
-        if (name == "happyrun")
+        if (name == "happyrun" || name == "doulong")
         {
             UNotificationCenter.sharedNotificationCenter().addObserver("Msg_UIChange", GameEventCallback);
         }
@@ -73,7 +73,7 @@ public class CharacterLevelUp : UIBase
     void OnDestroy()
     {
         string name = AppConst.AppName;
-        if (name == "happyrun")
+        if (name == "happyrun" || name == "doulong")
         {
             UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_UIChange", GameEventCallback);
         }
@@ -214,7 +214,7 @@ public class CharacterLevelUp : UIBase
                 int type = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_RoleUpgradeLevel")[0]);
                 LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", type, Util.Int(m_role["level"]));
                 SoundManager.Instance.PlayEffect("levelup");
-                int nextLevel = Util.Int(m_role["level"]) + 1;
+                int nextLevel = Util.Int(m_role["level"]);
                 PlayLevelUpEffect();
                 PluginUmeng.EventWithAttributes("JSLvupNum", new string[]{"name", m_role["name"].ToString(), "level", nextLevel.ToString()});
             }
@@ -664,7 +664,6 @@ public class CharacterLevelUp : UIBase
         GameObject skill1Object = GetGameObjectByName("upgrade1Money");
         UILabel skill1Upgrade = skill1Object.GetComponent<UILabel>();
         skill1Upgrade.text = m_skill1.UpgradeCost.ToString();
-        PluginUmeng.EventWithAttributes("JSactskillNum", new string[]{"name", m_role["name"].ToString(), "skill", m_skill1.Name, "level", "1"});
         if(m_skill1.Level >= m_skill1.LevelMax)
         {
             GameObject skill1 = GetGameObjectByName("Skill1LevelUp");
@@ -683,7 +682,6 @@ public class CharacterLevelUp : UIBase
         GameObject skill2Object = GetGameObjectByName("upgrade2Money");
         UILabel skill2Upgrade = skill2Object.GetComponent<UILabel>();
         skill2Upgrade.text = m_skill2.UpgradeCost.ToString();
-        PluginUmeng.EventWithAttributes("JSpassskillNum", new string[]{"name", m_role["name"].ToString(), "skill", m_skill2.Name, "level", "1"});
         if (m_skill2.Level >= m_skill2.LevelMax)
         {
             GameObject skill2LevelUpObject = GetGameObjectByName("Skill2LevelUp");
@@ -706,6 +704,7 @@ public class CharacterLevelUp : UIBase
             int skill1Id1 = Util.Int(lcurrole1["m_Skill1"]);
             m_skill1 = new DataSkill(skill1Id1);
             UpdateSkill1();
+            PluginUmeng.EventWithAttributes("JSactskillNum", new string[]{"name", m_role["name"].ToString(), "skill", m_skill1.Name, "level", m_skill1.Level.ToString()});
         }
         else
         {
@@ -728,6 +727,7 @@ public class CharacterLevelUp : UIBase
             int skill2Id1 = Util.Int(lcurrole1["m_Skill2"]);
             m_skill2 = new DataSkill(skill2Id1);
             UpdateSkill2();
+            PluginUmeng.EventWithAttributes("JSpassskillNum", new string[]{"name", m_role["name"].ToString(), "skill", m_skill2.Name, "level", m_skill2.Level.ToString()});
         }
         else
         {
