@@ -145,6 +145,11 @@ public class UIHome : UIBase
                         // path directly.
                         sendLogin();
                     }
+                    else
+                    {
+                        // No login follows a failed registration, so the connection is closed here.
+                        NetworkManager.getInstance().CloseNetwork();
+                    }
                 }
                 break;
             case "Login":

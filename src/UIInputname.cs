@@ -74,12 +74,7 @@ public class UIInputname : UIBase
         string protoName = string.Empty;
         byte[] data = null;
 
-        //修改名字，存储至newName
-        Transform tInput = transform.FindChild("Anchor_center/Input");
-        // The input is read again at send time, so the stored name is whatever the field holds
-        // now, not at the click.
-        newName = tInput.GetComponent<UIInput>().value;
-
+        // newName keeps the name read and length-checked at the click.
         //通知服务器
         protoName = "ChangeName";
         data = LuaManager.getLuaSendData(protoName, id,newName);
