@@ -74,7 +74,12 @@ public class UIInputname : UIBase
         string protoName = string.Empty;
         byte[] data = null;
 
-        // newName keeps the name read and length-checked at the click.
+        //修改名字，存储至newName
+        Transform tInput = transform.FindChild("Anchor_center/Input");
+        // The field is set back to the name read and length-checked at the click, which is the
+        // one sent and stored.
+        tInput.GetComponent<UIInput>().value = newName;
+
         //通知服务器
         protoName = "ChangeName";
         data = LuaManager.getLuaSendData(protoName, id,newName);
