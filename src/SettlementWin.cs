@@ -445,7 +445,16 @@ public class SettlementWin : UIBase {
             }
         }
 
-        Invoke("ShowMission3Complete", 0.5f);
+        for (int i = 0; i < count; i++)
+        {
+            if (FightUIControll.m_instance.m_completeIndex[i] == 2)
+            {
+                Invoke("ShowMission3Complete", 0.5f);
+                return;
+            }
+        }
+
+        GetStageReward();
     }
 
 

@@ -49,6 +49,22 @@ public class PauseReviveSettlementTests
         return Util.Int(LuaManager.callFunction(module, function, args)[0]);
     }
 
+    /// <summary>The stage's ld_stage row with the given mission ids (stagemission_id1..3, columns 8-10): the table
+    /// made again from its rows by the game's CreateXlsTable and registered as the data module is at load.</summary>
+    static void SetStageMissions(int stageId, int mission1, int mission2, int mission3)
+    {
+        LuaManager.Instance.getMgr().DoString(
+            "local cols, rows, keys = {}, {}, { LuaData_stage.getKeysInfo() } " +
+            "for i = 1, #keys, 2 do cols[#cols + 1] = keys[i] end " +
+            "for i = 1, LuaData_stage.getValuesCount() do " +
+            "  local row = { LuaData_stage.getValueByIndex(i) } " +
+            "  if row[1] == " + stageId + " then row[8], row[9], row[10] = " + mission1 + ", " + mission2 + ", " + mission3 + " end " +
+            "  rows[i] = row " +
+            "end " +
+            "LuaData_stage = CreateXlsTable(cols, rows) " +
+            "RegisterLuaData('xlsdata/ld_stage', { LuaData_stage = LuaData_stage })");
+    }
+
     [Fact]
     public void PauseStopsTheRunShowsTheMissionsAndContinueCountsDown()
     {
@@ -301,6 +317,27 @@ public class PauseReviveSettlementTests
         Assert.Equal(1, FightUIControll.m_instance.GetStarNum());
         Assert.Null(GameObject.Find("Star2Shine"));
         Assert.Equal(3, LuaInt("localdata/localstagedata", "LocalStageData.getStarByStageid", 150000));
+        Assert.Equal(diamonds, Saved("m_Diamond"));
+    }
+
+    [Fact]
+    public void AStageWonWithNoMissionDoneMarksNoneAndPaysNoReward()
+    {
+        // the first stage with a score mission (1002: 5000) in the third slot instead of reaching the home
+        playerControl player = StartRunPastIntro(150000, () => SetStageMissions(150000, 1001, 1004, 1002));
+        int diamonds = Saved("m_Diamond");
+        PlaceHome(player);
+        Transform win = WaitFor("ui_SettlementWin", 360).transform;
+        Engine.Frame(Dt);
+        Assert.Empty(FightUIControll.m_instance.m_completeIndex);
+        Assert.Equal("3.积分达到5000", Text("Mission3Name"));
+
+        // the buttons come back with no mission marked and no reward paid
+        WaitFor("ButtonContinue", 120);
+        Engine.RunFrames(60);
+        Assert.Null(GameObject.Find("ui_daojureward"));
+        Assert.False(win.Find("Anchor_Center/mission3/Complete3").gameObject.activeSelf);
+        Assert.Equal(0, LuaInt("localdata/localstagedata", "LocalStageData.GetRewardByIndex", 150000, 3));
         Assert.Equal(diamonds, Saved("m_Diamond"));
     }
 
