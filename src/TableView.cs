@@ -44,6 +44,8 @@ public class TableView : UIBase
 	protected UIPanel m_panel;
 	// 原始位置
 	protected Vector3 m_position = Vector3.one;
+	// 单元数为0时移出容器保留的模板单元
+	protected Transform m_template;
 
 	/// <summary>
 	/// Loads the prefab from Resources and parents it; dividing position by the parent's x scale
@@ -98,13 +100,14 @@ public class TableView : UIBase
     // 设置tableview单元数目
     public void setCellNumber(int count)
     {
-        // The first child acts as the template for new cells, so the grid must keep at least one
-        // child; with none, the throw lands in the catch below and nothing changes.
+        // The first child acts as the template for new cells. A count of 0 moves it out of the
+        // grid, hidden, and the next growth puts it back as cell 0; with neither, the throw lands
+        // in the catch below and nothing changes.
         try
         {
             Transform grid = this.getContainer();
             int childCount = grid.childCount;
-            if (childCount <= 0)
+            if (childCount <= 0 && m_template == null)
             {
                 throw new System.Exception();
             }
@@ -115,11 +118,24 @@ public class TableView : UIBase
             else if (childCount > count)
             {
                 // 移除数据
-                for (int i = childCount - 1; i >= count; --i)
+                for (int i = childCount - 1; i >= count && i > 0; --i)
                 {
                     GameObject.DestroyImmediate(grid.GetChild(i).gameObject);
                 }
+                if (count <= 0)
+                {
+                    m_template = grid.GetChild(0);
+                    m_template.parent = this.transform;
+                    m_template.gameObject.SetActive(false);
+                }
                 return;
+            }
+            if (childCount <= 0)
+            {
+                m_template.parent = grid;
+                m_template.gameObject.SetActive(true);
+                m_template = null;
+                childCount = 1;
             }
             Transform cell = grid.GetChild(0);
             cell.name = "item0";

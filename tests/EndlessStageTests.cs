@@ -225,6 +225,21 @@ public class EndlessStageTests
     }
 
     [Fact]
+    public void TheStageListEmptiedAndFilledAgainBuildsItsCells()
+    {
+        GameHost.BootToHome();
+        Click("Button_mode1");
+        TableView list = GameObject.Find("ui_stage").GetComponent<UIStage>().script;
+        list.setCellNumber(0);
+        Assert.Equal(0, list.getCellNumber());
+        list.setCellNumber(3);
+        list.Reload();
+        Assert.Equal(3, list.getCellNumber());
+        Assert.Equal("1", Text("list_stage/Grid/item2/StageNode0/stagenum"));
+        Assert.Equal("12", Text("list_stage/Grid/item1/StageNode0/stagenum"));
+    }
+
+    [Fact]
     public void AStageRunFromTheMapEndsAtItsHomeWithTheBarFull()
     {
         GameHost.BootToHome();
