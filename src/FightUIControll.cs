@@ -715,13 +715,13 @@ public class FightUIControll : UIBase {
 
     /// <summary>
     /// Slides the banner toward x = −180 with a fixed share of the gap per frame, then hides it.
-    /// Lerp only comes near the target without reaching it, so the node is hidden once it passes
-    /// the loop test, which depends on frame timing.
+    /// Lerp only comes near the target without reaching it, so the node is hidden once it is
+    /// within one unit of it, about 3 s after it starts.
     /// </summary>
     private IEnumerator MoveMissionNodeRight()
     {
         
-        while (m_missionNode.transform.localPosition.x < -180)
+        while (m_missionNode.transform.localPosition.x < -181)
         {
             m_missionNode.transform.localPosition = Vector3.Lerp(m_missionNode.transform.localPosition, new Vector3(-180, 325, 0), 2 * Time.deltaTime);
             yield return 0;
@@ -1500,7 +1500,7 @@ public class FightUIControll : UIBase {
 
                 UpdateHp();
 
-                StartCoroutine(SecondSkillCD());
+                StartCoroutine("SecondSkillCD");
                 break;
             case 5:
                 LuaTable m_LocalInfo1 = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
@@ -1521,7 +1521,7 @@ public class FightUIControll : UIBase {
 
     public void StartSecondCD()
     {
-        StartCoroutine(SecondSkillCD());
+        StartCoroutine("SecondSkillCD");
     }
     private void initItem()
     {
@@ -1589,6 +1589,7 @@ public class FightUIControll : UIBase {
         m_skill1IsReady = true;
         m_cover1.fillAmount = 0;
         StopCoroutine("SecondSkillCD");
+        CancelInvoke("StartSecondCD");
         initSecondSkill();
     }
 	/// <summary>

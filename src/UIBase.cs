@@ -30,7 +30,7 @@ public class UIBase : ObjectBase
 
 	/// <summary>
 	/// Uses the tighter axis: if the screen is relatively wider than 640x960 only the height is
-	/// fitted, e.g. 1280x960 gives x 2 over y 1. fitWidth is always true.
+	/// fitted, e.g. 1280x960 gives x 2 over y 1. fitHeight is always true.
 	/// </summary>
 	protected void Init()
 	{
@@ -40,7 +40,7 @@ public class UIBase : ObjectBase
 		bool fitHeight = true;
 		if(xRate > yRate)
 		{
-			fitHeight = false;
+			fitWidth = false;
 		}
 		UIRoot uiRoot = this.GetComponent<UIRoot>();
 		if(uiRoot != null)
@@ -242,13 +242,13 @@ public class UIBase : ObjectBase
     public virtual List<UIButton> getButtonsFromTableView(Transform tableview)
     {
         List<UIButton> buttons = new List<UIButton>();
-        UIScrollView scroll = this.transform.GetComponent<UIScrollView>();
+        UIScrollView scroll = tableview.GetComponent<UIScrollView>();
         if (scroll != null)
         {
-            int childCount = this.transform.childCount;
+            int childCount = tableview.childCount;
             for (int i = 0; i < childCount; ++i)
             {
-                Transform child = this.transform.GetChild(i);
+                Transform child = tableview.GetChild(i);
                 List<UIButton> bts = this.getButtons(child);
                 if (bts.Count > 0)
                 {

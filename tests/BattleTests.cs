@@ -61,6 +61,32 @@ public class BattleTests
         Assert.Equal((coins + 100).ToString(), Label("CoinLabel"));
         Assert.Contains(0, FightUIControll.m_instance.m_completeIndex);
         Assert.Equal("收集100个金币", Label("MissionName"));
+
+        // its banner slides in, stays a moment and goes
+        GameObject banner = GameObject.Find("ui_Fight/Anchor_Top/MissionNode");
+        Assert.True(banner.activeSelf);
+        Engine.RunFrames(60);
+        Assert.True(banner.activeSelf);
+        Assert.InRange(banner.transform.localPosition.x, -300f, -180f);
+        Engine.RunFrames(180);
+        Assert.False(banner.activeSelf);
+    }
+
+    [Fact]
+    public void OnAScreenWiderThanTheDesignTheFightScreenFitsItsHeight()
+    {
+        Screen.width = 1280;
+        try
+        {
+            StartRun(150000);
+            UIRoot root = GameObject.Find("ui_Fight").GetComponent<UIRoot>();
+            Assert.True(root.fitHeight);
+            Assert.False(root.fitWidth);
+        }
+        finally
+        {
+            Screen.width = 640;
+        }
     }
 
     [Fact]
