@@ -39,7 +39,8 @@ public class AssetsManager {
 
     /// <summary>
     /// Applies a BsDiff patch to oldFile and writes the result to newFile. All three names are
-    /// taken relative to WritePath.
+    /// taken relative to WritePath. A missing file is logged and thrown on to the caller; a
+    /// missing patch leaves no newFile behind.
     /// </summary>
     public static void buildPatch(string oldFile, string newFile, string patchFile)
     {
@@ -59,6 +60,12 @@ public class AssetsManager {
         catch (FileNotFoundException e)
         {
             Debug.LogError(e);
+            // With oldFile there, newFile was created before the patch was found missing.
+            if (File.Exists(oldFile))
+            {
+                File.Delete(newFile);
+            }
+            throw;
         }
     }
 

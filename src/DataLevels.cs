@@ -36,6 +36,8 @@ public class DataLevels : XlsDataBase
 	protected int m_rocketState = 0;
 
 	public static string LUANAME = "xlsdata/ld_stage";
+	// The level of the stage last started, whose observers are removed when the next one starts.
+	protected static DataLevels s_current = null;
 	public DataLevels(int levelId)
 	{
 		int scene_id = Util.Int(LuaManager.callFunction("xlsdata/ld_stage", "LuaData_stage.quickseekValue", levelId, "scene_id")[0]);
@@ -86,6 +88,16 @@ public class DataLevels : XlsDataBase
 		m_bossState = false;
 		m_bossRoadState = false;
 		m_dataUnit = new List<DataUnit>();
+		if (s_current != null)
+		{
+			UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BossDead", s_current.MsgCallback);
+			UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_RocketPrepare", s_current.MsgCallback);
+			UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_RocketTimeEnd", s_current.MsgCallback);
+			UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_StageFinish", s_current.MsgCallback);
+			// Nothing is left for its finalizer to remove.
+			GC.SuppressFinalize(s_current);
+		}
+		s_current = this;
 		UNotificationCenter.sharedNotificationCenter().addObserver("Msg_BossDead", MsgCallback);
 		UNotificationCenter.sharedNotificationCenter().addObserver("Msg_RocketPrepare", MsgCallback);
 		UNotificationCenter.sharedNotificationCenter().addObserver("Msg_RocketTimeEnd", MsgCallback);
@@ -97,8 +109,8 @@ public class DataLevels : XlsDataBase
 		LuaManager.Instance.getMgr().LuaGC();
 	}
 	/// <summary>
-	/// Observers are removed only when the finalizer runs. Until the object is collected, the
-	/// notification center can still call MsgCallback on an instance from an earlier stage.
+	/// The notification center's delegates keep a level reachable while it is registered, so its
+	/// observers are removed when the next level is created (see s_current), not here.
 	/// </summary>
 	~DataLevels()
 	{

@@ -102,14 +102,19 @@ public class DataMission : XlsDataBase
 	}
 
 	/// <summary>
-	/// Throws when the stage has no missions. Loops forever when the stage has fewer than three,
-	/// because three distinct indices are needed.
+	/// Throws when the stage has no missions. A stage with fewer than three gives all of its
+	/// missions, because three distinct indices are needed.
 	/// </summary>
 	public static List<int> randomMission(int stage)
 	{
 		Arrange();
 		List<int> vec = new List<int>();
 		int count = m_MissionInfo[stage].Count;
+		if (count < 3)
+		{
+			vec.AddRange(m_MissionInfo[stage]);
+			return vec;
+		}
 		int index1 = 0;
 		int index2 = 0;
 		int index3 = 0;

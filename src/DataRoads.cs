@@ -96,11 +96,11 @@ public class DataRoads : XlsDataBase
                 NextRoadList.Add(ret);
             }
         }
-        // History length is one less than the number of entries, capped at 5, so at least one
-        // branch always stays unused. Example: 3 entries keep 2 in history, 8 entries keep 5. The
-        // count includes entries of zero or less that were not added to the list.
-        RoadIndexHistoryCount = count - 1;
-        if (count > 5)
+        // History length is one less than the number of roads in the list, capped at 5, so at least
+        // one branch always stays unused. Example: 3 roads keep 2 in history, 8 roads keep 5.
+        // Entries of zero or less were not added to the list and are not counted.
+        RoadIndexHistoryCount = NextRoadList.Count - 1;
+        if (RoadIndexHistoryCount > 5)
         {
             RoadIndexHistoryCount = 5;
         }

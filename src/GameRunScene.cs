@@ -46,6 +46,8 @@ public class GameRunScene : UIBase
 
         LuaTable roledataValue	= (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", new object[] { CurRoleId })[0];
         int roleImage			= Util.Int(roledataValue["image"]);
+        // The row is a new reference each call; LocalPlayerInfo is LuaManager's cached table and stays.
+        roledataValue.Dispose();
         
         // The player prefab comes from the role's image id, so roleImage 10000 gives
         // "Prefabs/player/player_10000".

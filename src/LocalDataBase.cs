@@ -233,8 +233,7 @@ public class LocalDataBase
 		{
 			Debug.LogException(e);
 		}
-		// The literal 0 boxes as an int, not a char, so casting this result to char would throw.
-		return 0;
+		return (char)0;
 	}
 	
 	protected object StringToByte (string str)
@@ -301,9 +300,9 @@ public class LocalDataBase
 
 	protected object StringToIntArray(string str)
 	{
-		// Splits on '|', the separator ArrayListToString writes. An empty string yields one empty
-		// element, parsed as 0, so an empty list reads back as a one-item list.
-		string[] args = str.Split("|"[0]);
+		// Splits on '|', the separator ArrayListToString writes. Empty pieces are dropped, so the
+		// empty string an empty list is written as reads back as an empty list.
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -317,7 +316,7 @@ public class LocalDataBase
 	
 	protected object StringToFloatArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -331,7 +330,7 @@ public class LocalDataBase
 	
 	protected object StringToDoubleArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -345,7 +344,7 @@ public class LocalDataBase
 	
 	protected object StringToByteArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -359,7 +358,7 @@ public class LocalDataBase
 	
 	protected object StringToLongArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -373,7 +372,7 @@ public class LocalDataBase
 	
 	protected object StringToUIntArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)
@@ -387,7 +386,7 @@ public class LocalDataBase
 
 	protected object StringToULongArray(string str)
 	{
-		string[] args = str.Split("|"[0]);
+		string[] args = str.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
 		int length = args.Length;
 		ArrayList returnArray = new ArrayList();
 		for (int i = 0; i < length; i++)

@@ -20,6 +20,11 @@ public class LuaLoader : UIBase
 	{
 		Application.targetFrameRate = 60;
 		DontDestroyOnLoad(this);
+		m_types = new Dictionary<string, Type>();
+		foreach (Type type in Assembly.GetExecutingAssembly().GetTypes())
+		{
+			m_types[type.Name] = type;
+		}
 		LuaManager.newInstance();
 		InitLuaLoader();
 

@@ -17,7 +17,8 @@ public class LuaTableHelper
 
     /// <summary>
     /// String keys become attributes and nested tables become child elements. A table whose first
-    /// key parses as an integer is saved as a list of "child" elements.
+    /// key parses as an integer is saved as a list of "child" elements; number and string items
+    /// are saved as the child's text.
     /// </summary>
     static public XmlElement ToXml(LuaTable table, string elementName)
     {
@@ -77,7 +78,7 @@ public class LuaTableHelper
             object key0Value = keysList[0];
             object valueTemp = table[key0Value];
             string valueTypeName = valueTemp.GetType().Name;
-            if (valueTypeName != "LuaTable")
+            if (valueTypeName != "LuaTable" && valueTypeName != "Double" && valueTypeName != "String")
             {
                 Debug.LogError(string.Format("LuaTableHelper ToXml data array valueTypeName format error:{0},{1}", key0Value.ToString(), valueTypeName));
 
@@ -100,6 +101,11 @@ public class LuaTableHelper
                 {
                     Debug.LogError(string.Format("LuaTableHelper ToXml data array value format error:{0},{1},{2}", key.ToString(), valueTypeName, valueTypeName2));
                     return null;
+                }
+                if (valueTypeName != "LuaTable")
+                {
+                    XmlHelper.addChildElement(LocalDataManager.DataDoc, element, "child", value.ToString());
+                    continue;
                 }
                 LuaTable tableTemp = (LuaTable)value;
                 XmlElement xmlEle = ToXml(tableTemp, "child");
@@ -175,9 +181,22 @@ public class LuaTableHelper
 
             object valueTemp = table[key0Value];
             string valueTypeName = valueTemp.GetType().Name;
-            if (valueTypeName != "LuaTable")
+            if (valueTypeName != "LuaTable" && valueTypeName != "Double" && valueTypeName != "String")
             {
                 Debug.LogError(string.Format("LuaTableHelper ToXml data array valueTypeName format error:{0},{1}", key0Value.ToString(), valueTypeName));
+            }
+            // Number and string items are read from each child's text, in child order from index 1.
+            if (valueTypeName == "Double" || valueTypeName == "String")
+            {
+                XmlNodeList valueList = xmlElement.ChildNodes;
+                for (int i = 0; i < valueList.Count; i++)
+                {
+                    if (valueTypeName == "Double")
+                        table[i + 1] = double.Parse(valueList[i].InnerText);
+                    else
+                        table[i + 1] = valueList[i].InnerText;
+                }
+                return;
             }
             // The first array element serves as a template for every element read from XML.
             LuaTable tableTemp = (LuaTable)valueTemp;

@@ -66,6 +66,7 @@ public class ObjectBase : MonoBehaviour
 	{
 		if(m_invokeFunc.ContainsKey(funcName))
 		{
+			m_invokeFunc[funcName].Func.Dispose();
 			m_invokeFunc.Remove(funcName);
 		}
 		
@@ -179,10 +180,17 @@ public class ObjectBase : MonoBehaviour
 	public void InvokeLuaCallback()
 	{
 		List<string> removeFuncName = new List<string>();
-		foreach(var func in m_invokeFunc)
+		// A copy is walked, so a callback may schedule or cancel timers on this object; a timer
+		// cancelled by an earlier callback of this pass is skipped.
+		foreach(var func in new List<KeyValuePair<string, InvokeFunc>>(m_invokeFunc))
 		{
 			InvokeFunc f = func.Value;
-			f.LoopTime += Time.deltaTime * 10;
+			if(!m_invokeFunc.ContainsKey(func.Key) || m_invokeFunc[func.Key] != f)
+			{
+				continue;
+			}
+			// This runs every 0.2 s (see InvokeRepeating above).
+			f.LoopTime += 0.2f;
 			
 			float repeatTime = f.RepeatTime;
 			if(f.bFirst)
@@ -196,8 +204,8 @@ public class ObjectBase : MonoBehaviour
 				f.bFirst = false;
 				f.LoopTime = 0f;
 				
-				// 只调用一次
-				if(f.RepeatTime <= 0)
+				// 只调用一次 (unless the callback cancelled it or scheduled another under its name)
+				if(f.RepeatTime <= 0 && m_invokeFunc.ContainsKey(func.Key) && m_invokeFunc[func.Key] == f)
 				{
 					removeFuncName.Add(func.Key);
 					f.Func.Dispose();
@@ -206,7 +214,8 @@ public class ObjectBase : MonoBehaviour
 		}
 		foreach(var key in removeFuncName)
 		{
-			m_invokeFunc.Remove(key);
+			// Also stops the 0.2 s callback once no timer is left, so the next one does not start a second.
+			CancelInvokeLua(key);
 		}
 	}
 
@@ -273,7 +282,10 @@ public class ObjectBase : MonoBehaviour
 					func = mgr.GetLuaFunction(strFunc);
 					data.setFunction(strFunc, func);
 				}
-				break;
+				if(func != null)
+				{
+					break;
+				}
 			}
 		}
 	}

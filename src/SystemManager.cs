@@ -64,7 +64,7 @@ public class SystemManager : ObjectBase
             showMessageBox("警告", "是否退出游戏?", "是", "取消");
         }
 
-        float curFps = 1.0f / Time.deltaTime;
+        float curFps = 1.0f / Time.unscaledDeltaTime;
         m_fps = string.Format("{0:F2}", curFps);
     }
 
@@ -87,11 +87,13 @@ public class SystemManager : ObjectBase
             catch (Exception e)
             {
                 Debug.LogException(e);
+                // No exit handling is shown, so the game goes on as after a cancel.
+                keyPadCallback("1");
             }
             return;
         }
         // m_bQuit blocks a second native dialog while one is open; it is reset only in
-        // keyPadCallback.
+        // keyPadCallback (also called as a cancel when the dialog cannot be shown).
         if (!m_bQuit)
         {
             m_bQuit = true;
@@ -103,6 +105,9 @@ public class SystemManager : ObjectBase
             catch (Exception e)
             {
                 Debug.LogException(e);
+                // No dialog is shown, so the game goes on as after a cancel.
+                keyPadCallback("1");
+                return;
             }
 
             m_bQuit = true;

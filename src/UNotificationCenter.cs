@@ -166,13 +166,14 @@ public class UNotificationCenter
     //-----------------------
     public void postNotification(string name, params object[] param)
     {
-        // The count is taken up front. A handler that removes an observer by handler shrinks the
-        // list during the loop, so the loop also stops at the list's end; an entry can be skipped.
-        int count = m_observers.Count;
-        for (int i = 0; i < count && i < m_observers.Count; i++)
+        // A copy of the list is walked, so a handler may add or remove observers or purge the hub:
+        // observers added during the post are not called, removed ones are not called any more.
+        List<UNotificationObserver> observers = new List<UNotificationObserver>(m_observers);
+        int count = observers.Count;
+        for (int i = 0; i < count; i++)
         {
-            UNotificationObserver observer = m_observers[i];
-            if (observer.getName() == name)
+            UNotificationObserver observer = observers[i];
+            if (observer.getName() == name && m_observers.Contains(observer))
             {
                 observer.performSelector(param);
             }

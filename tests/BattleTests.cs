@@ -228,4 +228,61 @@ public class BattleTests
         go.transform.position = player.position + player.forward * 2;
         return go;
     }
+
+    /// <summary>Observers of the hub's message whose handler belongs to an object of the given type.</summary>
+    static int Observers(string msg, System.Type target)
+    {
+        var list = (System.Collections.Generic.List<UNotificationObserver>)typeof(UNotificationCenter)
+            .GetField("m_observers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(UNotificationCenter.sharedNotificationCenter());
+        return list.FindAll(o => o.getName() == msg && o.getHandler() != null && o.getHandler().Target != null
+            && o.getHandler().Target.GetType() == target).Count;
+    }
+
+    [Fact]
+    public void ANextRoadListWithAZeroEntryKeepsGivingRoadsAndANewStageReleasesTheOldLevel()
+    {
+        // scene 1's second grade without its boss, where the pieces that go on to 2001 or 2002 also list an empty
+        // ("0") entry
+        StartRun(150000, () =>
+        {
+            LuaScriptMgr lua = LuaManager.Instance.getMgr();
+            lua.DoString(@"
+                local get = LuaData_scene.getValueTableByIndex
+                LuaData_scene.getValueTableByIndex = function(i)
+                    local t = get(i)
+                    if t ~= nil and t.id == 1 and t.grade == 1 then
+                        t.boss_obstacle_id = 0
+                        if t.next_road_id == '2001|2002' then t.next_road_id = '2001|2002|0' end
+                    end
+                    return t
+                end");
+            // the table's functions are taken by name once, when its script is loaded
+            LuaManager.Instance["xlsdata/ld_scene"].setFunction("LuaData_scene.getValueTableByIndex", lua.GetLuaFunction("LuaData_scene.getValueTableByIndex"));
+        });
+        patternsystem track = GameObject.Find("trag").GetComponent<patternsystem>();
+        Assert.Equal(7, track.road_list.Count);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        RunIntro();
+        for (int i = 0; i < 60 * 60 && track.road_index < 12; i++) Engine.Frame(Dt);
+        Assert.True(track.road_index >= 12);
+        Assert.Equal(7, track.road_list.Count);
+
+        // the next stage builds a new level; the old one no longer listens
+        Assert.Equal(1, Observers("Msg_BossDead", typeof(DataLevels)));
+        DataLevels old = track.Level_DataLevels;
+        GameAttribute.StageId = 150000;
+        SceneController.replaceScene(2);
+        patternsystem next = null;
+        for (int i = 0; i < 600 && (next == null || next.Level_DataLevels == null); i++)
+        {
+            Engine.Frame(Dt);
+            next = GameObject.Find("trag") == null ? null : GameObject.Find("trag").GetComponent<patternsystem>();
+            if (next == track) next = null;
+        }
+        Assert.NotNull(next.Level_DataLevels);
+        Assert.NotSame(old, next.Level_DataLevels);
+        foreach (string msg in new[] { "Msg_BossDead", "Msg_RocketPrepare", "Msg_RocketTimeEnd", "Msg_StageFinish" })
+            Assert.Equal(1, Observers(msg, typeof(DataLevels)));
+    }
 }

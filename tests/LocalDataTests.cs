@@ -1,5 +1,7 @@
 // The player's save: Lua localdata modules saved through LocalDataManager (XML, DES) under Util.LuaPath().
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using LuaInterface;
 using SimpleFramework;
 using Xunit;
@@ -44,5 +46,39 @@ public class LocalDataTests
         Assert.Equal("y", ((LuaTable)rows[2])["m_v"]);
         Assert.Equal(7.0, ((LuaTable)fresh["m_inner"])["m_deep"]);
         Assert.Equal(5.0, fresh["m_new"]);
+    }
+
+    [Fact]
+    public void ArraysOfNumbersAndStringsRoundTrip()
+    {
+        GameHost.BootLua();
+        LuaTable data = (LuaTable)LuaManager.Instance.getMgr().DoString(@"
+            return { m_ids = { 3, 5, 8 }, m_names = { 'a', '', 'c' }, m_rows = { { m_list = { 1.5, 2 } } } }")[0];
+        LocalDataManager.saveData(data, "TestArrays");
+
+        LuaTable fresh = (LuaTable)LuaManager.Instance.getMgr().DoString(@"
+            return { m_ids = { 0 }, m_names = { '' }, m_rows = { { m_list = { 0 } } } }")[0];
+        Assert.True(LocalDataManager.readData(fresh, "TestArrays"));
+        LuaTable ids = (LuaTable)fresh["m_ids"];
+        Assert.Equal(3, ids.Count);
+        Assert.Equal(8.0, ids[3]);
+        LuaTable names = (LuaTable)fresh["m_names"];
+        Assert.Equal(3, names.Count);
+        Assert.Equal("", names[2]);
+        Assert.Equal("c", names[3]);
+        LuaTable list = (LuaTable)((LuaTable)((LuaTable)fresh["m_rows"])[1])["m_list"];
+        Assert.Equal(1.5, list[1]);
+        Assert.Equal(2.0, list[2]);
+    }
+
+    [Fact]
+    public void AnEmptyNumberListReadsBackEmpty()
+    {
+        MethodInfo read = typeof(LocalDataBase).GetMethod("StringToObject", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo write = typeof(LocalDataBase).GetMethod("ArrayListToString", BindingFlags.NonPublic | BindingFlags.Instance);
+        LocalDataBase item = new LocalDataBase();
+        string saved = (string)write.Invoke(item, new object[] { new ArrayList() });
+        Assert.Empty((ArrayList)read.Invoke(item, new object[] { "ArrayList_Int32", saved }));
+        Assert.Equal(new ArrayList { 1, 2 }, (ArrayList)read.Invoke(item, new object[] { "ArrayList_Int32", "1|2" }));
     }
 }

@@ -20,4 +20,16 @@ public class StartUpTests
         Assert.False(facade.HasProxy(SocketProxy.NAME));
         facade.RegisterProxy(new SocketProxy());
     }
+
+    [Fact]
+    public void TheLuaLoaderCreatesAGameClassByName()
+    {
+        GameHost.Boot();
+        LuaLoader loader = GameObject.Find("LuaLoader").GetComponent<LuaLoader>();
+        ExternClass info = loader.CreateInstance("VersionInfo");
+        Assert.NotNull(info);
+        Assert.Equal("VersionInfo", info.Call<string>("ToString"));
+        DateManager.tickBegin();
+        Assert.InRange(loader.CreateClass("DateManager").CallStatic<double>("tickEnd"), 0, 1);
+    }
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using LuaInterface;
 using SimpleFramework;
 using UnityEngine;
 using Xunit;
@@ -229,5 +230,57 @@ public class SystemTests
             lua.DoString(ask);
             RunUntil(() => Convert.ToDouble(lua.DoString("return #answers")[0]) == 2);
         }
+    }
+
+    [Fact]
+    public void LuaTimersMayCancelAndScheduleFromACallbackAndKeepTheirDelayAtAnyFrameRate()
+    {
+        GameHost.BootLua();
+        LuaScriptMgr lua = LuaManager.Instance.getMgr();
+        // the LuaLoader runs the Lua timers (EnterLoading.host, as the guide uses it)
+        lua.DoString(@"fired = { a = 0 }
+            local host = EnterLoading.host
+            host:InvokeLua(function()
+                fired.a = fired.a + 1
+                host:CancelInvokeLua('b')
+                host:InvokeLua(function() fired.c = true end, 'c', 0.4)
+            end, 'a', 0.4)
+            host:InvokeLua(function() fired.b = true end, 'b', 0.4)");
+        Engine.RunFrames(90);
+        object[] f = lua.DoString("return fired.a, fired.b, fired.c");
+        Assert.Equal(1.0, Convert.ToDouble(f[0]));
+        Assert.Null(f[1]);
+        Assert.Equal(true, f[2]);
+
+        // a 1 s delay at 30 frames a second
+        lua.DoString("EnterLoading.host:InvokeLua(function() fired.d = true end, 'd', 1)");
+        for (int i = 0; i < 21; i++) Engine.Frame(1f / 30f);
+        Assert.Null(lua.DoString("return fired.d")[0]);
+        for (int i = 0; i < 15; i++) Engine.Frame(1f / 30f);
+        Assert.Equal(true, lua.DoString("return fired.d")[0]);
+    }
+
+    [Fact]
+    public void AnObserverRemovingItselfOrPurgingTheHubDuringAPostSkipsNoOtherObserver()
+    {
+        GameHost.Boot();
+        UNotificationCenter hub = UNotificationCenter.sharedNotificationCenter();
+        string calls = "";
+        UNotificationEventHandler first = null, second = (m, p) => calls += "2";
+        first = (m, p) => { calls += "1"; hub.removeObserver("Msg_Test", first); };
+        hub.addObserver("Msg_Test", first);
+        hub.addObserver("Msg_Test", second);
+        hub.postNotification("Msg_Test");
+        Assert.Equal("12", calls);
+        hub.postNotification("Msg_Test");
+        Assert.Equal("122", calls);
+
+        // a purge during a post: no observer is called after it
+        UNotificationEventHandler purge = (m, p) => { calls += "P"; hub.purgeNotificationCenter(); };
+        hub.addObserver("Msg_Test", purge);
+        hub.addObserver("Msg_Test", first);
+        calls = "";
+        hub.postNotification("Msg_Test");
+        Assert.Equal("2P", calls);
     }
 }

@@ -186,5 +186,9 @@ public class UpdateChainTests : IDisposable
         AssetsManager.buildPatch("old.bin", "new.bin", "p.patch");
 
         Assert.Equal(newData, File.ReadAllBytes(Path.Combine(AssetsManager.WritePath, "new.bin")));
+
+        // without its patch file the build fails to the caller and leaves no new file
+        Assert.Throws<FileNotFoundException>(() => AssetsManager.buildPatch("old.bin", "new2.bin", "missing.patch"));
+        Assert.False(File.Exists(Path.Combine(AssetsManager.WritePath, "new2.bin")));
     }
 }
