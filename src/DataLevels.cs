@@ -109,8 +109,9 @@ public class DataLevels : XlsDataBase
 		LuaManager.Instance.getMgr().LuaGC();
 	}
 	/// <summary>
-	/// The notification center's delegates keep a level reachable while it is registered, so its
-	/// observers are removed when the next level is created (see s_current), not here.
+	/// The notification center's delegates keep a level reachable while it is registered, so this
+	/// cannot run before its observers are gone: they are removed when the next level is created
+	/// (see s_current), which also suppresses this finalizer.
 	/// </summary>
 	~DataLevels()
 	{
