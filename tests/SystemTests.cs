@@ -245,8 +245,12 @@ public class SystemTests
                 host:CancelInvokeLua('b')
                 host:InvokeLua(function() fired.c = true end, 'c', 0.4)
             end, 'a', 0.4)
-            host:InvokeLua(function() fired.b = true end, 'b', 0.4)");
-        Engine.RunFrames(90);
+            host:InvokeLua(function() fired.b = true end, 'b', 0.4)
+            host:InvokeLua(function() fired.e = true end, 'e', 0.4)");
+        // the timer after them is due in the same pass
+        for (int i = 0; i < 60 && Convert.ToDouble(lua.DoString("return fired.a")[0]) == 0; i++) Engine.Frame(1f / 60f);
+        Assert.Equal(true, lua.DoString("return fired.e")[0]);
+        Engine.RunFrames(60);
         object[] f = lua.DoString("return fired.a, fired.b, fired.c");
         Assert.Equal(1.0, Convert.ToDouble(f[0]));
         Assert.Null(f[1]);
