@@ -93,48 +93,41 @@ public class HttpHelper : ObjectBase
     void receiveCallback()
     {
         WWW www = m_receiveData.www;
-        // The fields are cleared and the WWW disposed even when the callback throws, so the next
-        // Request can start.
-        try
+        bool state = true;
+        if (www.error != null)
         {
-            bool state = true;
-            if (www.error != null)
+            state = false;
+        }
+        if (m_requestData.callbackType == 1)
+        {
+            HttpCallback cb = m_requestData.Callback;
+            if (cb != null)
             {
-                state = false;
-            }
-            if (m_requestData.callbackType == 1)
-            {
-                HttpCallback cb = m_requestData.Callback;
-                if (cb != null)
-                {
-                    cb(state, www);
-                }
-            }
-            else if (m_requestData.callbackType == 2)
-            {
-                LuaFunction cb = m_requestData.LuaCallback;
-                Dictionary<string, string> headerDic = www.responseHeaders;
-                string text = www.text;
-                // The Lua side gets a single table: the body under "text", plus one entry per response
-                // header. A header named "text" would replace the body.
-                LuaTable table = (LuaTable)LuaManager.callFunction("main", "NewTable")[0];
-                table["text"] = text;
-                foreach (KeyValuePair<string, string> de in headerDic)
-                {
-                    table[de.Key] = de.Value;
-                }
-                cb.Call(state, table);
-                // Each Lua callback is used once and then disposed, so it cannot be called again.
-                cb.Dispose();
-                table.Dispose();
+                cb(state, www);
             }
         }
-        finally
+        else if (m_requestData.callbackType == 2)
         {
-            www.Dispose();
-            m_requestData = null;
-            m_receiveData = null;
+            LuaFunction cb = m_requestData.LuaCallback;
+            Dictionary<string, string> headerDic = www.responseHeaders;
+            string text = www.text;
+            // The Lua side gets a single table: the body under "text", plus one entry per response
+            // header. A header named "text" would replace the body.
+            LuaTable table = (LuaTable)LuaManager.callFunction("main", "NewTable")[0];
+            table["text"] = text;
+            foreach (KeyValuePair<string, string> de in headerDic)
+            {
+                table[de.Key] = de.Value;
+            }
+            cb.Call(state, table);
+            // Each Lua callback is used once and then disposed, so it cannot be called again.
+            cb.Dispose();
+            table.Dispose();
         }
+        // The WWW's buffers are released; clearing both fields lets the next Request start.
+        www.Dispose();
+        m_requestData = null;
+        m_receiveData = null;
     }
 
     void Start()
