@@ -70,7 +70,10 @@ public class MonsterBehave : ObjectBase
         if (isEscape)
         {
             this.transform.GetChild(0).localEulerAngles += new Vector3(0, 180, 0);
+            isEscape = false;
         }
+        // The escape and forward branches may fire again on the next use.
+        changeState = false;
     }
 
 

@@ -195,10 +195,11 @@ public class MonsterControl : ObjectBase
                 checkMonsterState(col);
             }
         }
-        else if (col.tag == "Item")
+        else if (col.tag == "Item" && !m_isDead)
         {
             MonsterBehave MoB = transform.GetComponent<MonsterBehave>();
-            // Only fleeing enemies die on obstacles, with coin reward but no score.
+            // Only fleeing enemies die on obstacles, with coin reward but no score; they die once,
+            // as in checkMonsterState.
             if (MoB.isEscape)
             {
                 Item.ItemType itype = col.GetComponent<Item>().itemType;
@@ -208,8 +209,10 @@ public class MonsterControl : ObjectBase
                     case Item.ItemType.ObstacleRoll:
                     case Item.ItemType.DeadlyObstacle:
                     case Item.ItemType.MovingObstacle:
+                        m_isDead = true;
                         iTween.Stop(gameObject);
                         MonsterDeadAnimation();
+                        m_MonsterData = null;
                         break;
                 }
             }

@@ -163,6 +163,57 @@ public class RunActorsTests
     }
 
     [Fact]
+    public void AFleeingMonsterFleesOnEachUseFromTheCacheAndDiesOnceOnObstacles()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        for (int i = 0; i < 120 && !FightUIControll.m_instance.m_enableattack; i++) Engine.Frame(Dt);
+        Clear(player.transform, 80);
+        GameObject go = Place(30001, player.transform, 30);
+        MonsterControl monster = go.GetComponent<MonsterControl>();
+        monster.MonsterId = 30001;
+        monster.Grade = 1;
+        MonsterBehave behave = go.GetComponent<MonsterBehave>();
+        Transform model = go.transform.GetChild(0);
+        // in reach it turns its model round and runs off
+        for (int i = 0; i < 120 && !behave.isEscape; i++) Engine.Frame(Dt);
+        Assert.True(behave.isEscape);
+        Assert.Equal(180f, model.localEulerAngles.y, 1);
+
+        // back to the track's cache (patternsystem) and out again: it faces forward, also after a use without fleeing
+        go.SetActive(false);
+        go.SetActive(true);
+        Engine.Frame(Dt);
+        Assert.Equal(0f, model.localEulerAngles.y, 1);
+        go.SetActive(false);
+        go.SetActive(true);
+        Engine.Frame(Dt);
+        Assert.Equal(0f, model.localEulerAngles.y, 1);
+
+        // laid ahead again, it flees again
+        go.transform.position = player.transform.position + player.transform.forward * 30;
+        for (int i = 0; i < 120 && model.localEulerAngles.y < 90; i++) Engine.Frame(Dt);
+        Assert.True(behave.isEscape);
+        Assert.Equal(180f, model.localEulerAngles.y, 1);
+
+        // fleeing into an obstacle kills it, paying its coins; more obstacles or shots on the dying monster pay nothing
+        int coins = FightUIControll.m_instance.Coin, score = GameAttribute.gameAttribute.OtherScore;
+        int drop = new DataDrops(new DataMonster(30001).RewardId).getItemAtIndex(0).Number;
+        for (int n = 0; n < 2; n++)
+        {
+            GameObject block = (GameObject)UnityEngine.Object.Instantiate(UIGameLoading.GameObj[40000]);
+            block.transform.position = go.transform.position + player.transform.forward * 0.5f;
+            for (int i = 0; i < 5 && !monster.IsDead(); i++) Engine.Frame(Dt);
+            Assert.True(monster.IsDead());
+            Assert.Equal(coins + drop, FightUIControll.m_instance.Coin);
+        }
+        Tap();
+        Engine.RunFrames(20);
+        Assert.Equal(coins + drop, FightUIControll.m_instance.Coin);
+        Assert.Equal(score, GameAttribute.gameAttribute.OtherScore);
+    }
+
+    [Fact]
     public void AStageMissionMetDuringTheRunIsStarredOnce()
     {
         // stage 150000: 收集100个金币, 击败5个怪物, 到达宅博士家
