@@ -14,9 +14,10 @@ public class BossAppearEffect : ObjectBase
     void Start()
     {
         m_player = GameObject.Find("Player");
-        // Euler y is cast to int and normalised to 0..359; only exact right angles match a case,
-        // so any other heading leaves Dir at its default E_UP and m_basePos at 0.
-        int iAngle = (int)m_player.transform.localEulerAngles.y;
+        // The player's world heading, rounded to whole degrees and normalised to 0..359 (its local
+        // yaw stays 0 in the frame that turns with it at corners); only right angles match a
+        // case, so any other heading leaves Dir at its default E_UP and m_basePos at 0.
+        int iAngle = Mathf.RoundToInt(m_player.transform.eulerAngles.y);
         iAngle += 360;
         iAngle %= 360;
         switch (iAngle)

@@ -14,7 +14,7 @@ public class BossBullet : ObjectBase
         m_player = GameObject.Find("Player");
         // Same 0..359 normalisation as the boss; headings off the right angles keep the default z
         // axis and speed 3.
-        int iAngle = ((int)m_player.transform.eulerAngles.y + 360) % 360;
+        int iAngle = (Mathf.RoundToInt(m_player.transform.eulerAngles.y) + 360) % 360;
         if (gameObject.name == "Boss_bullet")
         {
             string axis = "z";
@@ -41,8 +41,9 @@ public class BossBullet : ObjectBase
                     axis = "x";
                     break;
             }
-            // MoveBy with "speed" means units per second, so 72 units at speed 3 takes 24 seconds.
-            iTween.MoveBy(gameObject, iTween.Hash(axis, 72, "speed", speed));
+            // MoveBy with "speed" means units per second, so 72 units at speed 3 takes 24 seconds;
+            // the sign goes on the amount, as a negative speed would give a negative time.
+            iTween.MoveBy(gameObject, iTween.Hash(axis, 72 * Mathf.Sign(speed), "speed", Mathf.Abs(speed)));
         }
         else if (gameObject.name == "daoju_40006")
         {
@@ -60,7 +61,7 @@ public class BossBullet : ObjectBase
         }
         // m_player is not null-checked after the retry, so this throws if "Player" is still
         // missing.
-        int iAngle = ((int)m_player.transform.eulerAngles.y + 360) % 360;
+        int iAngle = (Mathf.RoundToInt(m_player.transform.eulerAngles.y) + 360) % 360;
         Vector3 pos = transform.position;
         Vector3 playerPos = m_player.transform.position;
         switch (iAngle)

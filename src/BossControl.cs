@@ -115,7 +115,7 @@ public class BossControl : ObjectBase
 
         setEffectDisable();
             
-        int iAngle = (int)transform.localEulerAngles.y;
+        int iAngle = Mathf.RoundToInt(transform.localEulerAngles.y);
         iAngle += 360;
         iAngle %= 360;
         // Facing 180 or 270 flips the lane offsets so lane 0 stays on the player's left.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Chase camera with three modes chosen in LateUpdate: intro swing while isFly, smooth follow when
-/// not shaking, and a win framing.
+/// neither shaking nor winning, and a win framing.
 /// </summary>
 public class CameraFollow : ObjectBase {
     float yVelocity = 0;
@@ -89,7 +89,7 @@ public class CameraFollow : ObjectBase {
                 }
             }
             
-            else if (!shake)
+            else if (!shake && !isWin)
             {
                 Vector3 targetAngle = target.transform.eulerAngles;
                 Vector3 currentAngle = transform.eulerAngles;
@@ -138,14 +138,14 @@ public class CameraFollow : ObjectBase {
             }
             else if (isWin)
             {
-                Vector3 targetAngle = target.transform.eulerAngles;
+                Vector3 targetAngle = target.transform.localEulerAngles;
                 Vector3 posititon = target.transform.localPosition;
                 posititon += new Vector3(0, 3, 0);
                 float yAngle = targetAngle.y;
                 yAngle += 360;
                 yAngle %= 360;
                 // Places the camera 3 up and 5 ahead along the runner's heading, facing back at
-                // it.
+                // it, in the same frame as the follow branch.
                 posititon += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, 5);
                 transform.localPosition = posititon;
             }

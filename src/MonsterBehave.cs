@@ -101,10 +101,10 @@ public class MonsterBehave : ObjectBase
                 // Start in the middle lane; stateid indexes posside and sidearr, so it must stay
                 // within 0..2.
                 stateid = 1;
-                // Adding 360 and taking the remainder maps a negative yaw to 0..359. Only exact 0,
-                // 90, 180 and 270 match a case; any other yaw leaves Dir at its default and oppo
-                // at 1.
-                int y=(int)transform.localEulerAngles.y;
+                // The yaw is rounded to whole degrees; adding 360 and taking the remainder maps a
+                // negative yaw to 0..359. Only 0, 90, 180 and 270 match a case; any other yaw
+                // leaves Dir at its default and oppo at 1.
+                int y=Mathf.RoundToInt(transform.localEulerAngles.y);
                 y += 360;
                 y %= 360;
                 float oppo = 1.0f;
@@ -315,7 +315,7 @@ public class MonsterBehave : ObjectBase
         Vector3 pos = this.transform.position;
         Vector3 playerPos = m_player.position;
 
-        int roty = ((int)m_player.eulerAngles.y + 360) % 360;
+        int roty = (Mathf.RoundToInt(m_player.eulerAngles.y) + 360) % 360;
 
         switch (roty)
         {
@@ -374,7 +374,7 @@ public class MonsterBehave : ObjectBase
         // Target point is distance_30010 ahead of the player, times disNum.
         Vector3 t = m_player.transform.position + (dir * distance_30010 * disNum);
 
-        int roty = ((int)m_player.eulerAngles.y + 360) % 360;
+        int roty = (Mathf.RoundToInt(m_player.eulerAngles.y) + 360) % 360;
 
         float side = posside[stateid];
 
@@ -384,10 +384,10 @@ public class MonsterBehave : ObjectBase
                 t.x = m_basePos.x + side;
                 break;
             case 90:
-                t.z = m_basePos.z - side;
+                t.z = m_basePos.z + side;
                 break;
             case 180:
-                t.x = m_basePos.x - side;
+                t.x = m_basePos.x + side;
                 break;
             case 270:
                 t.z = m_basePos.z + side;
@@ -452,7 +452,7 @@ public class MonsterBehave : ObjectBase
     bool ToDestroy()
     {
         Vector3 my_pos = transform.position;
-        int roty = ((int)m_player.eulerAngles.y + 360) % 360;
+        int roty = (Mathf.RoundToInt(m_player.eulerAngles.y) + 360) % 360;
 
         switch (roty)
         {

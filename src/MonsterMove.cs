@@ -94,9 +94,9 @@ public class MonsterMove : ObjectBase {
         }
 
         Transform player = GameObject.Find("Player").transform;
-        // Player yaw is taken as a whole number of degrees in 0..359; only exactly 0, 90, 180 or
-        // 270 match a case, any other angle leaves the offset at zero.
-        int iWeatherDir = (int)player.eulerAngles.y;
+        // Player yaw is rounded to a whole number of degrees in 0..359; only 0, 90, 180 or 270
+        // match a case, any other angle leaves the offset at zero.
+        int iWeatherDir = Mathf.RoundToInt(player.eulerAngles.y);
         iWeatherDir = (iWeatherDir + 360) % 360;
         Vector3 monsterPos = transform.position;//怪物坐标
         Vector3 playerPos = player.transform.position;

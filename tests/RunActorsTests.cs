@@ -287,6 +287,94 @@ public class RunActorsTests
     }
 
     [Fact]
+    public void ABossShotComesBackAtSpeedThreeAndGoesOncePastTheRunner()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.MaxRoleHp = GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        Transform p = player.transform;
+        Clear(p, 60);
+        GameAttribute.gameAttribute.moveSpeed = 0;
+        Engine.Frame(Dt);
+        // the boss's first shot (BossControl.BossSkill1Bullet), cast from 36 ahead of the runner standing still
+        GameObject shot = (GameObject)UnityEngine.Object.Instantiate(AssetsManager.Load("Prefabs/skill/skill_21000"));
+        shot.name = "Boss_bullet";
+        shot.transform.position = p.position + p.forward * 36;
+        shot.AddComponent<BossBullet>();
+        // iTween's MoveBy of 72 at speed 3 (24 s, easing out): about 31.5 of them after two seconds, toward the runner
+        Engine.RunFrames(120);
+        Assert.InRange(Vector3.Dot(shot.transform.position - p.position, p.forward), 36 - 32.5f, 36 - 30.5f);
+        // 5 behind the runner it goes
+        for (int i = 0; i < 60 * 5 && shot != null; i++) Engine.Frame(Dt);
+        Assert.True(shot == null);
+    }
+
+    [Fact]
+    public void AfterARightCornerTheUfoTheBossEntranceAndTheWinCameraKeepToTheNewHeading()
+    {
+        // stage 1's second grade: a right corner piece comes first
+        playerControl player = StartRun(150000);
+        GamePlugin.UnDead = true;
+        try
+        {
+            playerControl.WorldDirection heading = player.curDirection;
+            for (int i = 0; i < 60 * 60 && player.curDirection == heading; i++) Engine.Frame(Dt);
+            Assert.Equal(90f, player.transform.eulerAngles.y, 1);
+            // the runner stands there, before the left corner that follows
+            GameAttribute.gameAttribute.moveSpeed = 0;
+            Engine.RunFrames(30);
+            Transform p = player.transform;
+            Clear(p, 80);
+
+            // a UFO laid facing the new heading, over the runner's head and passed: it comes up ahead and drops its shots
+            // under itself
+            GameObject ufo = Place(30010, p, -16);
+            ufo.transform.position += Vector3.up * 3;
+            ufo.transform.eulerAngles = new Vector3(0, 90, 0);
+            MonsterControl control = ufo.GetComponent<MonsterControl>();
+            control.MonsterId = 30010;
+            control.Grade = 1;
+            MonsterBehave behave = ufo.GetComponent<MonsterBehave>();
+            behave.part_distance = 100000;
+            for (int i = 0; i < 60 && !behave.IsInvoking("UFOAttack"); i++) Engine.Frame(Dt);
+            Assert.True(behave.IsInvoking("UFOAttack"));
+            // it keeps to a side lane from here
+            behave.CancelInvoke("UFOMove");
+            System.Reflection.FieldInfo lane = typeof(MonsterBehave).GetField("stateid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            while ((int)lane.GetValue(behave) == 1) behave.SendMessage("UFOMove");
+            Engine.RunFrames(180);
+            Vector3 centre = GameAttribute.gameAttribute.RoadPos;
+            float ufoSide = Vector3.Dot(ufo.transform.position - centre, p.right);
+            Assert.True(Mathf.Abs(ufoSide) > 0.9f);
+            GameObject shot = null;
+            foreach (BossBullet b in UnityEngine.Object.FindObjectsOfType(typeof(BossBullet)))
+                if (b.name == "daoju_40006" && (shot == null || Vector3.Dot(b.transform.position - shot.transform.position, p.forward) > 0)) shot = b.gameObject;
+            Assert.NotNull(shot);
+            Assert.InRange(Vector3.Dot(shot.transform.position - centre, p.right) - ufoSide, -0.5f, 0.5f);
+            UnityEngine.Object.Destroy(ufo);
+
+            // the boss's entrance (BossControl.BossAppearEffect) comes up 40 ahead on the road and moves to 35 ahead
+            GameObject effect = (GameObject)UnityEngine.Object.Instantiate(AssetsManager.Load("Prefabs/effect/His special effects"));
+            effect.name = "Boss_AppearEffect";
+            Vector3 at = p.position + p.forward * 40;
+            at.y = 0;
+            effect.transform.position = at;
+            float side = Vector3.Dot(at - centre, p.right);
+            Engine.RunFrames(60);
+            Assert.Equal(35f, Vector3.Dot(effect.transform.position - p.position, p.forward), 1);
+            Assert.Equal(side, Vector3.Dot(effect.transform.position - centre, p.right), 1);
+
+            // the win (FightUIControll.StageWin): the runner turns round and the camera frames it from 5 ahead of its face, 3 up
+            player.TurnBack();
+            Engine.RunFrames(2);
+            Vector3 offset = CameraFollow.instace.transform.position - p.position;
+            Assert.Equal(5f, Vector3.Dot(offset, p.forward), 2);
+            Assert.Equal(0f, Vector3.Dot(offset, p.right), 2);
+            Assert.Equal(3f, offset.y, 2);
+        }
+        finally { GamePlugin.UnDead = false; }
+    }
+
+    [Fact]
     public void ANewPlayersTutorialRunTeachesEachMoveAndTransformsTheRunner()
     {
         // a new player, offline: home sends the guide's teach stage (149999) after a moment
