@@ -24,7 +24,8 @@ public class RocketSceneControll : MonoBehaviour
 		m_pos = transform.position;
 		
 		// 获取父物体y方向的旋转
-		m_angleY = (int)m_parent.localEulerAngles.y;
+		// World yaw, as m_pos is a world position; rounded so float noise still matches a case.
+		m_angleY = Mathf.RoundToInt(m_parent.eulerAngles.y);
 		
 		// 修正 m_angleY 到0-360之间
 		m_angleY += 360;
@@ -67,9 +68,7 @@ public class RocketSceneControll : MonoBehaviour
 		}
 		// 使用差值函数，平滑修改位置,根据 Time.deltaTime * 2f 微调游戏难度
 		Vector3 _v3  = Vector3.Lerp(nowPos, targetPos, Time.deltaTime * 2f);
-		// Sets the target directly, so the object snaps instead of easing; the Lerp result above
-		// is not applied.
-		transform.position = targetPos;
+		transform.position = _v3;
 	}
 	void Update()
 	{

@@ -309,7 +309,7 @@ public class RunActorsTests
     }
 
     [Fact]
-    public void AfterARightCornerTheUfoTheBossEntranceAndTheWinCameraKeepToTheNewHeading()
+    public void AfterARightCornerTheUfoTheBossEntranceTheRocketSkyAndTheWinCameraKeepToTheNewHeading()
     {
         // stage 1's second grade: a right corner piece comes first
         playerControl player = StartRun(150000);
@@ -362,6 +362,12 @@ public class RunActorsTests
             Engine.RunFrames(60);
             Assert.Equal(35f, Vector3.Dot(effect.transform.position - p.position, p.forward), 1);
             Assert.Equal(side, Vector3.Dot(effect.transform.position - centre, p.right), 1);
+
+            // the rocket's sky as the flight shows it (CameraFollow on Msg_RocketTime) keeps to its line across the new heading
+            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(true);
+            Engine.Frame(Dt);
+            SkyEasesBackAfterALaneChange(p, 40);
+            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(false);
 
             // the win (FightUIControll.StageWin): the runner turns round and the camera frames it from 5 ahead of its face, 3 up
             player.TurnBack();
@@ -467,6 +473,8 @@ public class RunActorsTests
             int coins = FightUIControll.m_instance.Coin;
             Engine.RunFrames(30);
             Assert.Equal(player.rocketFlyHeight, player.transform.position.y, 1);
+            // a lane change in flight: the rocket's sky (RocketSceneControll) eases back to its line, behind the camera
+            SkyEasesBackAfterALaneChange(player.transform, -40);
 
             // the gate at its end brings the runner down: it takes the flight set's coins of its lane on the way
             for (int i = 0; i < 60 * 10 && GameAttribute.gameAttribute.RocketState == 1; i++) Engine.Frame(Dt);
@@ -486,6 +494,22 @@ public class RunActorsTests
         {
             foreach (string m in msgs) UNotificationCenter.sharedNotificationCenter().removeObserver(m, log);
         }
+    }
+
+    /// <summary>Swipes sideways; the sky of the rocket flight (the camera's beijing_b, up) first goes along with the camera,
+    /// then eases back to its line across the heading, within about two seconds.</summary>
+    static void SkyEasesBackAfterALaneChange(Transform p, float swipe)
+    {
+        Transform cam = CameraFollow.instace.transform, sky = cam.Find("beijing_b");
+        Assert.True(sky.gameObject.activeInHierarchy);
+        float camSide = Vector3.Dot(cam.position, p.right), skySide = Vector3.Dot(sky.position, p.right);
+        Swipe(swipe, 3);
+        Engine.RunFrames(20);
+        float moved = Vector3.Dot(cam.position, p.right) - camSide, skyMoved = Vector3.Dot(sky.position, p.right) - skySide;
+        Assert.True(Mathf.Abs(moved) > 0.3f);
+        Assert.InRange(skyMoved / moved, 0.2f, 0.9f);
+        Engine.RunFrames(150);
+        Assert.InRange(Vector3.Dot(sky.position, p.right) - skySide, -0.05f, 0.05f);
     }
 
     /// <summary>A child that is there (Find would make a blank one on a placeholder prefab).</summary>
