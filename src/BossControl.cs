@@ -420,8 +420,10 @@ public class BossControl : ObjectBase
                         }
                         if (!m_isStun)
                         {
-                            // Cancels the slow motion set by AfterCompleteEffect.
+                            // Cancels the slow motion set by AfterCompleteEffect, and the one
+                            // still to come.
                             Time.timeScale = 1.0f;
+                            CancelInvoke("AfterCompleteEffect");
                             m_isStun = true;
                             BossWeaked();
 
@@ -852,7 +854,7 @@ public class BossControl : ObjectBase
             return;
         }
         // Weak point appears, then time slows to 0.3 after 1 s and returns to 1 after 2 s unless a
-        // tap already restored it.
+        // tap already restored it; a tap within the first second cancels the slowdown.
         Invoke("AfterCompleteEffect", 1.0f);
         Invoke("DesctroyEffect", 2.0f);
         

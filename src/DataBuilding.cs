@@ -22,11 +22,9 @@ public class DataBuilding : XlsDataBase
         LuaTable luatb = (LuaTable)LuaManager.callFunction(PERFIX + "ld_building", "LuaData_building.getValueTable", id)[0];
         Name = luatb["name"].ToString();
         ImageId = Util.Int(luatb["image"]);
-        // Speeds are read through Util.Int, so fractional values in the table come out as whole
-        // numbers.
-        float speedx = Util.Int(luatb["speed_x"]);
-        float speedy = Util.Int(luatb["speed_y"]);
-        float speedz = Util.Int(luatb["speed_z"]);
+        float speedx = Util.Float(luatb["speed_x"]);
+        float speedy = Util.Float(luatb["speed_y"]);
+        float speedz = Util.Float(luatb["speed_z"]);
         MoveSpeed = new Vector3(speedx, speedy, speedz);
     }
 }

@@ -776,7 +776,7 @@ public class Item : ObjectBase
     private void ItemMove()
     {
         int z = UnityEngine.Random.Range(100, 110);
-        float x = UnityEngine.Random.Range(-4f, 4f);
+        float x = UnityEngine.Random.Range(0f, 4f);
         float y = UnityEngine.Random.Range(3f, 10f);
         float i = UnityEngine.Random.Range(-0.3f, 0.3f);
         if (player.positionStand == playerControl.Position.Left)

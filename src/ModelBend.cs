@@ -124,12 +124,12 @@ public class ModelBend : MonoBehaviour
 			for(int i = 0; i < CurvedObj.Length; i++){
 				
 				Renderer renderer = CurvedObj[i].renderer;
-                setRendererOffset(renderer);
+                setRendererOffset(renderer, angle);
 
 				// Trail renderers carry their own materials, so they are matched separately. A
 				// missing trail gives null, which setRendererOffset skips.
 				TrailRenderer render = CurvedObj[i].GetComponent<TrailRenderer>();
-                setRendererOffset(render);
+                setRendererOffset(render, angle);
 			}
 			
 			break;
@@ -147,7 +147,7 @@ public class ModelBend : MonoBehaviour
                     Material material = sprite.atlas.spriteMaterial;
                     if (material != null){
                         material.shader = GlobalSpriteShader;
-                        material.SetVector("_QOffset", new Vector4(BlendAngle, -25, 0, 0));
+                        material.SetVector("_QOffset", new Vector4(angle, -25, 0, 0));
                     }
                 }
 				
@@ -168,7 +168,7 @@ public class ModelBend : MonoBehaviour
                             material.shader = GlobalFontShader;
                         }
 
-                        material.SetVector("_QOffset", new Vector4(BlendAngle, -25, 0, 0));
+                        material.SetVector("_QOffset", new Vector4(angle, -25, 0, 0));
                     }
                 }
 			}
@@ -197,7 +197,7 @@ public class ModelBend : MonoBehaviour
             break;
 		}
 	}
-	private void setRendererOffset(Renderer renderer)
+	private void setRendererOffset(Renderer renderer, float angle)
 	{
 		if (renderer != null){
 			Material[] mtls = renderer.materials;
@@ -206,9 +206,9 @@ public class ModelBend : MonoBehaviour
 				
 				if(m_shaders.ContainsKey(shader.name))
 				{
-					// With the default BlendAngle of 10 this sets _QOffset to (10, -25, 0, 0).
+					// Called with the default BlendAngle of 10 this sets _QOffset to (10, -25, 0, 0).
 					// Materials whose shader name is not in the list are left untouched.
-					mtls[j].SetVector("_QOffset", new Vector4(BlendAngle, -25, 0, 0));
+					mtls[j].SetVector("_QOffset", new Vector4(angle, -25, 0, 0));
 					mtls[j].SetFloat("_Brightness", Brightness);
 				}
 			}
