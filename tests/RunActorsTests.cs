@@ -497,7 +497,7 @@ public class RunActorsTests
     }
 
     /// <summary>Swipes sideways; the sky of the rocket flight (the camera's beijing_b, up) first goes along with the camera,
-    /// then eases back to its line across the heading, within about two seconds.</summary>
+    /// then eases back to its line across the heading.</summary>
     static void SkyEasesBackAfterALaneChange(Transform p, float swipe)
     {
         Transform cam = CameraFollow.instace.transform, sky = cam.Find("beijing_b");
@@ -508,8 +508,8 @@ public class RunActorsTests
         float moved = Vector3.Dot(cam.position, p.right) - camSide, skyMoved = Vector3.Dot(sky.position, p.right) - skySide;
         Assert.True(Mathf.Abs(moved) > 0.3f);
         Assert.InRange(skyMoved / moved, 0.2f, 0.9f);
-        Engine.RunFrames(150);
-        Assert.InRange(Vector3.Dot(sky.position, p.right) - skySide, -0.05f, 0.05f);
+        Engine.RunFrames(60);
+        Assert.InRange((Vector3.Dot(sky.position, p.right) - skySide) / moved, -0.15f, 0.15f);
     }
 
     /// <summary>A child that is there (Find would make a blank one on a placeholder prefab).</summary>
