@@ -163,6 +163,57 @@ public class RunActorsTests
     }
 
     [Fact]
+    public void AFleeingMonsterFleesOnEachUseFromTheCacheAndDiesOnceOnObstacles()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        for (int i = 0; i < 120 && !FightUIControll.m_instance.m_enableattack; i++) Engine.Frame(Dt);
+        Clear(player.transform, 80);
+        GameObject go = Place(30001, player.transform, 30);
+        MonsterControl monster = go.GetComponent<MonsterControl>();
+        monster.MonsterId = 30001;
+        monster.Grade = 1;
+        MonsterBehave behave = go.GetComponent<MonsterBehave>();
+        Transform model = go.transform.GetChild(0);
+        // in reach it turns its model round and runs off
+        for (int i = 0; i < 120 && !behave.isEscape; i++) Engine.Frame(Dt);
+        Assert.True(behave.isEscape);
+        Assert.Equal(180f, model.localEulerAngles.y, 1);
+
+        // back to the track's cache (patternsystem) and out again: it faces forward, also after a use without fleeing
+        go.SetActive(false);
+        go.SetActive(true);
+        Engine.Frame(Dt);
+        Assert.Equal(0f, model.localEulerAngles.y, 1);
+        go.SetActive(false);
+        go.SetActive(true);
+        Engine.Frame(Dt);
+        Assert.Equal(0f, model.localEulerAngles.y, 1);
+
+        // laid ahead again, it flees again
+        go.transform.position = player.transform.position + player.transform.forward * 30;
+        for (int i = 0; i < 120 && model.localEulerAngles.y < 90; i++) Engine.Frame(Dt);
+        Assert.True(behave.isEscape);
+        Assert.Equal(180f, model.localEulerAngles.y, 1);
+
+        // fleeing into an obstacle kills it, paying its coins; more obstacles or shots on the dying monster pay nothing
+        int coins = FightUIControll.m_instance.Coin, score = GameAttribute.gameAttribute.OtherScore;
+        int drop = new DataDrops(new DataMonster(30001).RewardId).getItemAtIndex(0).Number;
+        for (int n = 0; n < 2; n++)
+        {
+            GameObject block = (GameObject)UnityEngine.Object.Instantiate(UIGameLoading.GameObj[40000]);
+            block.transform.position = go.transform.position + player.transform.forward * 0.5f;
+            for (int i = 0; i < 5 && !monster.IsDead(); i++) Engine.Frame(Dt);
+            Assert.True(monster.IsDead());
+            Assert.Equal(coins + drop, FightUIControll.m_instance.Coin);
+        }
+        Tap();
+        Engine.RunFrames(20);
+        Assert.Equal(coins + drop, FightUIControll.m_instance.Coin);
+        Assert.Equal(score, GameAttribute.gameAttribute.OtherScore);
+    }
+
+    [Fact]
     public void AStageMissionMetDuringTheRunIsStarredOnce()
     {
         // stage 150000: 收集100个金币, 击败5个怪物, 到达宅博士家
@@ -233,6 +284,100 @@ public class RunActorsTests
             UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BossAppear", onBoss);
             UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_BossDead", onBoss);
         }
+    }
+
+    [Fact]
+    public void ABossShotComesBackAtSpeedThreeAndGoesOncePastTheRunner()
+    {
+        playerControl player = StartRun(150000);
+        GameAttribute.gameAttribute.MaxRoleHp = GameAttribute.gameAttribute.CurRoleHP = 1e6f;
+        Transform p = player.transform;
+        Clear(p, 60);
+        GameAttribute.gameAttribute.moveSpeed = 0;
+        Engine.Frame(Dt);
+        // the boss's first shot (BossControl.BossSkill1Bullet), cast from 36 ahead of the runner standing still
+        GameObject shot = (GameObject)UnityEngine.Object.Instantiate(AssetsManager.Load("Prefabs/skill/skill_21000"));
+        shot.name = "Boss_bullet";
+        shot.transform.position = p.position + p.forward * 36;
+        shot.AddComponent<BossBullet>();
+        // iTween's MoveBy of 72 at speed 3 (24 s, easing out): about 31.5 of them after two seconds, toward the runner
+        Engine.RunFrames(120);
+        Assert.InRange(Vector3.Dot(shot.transform.position - p.position, p.forward), 36 - 32.5f, 36 - 30.5f);
+        // 5 behind the runner it goes
+        for (int i = 0; i < 60 * 5 && shot != null; i++) Engine.Frame(Dt);
+        Assert.True(shot == null);
+    }
+
+    [Fact]
+    public void AfterARightCornerTheUfoTheBossEntranceTheRocketSkyAndTheWinCameraKeepToTheNewHeading()
+    {
+        // stage 1's second grade: a right corner piece comes first
+        playerControl player = StartRun(150000);
+        GamePlugin.UnDead = true;
+        try
+        {
+            playerControl.WorldDirection heading = player.curDirection;
+            for (int i = 0; i < 60 * 60 && player.curDirection == heading; i++) Engine.Frame(Dt);
+            Assert.Equal(90f, player.transform.eulerAngles.y, 1);
+            // the runner stands there, before the left corner that follows
+            GameAttribute.gameAttribute.moveSpeed = 0;
+            Engine.RunFrames(30);
+            Transform p = player.transform;
+            Clear(p, 80);
+
+            // a UFO laid facing the new heading, over the runner's head and passed: it comes up ahead and drops its shots
+            // under itself
+            GameObject ufo = Place(30010, p, -16);
+            ufo.transform.position += Vector3.up * 3;
+            ufo.transform.eulerAngles = new Vector3(0, 90, 0);
+            MonsterControl control = ufo.GetComponent<MonsterControl>();
+            control.MonsterId = 30010;
+            control.Grade = 1;
+            MonsterBehave behave = ufo.GetComponent<MonsterBehave>();
+            behave.part_distance = 100000;
+            for (int i = 0; i < 60 && !behave.IsInvoking("UFOAttack"); i++) Engine.Frame(Dt);
+            Assert.True(behave.IsInvoking("UFOAttack"));
+            // it keeps to a side lane from here
+            behave.CancelInvoke("UFOMove");
+            System.Reflection.FieldInfo lane = typeof(MonsterBehave).GetField("stateid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            while ((int)lane.GetValue(behave) == 1) behave.SendMessage("UFOMove");
+            Engine.RunFrames(180);
+            Vector3 centre = GameAttribute.gameAttribute.RoadPos;
+            float ufoSide = Vector3.Dot(ufo.transform.position - centre, p.right);
+            Assert.True(Mathf.Abs(ufoSide) > 0.9f);
+            GameObject shot = null;
+            foreach (BossBullet b in UnityEngine.Object.FindObjectsOfType(typeof(BossBullet)))
+                if (b.name == "daoju_40006" && (shot == null || Vector3.Dot(b.transform.position - shot.transform.position, p.forward) > 0)) shot = b.gameObject;
+            Assert.NotNull(shot);
+            Assert.InRange(Vector3.Dot(shot.transform.position - centre, p.right) - ufoSide, -0.5f, 0.5f);
+            UnityEngine.Object.Destroy(ufo);
+
+            // the boss's entrance (BossControl.BossAppearEffect) comes up 40 ahead on the road and moves to 35 ahead
+            GameObject effect = (GameObject)UnityEngine.Object.Instantiate(AssetsManager.Load("Prefabs/effect/His special effects"));
+            effect.name = "Boss_AppearEffect";
+            Vector3 at = p.position + p.forward * 40;
+            at.y = 0;
+            effect.transform.position = at;
+            float side = Vector3.Dot(at - centre, p.right);
+            Engine.RunFrames(60);
+            Assert.Equal(35f, Vector3.Dot(effect.transform.position - p.position, p.forward), 1);
+            Assert.Equal(side, Vector3.Dot(effect.transform.position - centre, p.right), 1);
+
+            // the rocket's sky as the flight shows it (CameraFollow on Msg_RocketTime) keeps to its line across the new heading
+            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(true);
+            Engine.Frame(Dt);
+            SkyEasesBackAfterALaneChange(p, 40);
+            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(false);
+
+            // the win (FightUIControll.StageWin): the runner turns round and the camera frames it from 5 ahead of its face, 3 up
+            player.TurnBack();
+            Engine.RunFrames(2);
+            Vector3 offset = CameraFollow.instace.transform.position - p.position;
+            Assert.Equal(5f, Vector3.Dot(offset, p.forward), 2);
+            Assert.Equal(0f, Vector3.Dot(offset, p.right), 2);
+            Assert.Equal(3f, offset.y, 2);
+        }
+        finally { GamePlugin.UnDead = false; }
     }
 
     [Fact]
@@ -328,6 +473,8 @@ public class RunActorsTests
             int coins = FightUIControll.m_instance.Coin;
             Engine.RunFrames(30);
             Assert.Equal(player.rocketFlyHeight, player.transform.position.y, 1);
+            // a lane change in flight: the rocket's sky (RocketSceneControll) eases back to its line, behind the camera
+            SkyEasesBackAfterALaneChange(player.transform, -40);
 
             // the gate at its end brings the runner down: it takes the flight set's coins of its lane on the way
             for (int i = 0; i < 60 * 10 && GameAttribute.gameAttribute.RocketState == 1; i++) Engine.Frame(Dt);
@@ -347,6 +494,22 @@ public class RunActorsTests
         {
             foreach (string m in msgs) UNotificationCenter.sharedNotificationCenter().removeObserver(m, log);
         }
+    }
+
+    /// <summary>Swipes sideways; the sky of the rocket flight (the camera's beijing_b, up) first goes along with the camera,
+    /// then eases back to its line across the heading.</summary>
+    static void SkyEasesBackAfterALaneChange(Transform p, float swipe)
+    {
+        Transform cam = CameraFollow.instace.transform, sky = cam.Find("beijing_b");
+        Assert.True(sky.gameObject.activeInHierarchy);
+        float camSide = Vector3.Dot(cam.position, p.right), skySide = Vector3.Dot(sky.position, p.right);
+        Swipe(swipe, 3);
+        Engine.RunFrames(20);
+        float moved = Vector3.Dot(cam.position, p.right) - camSide, skyMoved = Vector3.Dot(sky.position, p.right) - skySide;
+        Assert.True(Mathf.Abs(moved) > 0.3f);
+        Assert.InRange(skyMoved / moved, 0.2f, 0.9f);
+        Engine.RunFrames(60);
+        Assert.InRange((Vector3.Dot(sky.position, p.right) - skySide) / moved, -0.15f, 0.15f);
     }
 
     /// <summary>A child that is there (Find would make a blank one on a placeholder prefab).</summary>
