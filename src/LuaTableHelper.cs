@@ -192,9 +192,13 @@ public class LuaTableHelper
                 for (int i = 0; i < valueList.Count; i++)
                 {
                     if (valueTypeName == "Double")
+                    {
                         table[i + 1] = double.Parse(valueList[i].InnerText);
+                    }
                     else
+                    {
                         table[i + 1] = valueList[i].InnerText;
+                    }
                 }
                 return;
             }
