@@ -333,6 +333,8 @@ public class patternsystem : ObjectBase
         // below.
         GameObject m_tigger = GameObject.Find("trag");
         m_tigger.transform.parent = null;
+        // The heading the runner flies on; a turning piece among the five below changes m_angle.
+        int angle = m_angle;
         int i = 0;
         while (i < 5)
         {
@@ -348,10 +350,10 @@ public class patternsystem : ObjectBase
 
         Vector3 localpos = Vector3.zero;
         int unitCount = DataBarriers.getUnitCount();
-        // Shifts the track back against the current heading and rewinds the matching index by 5.
+        // Shifts the track back against the flight's heading (angle) and rewinds the matching index by 5.
         // That way the next `AdjustRoad` call continues right after the shifted last piece. With
         // unitCount 10 and heading 0, every piece moves 50 back in z and Up_Index drops by 5.
-        switch (m_angle)
+        switch (angle)
         {
             case 0:
                 localpos = new Vector3(0, 0, unitCount * 5);
