@@ -258,7 +258,7 @@ public class ShopTests : IDisposable
         Device.PaySucceedsForTest = true;
         int diamonds = Diamonds();
         Click("ui_home/Anchor_righttop/Button_addgold");
-        Click("ui_pay/Anchor_center/PayItem1/Button1");
+        Click("ui_pay/Anchor_center/PayItem1/Button1", 0);   // no frame here: the purchase is seen in its own frame, so the drop below comes before the bill result is asked
         RunUntil(() => Device.Purchases.Count > 0 && Device.Purchases[Device.Purchases.Count - 1].StartsWith("P001|1|"));
         m_server.DropConnections();
         RunUntil(() => Util.Int(LuaManager.callFunction("localdata/localsystemdata", "LocalBillInfo.getBillCount")[0]) == 1);
