@@ -12,11 +12,18 @@ using static GameHost;
 
 public class SystemTests
 {
-    /// <summary>Home as BootToHome reaches it, but with the time source's answer in before home opens (asked 0.2 s
-    /// after start, it comes back long before the update check and login are done).</summary>
+    /// <summary>Home as BootToHome reaches it, but with the time source's answer in before home opens: asked 0.2 s
+    /// after start, its answer is waited for in real time with no frame run meanwhile, so the update check and login
+    /// cannot get ahead of it.</summary>
     static GameObject HomeWithTime(bool keepData)
     {
         GameHost.Boot(1, keepData);
+        WWW ask = null;
+        for (int i = 0; i < 600 && (ask = TimeAsk()) == null; i++) Engine.Frame(1f / 60f);
+        Assert.NotNull(ask);
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!ask.isDone && DateTime.UtcNow < end) System.Threading.Thread.Sleep(2);
+        Assert.True(ask.isDone);
         RunUntil(() => UIHome.SignState == 1);
         Assert.Null(GameObject.Find("ui_home"));
         RunUntil(() => LuaManager.Instance["main"] != null);
@@ -24,6 +31,14 @@ public class SystemTests
         RunUntil(() => GameObject.Find("ui_home") != null, 30);
         Engine.RunFrames(2);
         return GameObject.Find("ui_home");
+    }
+
+    /// <summary>The request HttpHelper's coroutine waits on (the engine's coroutines), or null.</summary>
+    static WWW TimeAsk()
+    {
+        foreach (Coroutine co in (System.Collections.Generic.List<Coroutine>)typeof(Engine).GetField("s_coroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+            if (co.m_owner == HttpHelper.Instance && co.m_wait is WWW) return (WWW)co.m_wait;
+        return null;
     }
 
     static int Power() { return Util.Int(Player()["m_Power"]); }
