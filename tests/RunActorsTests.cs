@@ -1,6 +1,7 @@
 // In the run (scene 2): track pickups (coins, the magnet, the shield), the rocket portal's flight, the item buttons
-// of the fight screen, the tap attack on a monster, the boss fight, the stage missions starred on the fight screen,
-// and a new player's tutorial run.
+// of the fight screen, the tap attack on a monster, a fleeing monster from the track's cache, the boss fight and
+// its shots, what keeps to the new heading after a corner, the stage missions starred on the fight screen, and a
+// new player's tutorial run.
 using System;
 using LuaInterface;
 using SimpleFramework;

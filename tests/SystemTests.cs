@@ -1,6 +1,7 @@
 // Network time and the daily reset, the back button, background and resume, sound and the log file:
 // DateManager, HttpHelper, SystemManager and SoundManager in scene 0, with the HTTP time stand-in answering
-// the host DateManager names (mapped by the config's timeHost, as the example does).
+// the host DateManager names (mapped by the config's timeHost, as the example does); the Lua timers of an
+// ObjectBase and posts of the notification hub.
 using System;
 using System.Globalization;
 using System.IO;
