@@ -11,7 +11,7 @@ local TYPES = {
     E_AirshipCount = 11, E_BombCount = 12,
 }
 -- these report a level/total reached, not an increment: progress keeps the largest
-local HIGHEST = { [1] = true, [6] = true, [7] = true }
+local HIGHEST = { [TYPES.E_RoleUpgradeLevel] = true, [TYPES.E_RoleNum] = true, [TYPES.E_StarNum] = true }
 
 LocalAchievementData = {
     m_achieves = {},
