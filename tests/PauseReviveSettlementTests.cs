@@ -1,4 +1,4 @@
-// The end of a run (issue 14): the pause panel over the fight screen and its 3-2-1 resume, death into the revive
+// The end of a run: the pause panel over the fight screen and its 3-2-1 resume, death into the revive
 // offer (diamonds, the baton, its countdown, giving up), the stage won at the home with its stars and rewards, the
 // stage lost, and the endless result with the best score.
 using System;
