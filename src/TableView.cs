@@ -14,7 +14,7 @@ public class TableView : UIBase
 	public delegate void TouchDelegate(int cellIndex, string buttonName);
 
 	[NoToLua]
-	public delegate void DragMoveDelegate(int cellIndex, string buttonName, Vector2 delay);
+	public delegate void DragMoveDelegate(int cellIndex, string buttonName, Vector2 delta);
 
 	[NoToLua]
 	public UpdateCellDelegate UpdateCell;
@@ -275,15 +275,15 @@ public class TableView : UIBase
         }
     }
 
-	public void OnCellDragMove(int cellIndex, string buttonName, Vector2 delay)
+	public void OnCellDragMove(int cellIndex, string buttonName, Vector2 delta)
 	{
 		if (OnDragMove != null)
 		{
-			OnDragMove(cellIndex, buttonName, delay);
+			OnDragMove(cellIndex, buttonName, delta);
 		}
 		if (OnDragMoveLua != null)
 		{
-			OnDragMoveLua.Call(this, cellIndex, buttonName, delay.x, delay.y);
+			OnDragMoveLua.Call(this, cellIndex, buttonName, delta.x, delta.y);
 		}
 	}
 

@@ -65,9 +65,9 @@ public class TableViewCell : UIBase{
         this.tableView.OnCellDragStart(this.CellIndex, button.name);
     }
 
-    public override void onButtonDrag(GameObject button, Vector2 delay)
+    public override void onButtonDrag(GameObject button, Vector2 delta)
     {
-		this.tableView.OnCellDragMove(this.CellIndex, button.name, delay);
+		this.tableView.OnCellDragMove(this.CellIndex, button.name, delta);
     }
 
     public override void onButtonDragEnd(GameObject button)

@@ -268,9 +268,9 @@ public class UIBase : ObjectBase
 	{
 		this.callLuaFunction("onButtonDragStart", button);
 	}
-    public virtual void onButtonDrag(GameObject button, Vector2 delay)
+    public virtual void onButtonDrag(GameObject button, Vector2 delta)
     {
-        this.callLuaFunction("onButtonDrag", button, delay.x, delay.y);
+        this.callLuaFunction("onButtonDrag", button, delta.x, delta.y);
     }
 
 	public virtual void onButtonDragEnd(GameObject button)

@@ -1471,7 +1471,7 @@ public class UIHome : UIBase
         m_horOffset = 0;
     }
 
-    public override void onButtonDrag(GameObject button, Vector2 delay)
+    public override void onButtonDrag(GameObject button, Vector2 delta)
     {
         if (RootId != 1)
         {
@@ -1481,7 +1481,7 @@ public class UIHome : UIBase
         switch (name)
         {
             case "Button_qiehuan":
-                m_horOffset += delay.x;
+                m_horOffset += delta.x;
                 break;
             default:
                 break;
