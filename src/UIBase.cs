@@ -136,11 +136,11 @@ public class UIBase : ObjectBase
         Transform mask = this.transform.FindChild(maskLayer);
         if (mask == null)
         {
-            UnityEngine.Object label = AssetsManager.Load(UIController.getUIPath(layerName));
-            GameObject gameObject = Instantiate(label) as GameObject;
-            gameObject.transform.parent = this.transform;
-            gameObject.name = maskLayer;
-            gameObject.GetComponent<UISprite>().depth = 100;
+            UnityEngine.Object prefab = AssetsManager.Load(UIController.getUIPath(layerName));
+            GameObject maskObject = Instantiate(prefab) as GameObject;
+            maskObject.transform.parent = this.transform;
+            maskObject.name = maskLayer;
+            maskObject.GetComponent<UISprite>().depth = 100;
         }
         else
         {
@@ -162,11 +162,11 @@ public class UIBase : ObjectBase
     // 获取tableview子节点下全部的tableview
     public static List<TableView> getTableviews(Transform transform)
     {
-        List<TableView> buttons = new List<TableView>();
+        List<TableView> found = new List<TableView>();
         TableView tableview = transform.GetComponent<TableView>();
         if (tableview != null)
         {
-            buttons.Add(tableview);
+            found.Add(tableview);
         }
         else
         {
@@ -177,21 +177,21 @@ public class UIBase : ObjectBase
                 List<TableView> tableviews = getTableviews(child);
                 if (tableviews.Count > 0)
                 {
-                    buttons.AddRange(tableviews);
+                    found.AddRange(tableviews);
                 }
             }
         }
-        return buttons;
+        return found;
     }
 
 	// 获取scrollview子节点下全部的scrollview
 	public static List<UIScrollView> getScrollviews(Transform transform)
 	{
-		List<UIScrollView> buttons = new List<UIScrollView>();
+		List<UIScrollView> found = new List<UIScrollView>();
 		UIScrollView scrollview = transform.GetComponent<UIScrollView>();
 		if (scrollview != null)
 		{
-			buttons.Add(scrollview);
+			found.Add(scrollview);
 		}
 		else
 		{
@@ -202,11 +202,11 @@ public class UIBase : ObjectBase
 				List<UIScrollView> scrollviews = getScrollviews(child);
 				if (scrollviews.Count > 0)
 				{
-					buttons.AddRange(scrollviews);
+					found.AddRange(scrollviews);
 				}
 			}
 		}
-		return buttons;
+		return found;
 	}
 
     // 获取子节点下全部的button
