@@ -5,28 +5,28 @@ using SimpleFramework.Manager;
 /// Fading tip line; a new Show destroys any tip still visible, so only one exists at a time.
 /// </summary>
 public class UITiplayer : UIBase {
-    protected static UITiplayer m_instatnce = null;
+    protected static UITiplayer m_instance = null;
     UISprite m_background;
     UILabel m_label;
 
     public static void Show(string text) {
-        if(m_instatnce != null) {
+        if(m_instance != null) {
             // DestroyImmediate frees the instance at once, so the new tip never overlaps the old
             // one within a frame.
-            GameObject.DestroyImmediate(m_instatnce.gameObject);
-            m_instatnce = null;
+            GameObject.DestroyImmediate(m_instance.gameObject);
+            m_instance = null;
         }
         string path = "homepage/ui_tiplayer";
         string url=UIController.getUIPath(path);
         var scene = AssetsManager.Load(url);
         var instance = (GameObject) Instantiate(scene);
         instance.name = "ui_tiplayer";
-        m_instatnce = instance.GetComponent<UITiplayer>();
-        m_instatnce.setText(text);
+        m_instance = instance.GetComponent<UITiplayer>();
+        m_instance.setText(text);
     }
 
     void setText(string text) {
-        Transform background = m_instatnce.transform.FindChild("Anchor_center/Label_info");
+        Transform background = m_instance.transform.FindChild("Anchor_center/Label_info");
         UILabel txtbox = background.GetComponent<UILabel>();
         txtbox.text = text;
     }
@@ -54,13 +54,13 @@ public class UITiplayer : UIBase {
     }
 	
 	void hide() {
-        if(m_instatnce != null) {
-            GameObject.DestroyImmediate(m_instatnce.gameObject);
-            m_instatnce = null;
+        if(m_instance != null) {
+            GameObject.DestroyImmediate(m_instance.gameObject);
+            m_instance = null;
         }
     }
 
     void OnDestroy() {
-        m_instatnce = null;
+        m_instance = null;
     }
 }
