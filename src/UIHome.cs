@@ -480,13 +480,13 @@ public class UIHome : UIBase
         localplayerinfo["m_time"] = now.ToString(DateManager.TimeFormat, System.Globalization.CultureInfo.CurrentCulture);
         //计算体力
         TimeSpan cha = now - new DateTime(1970, 1, 1, 0, 0, 0);
-        long nowingsec = (long)cha.TotalSeconds;
+        long nowinsec = (long)cha.TotalSeconds;
         // Stamina is granted on a global clock: the epoch seconds modulo mPowerTime reach 0 once
         // per period. A 4-second window (0..3) is used because UpdateTick runs every 0.3 s and may
         // not land exactly on second 0. bPowerAdd latches after the first grant so the window adds
         // only one point. For example, with mPowerTime 300, seconds 600–603 add one point, and the
         // latch clears again at 604.
-        int leftpower = (int)(nowingsec % mPowerTime);
+        int leftpower = (int)(nowinsec % mPowerTime);
         if (leftpower >= 0 && leftpower <= 3)
         {
             if (!bPowerAdd)
@@ -515,9 +515,9 @@ public class UIHome : UIBase
         {
             m_spriteTimeBg.alpha = 1;
             DateManager dateMgr = DateManager.getInstance();
-            // Seconds left until the next period boundary. For example, nowingsec % 300 = 125
+            // Seconds left until the next period boundary. For example, nowinsec % 300 = 125
             // gives 175, shown as "02:55"; exactly on a boundary it shows "05:00".
-            int time = mPowerTime - (int)(nowingsec % mPowerTime);
+            int time = mPowerTime - (int)(nowinsec % mPowerTime);
             int min = time / 60;
             int second = time % 60;
             timestr = string.Format("{0:D2}:{1:D2}", min, second);
@@ -560,10 +560,10 @@ public class UIHome : UIBase
                     CheckShouchongButtonShow();
                     if (m_container != null)
                     {
-                        Transform curPeroper = m_container.transform.FindChild("role");
-                        if (curPeroper != null)
+                        Transform curPerson = m_container.transform.FindChild("role");
+                        if (curPerson != null)
                         {
-                            RoleAction action = curPeroper.GetComponent<RoleAction>();
+                            RoleAction action = curPerson.GetComponent<RoleAction>();
                             action.setIdle();
                         }
                     }
@@ -592,10 +592,10 @@ public class UIHome : UIBase
                 {
                     if (m_container != null)
                     {
-                        Transform curPeroper = m_container.transform.FindChild("role");
-                        if (curPeroper != null)
+                        Transform curPerson = m_container.transform.FindChild("role");
+                        if (curPerson != null)
                         {
-                            RoleAction action = curPeroper.GetComponent<RoleAction>();
+                            RoleAction action = curPerson.GetComponent<RoleAction>();
                             action.Stop();
                         }
                     }
@@ -837,16 +837,16 @@ public class UIHome : UIBase
 
         if (AppConst.AppName == "happyrun")
         {
-            Transform buttom = transform.FindChild("root1/Anchor_bottom");
+            Transform anchorbottom = transform.FindChild("root1/Anchor_bottom");
 
-            Transform UIButton1 = buttom.FindChild("Button_mode1");
-            Transform UIButton2 = buttom.FindChild("Button_mode2");
+            Transform UIButton1 = anchorbottom.FindChild("Button_mode1");
+            Transform UIButton2 = anchorbottom.FindChild("Button_mode2");
 
             UIButton mode1 = UIButton1.GetComponent<UIButton>();
             UIButton mode2 = UIButton2.GetComponent<UIButton>();
 
 
-            Transform descLab = buttom.FindChild("Sprite/Label_mandes");
+            Transform descLab = anchorbottom.FindChild("Sprite/Label_mandes");
             UILabel roleDesc = descLab.GetComponent<UILabel>();
 
             string desc = string.Empty;
@@ -875,9 +875,9 @@ public class UIHome : UIBase
             }
             roleDesc.text = desc;
 
-            Transform buyObj = buttom.FindChild("Sprite/Button_levelup");
-            Transform zhanduiBtn = buttom.FindChild("Sprite/Button_bianshen");
-            Transform unlockObj = buttom.FindChild("Sprite/Button_buy");
+            Transform buyObj = anchorbottom.FindChild("Sprite/Button_levelup");
+            Transform zhanduiBtn = anchorbottom.FindChild("Sprite/Button_bianshen");
+            Transform unlockObj = anchorbottom.FindChild("Sprite/Button_buy");
 
             Transform labelBuy = buyObj.FindChild("Label");
             UILabel labelDesc = labelBuy.GetComponent<UILabel>();
@@ -918,13 +918,13 @@ public class UIHome : UIBase
 
             int num = roleinfo.StarNum;
             string spriteName = string.Format("home_quality_{0}", num);
-            Transform spriteObj = buttom.FindChild("Sprite/Sprite_frame/Sprite_quality");
+            Transform spriteObj = anchorbottom.FindChild("Sprite/Sprite_frame/Sprite_quality");
             UISprite spriteQuality = spriteObj.GetComponent<UISprite>();
             spriteQuality.spriteName = spriteName;
 
-            Transform gridObj1 = buttom.FindChild("Sprite/Sprite_frame/Grid1");
-            Transform gridObj2 = buttom.FindChild("Sprite/Sprite_frame/Grid2");
-            Transform orderObj = buttom.FindChild("Sprite/Grid_order");
+            Transform gridObj1 = anchorbottom.FindChild("Sprite/Sprite_frame/Grid1");
+            Transform gridObj2 = anchorbottom.FindChild("Sprite/Sprite_frame/Grid2");
+            Transform orderObj = anchorbottom.FindChild("Sprite/Grid_order");
 
             UIGrid grid1 = gridObj1.GetComponent<UIGrid>();
             UIGrid grid2 = gridObj2.GetComponent<UIGrid>();
@@ -1117,9 +1117,9 @@ public class UIHome : UIBase
             localStageData = LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
         }
         LuaTable stagesData = (LuaTable)localStageData["m_stages"];
-        int passFirstShonchong = Util.Int(localplayerinfo["m_firstPassStage3"]);
+        int passFirstShouchong = Util.Int(localplayerinfo["m_firstPassStage3"]);
         //第一次如果没有升级和触发首充，直接弹对话节点, 并且纪录成功过状态
-        if (shouchongId == 0 && stagesData.Count >= 2 && passFirstShonchong == 0)
+        if (shouchongId == 0 && stagesData.Count >= 2 && passFirstShouchong == 0)
         {
             localplayerinfo["m_firstPassStage3"] = "1";
             LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.Save");
@@ -1141,11 +1141,11 @@ public class UIHome : UIBase
         {
             Transform LeftFirstButton = transform.FindChild("root1/Anchor_left/Button_shouchonglibao");
             Transform LeftSecondButton = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            Transform LeftThridButton = transform.FindChild("root1/Anchor_left/Button_libao");
+            Transform LeftThirdButton = transform.FindChild("root1/Anchor_left/Button_libao");
             List<Transform> allbutton = new List<Transform>();
             allbutton.Add(LeftFirstButton);
             allbutton.Add(LeftSecondButton);
-            allbutton.Add(LeftThridButton);
+            allbutton.Add(LeftThirdButton);
             // The slot positions are captured only once, before any button has been moved, so
             // repeated calls always reuse the original layout.
             if (m_buttonsPos == null)
@@ -1153,7 +1153,7 @@ public class UIHome : UIBase
                 m_buttonsPos = new List<Vector3>();
                 m_buttonsPos.Add(LeftFirstButton.localPosition);
                 m_buttonsPos.Add(LeftSecondButton.localPosition);
-                m_buttonsPos.Add(LeftThridButton.localPosition);
+                m_buttonsPos.Add(LeftThirdButton.localPosition);
             }
             int count = allbutton.Count;
             int baseIndex = 0;
@@ -1861,8 +1861,8 @@ public class UIHome : UIBase
             // Picks rows at random until a non-empty family name is found; the given name is drawn
             // separately the same way.
             int index = GamePlugin.Random(1, name_count + 1);
-            LuaTable randome_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
-            familyName = randome_name_table["familyname"].ToString();
+            LuaTable random_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
+            familyName = random_name_table["familyname"].ToString();
             if (!string.IsNullOrEmpty(familyName))
             {
                 break;
@@ -1872,8 +1872,8 @@ public class UIHome : UIBase
         while (true)
         {
             int index = GamePlugin.Random(1, name_count + 1);
-            LuaTable randome_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
-            name = randome_name_table["name"].ToString();
+            LuaTable random_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
+            name = random_name_table["name"].ToString();
             if (!string.IsNullOrEmpty(name))
             {
                 break;
