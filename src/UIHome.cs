@@ -875,44 +875,44 @@ public class UIHome : UIBase
             }
             roleDesc.text = desc;
 
-            Transform buyObj = anchorbottom.FindChild("Sprite/Button_levelup");
-            Transform zhanduiBtn = anchorbottom.FindChild("Sprite/Button_bianshen");
+            Transform levelupObj = anchorbottom.FindChild("Sprite/Button_levelup");
+            Transform bianshenBtn = anchorbottom.FindChild("Sprite/Button_bianshen");
             Transform unlockObj = anchorbottom.FindChild("Sprite/Button_buy");
 
-            Transform labelBuy = buyObj.FindChild("Label");
-            UILabel labelDesc = labelBuy.GetComponent<UILabel>();
+            Transform labelLevelup = levelupObj.FindChild("Label");
+            UILabel labelDesc = labelLevelup.GetComponent<UILabel>();
 
             if (roleinfo.IsHave == 1)
             {
-                buyObj.gameObject.SetActive(true);
+                levelupObj.gameObject.SetActive(true);
                 unlockObj.gameObject.SetActive(false);
-                Vector3 basePos = zhanduiBtn.localPosition;
+                Vector3 basePos = bianshenBtn.localPosition;
                 // With a transform button shown, the level-up button takes the mirrored position;
                 // otherwise it is centred.
                 if (roleinfo.bianType > 0 || roleinfo.nextType > 0)
                 {
-                    zhanduiBtn.gameObject.SetActive(true);
+                    bianshenBtn.gameObject.SetActive(true);
                     basePos.x = -basePos.x;
                 }
                 else
                 {
-                    zhanduiBtn.gameObject.SetActive(false);
+                    bianshenBtn.gameObject.SetActive(false);
                     basePos.x = 0;
                 }
-                buyObj.localPosition = basePos;
+                levelupObj.localPosition = basePos;
             }
             else
             {
-                buyObj.gameObject.SetActive(false);
-                zhanduiBtn.gameObject.SetActive(false);
+                levelupObj.gameObject.SetActive(false);
+                bianshenBtn.gameObject.SetActive(false);
                 unlockObj.gameObject.SetActive(true);
                 if (roleinfo.bianType > 0 || roleinfo.nextType > 0)
                 {
-                    zhanduiBtn.gameObject.SetActive(true);
+                    bianshenBtn.gameObject.SetActive(true);
                 }
                 else
                 {
-                    zhanduiBtn.gameObject.SetActive(false);
+                    bianshenBtn.gameObject.SetActive(false);
                 }
             }
 
@@ -1025,12 +1025,12 @@ public class UIHome : UIBase
         }
 		if (AppConst.AppName == "happyrun")
         {
-            Transform pCountBg = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            pCountBg.gameObject.SetActive(bShow);
+            Transform jiaoselibaoBtn = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
+            jiaoselibaoBtn.gameObject.SetActive(bShow);
         }else if(AppConst.AppName == "doulong")
         {
-            Transform pCountBg = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            pCountBg.gameObject.SetActive(bShow);
+            Transform jiaoselibaoBtn = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
+            jiaoselibaoBtn.gameObject.SetActive(bShow);
         }
     }
 
@@ -1279,8 +1279,8 @@ public class UIHome : UIBase
 
     void MoveInAction()
     {
-        string deleteObj = "role";
-        Transform personObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform personObj = m_container.transform.FindChild(roleName);
         if (m_EnterDir != RoleAction.MoveDir.E_Idle)
         {
             personObj.gameObject.SetActive(true);
@@ -1301,8 +1301,8 @@ public class UIHome : UIBase
             return;
         }
         unregisterTouchHandler();
-        string deleteObj = "role";
-        Transform oldpersonObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform oldpersonObj = m_container.transform.FindChild(roleName);
         if (oldpersonObj != null)
         {
             // The outgoing role is renamed so the new instance can take the name "role" and
@@ -1327,7 +1327,7 @@ public class UIHome : UIBase
         obj.transform.parent = m_container.transform;	
         obj.transform.localPosition = localpos;
         obj.transform.localScale = localscale;
-        obj.name = deleteObj;
+        obj.name = roleName;
 
         // Invoke defers the move-in instead of running it inline, so refreshButton below runs
         // first on the new object.
@@ -1349,8 +1349,8 @@ public class UIHome : UIBase
         BianshenParticle.particleSystem.Clear(true);
         BianshenParticle.particleSystem.Play(true);
 
-        string deleteObj = "role";
-        Transform oldpersonObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform oldpersonObj = m_container.transform.FindChild(roleName);
         if (oldpersonObj != null)
         {
             oldpersonObj.name = "oldrole";
@@ -1370,7 +1370,7 @@ public class UIHome : UIBase
         obj.transform.parent = m_container.transform;
         obj.transform.localPosition = localpos;
         obj.transform.localScale = localscale;
-        obj.name = deleteObj;
+        obj.name = roleName;
         // The new form stays hidden until FlyBianshen reveals it, after the particle effect has
         // started.
         obj.SetActive(false);
@@ -1912,7 +1912,7 @@ public class UIHome : UIBase
             LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.readData");
         }
 
-        Dictionary<int, int> lockedRole = new Dictionary<int, int>();
+        Dictionary<int, int> ownedRoles = new Dictionary<int, int>();
 
         LuaTable uiroles = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getRoles")[0];
         for (int i = 1; i <= uiroles.Count; i++)
@@ -1921,12 +1921,12 @@ public class UIHome : UIBase
             int roleId = Util.Int(temp["m_ObjectId"]);
             DataRole role = new DataRole(roleId);
             // Owned roles are keyed by type; a second owned role of the same type is skipped.
-            if (lockedRole.ContainsKey(role.RType))
+            if (ownedRoles.ContainsKey(role.RType))
             {
                 Debug.LogWarning("InitRoleInfo data error:Repeat");
                 continue;
             }
-            lockedRole.Add(role.RType, roleId);
+            ownedRoles.Add(role.RType, roleId);
         }
 
         // With no current role, the first owned role is used, so at least one owned role is
@@ -1950,9 +1950,9 @@ public class UIHome : UIBase
             int roletype = roleTypes[i];
             int isHave = 0;
             int haveRoleId = 0;
-            if (lockedRole.ContainsKey(roletype))
+            if (ownedRoles.ContainsKey(roletype))
             {
-                haveRoleId = lockedRole[roletype];
+                haveRoleId = ownedRoles[roletype];
                 isHave = 1;
             }
             else
@@ -2329,11 +2329,11 @@ public class UIHome : UIBase
         long timeInSec = (long)cha.TotalSeconds;
         cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
         long nowinsec = (long)cha.TotalSeconds;
-        int max_power_time = 24 * 60 * 60;
+        int daySeconds = 24 * 60 * 60;
         // Days are measured in whole 86400-second blocks counted from the 1970 epoch of these
         // local DateTime values, so the day changes at the block boundary, not 24 hours after the
         // stored time. For example, a stored time at second 90000 has its boundary at 172800.
-        int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+        int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
         if (timeInSec + onedaysec > nowinsec)
         {
             return false;
@@ -2358,10 +2358,10 @@ public class UIHome : UIBase
             long timeInSec = (long)cha.TotalSeconds;
             cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
             long nowinsec = (long)cha.TotalSeconds;
-            int max_power_time = 24 * 60 * 60;
+            int daySeconds = 24 * 60 * 60;
             // This is the same day-boundary rule as CheckIsNewDay. An empty m_newdayTime counts as
             // 1970, so the first check always resets.
-            int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+            int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
             if (timeInSec + onedaysec > nowinsec)
             {
             }
@@ -2413,10 +2413,10 @@ public class UIHome : UIBase
             cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
             long nowinsec = (long)cha.TotalSeconds;
             int num = 0;
-            int max_power_time = 24 * 60 * 60;
+            int daySeconds = 24 * 60 * 60;
             // For example, a last sign-in at block second 3600 leaves 82800 seconds until its day
             // ends; any SignDate at or past that boundary counts as at least one new day.
-            int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+            int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
             //一天内
             if (timeInSec + onedaysec > nowinsec)
             {
@@ -2425,7 +2425,7 @@ public class UIHome : UIBase
             {
                 timeInSec = timeInSec + onedaysec;
                 num = 1;
-                num += (int)(nowinsec - timeInSec) / max_power_time;
+                num += (int)(nowinsec - timeInSec) / daySeconds;
                 // This clamps the count to zero when SignDate is earlier than the stored sign-in
                 // time.
                 if (num < 0)
