@@ -322,8 +322,7 @@ public class UIHome : UIBase
         // step.
         if (guide_index <= Util.Int(guide_table["jiaocheng"].ToString()))
         {
-            bool active = true;
-            transform.FindChild("guide_mask").gameObject.SetActive(active);
+            transform.FindChild("guide_mask").gameObject.SetActive(true);
         }
 
         if (AppConst.AppName == "happyrun")
@@ -1317,8 +1316,7 @@ public class UIHome : UIBase
         int roleType = m_roles[m_roleIndex];
         UIHome.RoleInfo roleinfo = m_rolesInfo[roleType];
         DataRole role = new DataRole(roleinfo.Id);
-        string path = null;
-        path = "Prefabs/rolers/role_" + role.ImageId;
+        string path = "Prefabs/rolers/role_" + role.ImageId;
 
         UnityEngine.Object roleObj = AssetsManager.Load(path);
         GameObject obj = (GameObject)GameObject.Instantiate(roleObj);
@@ -1360,8 +1358,7 @@ public class UIHome : UIBase
         int roleType = m_roles[m_roleIndex];
         UIHome.RoleInfo roleinfo = m_rolesInfo[roleType];
         DataRole role = new DataRole(roleinfo.Id);
-        string path = null;
-        path = "Prefabs/rolers/role_" + role.ImageId;
+        string path = "Prefabs/rolers/role_" + role.ImageId;
 
         UnityEngine.Object roleObj = AssetsManager.Load(path);
         GameObject obj = (GameObject)GameObject.Instantiate(roleObj);
@@ -1880,8 +1877,7 @@ public class UIHome : UIBase
             }
         }
         
-        string nickname = familyName + name;
-        return nickname;
+        return familyName + name;
     }
 
     private void InitRoleInfo()
