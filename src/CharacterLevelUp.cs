@@ -56,7 +56,7 @@ public class CharacterLevelUp : UIBase
             m_roleNext = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_currentId + 1)[0];
             initRoler();
         }
-        initRolerModle();
+        initRolerModel();
         initSkill();
         ListenNotification();
     }
@@ -242,7 +242,7 @@ public class CharacterLevelUp : UIBase
             string path = "Prefabs/effect/shengji";
             UnityEngine.Object levelUp = AssetsManager.Load(path);
             GameObject levelUpEffect = (GameObject)GameObject.Instantiate(levelUp, transform.position, transform.rotation);
-            int level = Util.Int(m_role["image"]);
+            int image = Util.Int(m_role["image"]);
             string rolerName = "role";
             Transform root = transform.FindChild("Anchor_center/" + rolerName);
             levelUpEffect.transform.parent = root.transform;
@@ -343,8 +343,8 @@ public class CharacterLevelUp : UIBase
         int hpItemNum = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
         if (hpItemNum > 0)
         {
-            LuaTable lidata_item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
-            int itemValue = Util.Int(lidata_item["value"]);
+            LuaTable itemData = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
+            int itemValue = Util.Int(itemData["value"]);
             m_currentLife = (int)(m_currentLife*(1 + itemValue/100f*hpItemNum));
             m_nextLife = (int)(m_nextLife * (1 + itemValue / 100f * hpItemNum));
         }
@@ -361,7 +361,7 @@ public class CharacterLevelUp : UIBase
         UpdateSlider();
     }
 
-    void initRolerModle()
+    void initRolerModel()
     {
         int image = Util.Int( m_role["image"]);
         string path = "Prefabs/rolers/role_" + image;
@@ -608,8 +608,8 @@ public class CharacterLevelUp : UIBase
         int hpItemNum = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
         if (hpItemNum > 0)
         {
-            LuaTable lidata_item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
-            int itemValue = Util.Int(lidata_item["value"]);
+            LuaTable itemData = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
+            int itemValue = Util.Int(itemData["value"]);
             life = (int)(life * (1 + itemValue / 100f * hpItemNum));
         }
         currentLife.text = life.ToString();
@@ -745,8 +745,7 @@ public class CharacterLevelUp : UIBase
     private void ShowMessageBox(string name)
     {
         UIMessagebox.Show(name, "金币不足！", string.Empty);
-        UIMessagebox.MessageCallBack call = GotoShop;
-        UIMessagebox.setCallBack(call);
+        UIMessagebox.setCallBack(GotoShop);
     }
 
     public bool GotoShop(int index)
