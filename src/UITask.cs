@@ -39,7 +39,7 @@ public class UITask : UIBase
 		GameObject go = GameObject.Find("list_task");
 		script = go.GetComponent<TableView>();
 		
-		script.setCellNumber((int)(((LuaInterface.LuaTable)data_task["m_values"]).Count));
+		script.setCellNumber(((LuaInterface.LuaTable)data_task["m_values"]).Count);
 		
 		script.OnTouch = onTableViewClick;
 		script.UpdateCell = UpdateCellDelegate;
@@ -314,7 +314,7 @@ public class UITask : UIBase
 	{
 		// Counts tasks that are finished but unclaimed, using the same test as UpdateCellDelegate.
 		// As a side effect it replaces data_task and rewrites and saves progress values.
-		int num = 0;
+		int count = 0;
 		//首先获得进度
 		data_task = getTaskData(1);
 		
@@ -329,17 +329,17 @@ public class UITask : UIBase
 			
 			DataMission dataMission = new DataMission(Util.Int(cellData["Id"]));
 			
-			float progress_bar = 1.0f* Util.Int(cellData["value"]) / dataMission.Value;
+			float progress = 1.0f* Util.Int(cellData["value"]) / dataMission.Value;
 			
 			int m_state = Util.Int(cellData["m_state"]);
 			
-			if (progress_bar>=1 && m_state<=0)
+			if (progress>=1 && m_state<=0)
 			{
-				num++;
+				count++;
 			}
 			
 		}
-		return num;
+		return count;
 	}
 	
 }
