@@ -46,9 +46,9 @@ public class UIBaoxiang : UIBase
             ids.Add(5022);
 			
 
-            int num = GamePlugin.Random(0, ids.Count);
+            int index = GamePlugin.Random(0, ids.Count);
             UIController.popUI();
-            UIRewardLayer.getReward(ids[num]);
+            UIRewardLayer.getReward(ids[index]);
         }
     }
 }

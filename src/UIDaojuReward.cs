@@ -82,12 +82,12 @@ public class UIDaojuReward : UIBase {
         Transform center = this.transform.FindChild("Anchor_center");
         Transform title = center.FindChild("Sprite_title/Label_title");
         Transform nodereward = center.FindChild("Node_reward");
-        int num = data.Count;
+        int itemCount = data.Count;
         // There are five fixed slots: items past the fifth are not shown, and unused slots are
         // hidden.
         for(int i = 0; i < 5; i++) {
             Transform sprite = nodereward.FindChild("Sprite" + i.ToString());
-            if(i <= num -1) {
+            if(i <= itemCount -1) {
                 sprite.gameObject.SetActive(true) ;
                 CardHead.setHead(sprite.FindChild("cardhead").gameObject, data[i].Id, false);
                 sprite.FindChild("Label_count").GetComponent<UILabel>().text = "x" + data[i].Number.ToString();

@@ -14,7 +14,7 @@ public class UIRoleReward : UIBase {
 
     protected int currentRoleId;
 
-    protected int count;
+    protected int rewardIndex;
 
     protected Transform[] stars;
 
@@ -24,11 +24,11 @@ public class UIRoleReward : UIBase {
         {
             // Data[0] is the index into UIRewardLayer.data_role that this screen shows; it is
             // passed when the next screen is pushed.
-            count = (int)Data[0];
+            rewardIndex = (int)Data[0];
         }
         else 
         {
-            count = 0;
+            rewardIndex = 0;
         }
         // Close is blocked for one second, then TouchEnable turns it back on, so a quick tap
         // cannot skip the reward.
@@ -82,7 +82,7 @@ public class UIRoleReward : UIBase {
 
     private void initLayer()
     {
-        data = UIRewardLayer.data_role[count];
+        data = UIRewardLayer.data_role[rewardIndex];
         currentRoleId = data.Id;
         DataRole dataRole = new DataRole(currentRoleId);
 
@@ -94,25 +94,25 @@ public class UIRoleReward : UIBase {
         Transform targetTransform = background.FindChild("role_10005");
 
         UnityEngine.Object newModel = AssetsManager.Load("Prefabs/rolers/role_" + dataRole.ImageId);
-        GameObject temNewModel = (GameObject)UnityEngine.Object.Instantiate(newModel);
+        GameObject roleModel = (GameObject)UnityEngine.Object.Instantiate(newModel);
 
-        temNewModel.transform.parent = targetTransform.parent;
-        temNewModel.transform.localScale = targetTransform.localScale;
-        temNewModel.transform.localPosition = targetTransform.localPosition;
+        roleModel.transform.parent = targetTransform.parent;
+        roleModel.transform.localScale = targetTransform.localScale;
+        roleModel.transform.localPosition = targetTransform.localPosition;
     }
 
     public override void onButtonClick(GameObject button)
     {
         if (button.name == "Button_close")
         {
-            if (count < UIRewardLayer.data_role.Count - 1)
+            if (rewardIndex < UIRewardLayer.data_role.Count - 1)
             {
                 //还有人物没显示
                 LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideDonext", -1);
                 UIController.popUI();
-                UIController.pushUI("rewardlayer/ui_rolereward", count + 1);
+                UIController.pushUI("rewardlayer/ui_rolereward", rewardIndex + 1);
             }
-            else if (count == UIRewardLayer.data_role.Count - 1 && UIRewardLayer.state)
+            else if (rewardIndex == UIRewardLayer.data_role.Count - 1 && UIRewardLayer.state)
             {
                 //道具显示
 				LuaManager.callFunction("localdata/localguideinfo","LocalGuideInfo.setGuideDonext",-1);
