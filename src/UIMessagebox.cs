@@ -74,18 +74,18 @@ public class UIMessagebox : UIBase {
             return;
         }
         UIMessagebox uimessagebox = m_instance.GetComponent<UIMessagebox>();
-        GameObject button = m_instance.transform.FindChild("Anchor_center/Button_submit").gameObject;
-        GameObject button_cancle = m_instance.transform.FindChild("Anchor_center/Button_cancel").gameObject;
+        GameObject button_submit = m_instance.transform.FindChild("Anchor_center/Button_submit").gameObject;
+        GameObject button_cancel = m_instance.transform.FindChild("Anchor_center/Button_cancel").gameObject;
         GameObject button_submit2 = m_instance.transform.FindChild("Anchor_center/Button_submit2").gameObject;
         switch(num) {
             case 1:
-                button.SetActive(false);
-                button_cancle.SetActive(false);
+                button_submit.SetActive(false);
+                button_cancel.SetActive(false);
                 button_submit2.SetActive(true);
                 break;
             case 2:
-                button.SetActive(true);
-                button_cancle.SetActive(true);
+                button_submit.SetActive(true);
+                button_cancel.SetActive(true);
                 button_submit2.SetActive(false);
                 break;
             default:
