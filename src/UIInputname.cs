@@ -87,7 +87,7 @@ public class UIInputname : UIBase
         int protoId = LuaManager.getProtoId(protoName);
 
         NetworkManager nMgr = NetworkManager.getInstance();
-        nMgr.SendMessage((int)protoId, data, NetworkCallback);
+        nMgr.SendMessage(protoId, data, NetworkCallback);
     }
 
     //网络请求回调
