@@ -20,8 +20,8 @@ public class CardHead : ObjectBase
         string loadPath = CardHead.getLoadPath(type);
         if (loadPath != string.Empty)
         {
-            UnityEngine.Object temp = AssetsManager.Load(loadPath);
-            GameObject card = Instantiate(temp) as GameObject;
+            UnityEngine.Object prefab = AssetsManager.Load(loadPath);
+            GameObject card = Instantiate(prefab) as GameObject;
             card.transform.parent = parent;
             card.transform.localPosition = Vector3.zero;
             card.transform.localScale = new Vector3(1, 1, 1);

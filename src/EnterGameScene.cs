@@ -32,9 +32,9 @@ public class EnterGameScene : UIBase
         // Each loaded prefab is renamed so other code can find it by a fixed name.
         for (int i = 0, length = assetsPath.Length; i < length; ++i)
         {
-            UnityEngine.Object _pk = (UnityEngine.Object)AssetsManager.Load(assetsPath[i]);
-            GameObject _go = (GameObject)GameObject.Instantiate(_pk );
-            _go.name = goName[i];
+            UnityEngine.Object prefab = AssetsManager.Load(assetsPath[i]);
+            GameObject go = (GameObject)GameObject.Instantiate(prefab );
+            go.name = goName[i];
         }
 
         List<string> nextUI = SceneController.NextUI;

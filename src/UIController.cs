@@ -47,8 +47,8 @@ public class UIController : ObjectBase
         m_uiNames.Add(UIPath);
         // 加载新界面
         string resPath = getUIPath(UIPath);
-        var t = AssetsManager.Load(resPath);
-        GameObject newUI = (GameObject)GameObject.Instantiate(t);
+        var prefab = AssetsManager.Load(resPath);
+        GameObject newUI = (GameObject)GameObject.Instantiate(prefab);
         newUI.name = getUIName(UIPath);
         PluginUmeng.PageBegin(newUI.name);
         UIBase uiBase = newUI.GetComponent<UIBase>();
