@@ -147,12 +147,12 @@ public class TableView : UIBase
             for (int i = childCount; i < count; ++i)
             {
                 string cellName = string.Format("item{0}", i);
-                GameObject gameObject = GameObject.Instantiate(cell.gameObject) as GameObject;
-                gameObject.transform.parent = grid;
-                gameObject.name = cellName;
-                gameObject.transform.localScale = cell.localScale;
-                gameObject.transform.localPosition = new Vector3(0, -cellHeight * i, 0);
-                TableViewCell tableViewCell = gameObject.GetComponent<TableViewCell>();
+                GameObject cellObject = GameObject.Instantiate(cell.gameObject) as GameObject;
+                cellObject.transform.parent = grid;
+                cellObject.name = cellName;
+                cellObject.transform.localScale = cell.localScale;
+                cellObject.transform.localPosition = new Vector3(0, -cellHeight * i, 0);
+                TableViewCell tableViewCell = cellObject.GetComponent<TableViewCell>();
                 // CellIndex is what TableViewCell reports with each event, so it must match the
                 // child index.
                 tableViewCell.registerTouchHandler();
