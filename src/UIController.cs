@@ -155,10 +155,10 @@ public class UIController : ObjectBase
     /// Replaces the top screen; the lower screen briefly becomes the top between the pop and the
     /// push.
     /// </summary>
-    public static void runUI(string UIName, params object[] param)
+    public static void runUI(string UIPath, params object[] param)
     {
         popUI();
-        pushUI(UIName, param);
+        pushUI(UIPath, param);
     }
 
     public static void clear()
