@@ -549,12 +549,12 @@ public class UIHome : UIBase
         switch (msg)
         {
             case "Msg_UIChange":
-                string uiname = param[0].ToString();
-                string uiname2 = param[1].ToString();
+                string leaveUI = param[0].ToString();
+                string enterUI = param[1].ToString();
                 // Msg_UIChange carries the screen being left, the screen being entered, and a
                 // resource id; the home screen reacts to both directions.
                 int uiresid = int.Parse(param[2].ToString());
-                if (uiname2 == "ui_home")
+                if (enterUI == "ui_home")
                 {
                     CheckShouchongButtonShow();
                     if (m_container != null)
@@ -587,7 +587,7 @@ public class UIHome : UIBase
 
                     }
                 }
-                else if (uiname == "ui_home")
+                else if (leaveUI == "ui_home")
                 {
                     if (m_container != null)
                     {
@@ -915,8 +915,8 @@ public class UIHome : UIBase
                 }
             }
 
-            int num = roleinfo.StarNum;
-            string spriteName = string.Format("home_quality_{0}", num);
+            int starNum = roleinfo.StarNum;
+            string spriteName = string.Format("home_quality_{0}", starNum);
             Transform spriteObj = anchorbottom.FindChild("Sprite/Sprite_frame/Sprite_quality");
             UISprite spriteQuality = spriteObj.GetComponent<UISprite>();
             spriteQuality.spriteName = spriteName;
@@ -947,8 +947,8 @@ public class UIHome : UIBase
             UILabel roleDesc = descLab.GetComponent<UILabel>();
             roleDesc.text = desc;
 
-            int num = roleinfo.StarNum;
-            string spriteName = string.Format("home_quality_{0}", num);
+            int starNum = roleinfo.StarNum;
+            string spriteName = string.Format("home_quality_{0}", starNum);
             Transform spriteObj = anchorbottom.FindChild("Sprite/Sprite_quality");
             UISprite spriteQuality = spriteObj.GetComponent<UISprite>();
             spriteQuality.spriteName = spriteName;
@@ -2080,9 +2080,9 @@ public class UIHome : UIBase
         LuaTable localplayerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
         string timestr = localplayerinfo["m_time"].ToString();
         //update power
-        int num = EnterGameLoadPowerTime(timestr);
+        int powerGain = EnterGameLoadPowerTime(timestr);
         // Stamina earned while offline is added and saved at once.
-        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower", num, true);
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower", powerGain, true);
     }
 
     public static void EnterGameInitSoundState()
@@ -2122,19 +2122,19 @@ public class UIHome : UIBase
         int max_power_time = dateMgr.PowerTime;
         //启动之前第一个加1体力的剩余时间，刚好是这个值，则立刻加1体力
         int leftpower = max_power_time - (int)(timeInSec % max_power_time);
-        int num = 0;
+        int powerGain = 0;
         // No boundary has passed since the save, so no stamina is owed.
         if (timeInSec + leftpower > nowinsec)
         {
-            return num;
+            return powerGain;
         }
         //加体力,这个必须储存
         timeInSec = timeInSec + leftpower;
-        num = 1;
+        powerGain = 1;
         // One point for the first boundary plus one for each whole period after it. For example,
         // now = 1900 gives 1 + (1900 - 1200) / 300 = 3.
-        num += (int)(nowinsec - timeInSec) / max_power_time;
-        return num;
+        powerGain += (int)(nowinsec - timeInSec) / max_power_time;
+        return powerGain;
     }
 
     public static void InitItems()
@@ -2408,7 +2408,7 @@ public class UIHome : UIBase
             long timeInSec = (long)cha.TotalSeconds;
             cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
             long nowinsec = (long)cha.TotalSeconds;
-            int num = 0;
+            int dayCount = 0;
             int daySeconds = 24 * 60 * 60;
             // For example, a last sign-in at block second 3600 leaves 82800 seconds until its day
             // ends; any SignDate at or past that boundary counts as at least one new day.
@@ -2420,17 +2420,17 @@ public class UIHome : UIBase
             else
             {
                 timeInSec = timeInSec + onedaysec;
-                num = 1;
-                num += (int)(nowinsec - timeInSec) / daySeconds;
+                dayCount = 1;
+                dayCount += (int)(nowinsec - timeInSec) / daySeconds;
                 // This clamps the count to zero when SignDate is earlier than the stored sign-in
                 // time.
-                if (num < 0)
+                if (dayCount < 0)
                 {
-                    num = 0;
+                    dayCount = 0;
                 }
             }
             //明天签到
-            if (num > 0)
+            if (dayCount > 0)
             {
                 //设置新的对象
                 signId = signId + 1;
