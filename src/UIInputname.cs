@@ -96,8 +96,8 @@ public class UIInputname : UIBase
         string protoName = LuaManager.getProtoName(protoNum);
 
         LuaTable resultTable = LuaManager.getLuaReceiveData(protoName, data);
-        LuaTable extraTable = (LuaTable)resultTable["res"];
-        bool succeed = Util.Bool(extraTable["succeed"]);
+        LuaTable resTable = (LuaTable)resultTable["res"];
+        bool succeed = Util.Bool(resTable["succeed"]);
 
         if (succeed)
         {
@@ -123,10 +123,10 @@ public class UIInputname : UIBase
         else
         {
             //修改名字失败，未存储原名
-            int failEnum = Util.Int(extraTable["extra"]);
+            int failCode = Util.Int(resTable["extra"]);
             // Codes 0 to 2 have messages. Any other code fails without a message, and the local
             // name is left unchanged.
-            switch (failEnum)
+            switch (failCode)
             {
                 case 0:
                     UIMessagebox.Show("角色姓名更改失败,角色不存在.", string.Empty, string.Empty);
