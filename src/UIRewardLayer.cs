@@ -126,8 +126,8 @@ public class UIRewardLayer : UIBase
         {
             for (int i = 0; i < data_daoju.Count; i++)
             {
-                DataDrop temp = data_daoju[i];
-                LuaManager.callFunction("localdata/localitemlist", "LocalItemList.addDrop", temp.Id, temp.Number);
+                DataDrop drop = data_daoju[i];
+                LuaManager.callFunction("localdata/localitemlist", "LocalItemList.addDrop", drop.Id, drop.Number);
             }
             
         }
@@ -138,10 +138,10 @@ public class UIRewardLayer : UIBase
             // the player already has raises that role's level and does not add a second copy.
             Dictionary<int, int> roleInfo = new Dictionary<int, int>();
             int count = Util.Int(LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCount")[0]);//得到人物信息
-            LuaInterface.LuaTable list = (LuaInterface.LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getRoles")[0];
+            LuaInterface.LuaTable roles = (LuaInterface.LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getRoles")[0];
             for (int i = 0; i < count; i++)
             {
-                LuaInterface.LuaTable roleTable = (LuaInterface.LuaTable)list[i + 1];
+                LuaInterface.LuaTable roleTable = (LuaInterface.LuaTable)roles[i + 1];
                 int roleId = Util.Int(roleTable["m_ObjectId"]);
                 int roleType = DataRole.getRoleType(roleId);
                 // Add throws on a duplicate key, so this relies on the player owning at most one
@@ -151,13 +151,13 @@ public class UIRewardLayer : UIBase
             
             for (int i = 0; i < data_role.Count; i++)
             {
-                DataDrop temp = data_role[i];
-                int roleType = DataRole.getRoleType(temp.Id);
+                DataDrop drop = data_role[i];
+                int roleType = DataRole.getRoleType(drop.Id);
                 // When no roles are owned, roleInfo is empty and the loop below cannot run, so the
                 // new character is added here.
                 if (roleInfo.Count == 0)
                 {
-                    LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", temp.Id, true);
+                    LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", drop.Id, true);
                     continue;
                 }
                 for (int j = 0; j < roleInfo.Count; j++)
@@ -173,7 +173,7 @@ public class UIRewardLayer : UIBase
                     else if (j == roleInfo.Count - 1)
                     {
                         //不存在类型,创建等级1的角色
-                        LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", temp.Id, true);
+                        LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.addRole", drop.Id, true);
                         break;
                     }
                 }
