@@ -38,11 +38,11 @@ public class UIAchievement : UIBase
     {
         print(string.Format("cell button touch = {0},{1}", cellIndex, buttonName));
 
-        LuaTable m_achieves = (LuaTable)data_achieve["m_achieves"];
-        LuaTable achieve = (LuaTable)m_achieves[cellIndex + 1];
+        LuaTable achieves = (LuaTable)data_achieve["m_achieves"];
+        LuaTable achieve = (LuaTable)achieves[cellIndex + 1];
 
-        DataAchievement m_achieve = new DataAchievement(Util.Int(achieve["m_id"]));
-        int nextId = m_achieve.NextId;
+        DataAchievement dataAchievement = new DataAchievement(Util.Int(achieve["m_id"]));
+        int nextId = dataAchievement.NextId;
        
         if (nextId != -1)
         {
@@ -58,10 +58,10 @@ public class UIAchievement : UIBase
         script.UpdateCellAtIndex(cellIndex);
 
         //领取奖励
-        List<DataDrop> m_drops = new DataDrops(m_achieve.RewardId).Random();
+        List<DataDrop> drops = new DataDrops(dataAchievement.RewardId).Random();
 
-        PluginUmeng.EventWithAttributes("JBchengjiuNum", new string[2] { "coin", m_drops[0].Number.ToString() });
-        UIRewardLayer.getReward(m_achieve.RewardId);
+        PluginUmeng.EventWithAttributes("JBchengjiuNum", new string[2] { "coin", drops[0].Number.ToString() });
+        UIRewardLayer.getReward(dataAchievement.RewardId);
     }
 
     public override void onButtonClick(GameObject button)
@@ -87,16 +87,16 @@ public class UIAchievement : UIBase
         Transform label_pro = sprite_bg.FindChild("Progress Bar/Label_pro");
         Transform progressbar = sprite_bg.FindChild("Progress Bar");
 
-        LuaTable m_achieves = (LuaTable)data_achieve["m_achieves"];
-        LuaTable achieve = (LuaTable)m_achieves[index + 1];
+        LuaTable achieves = (LuaTable)data_achieve["m_achieves"];
+        LuaTable achieve = (LuaTable)achieves[index + 1];
 
-        DataAchievement m_achieve = new DataAchievement(Util.Int(achieve["m_id"]));
-        DataDrops m_drops = new DataDrops(m_achieve.RewardId);
-        label_desc.GetComponent<UILabel>().text = m_achieve.Name;
-        CardHead.setHead(Sprite_Head.gameObject, m_drops.getItemAtIndex(0).Id, false);
-        label_reward.GetComponent<UILabel>().text = "x" + m_drops.getItemAtIndex(0).Number.ToString();
-        label_pro.GetComponent<UILabel>().text = achieve["m_value"].ToString() + "/" + m_achieve.Value.ToString();
-        progressbar.GetComponent<UIProgressBar>().value = 1.0f * Util.Int(achieve["m_value"]) / m_achieve.Value;
+        DataAchievement dataAchievement = new DataAchievement(Util.Int(achieve["m_id"]));
+        DataDrops drops = new DataDrops(dataAchievement.RewardId);
+        label_desc.GetComponent<UILabel>().text = dataAchievement.Name;
+        CardHead.setHead(Sprite_Head.gameObject, drops.getItemAtIndex(0).Id, false);
+        label_reward.GetComponent<UILabel>().text = "x" + drops.getItemAtIndex(0).Number.ToString();
+        label_pro.GetComponent<UILabel>().text = achieve["m_value"].ToString() + "/" + dataAchievement.Value.ToString();
+        progressbar.GetComponent<UIProgressBar>().value = 1.0f * Util.Int(achieve["m_value"]) / dataAchievement.Value;
 
 
         if (progressbar.GetComponent<UIProgressBar>().value >= 1)
@@ -110,7 +110,7 @@ public class UIAchievement : UIBase
             }
             else
             {
-                if (m_achieve.NextId != -1)
+                if (dataAchievement.NextId != -1)
                 {
                     sprite_bg.FindChild("Button").gameObject.SetActive(true);
                     sprite_bg.FindChild("Label_ing").gameObject.SetActive(false);
@@ -156,13 +156,13 @@ public class UIAchievement : UIBase
         data_achieve = getAchieveData();
 
 
-        LuaTable m_achieves = (LuaTable)data_achieve["m_achieves"];
-        for (int i = 0; i < m_achieves.Count; i++)
+        LuaTable achieves = (LuaTable)data_achieve["m_achieves"];
+        for (int i = 0; i < achieves.Count; i++)
         {
-            LuaTable achieve = (LuaTable)m_achieves[i + 1];
-            DataAchievement m_achieve = new DataAchievement(Util.Int(achieve["m_id"]));
+            LuaTable achieve = (LuaTable)achieves[i + 1];
+            DataAchievement dataAchievement = new DataAchievement(Util.Int(achieve["m_id"]));
 
-            float baifenbi = 1.0f * Util.Int(achieve["m_value"]) / m_achieve.Value;
+            float baifenbi = 1.0f * Util.Int(achieve["m_value"]) / dataAchievement.Value;
             int state = Util.Int(achieve["m_state"]);
 
 
