@@ -838,11 +838,11 @@ public class UIHome : UIBase
         {
             Transform anchorbottom = transform.FindChild("root1/Anchor_bottom");
 
-            Transform UIButton1 = anchorbottom.FindChild("Button_mode1");
-            Transform UIButton2 = anchorbottom.FindChild("Button_mode2");
+            Transform mode1Obj = anchorbottom.FindChild("Button_mode1");
+            Transform mode2Obj = anchorbottom.FindChild("Button_mode2");
 
-            UIButton mode1 = UIButton1.GetComponent<UIButton>();
-            UIButton mode2 = UIButton2.GetComponent<UIButton>();
+            UIButton mode1 = mode1Obj.GetComponent<UIButton>();
+            UIButton mode2 = mode2Obj.GetComponent<UIButton>();
 
 
             Transform descLab = anchorbottom.FindChild("Sprite/Label_mandes");
@@ -1593,19 +1593,19 @@ public class UIHome : UIBase
                 }
                 break;
             case "Button_setting":
-                Transform ConLog1 = transform.FindChild("Anchor_top/Button_LogState");
-                Transform ConLog2 = ConLog1.FindChild("Label_State");
+                Transform logStateBtn = transform.FindChild("Anchor_top/Button_LogState");
+                Transform logStateLabel = logStateBtn.FindChild("Label_State");
                 if (ShowLog.step3 >= 3)
                 {
-                    ConLog1.gameObject.SetActive(true);
-                    ConLog2.GetComponent<UILabel>().text = "ShowLog";
+                    logStateBtn.gameObject.SetActive(true);
+                    logStateLabel.GetComponent<UILabel>().text = "ShowLog";
                     // The return skips the normal settings screen while the log button is offered.
                     return;
                 }
                 else if (HideLog.step3 >= 3)
                 {
-                    ConLog1.gameObject.SetActive(true);
-                    ConLog2.GetComponent<UILabel>().text = "HideLog";
+                    logStateBtn.gameObject.SetActive(true);
+                    logStateLabel.GetComponent<UILabel>().text = "HideLog";
                     return;
                 }
                 break;
@@ -2283,17 +2283,17 @@ public class UIHome : UIBase
 
     public void buySuccess()
     {
-        Transform img1 = transform.FindChild("root1/Anchor_center/Sprite_lock");
-        img1.gameObject.SetActive(true);
-        Transform img2 = img1.FindChild("Sprite_guang");
-        iTween.RotateBy(img2.gameObject, iTween.Hash("amount", new Vector3(0f, 0f, 360.0f), "speed", 30f));
+        Transform lockSprite = transform.FindChild("root1/Anchor_center/Sprite_lock");
+        lockSprite.gameObject.SetActive(true);
+        Transform glowSprite = lockSprite.FindChild("Sprite_guang");
+        iTween.RotateBy(glowSprite.gameObject, iTween.Hash("amount", new Vector3(0f, 0f, 360.0f), "speed", 30f));
         // The unlock banner hides itself after 3 seconds.
         Invoke("endShowText", 3.0f);
     }
     public void endShowText()
     {
-        Transform img1 = transform.FindChild("root1/Anchor_center/Sprite_lock");
-        img1.gameObject.SetActive(false);
+        Transform lockSprite = transform.FindChild("root1/Anchor_center/Sprite_lock");
+        lockSprite.gameObject.SetActive(false);
     }
 
     public static void NetTimeCallback(bool bSuccess, DateTime date)
