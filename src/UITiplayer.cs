@@ -26,8 +26,8 @@ public class UITiplayer : UIBase {
     }
 
     void setText(string text) {
-        Transform background = m_instance.transform.FindChild("Anchor_center/Label_info");
-        UILabel txtbox = background.GetComponent<UILabel>();
+        Transform label = m_instance.transform.FindChild("Anchor_center/Label_info");
+        UILabel txtbox = label.GetComponent<UILabel>();
         txtbox.text = text;
     }
 
