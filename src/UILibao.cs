@@ -187,9 +187,9 @@ public class UILibao : UIBase {
                 } else {
                     item1.gameObject.SetActive(true);
                     center.FindChild("Sprite").gameObject.SetActive(false);
-                    Transform iconPostion1 = item1.FindChild("cardhead");
+                    Transform iconPosition1 = item1.FindChild("cardhead");
                     Transform count1 = item1.FindChild("Label_count");
-                    CardHead.setHead(iconPostion1.gameObject, drop.Id);
+                    CardHead.setHead(iconPosition1.gameObject, drop.Id);
                     count1.GetComponent<UILabel>().text = "x" + drop.Number.ToString();
                     Transform text1 = item1.FindChild("Label_name");
                     text1.GetComponent<UILabel>().text=drop.Name;
@@ -198,9 +198,9 @@ public class UILibao : UIBase {
                 // Item i fills grid cell i-1 because item 0 has its own slot.
                 Transform itemVar = grid.GetChild(i-1);
                 itemVar.gameObject.SetActive(true);
-                Transform iconPostion = itemVar.transform.FindChild("cardhead");
+                Transform iconPosition = itemVar.transform.FindChild("cardhead");
                 Transform count = itemVar.transform.FindChild("Label_count");
-                CardHead.setHead(iconPostion.gameObject, drop.Id);
+                CardHead.setHead(iconPosition.gameObject, drop.Id);
                 count.GetComponent<UILabel>().text = ("x" + drop.Number.ToString());
 
                 Transform text1 = itemVar.transform.FindChild("Label_name");
@@ -262,8 +262,7 @@ public class UILibao : UIBase {
                     }
                 }
             }
-            int d_id = id;
-            data = getDataById(d_id);
+            data = getDataById(id);
             initLayer();
         } else if(button.name == "Button_close") {
             // Close does nothing at the free-pack guide step, which keeps the player on the
