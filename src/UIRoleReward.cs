@@ -4,7 +4,7 @@ using System;
 public class UIRoleReward : UIBase {
 
     /// <summary>
-    /// Returns a bool; the return value is not read in the code shown.
+    /// Returns a bool; UIRoleReward does not read the return value.
     /// </summary>
     public delegate bool RoleRewardCallback(int buttonIndex);
 
