@@ -573,10 +573,10 @@ public class UIHome : UIBase
                     if (HideParticles != null)
                     {
                         bool active = true;
-                        int guide_index = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
+                        int isGuide = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
                         // A guide flag of 0 keeps the decorative particles hidden when the home
                         // screen is re-entered.
-                        if (guide_index == 0)
+                        if (isGuide == 0)
                         {
                             active = false;
                         }
@@ -1264,8 +1264,8 @@ public class UIHome : UIBase
         // Any previous role voice is stopped; the new role's voice plays only when the guide flag
         // is non-zero.
         SoundManager.Instance.StopEffect();
-        int guide_index = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
-        if (guide_index == 0)
+        int isGuide = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
+        if (isGuide == 0)
         {
             return;
         }
