@@ -661,8 +661,8 @@ public class CharacterLevelUp : UIBase
         UILabel skill1Des = skill1DescribeObject.GetComponent<UILabel>();
         skill1Name.text = "[20ff02]" + m_skill1.Name + "[-][ffff00]Lv" + m_skill1.Level.ToString();
         skill1Des.text = m_skill1.Description;
-        GameObject skill1Object = GetGameObjectByName("upgrade1Money");
-        UILabel skill1Upgrade = skill1Object.GetComponent<UILabel>();
+        GameObject skill1MoneyObject = GetGameObjectByName("upgrade1Money");
+        UILabel skill1Upgrade = skill1MoneyObject.GetComponent<UILabel>();
         skill1Upgrade.text = m_skill1.UpgradeCost.ToString();
         if(m_skill1.Level >= m_skill1.LevelMax)
         {
@@ -679,8 +679,8 @@ public class CharacterLevelUp : UIBase
         UILabel skill2Des = skill2DescribeObject.GetComponent<UILabel>();
         skill2Name.text = "[20ff02]" + m_skill2.Name + "[-][ffff00]Lv" + m_skill2.Level.ToString();
         skill2Des.text = m_skill2.Description;
-        GameObject skill2Object = GetGameObjectByName("upgrade2Money");
-        UILabel skill2Upgrade = skill2Object.GetComponent<UILabel>();
+        GameObject skill2MoneyObject = GetGameObjectByName("upgrade2Money");
+        UILabel skill2Upgrade = skill2MoneyObject.GetComponent<UILabel>();
         skill2Upgrade.text = m_skill2.UpgradeCost.ToString();
         if (m_skill2.Level >= m_skill2.LevelMax)
         {
