@@ -65,8 +65,7 @@ public class CardHead : ObjectBase
 
     public static XlsDataBase.ObjectType getCardType(int id)
     {
-        XlsDataBase.ObjectType type = XlsDataBase.getObjectType(id);
-        return type;
+        return XlsDataBase.getObjectType(id);
     }
 
     /// <summary>

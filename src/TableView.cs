@@ -61,8 +61,7 @@ public class TableView : UIBase
 		float parentScale = parentMatrix.m00;
 		clone.transform.localScale = new Vector3(1, 1, 1);
 		clone.transform.position /= parentScale;
-		TableView tableView = clone.GetComponent<TableView>();
-		return tableView;
+		return clone.GetComponent<TableView>();
 	}
 
 	// Use this for initialization
@@ -169,8 +168,7 @@ public class TableView : UIBase
     public int getCellNumber()
     {
         Transform grid = this.getContainer();
-        int childCount = grid.childCount;
-        return childCount;
+        return grid.childCount;
     }
 
 	// 滚动到指定单元

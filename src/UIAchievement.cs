@@ -138,14 +138,12 @@ public class UIAchievement : UIBase
         if (LocalDataManager.haveKey("LocalAchievementData"))
         {
             LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.readData");
-            LuaTable achieveInfo = LuaManager.Instance["localdata/localachievementdata"].getTable("LocalAchievementData");
-            return achieveInfo;
+            return LuaManager.Instance["localdata/localachievementdata"].getTable("LocalAchievementData");
         }
         else
         {
             LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.InitData");
-            LuaTable achieveInfo = LuaManager.Instance["localdata/localachievementdata"].getTable("LocalAchievementData");
-            return achieveInfo;
+            return LuaManager.Instance["localdata/localachievementdata"].getTable("LocalAchievementData");
         }
 
     }

@@ -174,16 +174,14 @@ public class UIController : ObjectBase
     public static string getUIPath(string resName)
     {
         string basepath = "Prefabs/ui";
-        string path = basepath + "/" + resName;
-        return path;
+        return basepath + "/" + resName;
     }
 
     public static string getUIName(string uiPath)
     {
         // Uses the text after the last '/', or the whole path when there is none.
         int index = uiPath.LastIndexOf("/");
-        string uiName = uiPath.Substring(index + 1);
-        return uiName;
+        return uiPath.Substring(index + 1);
     }
 
     

@@ -171,7 +171,6 @@ public class UISign : UIBase
 	private LuaTable getDataById(int id)
 	{
 		object[] objs = LuaManager.callFunction("xlsdata/ld_sevenday", "LuaData_sevenday.getValueTable", id);
-		LuaTable table = (LuaTable)objs[0];
-		return table;
+		return (LuaTable)objs[0];
 	}
 }
