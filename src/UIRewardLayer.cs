@@ -13,7 +13,7 @@ public class UIRewardLayer : UIBase
 
     public static List<DataDrop> data_role = null;
 
-    public static bool state;
+    public static bool showItemsAfterRoles;
 
     /// <summary>
     /// Takes either one or more drop ids as ints, or a single LuaTable of {id, num} entries; any
@@ -21,9 +21,9 @@ public class UIRewardLayer : UIBase
     /// </summary>
     public static void getReward(params System.Object[] param)
     {
-        // Reset on every call so the screens never see the previous reward; state is set to true
+        // Reset on every call so the screens never see the previous reward; the flag is set to true
         // only when both lists are filled.
-        state = false;
+        showItemsAfterRoles = false;
         data_role = new List<DataDrop>();
         data_daoju = new List<DataDrop>();
         // Only param[0] decides the branch, so every further argument must also be an int or the
@@ -183,14 +183,14 @@ public class UIRewardLayer : UIBase
     }
 
     /// <summary>
-    /// Characters are shown first; state tells the last character screen to go on to the item
-    /// screen.
+    /// Characters are shown first; showItemsAfterRoles tells the last character screen to go on
+    /// to the item screen.
     /// </summary>
     static void checkLayer()
     {
         if (data_role.Count != 0 && data_daoju.Count != 0)
         {
-            state = true;
+            showItemsAfterRoles = true;
             UIController.pushUI("rewardlayer/ui_rolereward");
         }
         else if (data_role.Count != 0 && data_daoju.Count == 0)

@@ -112,7 +112,7 @@ public class UIRoleReward : UIBase {
                 UIController.popUI();
                 UIController.pushUI("rewardlayer/ui_rolereward", rewardIndex + 1);
             }
-            else if (rewardIndex == UIRewardLayer.data_role.Count - 1 && UIRewardLayer.state)
+            else if (rewardIndex == UIRewardLayer.data_role.Count - 1 && UIRewardLayer.showItemsAfterRoles)
             {
                 //道具显示
 				LuaManager.callFunction("localdata/localguideinfo","LocalGuideInfo.setGuideDonext",-1);
