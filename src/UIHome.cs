@@ -1401,11 +1401,11 @@ public class UIHome : UIBase
             }
             else
             {
-                Transform oldpersonObj2 = oldpersonObj.transform.FindChild("role");
-                Animator animator = oldpersonObj2.GetComponent<Animator>();
+                Transform oldpersonAnim = oldpersonObj.transform.FindChild("role");
+                Animator animator = oldpersonAnim.GetComponent<Animator>();
                 animator.enabled = true;
                 animator.Play("role_flyout");
-                Animation anim = oldpersonObj2.GetComponent<Animation>();
+                Animation anim = oldpersonAnim.GetComponent<Animation>();
                 anim.Play("Xuanfu");
             }
         }
@@ -1415,11 +1415,11 @@ public class UIHome : UIBase
         if (m_bianState == 1)
         {
             personObj.gameObject.SetActive(true);
-            Transform personObj2 = personObj.transform.FindChild("role");
-            Animator animator = personObj2.GetComponent<Animator>();
+            Transform personAnim = personObj.transform.FindChild("role");
+            Animator animator = personAnim.GetComponent<Animator>();
             animator.enabled = true;
             animator.Play("role_flyin");
-            Animation anim = personObj2.GetComponent<Animation>();
+            Animation anim = personAnim.GetComponent<Animation>();
             anim.Play("Xuanfu");
         }
     }
@@ -2012,13 +2012,13 @@ public class UIHome : UIBase
         {
             RoleInfo info = pairs.Value;
             int roleType = pairs.Key;
-            int type2 = info.bianType;
+            int baseType = info.bianType;
             // Each transformed form points to its base through bianType; this back-links the base
             // to the form through nextType, which the transform button uses.
-            if (type2 > 0)
+            if (baseType > 0)
             {
-                UIHome.RoleInfo tmp = m_rolesInfo[type2];
-                tmp.nextType = roleType;
+                UIHome.RoleInfo baseInfo = m_rolesInfo[baseType];
+                baseInfo.nextType = roleType;
             }
         }
 
