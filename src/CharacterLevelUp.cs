@@ -56,7 +56,7 @@ public class CharacterLevelUp : UIBase
             m_roleNext = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_currentId + 1)[0];
             initRoler();
         }
-        initRolerModle();
+        initRolerModel();
         initSkill();
         ListenNotification();
     }
@@ -242,7 +242,7 @@ public class CharacterLevelUp : UIBase
             string path = "Prefabs/effect/shengji";
             UnityEngine.Object levelUp = AssetsManager.Load(path);
             GameObject levelUpEffect = (GameObject)GameObject.Instantiate(levelUp, transform.position, transform.rotation);
-            int level = Util.Int(m_role["image"]);
+            int image = Util.Int(m_role["image"]);
             string rolerName = "role";
             Transform root = transform.FindChild("Anchor_center/" + rolerName);
             levelUpEffect.transform.parent = root.transform;
@@ -343,8 +343,8 @@ public class CharacterLevelUp : UIBase
         int hpItemNum = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
         if (hpItemNum > 0)
         {
-            LuaTable lidata_item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
-            int itemValue = Util.Int(lidata_item["value"]);
+            LuaTable itemData = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
+            int itemValue = Util.Int(itemData["value"]);
             m_currentLife = (int)(m_currentLife*(1 + itemValue/100f*hpItemNum));
             m_nextLife = (int)(m_nextLife * (1 + itemValue / 100f * hpItemNum));
         }
@@ -361,7 +361,7 @@ public class CharacterLevelUp : UIBase
         UpdateSlider();
     }
 
-    void initRolerModle()
+    void initRolerModel()
     {
         int image = Util.Int( m_role["image"]);
         string path = "Prefabs/rolers/role_" + image;
@@ -608,8 +608,8 @@ public class CharacterLevelUp : UIBase
         int hpItemNum = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
         if (hpItemNum > 0)
         {
-            LuaTable lidata_item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
-            int itemValue = Util.Int(lidata_item["value"]);
+            LuaTable itemData = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030)[0];
+            int itemValue = Util.Int(itemData["value"]);
             life = (int)(life * (1 + itemValue / 100f * hpItemNum));
         }
         currentLife.text = life.ToString();
@@ -661,8 +661,8 @@ public class CharacterLevelUp : UIBase
         UILabel skill1Des = skill1DescribeObject.GetComponent<UILabel>();
         skill1Name.text = "[20ff02]" + m_skill1.Name + "[-][ffff00]Lv" + m_skill1.Level.ToString();
         skill1Des.text = m_skill1.Description;
-        GameObject skill1Object = GetGameObjectByName("upgrade1Money");
-        UILabel skill1Upgrade = skill1Object.GetComponent<UILabel>();
+        GameObject skill1MoneyObject = GetGameObjectByName("upgrade1Money");
+        UILabel skill1Upgrade = skill1MoneyObject.GetComponent<UILabel>();
         skill1Upgrade.text = m_skill1.UpgradeCost.ToString();
         if(m_skill1.Level >= m_skill1.LevelMax)
         {
@@ -679,8 +679,8 @@ public class CharacterLevelUp : UIBase
         UILabel skill2Des = skill2DescribeObject.GetComponent<UILabel>();
         skill2Name.text = "[20ff02]" + m_skill2.Name + "[-][ffff00]Lv" + m_skill2.Level.ToString();
         skill2Des.text = m_skill2.Description;
-        GameObject skill2Object = GetGameObjectByName("upgrade2Money");
-        UILabel skill2Upgrade = skill2Object.GetComponent<UILabel>();
+        GameObject skill2MoneyObject = GetGameObjectByName("upgrade2Money");
+        UILabel skill2Upgrade = skill2MoneyObject.GetComponent<UILabel>();
         skill2Upgrade.text = m_skill2.UpgradeCost.ToString();
         if (m_skill2.Level >= m_skill2.LevelMax)
         {
@@ -745,8 +745,7 @@ public class CharacterLevelUp : UIBase
     private void ShowMessageBox(string name)
     {
         UIMessagebox.Show(name, "金币不足！", string.Empty);
-        UIMessagebox.MessageCallBack call = GotoShop;
-        UIMessagebox.setCallBack(call);
+        UIMessagebox.setCallBack(GotoShop);
     }
 
     public bool GotoShop(int index)

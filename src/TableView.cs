@@ -14,7 +14,7 @@ public class TableView : UIBase
 	public delegate void TouchDelegate(int cellIndex, string buttonName);
 
 	[NoToLua]
-	public delegate void DragMoveDelegate(int cellIndex, string buttonName, Vector2 delay);
+	public delegate void DragMoveDelegate(int cellIndex, string buttonName, Vector2 delta);
 
 	[NoToLua]
 	public UpdateCellDelegate UpdateCell;
@@ -61,8 +61,7 @@ public class TableView : UIBase
 		float parentScale = parentMatrix.m00;
 		clone.transform.localScale = new Vector3(1, 1, 1);
 		clone.transform.position /= parentScale;
-		TableView tableView = clone.GetComponent<TableView>();
-		return tableView;
+		return clone.GetComponent<TableView>();
 	}
 
 	// Use this for initialization
@@ -147,12 +146,12 @@ public class TableView : UIBase
             for (int i = childCount; i < count; ++i)
             {
                 string cellName = string.Format("item{0}", i);
-                GameObject gameObject = GameObject.Instantiate(cell.gameObject) as GameObject;
-                gameObject.transform.parent = grid;
-                gameObject.name = cellName;
-                gameObject.transform.localScale = cell.localScale;
-                gameObject.transform.localPosition = new Vector3(0, -cellHeight * i, 0);
-                TableViewCell tableViewCell = gameObject.GetComponent<TableViewCell>();
+                GameObject cellObject = GameObject.Instantiate(cell.gameObject) as GameObject;
+                cellObject.transform.parent = grid;
+                cellObject.name = cellName;
+                cellObject.transform.localScale = cell.localScale;
+                cellObject.transform.localPosition = new Vector3(0, -cellHeight * i, 0);
+                TableViewCell tableViewCell = cellObject.GetComponent<TableViewCell>();
                 // CellIndex is what TableViewCell reports with each event, so it must match the
                 // child index.
                 tableViewCell.registerTouchHandler();
@@ -169,8 +168,7 @@ public class TableView : UIBase
     public int getCellNumber()
     {
         Transform grid = this.getContainer();
-        int childCount = grid.childCount;
-        return childCount;
+        return grid.childCount;
     }
 
 	// 滚动到指定单元
@@ -275,15 +273,15 @@ public class TableView : UIBase
         }
     }
 
-	public void OnCellDragMove(int cellIndex, string buttonName, Vector2 delay)
+	public void OnCellDragMove(int cellIndex, string buttonName, Vector2 delta)
 	{
 		if (OnDragMove != null)
 		{
-			OnDragMove(cellIndex, buttonName, delay);
+			OnDragMove(cellIndex, buttonName, delta);
 		}
 		if (OnDragMoveLua != null)
 		{
-			OnDragMoveLua.Call(this, cellIndex, buttonName, delay.x, delay.y);
+			OnDragMoveLua.Call(this, cellIndex, buttonName, delta.x, delta.y);
 		}
 	}
 

@@ -47,8 +47,8 @@ public class UIController : ObjectBase
         m_uiNames.Add(UIPath);
         // 加载新界面
         string resPath = getUIPath(UIPath);
-        var t = AssetsManager.Load(resPath);
-        GameObject newUI = (GameObject)GameObject.Instantiate(t);
+        var prefab = AssetsManager.Load(resPath);
+        GameObject newUI = (GameObject)GameObject.Instantiate(prefab);
         newUI.name = getUIName(UIPath);
         PluginUmeng.PageBegin(newUI.name);
         UIBase uiBase = newUI.GetComponent<UIBase>();
@@ -155,10 +155,10 @@ public class UIController : ObjectBase
     /// Replaces the top screen; the lower screen briefly becomes the top between the pop and the
     /// push.
     /// </summary>
-    public static void runUI(string UIName, params object[] param)
+    public static void runUI(string UIPath, params object[] param)
     {
         popUI();
-        pushUI(UIName, param);
+        pushUI(UIPath, param);
     }
 
     public static void clear()
@@ -174,16 +174,14 @@ public class UIController : ObjectBase
     public static string getUIPath(string resName)
     {
         string basepath = "Prefabs/ui";
-        string path = basepath + "/" + resName;
-        return path;
+        return basepath + "/" + resName;
     }
 
     public static string getUIName(string uiPath)
     {
         // Uses the text after the last '/', or the whole path when there is none.
         int index = uiPath.LastIndexOf("/");
-        string uiName = uiPath.Substring(index + 1);
-        return uiName;
+        return uiPath.Substring(index + 1);
     }
 
     

@@ -322,8 +322,7 @@ public class UIHome : UIBase
         // step.
         if (guide_index <= Util.Int(guide_table["jiaocheng"].ToString()))
         {
-            bool active = true;
-            transform.FindChild("guide_mask").gameObject.SetActive(active);
+            transform.FindChild("guide_mask").gameObject.SetActive(true);
         }
 
         if (AppConst.AppName == "happyrun")
@@ -480,13 +479,13 @@ public class UIHome : UIBase
         localplayerinfo["m_time"] = now.ToString(DateManager.TimeFormat, System.Globalization.CultureInfo.CurrentCulture);
         //计算体力
         TimeSpan cha = now - new DateTime(1970, 1, 1, 0, 0, 0);
-        long nowingsec = (long)cha.TotalSeconds;
+        long nowinsec = (long)cha.TotalSeconds;
         // Stamina is granted on a global clock: the epoch seconds modulo mPowerTime reach 0 once
         // per period. A 4-second window (0..3) is used because UpdateTick runs every 0.3 s and may
         // not land exactly on second 0. bPowerAdd latches after the first grant so the window adds
         // only one point. For example, with mPowerTime 300, seconds 600–603 add one point, and the
         // latch clears again at 604.
-        int leftpower = (int)(nowingsec % mPowerTime);
+        int leftpower = (int)(nowinsec % mPowerTime);
         if (leftpower >= 0 && leftpower <= 3)
         {
             if (!bPowerAdd)
@@ -515,9 +514,9 @@ public class UIHome : UIBase
         {
             m_spriteTimeBg.alpha = 1;
             DateManager dateMgr = DateManager.getInstance();
-            // Seconds left until the next period boundary. For example, nowingsec % 300 = 125
+            // Seconds left until the next period boundary. For example, nowinsec % 300 = 125
             // gives 175, shown as "02:55"; exactly on a boundary it shows "05:00".
-            int time = mPowerTime - (int)(nowingsec % mPowerTime);
+            int time = mPowerTime - (int)(nowinsec % mPowerTime);
             int min = time / 60;
             int second = time % 60;
             timestr = string.Format("{0:D2}:{1:D2}", min, second);
@@ -550,20 +549,20 @@ public class UIHome : UIBase
         switch (msg)
         {
             case "Msg_UIChange":
-                string uiname = param[0].ToString();
-                string uiname2 = param[1].ToString();
+                string leaveUI = param[0].ToString();
+                string enterUI = param[1].ToString();
                 // Msg_UIChange carries the screen being left, the screen being entered, and a
                 // resource id; the home screen reacts to both directions.
                 int uiresid = int.Parse(param[2].ToString());
-                if (uiname2 == "ui_home")
+                if (enterUI == "ui_home")
                 {
                     CheckShouchongButtonShow();
                     if (m_container != null)
                     {
-                        Transform curPeroper = m_container.transform.FindChild("role");
-                        if (curPeroper != null)
+                        Transform curPerson = m_container.transform.FindChild("role");
+                        if (curPerson != null)
                         {
-                            RoleAction action = curPeroper.GetComponent<RoleAction>();
+                            RoleAction action = curPerson.GetComponent<RoleAction>();
                             action.setIdle();
                         }
                     }
@@ -574,10 +573,10 @@ public class UIHome : UIBase
                     if (HideParticles != null)
                     {
                         bool active = true;
-                        int guide_index = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
+                        int isGuide = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
                         // A guide flag of 0 keeps the decorative particles hidden when the home
                         // screen is re-entered.
-                        if (guide_index == 0)
+                        if (isGuide == 0)
                         {
                             active = false;
                         }
@@ -588,14 +587,14 @@ public class UIHome : UIBase
 
                     }
                 }
-                else if (uiname == "ui_home")
+                else if (leaveUI == "ui_home")
                 {
                     if (m_container != null)
                     {
-                        Transform curPeroper = m_container.transform.FindChild("role");
-                        if (curPeroper != null)
+                        Transform curPerson = m_container.transform.FindChild("role");
+                        if (curPerson != null)
                         {
-                            RoleAction action = curPeroper.GetComponent<RoleAction>();
+                            RoleAction action = curPerson.GetComponent<RoleAction>();
                             action.Stop();
                         }
                     }
@@ -837,16 +836,16 @@ public class UIHome : UIBase
 
         if (AppConst.AppName == "happyrun")
         {
-            Transform buttom = transform.FindChild("root1/Anchor_bottom");
+            Transform anchorbottom = transform.FindChild("root1/Anchor_bottom");
 
-            Transform UIButton1 = buttom.FindChild("Button_mode1");
-            Transform UIButton2 = buttom.FindChild("Button_mode2");
+            Transform mode1Obj = anchorbottom.FindChild("Button_mode1");
+            Transform mode2Obj = anchorbottom.FindChild("Button_mode2");
 
-            UIButton mode1 = UIButton1.GetComponent<UIButton>();
-            UIButton mode2 = UIButton2.GetComponent<UIButton>();
+            UIButton mode1 = mode1Obj.GetComponent<UIButton>();
+            UIButton mode2 = mode2Obj.GetComponent<UIButton>();
 
 
-            Transform descLab = buttom.FindChild("Sprite/Label_mandes");
+            Transform descLab = anchorbottom.FindChild("Sprite/Label_mandes");
             UILabel roleDesc = descLab.GetComponent<UILabel>();
 
             string desc = string.Empty;
@@ -875,56 +874,56 @@ public class UIHome : UIBase
             }
             roleDesc.text = desc;
 
-            Transform buyObj = buttom.FindChild("Sprite/Button_levelup");
-            Transform zhanduiBtn = buttom.FindChild("Sprite/Button_bianshen");
-            Transform unlockObj = buttom.FindChild("Sprite/Button_buy");
+            Transform levelupObj = anchorbottom.FindChild("Sprite/Button_levelup");
+            Transform bianshenBtn = anchorbottom.FindChild("Sprite/Button_bianshen");
+            Transform unlockObj = anchorbottom.FindChild("Sprite/Button_buy");
 
-            Transform labelBuy = buyObj.FindChild("Label");
-            UILabel labelDesc = labelBuy.GetComponent<UILabel>();
+            Transform labelLevelup = levelupObj.FindChild("Label");
+            UILabel labelDesc = labelLevelup.GetComponent<UILabel>();
 
             if (roleinfo.IsHave == 1)
             {
-                buyObj.gameObject.SetActive(true);
+                levelupObj.gameObject.SetActive(true);
                 unlockObj.gameObject.SetActive(false);
-                Vector3 basePos = zhanduiBtn.localPosition;
+                Vector3 basePos = bianshenBtn.localPosition;
                 // With a transform button shown, the level-up button takes the mirrored position;
                 // otherwise it is centred.
                 if (roleinfo.bianType > 0 || roleinfo.nextType > 0)
                 {
-                    zhanduiBtn.gameObject.SetActive(true);
+                    bianshenBtn.gameObject.SetActive(true);
                     basePos.x = -basePos.x;
                 }
                 else
                 {
-                    zhanduiBtn.gameObject.SetActive(false);
+                    bianshenBtn.gameObject.SetActive(false);
                     basePos.x = 0;
                 }
-                buyObj.localPosition = basePos;
+                levelupObj.localPosition = basePos;
             }
             else
             {
-                buyObj.gameObject.SetActive(false);
-                zhanduiBtn.gameObject.SetActive(false);
+                levelupObj.gameObject.SetActive(false);
+                bianshenBtn.gameObject.SetActive(false);
                 unlockObj.gameObject.SetActive(true);
                 if (roleinfo.bianType > 0 || roleinfo.nextType > 0)
                 {
-                    zhanduiBtn.gameObject.SetActive(true);
+                    bianshenBtn.gameObject.SetActive(true);
                 }
                 else
                 {
-                    zhanduiBtn.gameObject.SetActive(false);
+                    bianshenBtn.gameObject.SetActive(false);
                 }
             }
 
-            int num = roleinfo.StarNum;
-            string spriteName = string.Format("home_quality_{0}", num);
-            Transform spriteObj = buttom.FindChild("Sprite/Sprite_frame/Sprite_quality");
+            int starNum = roleinfo.StarNum;
+            string spriteName = string.Format("home_quality_{0}", starNum);
+            Transform spriteObj = anchorbottom.FindChild("Sprite/Sprite_frame/Sprite_quality");
             UISprite spriteQuality = spriteObj.GetComponent<UISprite>();
             spriteQuality.spriteName = spriteName;
 
-            Transform gridObj1 = buttom.FindChild("Sprite/Sprite_frame/Grid1");
-            Transform gridObj2 = buttom.FindChild("Sprite/Sprite_frame/Grid2");
-            Transform orderObj = buttom.FindChild("Sprite/Grid_order");
+            Transform gridObj1 = anchorbottom.FindChild("Sprite/Sprite_frame/Grid1");
+            Transform gridObj2 = anchorbottom.FindChild("Sprite/Sprite_frame/Grid2");
+            Transform orderObj = anchorbottom.FindChild("Sprite/Grid_order");
 
             UIGrid grid1 = gridObj1.GetComponent<UIGrid>();
             UIGrid grid2 = gridObj2.GetComponent<UIGrid>();
@@ -948,8 +947,8 @@ public class UIHome : UIBase
             UILabel roleDesc = descLab.GetComponent<UILabel>();
             roleDesc.text = desc;
 
-            int num = roleinfo.StarNum;
-            string spriteName = string.Format("home_quality_{0}", num);
+            int starNum = roleinfo.StarNum;
+            string spriteName = string.Format("home_quality_{0}", starNum);
             Transform spriteObj = anchorbottom.FindChild("Sprite/Sprite_quality");
             UISprite spriteQuality = spriteObj.GetComponent<UISprite>();
             spriteQuality.spriteName = spriteName;
@@ -1025,12 +1024,12 @@ public class UIHome : UIBase
         }
 		if (AppConst.AppName == "happyrun")
         {
-            Transform pCountBg = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            pCountBg.gameObject.SetActive(bShow);
+            Transform jiaoselibaoBtn = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
+            jiaoselibaoBtn.gameObject.SetActive(bShow);
         }else if(AppConst.AppName == "doulong")
         {
-            Transform pCountBg = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            pCountBg.gameObject.SetActive(bShow);
+            Transform jiaoselibaoBtn = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
+            jiaoselibaoBtn.gameObject.SetActive(bShow);
         }
     }
 
@@ -1117,9 +1116,9 @@ public class UIHome : UIBase
             localStageData = LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
         }
         LuaTable stagesData = (LuaTable)localStageData["m_stages"];
-        int passFirstShonchong = Util.Int(localplayerinfo["m_firstPassStage3"]);
+        int passFirstShouchong = Util.Int(localplayerinfo["m_firstPassStage3"]);
         //第一次如果没有升级和触发首充，直接弹对话节点, 并且纪录成功过状态
-        if (shouchongId == 0 && stagesData.Count >= 2 && passFirstShonchong == 0)
+        if (shouchongId == 0 && stagesData.Count >= 2 && passFirstShouchong == 0)
         {
             localplayerinfo["m_firstPassStage3"] = "1";
             LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.Save");
@@ -1141,11 +1140,11 @@ public class UIHome : UIBase
         {
             Transform LeftFirstButton = transform.FindChild("root1/Anchor_left/Button_shouchonglibao");
             Transform LeftSecondButton = transform.FindChild("root1/Anchor_left/Button_jiaoselibao");
-            Transform LeftThridButton = transform.FindChild("root1/Anchor_left/Button_libao");
+            Transform LeftThirdButton = transform.FindChild("root1/Anchor_left/Button_libao");
             List<Transform> allbutton = new List<Transform>();
             allbutton.Add(LeftFirstButton);
             allbutton.Add(LeftSecondButton);
-            allbutton.Add(LeftThridButton);
+            allbutton.Add(LeftThirdButton);
             // The slot positions are captured only once, before any button has been moved, so
             // repeated calls always reuse the original layout.
             if (m_buttonsPos == null)
@@ -1153,7 +1152,7 @@ public class UIHome : UIBase
                 m_buttonsPos = new List<Vector3>();
                 m_buttonsPos.Add(LeftFirstButton.localPosition);
                 m_buttonsPos.Add(LeftSecondButton.localPosition);
-                m_buttonsPos.Add(LeftThridButton.localPosition);
+                m_buttonsPos.Add(LeftThirdButton.localPosition);
             }
             int count = allbutton.Count;
             int baseIndex = 0;
@@ -1265,8 +1264,8 @@ public class UIHome : UIBase
         // Any previous role voice is stopped; the new role's voice plays only when the guide flag
         // is non-zero.
         SoundManager.Instance.StopEffect();
-        int guide_index = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
-        if (guide_index == 0)
+        int isGuide = Util.Int(LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getIsGuide")[0]);
+        if (isGuide == 0)
         {
             return;
         }
@@ -1279,8 +1278,8 @@ public class UIHome : UIBase
 
     void MoveInAction()
     {
-        string deleteObj = "role";
-        Transform personObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform personObj = m_container.transform.FindChild(roleName);
         if (m_EnterDir != RoleAction.MoveDir.E_Idle)
         {
             personObj.gameObject.SetActive(true);
@@ -1301,8 +1300,8 @@ public class UIHome : UIBase
             return;
         }
         unregisterTouchHandler();
-        string deleteObj = "role";
-        Transform oldpersonObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform oldpersonObj = m_container.transform.FindChild(roleName);
         if (oldpersonObj != null)
         {
             // The outgoing role is renamed so the new instance can take the name "role" and
@@ -1317,8 +1316,7 @@ public class UIHome : UIBase
         int roleType = m_roles[m_roleIndex];
         UIHome.RoleInfo roleinfo = m_rolesInfo[roleType];
         DataRole role = new DataRole(roleinfo.Id);
-        string path = null;
-        path = "Prefabs/rolers/role_" + role.ImageId;
+        string path = "Prefabs/rolers/role_" + role.ImageId;
 
         UnityEngine.Object roleObj = AssetsManager.Load(path);
         GameObject obj = (GameObject)GameObject.Instantiate(roleObj);
@@ -1327,7 +1325,7 @@ public class UIHome : UIBase
         obj.transform.parent = m_container.transform;	
         obj.transform.localPosition = localpos;
         obj.transform.localScale = localscale;
-        obj.name = deleteObj;
+        obj.name = roleName;
 
         // Invoke defers the move-in instead of running it inline, so refreshButton below runs
         // first on the new object.
@@ -1349,8 +1347,8 @@ public class UIHome : UIBase
         BianshenParticle.particleSystem.Clear(true);
         BianshenParticle.particleSystem.Play(true);
 
-        string deleteObj = "role";
-        Transform oldpersonObj = m_container.transform.FindChild(deleteObj);
+        string roleName = "role";
+        Transform oldpersonObj = m_container.transform.FindChild(roleName);
         if (oldpersonObj != null)
         {
             oldpersonObj.name = "oldrole";
@@ -1360,8 +1358,7 @@ public class UIHome : UIBase
         int roleType = m_roles[m_roleIndex];
         UIHome.RoleInfo roleinfo = m_rolesInfo[roleType];
         DataRole role = new DataRole(roleinfo.Id);
-        string path = null;
-        path = "Prefabs/rolers/role_" + role.ImageId;
+        string path = "Prefabs/rolers/role_" + role.ImageId;
 
         UnityEngine.Object roleObj = AssetsManager.Load(path);
         GameObject obj = (GameObject)GameObject.Instantiate(roleObj);
@@ -1370,7 +1367,7 @@ public class UIHome : UIBase
         obj.transform.parent = m_container.transform;
         obj.transform.localPosition = localpos;
         obj.transform.localScale = localscale;
-        obj.name = deleteObj;
+        obj.name = roleName;
         // The new form stays hidden until FlyBianshen reveals it, after the particle effect has
         // started.
         obj.SetActive(false);
@@ -1404,11 +1401,11 @@ public class UIHome : UIBase
             }
             else
             {
-                Transform oldpersonObj2 = oldpersonObj.transform.FindChild("role");
-                Animator animator = oldpersonObj2.GetComponent<Animator>();
+                Transform oldpersonAnim = oldpersonObj.transform.FindChild("role");
+                Animator animator = oldpersonAnim.GetComponent<Animator>();
                 animator.enabled = true;
                 animator.Play("role_flyout");
-                Animation anim = oldpersonObj2.GetComponent<Animation>();
+                Animation anim = oldpersonAnim.GetComponent<Animation>();
                 anim.Play("Xuanfu");
             }
         }
@@ -1418,11 +1415,11 @@ public class UIHome : UIBase
         if (m_bianState == 1)
         {
             personObj.gameObject.SetActive(true);
-            Transform personObj2 = personObj.transform.FindChild("role");
-            Animator animator = personObj2.GetComponent<Animator>();
+            Transform personAnim = personObj.transform.FindChild("role");
+            Animator animator = personAnim.GetComponent<Animator>();
             animator.enabled = true;
             animator.Play("role_flyin");
-            Animation anim = personObj2.GetComponent<Animation>();
+            Animation anim = personAnim.GetComponent<Animation>();
             anim.Play("Xuanfu");
         }
     }
@@ -1471,7 +1468,7 @@ public class UIHome : UIBase
         m_horOffset = 0;
     }
 
-    public override void onButtonDrag(GameObject button, Vector2 delay)
+    public override void onButtonDrag(GameObject button, Vector2 delta)
     {
         if (RootId != 1)
         {
@@ -1481,7 +1478,7 @@ public class UIHome : UIBase
         switch (name)
         {
             case "Button_qiehuan":
-                m_horOffset += delay.x;
+                m_horOffset += delta.x;
                 break;
             default:
                 break;
@@ -1596,19 +1593,19 @@ public class UIHome : UIBase
                 }
                 break;
             case "Button_setting":
-                Transform ConLog1 = transform.FindChild("Anchor_top/Button_LogState");
-                Transform ConLog2 = ConLog1.FindChild("Label_State");
+                Transform logStateBtn = transform.FindChild("Anchor_top/Button_LogState");
+                Transform logStateLabel = logStateBtn.FindChild("Label_State");
                 if (ShowLog.step3 >= 3)
                 {
-                    ConLog1.gameObject.SetActive(true);
-                    ConLog2.GetComponent<UILabel>().text = "ShowLog";
+                    logStateBtn.gameObject.SetActive(true);
+                    logStateLabel.GetComponent<UILabel>().text = "ShowLog";
                     // The return skips the normal settings screen while the log button is offered.
                     return;
                 }
                 else if (HideLog.step3 >= 3)
                 {
-                    ConLog1.gameObject.SetActive(true);
-                    ConLog2.GetComponent<UILabel>().text = "HideLog";
+                    logStateBtn.gameObject.SetActive(true);
+                    logStateLabel.GetComponent<UILabel>().text = "HideLog";
                     return;
                 }
                 break;
@@ -1861,8 +1858,8 @@ public class UIHome : UIBase
             // Picks rows at random until a non-empty family name is found; the given name is drawn
             // separately the same way.
             int index = GamePlugin.Random(1, name_count + 1);
-            LuaTable randome_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
-            familyName = randome_name_table["familyname"].ToString();
+            LuaTable random_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
+            familyName = random_name_table["familyname"].ToString();
             if (!string.IsNullOrEmpty(familyName))
             {
                 break;
@@ -1872,16 +1869,15 @@ public class UIHome : UIBase
         while (true)
         {
             int index = GamePlugin.Random(1, name_count + 1);
-            LuaTable randome_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
-            name = randome_name_table["name"].ToString();
+            LuaTable random_name_table = (LuaTable)LuaManager.callFunction(path, "LuaData_playername.getValueTableByIndex", index)[0];
+            name = random_name_table["name"].ToString();
             if (!string.IsNullOrEmpty(name))
             {
                 break;
             }
         }
         
-        string nickname = familyName + name;
-        return nickname;
+        return familyName + name;
     }
 
     private void InitRoleInfo()
@@ -1912,7 +1908,7 @@ public class UIHome : UIBase
             LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.readData");
         }
 
-        Dictionary<int, int> lockedRole = new Dictionary<int, int>();
+        Dictionary<int, int> ownedRoles = new Dictionary<int, int>();
 
         LuaTable uiroles = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getRoles")[0];
         for (int i = 1; i <= uiroles.Count; i++)
@@ -1921,12 +1917,12 @@ public class UIHome : UIBase
             int roleId = Util.Int(temp["m_ObjectId"]);
             DataRole role = new DataRole(roleId);
             // Owned roles are keyed by type; a second owned role of the same type is skipped.
-            if (lockedRole.ContainsKey(role.RType))
+            if (ownedRoles.ContainsKey(role.RType))
             {
                 Debug.LogWarning("InitRoleInfo data error:Repeat");
                 continue;
             }
-            lockedRole.Add(role.RType, roleId);
+            ownedRoles.Add(role.RType, roleId);
         }
 
         // With no current role, the first owned role is used, so at least one owned role is
@@ -1950,9 +1946,9 @@ public class UIHome : UIBase
             int roletype = roleTypes[i];
             int isHave = 0;
             int haveRoleId = 0;
-            if (lockedRole.ContainsKey(roletype))
+            if (ownedRoles.ContainsKey(roletype))
             {
-                haveRoleId = lockedRole[roletype];
+                haveRoleId = ownedRoles[roletype];
                 isHave = 1;
             }
             else
@@ -2016,13 +2012,13 @@ public class UIHome : UIBase
         {
             RoleInfo info = pairs.Value;
             int roleType = pairs.Key;
-            int type2 = info.bianType;
+            int baseType = info.bianType;
             // Each transformed form points to its base through bianType; this back-links the base
             // to the form through nextType, which the transform button uses.
-            if (type2 > 0)
+            if (baseType > 0)
             {
-                UIHome.RoleInfo tmp = m_rolesInfo[type2];
-                tmp.nextType = roleType;
+                UIHome.RoleInfo baseInfo = m_rolesInfo[baseType];
+                baseInfo.nextType = roleType;
             }
         }
 
@@ -2084,9 +2080,9 @@ public class UIHome : UIBase
         LuaTable localplayerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
         string timestr = localplayerinfo["m_time"].ToString();
         //update power
-        int num = EnterGameLoadPowerTime(timestr);
+        int powerGain = EnterGameLoadPowerTime(timestr);
         // Stamina earned while offline is added and saved at once.
-        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower", num, true);
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower", powerGain, true);
     }
 
     public static void EnterGameInitSoundState()
@@ -2126,19 +2122,19 @@ public class UIHome : UIBase
         int max_power_time = dateMgr.PowerTime;
         //启动之前第一个加1体力的剩余时间，刚好是这个值，则立刻加1体力
         int leftpower = max_power_time - (int)(timeInSec % max_power_time);
-        int num = 0;
+        int powerGain = 0;
         // No boundary has passed since the save, so no stamina is owed.
         if (timeInSec + leftpower > nowinsec)
         {
-            return num;
+            return powerGain;
         }
         //加体力,这个必须储存
         timeInSec = timeInSec + leftpower;
-        num = 1;
+        powerGain = 1;
         // One point for the first boundary plus one for each whole period after it. For example,
         // now = 1900 gives 1 + (1900 - 1200) / 300 = 3.
-        num += (int)(nowinsec - timeInSec) / max_power_time;
-        return num;
+        powerGain += (int)(nowinsec - timeInSec) / max_power_time;
+        return powerGain;
     }
 
     public static void InitItems()
@@ -2287,17 +2283,17 @@ public class UIHome : UIBase
 
     public void buySuccess()
     {
-        Transform img1 = transform.FindChild("root1/Anchor_center/Sprite_lock");
-        img1.gameObject.SetActive(true);
-        Transform img2 = img1.FindChild("Sprite_guang");
-        iTween.RotateBy(img2.gameObject, iTween.Hash("amount", new Vector3(0f, 0f, 360.0f), "speed", 30f));
+        Transform lockSprite = transform.FindChild("root1/Anchor_center/Sprite_lock");
+        lockSprite.gameObject.SetActive(true);
+        Transform glowSprite = lockSprite.FindChild("Sprite_guang");
+        iTween.RotateBy(glowSprite.gameObject, iTween.Hash("amount", new Vector3(0f, 0f, 360.0f), "speed", 30f));
         // The unlock banner hides itself after 3 seconds.
         Invoke("endShowText", 3.0f);
     }
     public void endShowText()
     {
-        Transform img1 = transform.FindChild("root1/Anchor_center/Sprite_lock");
-        img1.gameObject.SetActive(false);
+        Transform lockSprite = transform.FindChild("root1/Anchor_center/Sprite_lock");
+        lockSprite.gameObject.SetActive(false);
     }
 
     public static void NetTimeCallback(bool bSuccess, DateTime date)
@@ -2329,11 +2325,11 @@ public class UIHome : UIBase
         long timeInSec = (long)cha.TotalSeconds;
         cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
         long nowinsec = (long)cha.TotalSeconds;
-        int max_power_time = 24 * 60 * 60;
+        int daySeconds = 24 * 60 * 60;
         // Days are measured in whole 86400-second blocks counted from the 1970 epoch of these
         // local DateTime values, so the day changes at the block boundary, not 24 hours after the
         // stored time. For example, a stored time at second 90000 has its boundary at 172800.
-        int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+        int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
         if (timeInSec + onedaysec > nowinsec)
         {
             return false;
@@ -2358,10 +2354,10 @@ public class UIHome : UIBase
             long timeInSec = (long)cha.TotalSeconds;
             cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
             long nowinsec = (long)cha.TotalSeconds;
-            int max_power_time = 24 * 60 * 60;
+            int daySeconds = 24 * 60 * 60;
             // This is the same day-boundary rule as CheckIsNewDay. An empty m_newdayTime counts as
             // 1970, so the first check always resets.
-            int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+            int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
             if (timeInSec + onedaysec > nowinsec)
             {
             }
@@ -2412,11 +2408,11 @@ public class UIHome : UIBase
             long timeInSec = (long)cha.TotalSeconds;
             cha = SignDate - new DateTime(1970, 1, 1, 0, 0, 0);
             long nowinsec = (long)cha.TotalSeconds;
-            int num = 0;
-            int max_power_time = 24 * 60 * 60;
+            int dayCount = 0;
+            int daySeconds = 24 * 60 * 60;
             // For example, a last sign-in at block second 3600 leaves 82800 seconds until its day
             // ends; any SignDate at or past that boundary counts as at least one new day.
-            int onedaysec = max_power_time - (int)(timeInSec % max_power_time);
+            int onedaysec = daySeconds - (int)(timeInSec % daySeconds);
             //一天内
             if (timeInSec + onedaysec > nowinsec)
             {
@@ -2424,17 +2420,17 @@ public class UIHome : UIBase
             else
             {
                 timeInSec = timeInSec + onedaysec;
-                num = 1;
-                num += (int)(nowinsec - timeInSec) / max_power_time;
+                dayCount = 1;
+                dayCount += (int)(nowinsec - timeInSec) / daySeconds;
                 // This clamps the count to zero when SignDate is earlier than the stored sign-in
                 // time.
-                if (num < 0)
+                if (dayCount < 0)
                 {
-                    num = 0;
+                    dayCount = 0;
                 }
             }
             //明天签到
-            if (num > 0)
+            if (dayCount > 0)
             {
                 //设置新的对象
                 signId = signId + 1;
