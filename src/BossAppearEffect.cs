@@ -7,7 +7,7 @@ using UnityEngine;
 public class BossAppearEffect : ObjectBase
 {
     protected GameObject m_player;
-    protected BossControl.Direcetion Dir;
+    protected BossControl.Direction Dir;
     protected float m_basePos;
 
     // Use this for initialization
@@ -23,23 +23,23 @@ public class BossAppearEffect : ObjectBase
         switch (iAngle)
         {
             case 0:
-                Dir = BossControl.Direcetion.E_UP;
+                Dir = BossControl.Direction.E_UP;
                 // Running along z keeps x fixed as the lane line; along x keeps z fixed.
                 m_basePos = transform.position.x;
                 break;
 
             case 90:
-                Dir = BossControl.Direcetion.E_RIGHT;
+                Dir = BossControl.Direction.E_RIGHT;
                 m_basePos = transform.position.z;
                 break;
 
             case 180:
-                Dir = BossControl.Direcetion.E_DOWN;
+                Dir = BossControl.Direction.E_DOWN;
                 m_basePos = transform.position.x;
                 break;
 
             case 270:
-                Dir = BossControl.Direcetion.E_LEFT;
+                Dir = BossControl.Direction.E_LEFT;
                 m_basePos = transform.position.z;
                 break;
         }
@@ -67,22 +67,22 @@ public class BossAppearEffect : ObjectBase
             targetVelocity.y = pos.y;
             switch (Dir)
             {
-                case BossControl.Direcetion.E_UP:
+                case BossControl.Direction.E_UP:
                     targetVelocity.x = m_basePos;
                     pos.z = targetVelocity.z;
                     break;
 
-                case BossControl.Direcetion.E_DOWN:
+                case BossControl.Direction.E_DOWN:
                     targetVelocity.x = m_basePos;
                     pos.z = targetVelocity.z;
                     break;
 
-                case BossControl.Direcetion.E_RIGHT:
+                case BossControl.Direction.E_RIGHT:
                     targetVelocity.z = m_basePos;
                     pos.x = targetVelocity.x;
                     break;
 
-                case BossControl.Direcetion.E_LEFT:
+                case BossControl.Direction.E_LEFT:
                     targetVelocity.z = m_basePos;
                     pos.x = targetVelocity.x;
                     break;

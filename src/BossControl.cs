@@ -45,7 +45,7 @@ public class BossControl : ObjectBase
 
     public static BossControl m_instance;
 
-    private Direcetion Dir;
+    private Direction Dir;
 
     private float m_basePos;
 
@@ -123,23 +123,23 @@ public class BossControl : ObjectBase
         switch (iAngle)
         {
             case 0:
-                Dir = Direcetion.E_UP;
+                Dir = Direction.E_UP;
                 m_basePos = transform.position.x;
                 break;
 
             case 90:
-                Dir = Direcetion.E_RIGHT;
+                Dir = Direction.E_RIGHT;
                 m_basePos = transform.position.z;
                 break;
 
             case 180:
-                Dir = Direcetion.E_DOWN;
+                Dir = Direction.E_DOWN;
                 m_basePos = transform.position.x;
                 invertValue = -1;
                 break;
 
             case 270:
-                Dir = Direcetion.E_LEFT;
+                Dir = Direction.E_LEFT;
                 m_basePos = transform.position.z;
                 invertValue = -1;
                 break;
@@ -209,16 +209,16 @@ public class BossControl : ObjectBase
         boss_appear_effect.name = "Boss_AppearEffect";
         switch (Dir)
         {
-            case Direcetion.E_UP:
+            case Direction.E_UP:
                 boss_appear_effect.transform.position = new Vector3(m_basePos, 0.0f, m_player.transform.position.z + 40.0f);
                 break;
-            case Direcetion.E_DOWN:
+            case Direction.E_DOWN:
                 boss_appear_effect.transform.position = new Vector3(m_basePos, 0.0f, m_player.transform.position.z - 40.0f);
                 break;
-            case Direcetion.E_RIGHT:
+            case Direction.E_RIGHT:
                 boss_appear_effect.transform.position = new Vector3(m_player.transform.position.x + 40.0f, 0.0f, m_basePos);
                 break;
-            case Direcetion.E_LEFT:
+            case Direction.E_LEFT:
                 boss_appear_effect.transform.position = new Vector3(m_player.transform.position.x - 40.0f, 0.0f, m_basePos);
                 break;
         }
@@ -484,22 +484,22 @@ public class BossControl : ObjectBase
             float opposite = posside[stateid];
             switch (Dir)
             {
-                case Direcetion.E_UP:
+                case Direction.E_UP:
                     targetVelocity.x = m_basePos + opposite;
                     pos.z = targetVelocity.z;
                     break;
 
-                case Direcetion.E_DOWN:
+                case Direction.E_DOWN:
                     targetVelocity.x = m_basePos + opposite;
                     pos.z = targetVelocity.z;
                     break;
 
-                case Direcetion.E_RIGHT:
+                case Direction.E_RIGHT:
                     targetVelocity.z = m_basePos + opposite;
                     pos.x = targetVelocity.x;
                     break;
 
-                case Direcetion.E_LEFT:
+                case Direction.E_LEFT:
                     targetVelocity.z = m_basePos + opposite;
                     pos.x = targetVelocity.x;
                     break;
@@ -609,18 +609,18 @@ public class BossControl : ObjectBase
 
             switch (Dir)
             {
-                case Direcetion.E_UP:
+                case Direction.E_UP:
                     skill0.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill0.transform.position.z);
                     break;
-                case Direcetion.E_LEFT:
+                case Direction.E_LEFT:
                     // Left and down index reversed to match the flipped lane order from
                     // setPossideData.
                     skill0.transform.position = new Vector3(skill0.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
-                case Direcetion.E_DOWN:
+                case Direction.E_DOWN:
                     skill0.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill0.transform.position.z);
                     break;
-                case Direcetion.E_RIGHT:
+                case Direction.E_RIGHT:
                     skill0.transform.position = new Vector3(skill0.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
@@ -698,16 +698,16 @@ public class BossControl : ObjectBase
 
             switch (Dir)
             {
-                case Direcetion.E_UP:
+                case Direction.E_UP:
                     skill1.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill1.transform.position.z);
                     break;
-                case Direcetion.E_LEFT:
+                case Direction.E_LEFT:
                     skill1.transform.position = new Vector3(skill1.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
-                case Direcetion.E_DOWN:
+                case Direction.E_DOWN:
                     skill1.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill1.transform.position.z);
                     break;
-                case Direcetion.E_RIGHT:
+                case Direction.E_RIGHT:
                     skill1.transform.position = new Vector3(skill1.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
@@ -754,16 +754,16 @@ public class BossControl : ObjectBase
 
             switch (Dir)
             {
-                case Direcetion.E_UP:
+                case Direction.E_UP:
                     skill2.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill2.transform.position.z);
                     break;
-                case Direcetion.E_LEFT:
+                case Direction.E_LEFT:
                     skill2.transform.position = new Vector3(skill2.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
-                case Direcetion.E_DOWN:
+                case Direction.E_DOWN:
                     skill2.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill2.transform.position.z);
                     break;
-                case Direcetion.E_RIGHT:
+                case Direction.E_RIGHT:
                     skill2.transform.position = new Vector3(skill2.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
@@ -1006,7 +1006,7 @@ public class BossControl : ObjectBase
         UNotificationCenter.sharedNotificationCenter().removeObserver("Msg_AttackBossWeakness", BossMsgCallback);
     }
 
-    public enum Direcetion
+    public enum Direction
     {
         E_UP = 0,
         E_LEFT = 1,

@@ -40,7 +40,7 @@ public class MonsterBehave : ObjectBase
     public bool isEscape;
 
     protected List<float> posside;
-    protected BossControl.Direcetion Dir;
+    protected BossControl.Direction Dir;
 
     protected int stateid;
 
@@ -111,22 +111,22 @@ public class MonsterBehave : ObjectBase
                 switch(y)
                 {
                     case 0:
-                        Dir = BossControl.Direcetion.E_UP;
+                        Dir = BossControl.Direction.E_UP;
                         m_basePos.x = transform.position.x;
                         break;
                     case 90:
-                        Dir = BossControl.Direcetion.E_RIGHT;
+                        Dir = BossControl.Direction.E_RIGHT;
                         m_basePos.z = transform.position.z;
                         break;
                     case 180:
-                        Dir = BossControl.Direcetion.E_DOWN;
+                        Dir = BossControl.Direction.E_DOWN;
                         m_basePos.x = transform.position.x;
                         // Facing down or left flips the lane offsets so lane 0 is still on the
                         // same side from the player's view.
                         oppo = -1.0f;
                         break;
                     case 270:
-                        Dir = BossControl.Direcetion.E_LEFT;
+                        Dir = BossControl.Direction.E_LEFT;
                         m_basePos.z = transform.position.z;
                         oppo = -1.0f;
                         break;
@@ -425,16 +425,16 @@ public class MonsterBehave : ObjectBase
         // after the flip in setPossideData.
         switch (Dir)
         {
-            case BossControl.Direcetion.E_UP:
+            case BossControl.Direction.E_UP:
                 go.transform.position = new Vector3(m_basePos.x + sidearr[stateid], transform.position.y, go.transform.position.z);
                 break;
-            case BossControl.Direcetion.E_LEFT:
+            case BossControl.Direction.E_LEFT:
                 go.transform.position = new Vector3(go.transform.position.x, transform.position.y, m_basePos.z + sidearr[2 - stateid]);
                 break;
-            case BossControl.Direcetion.E_DOWN:
+            case BossControl.Direction.E_DOWN:
                 go.transform.position = new Vector3(m_basePos.x + sidearr[2 -stateid], transform.position.y, go.transform.position.z);
                 break;
-            case BossControl.Direcetion.E_RIGHT:
+            case BossControl.Direction.E_RIGHT:
                 go.transform.position = new Vector3(go.transform.position.x, transform.position.y, m_basePos.z + sidearr[stateid]);
                 break;
         }
