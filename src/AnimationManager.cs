@@ -247,8 +247,8 @@ public class AnimationManager : ObjectBase {
 		// stay disabled.
 		if (animation[prepare.animation.name].normalizedTime > 0.95f) 
 		{
-            CameraFollow.instace.isFly = false;
-            CameraFollow.instace.SetCameraHeight();
+            CameraFollow.instance.isFly = false;
+            CameraFollow.instance.SetCameraHeight();
 			FightUIControll.m_instance.SetMoveSpeed();
             animationState = Run;
             if(!GameAttribute.gameAttribute.isTeachMode)

@@ -32,14 +32,14 @@ public class CameraFollow : ObjectBase {
     float start_y;
     Vector3 m_rotateDirection;
     Vector3 CameraAngle;
-    public static CameraFollow instace;
+    public static CameraFollow instance;
 	playerControl player;
     static Dictionary<string, int> ke;
 
     void Start()
     {
         // Single static instance; a second CameraFollow overwrites it.
-        instace = this;
+        instance = this;
         target = GameObject.Find("Player").transform;
         player = target.GetComponent<playerControl>();
 

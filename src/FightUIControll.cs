@@ -2265,7 +2265,7 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void PauseTimeOver()
     {
-        CameraFollow.instace.isFly = false;
+        CameraFollow.instance.isFly = false;
         SetMoveSpeed();
         player.Run();
         m_pauseTimeNode.SetActive(false);
@@ -3426,7 +3426,7 @@ public class FightUIControll : UIBase {
 
         // The camera and this screen's player reference have to point at the new object, or they
         // keep the destroyed one.
-        CameraFollow.instace.target = newPlayer.transform;
+        CameraFollow.instance.target = newPlayer.transform;
         player = newPlayer.GetComponent<playerControl>();
 
         ResetSkill();

@@ -259,7 +259,7 @@ public class Item : ObjectBase
 
     private void HitConstructRoad()
     {
-        CameraFollow.instace.ActiveShake();
+        CameraFollow.instance.ActiveShake();
         player.PlayEffect("impact", 0);
         if (player.hasTianxin)
         {
@@ -506,7 +506,7 @@ public class Item : ObjectBase
             HideObj();
             return;
         }
-        CameraFollow.instace.ActiveShake();
+        CameraFollow.instance.ActiveShake();
         player.PlayEffect("impact", 0);
         // Damage scales with the current role's level. For example, Attack 10, AttackGrow 2 and
         // level 5 give a loss of 20 HP.

@@ -627,7 +627,7 @@ public class Revive : UIBase
         role.name = "Player";
 
         //2.3设置新角色在UI上的小部件
-        CameraFollow.instace.target = role.transform;
+        CameraFollow.instance.target = role.transform;
         // Both isChangePlayer flags stay true after a baton revive; ReLive clears them for a
         // diamond revive.
         FightUIControll.m_instance.isChangePlayer = true;

@@ -544,9 +544,9 @@ public class playerControl : ObjectBase
         StopMove();
         transform.eulerAngles = new Vector3(0, m_yaw + 180, 0);
         animationManager.animationState = animationManager.Win;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isWin = true;
+            CameraFollow.instance.isWin = true;
         }
     }
 
@@ -569,9 +569,9 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_jumpCount = 1;
         animationManager.animationState = animationManager.Jump;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isJump = true;
+            CameraFollow.instance.isJump = true;
         }
         print("playerControl jump");
     }
@@ -603,9 +603,9 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_jumpCount = 1;
         animationManager.animationState = animationManager.Jump;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isJump = true;
+            CameraFollow.instance.isJump = true;
         }
     }
 

@@ -49,7 +49,7 @@ public class BattleTests
         Assert.True(int.Parse(Label("ScoreLabel")) > score);
         Assert.True(FightUIControll.m_instance.stageDistanceSlider.value > slider);
         // the chase camera stays behind and above the runner
-        Transform cam = CameraFollow.instace.transform;
+        Transform cam = CameraFollow.instance.transform;
         Assert.InRange(player.transform.position.z - cam.position.z, 5f, 9f);
         Assert.InRange(cam.position.y - player.transform.position.y, 4f, 6f);
 
@@ -177,7 +177,7 @@ public class BattleTests
         {
             RunIntro();
             playerControl player = playerControl.instance;
-            CameraFollow follow = CameraFollow.instace;
+            CameraFollow follow = CameraFollow.instance;
             string turns = "";
             playerControl.WorldDirection heading = player.curDirection;
             for (int i = 0; i < 60 * 60 && turns.Length < 2; i++)

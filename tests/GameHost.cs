@@ -112,8 +112,8 @@ public static class GameHost
     /// <summary>Runs until the camera intro ends (AnimationManager.Prepare gives the runner its speed and touch).</summary>
     public static void RunIntro()
     {
-        for (int i = 0; i < 600 && CameraFollow.instace.isFly; i++) Engine.Frame(1f / 60f);
-        Assert.False(CameraFollow.instace.isFly);
+        for (int i = 0; i < 600 && CameraFollow.instance.isFly; i++) Engine.Frame(1f / 60f);
+        Assert.False(CameraFollow.instance.isFly);
     }
 
     // ---- input and screens ----

@@ -365,15 +365,15 @@ public class RunActorsTests
             Assert.Equal(side, Vector3.Dot(effect.transform.position - centre, p.right), 1);
 
             // the rocket's sky as the flight shows it (CameraFollow on Msg_RocketTime) keeps to its line across the new heading
-            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(true);
+            CameraFollow.instance.transform.Find("beijing_b").gameObject.SetActive(true);
             Engine.Frame(Dt);
             SkyEasesBackAfterALaneChange(p, 40);
-            CameraFollow.instace.transform.Find("beijing_b").gameObject.SetActive(false);
+            CameraFollow.instance.transform.Find("beijing_b").gameObject.SetActive(false);
 
             // the win (FightUIControll.StageWin): the runner turns round and the camera frames it from 5 ahead of its face, 3 up
             player.TurnBack();
             Engine.RunFrames(2);
-            Vector3 offset = CameraFollow.instace.transform.position - p.position;
+            Vector3 offset = CameraFollow.instance.transform.position - p.position;
             Assert.Equal(5f, Vector3.Dot(offset, p.forward), 2);
             Assert.Equal(0f, Vector3.Dot(offset, p.right), 2);
             Assert.Equal(3f, offset.y, 2);
@@ -470,7 +470,7 @@ public class RunActorsTests
             Assert.InRange(Vector3.Dot(ahead, player.transform.forward), 0f, 36f);
             Assert.InRange(Mathf.Abs(Vector3.Dot(ahead, player.transform.right)), 0f, 0.7f);
             Assert.All(track.road_list, r => Assert.False(r.road.transform.Find("Floors").gameObject.activeSelf));
-            Assert.True(CameraFollow.instace.transform.Find("beijing_b").gameObject.activeSelf);
+            Assert.True(CameraFollow.instance.transform.Find("beijing_b").gameObject.activeSelf);
             int coins = FightUIControll.m_instance.Coin;
             Engine.RunFrames(30);
             Assert.Equal(player.rocketFlyHeight, player.transform.position.y, 1);
@@ -485,7 +485,7 @@ public class RunActorsTests
             Assert.Equal(0f, player.transform.position.y, 2);
             Assert.True(player.IsGround());
             Assert.All(track.road_list, r => Assert.True(r.road.transform.Find("Floors").gameObject.activeSelf));
-            Assert.False(CameraFollow.instace.transform.Find("beijing_b").gameObject.activeSelf);
+            Assert.False(CameraFollow.instance.transform.Find("beijing_b").gameObject.activeSelf);
             float z = player.transform.position.z;
             Engine.RunFrames(60);
             Assert.True(player.transform.position.z > z + 5);
@@ -501,7 +501,7 @@ public class RunActorsTests
     /// then eases back to its line across the heading.</summary>
     static void SkyEasesBackAfterALaneChange(Transform p, float swipe)
     {
-        Transform cam = CameraFollow.instace.transform, sky = cam.Find("beijing_b");
+        Transform cam = CameraFollow.instance.transform, sky = cam.Find("beijing_b");
         Assert.True(sky.gameObject.activeInHierarchy);
         float camSide = Vector3.Dot(cam.position, p.right), skySide = Vector3.Dot(sky.position, p.right);
         Swipe(swipe, 3);
