@@ -253,7 +253,7 @@ public class AnimationManager : ObjectBase {
             animationState = Run;
             if(!GameAttribute.gameAttribute.isTeachMode)
             {
-				controller.SetTouchEnabel(true);                
+				controller.SetTouchEnabled(true);                
             }
             // Skills become usable one second after touch input is enabled.
             Invoke("SetCastSkillEnable", 1.0f);

@@ -1349,7 +1349,7 @@ public class FightUIControll : UIBase {
     void ChallengeBossResult(bool win)
     {
         player.StopMove();
-        player.SetTouchEnabel(false);
+        player.SetTouchEnabled(false);
         SetAttackEnable(false);
         GameAttribute.gameAttribute.moveSpeed = 0;
         if (win)
@@ -2212,7 +2212,7 @@ public class FightUIControll : UIBase {
            
             yield return 0;
         }
-        player.SetTouchEnabel(false);
+        player.SetTouchEnabled(false);
         UIController.pushUI("settlement/ui_SettlementWin");
         yield return 0;
     }
@@ -2274,7 +2274,7 @@ public class FightUIControll : UIBase {
         m_isPause = false;
         m_state = 3;
         SetPauseNum(m_state);
-        player.SetTouchEnabel(true);
+        player.SetTouchEnabled(true);
         SetAttackEnable(true);
         SetCastSkillEnable(true);
     }
@@ -2339,7 +2339,7 @@ public class FightUIControll : UIBase {
     {
         m_isPause = pause;
         m_pauseTimeNode.SetActive(true);
-        player.SetTouchEnabel(false);
+        player.SetTouchEnabled(false);
     }
 
     public void CleanBossList()

@@ -141,7 +141,7 @@ public class playerControl : ObjectBase
 
     /// <summary>
     /// A first spawn stands at the prefab position heading +z in the middle lane and waits for the
-    /// camera intro (CameraFollow → Prepare → SetTouchEnabel). A replacement (GameAttribute
+    /// camera intro (CameraFollow → Prepare → SetTouchEnabled). A replacement (GameAttribute
     /// isChangePLayer, set by the baton revive and the tutorial transform) takes the old player's
     /// position and heading and goes on at once.
     /// </summary>
@@ -183,7 +183,7 @@ public class playerControl : ObjectBase
             }
             if (!ga.isTeachMode)
             {
-                SetTouchEnabel(true);
+                SetTouchEnabled(true);
                 // 复活才清障碍；教学的变身不清（变身后的技能教学要打前面的怪）
                 StartReborn();
             }
@@ -550,7 +550,7 @@ public class playerControl : ObjectBase
         }
     }
 
-    public void SetTouchEnabel(bool enable)
+    public void SetTouchEnabled(bool enable)
     {
         m_touchEnable = enable;
         if (!enable)
@@ -649,7 +649,7 @@ public class playerControl : ObjectBase
     private void PlayerDie()
     {
         m_isDead = true;
-        SetTouchEnabel(false);
+        SetTouchEnabled(false);
         // 最后一个角色留着，接力棒总有角色可换
         if (GameAttribute.gameAttribute.leftRoleId.Count > 1)
         {
@@ -724,7 +724,7 @@ public class playerControl : ObjectBase
         animationManager.animationState = animationManager.Run;
         if (!GameAttribute.gameAttribute.isTeachMode)
         {
-            SetTouchEnabel(true);
+            SetTouchEnabled(true);
         }
         StartReborn();
     }
@@ -1082,7 +1082,7 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_isFly = false;
         m_verticalSpeed = 0;
-        SetTouchEnabel(false);
+        SetTouchEnabled(false);
     }
 
     /// <summary>
