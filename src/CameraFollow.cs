@@ -104,7 +104,7 @@ public class CameraFollow : ObjectBase {
                     yAngle = targetAngle.y;
                 }
 
-                Vector3 posititon = Vector3.zero;
+                Vector3 position = Vector3.zero;
                 if (player.IsGround())
                 {
                     start_y = target.transform.localPosition.y;
@@ -114,40 +114,40 @@ public class CameraFollow : ObjectBase {
                 //旧的相机跟随触发
                 if (isJump && (start_y <= 3))
                 {
-                    posititon = new Vector3(target.transform.localPosition.x, transform.localPosition.y, target.transform.localPosition.z + m_distance);
+                    position = new Vector3(target.transform.localPosition.x, transform.localPosition.y, target.transform.localPosition.z + m_distance);
                 }
                 else
                 {
-                    posititon = target.transform.localPosition;
+                    position = target.transform.localPosition;
                     //如果发生位移重新计算
-                    posititon += new Vector3(0, m_height, m_distance);
+                    position += new Vector3(0, m_height, m_distance);
                     // Small height gaps snap directly; a gap of 0.5 or more is eased at 8×
                     // deltaTime to avoid a jolt.
-                    if (Mathf.Abs(transform.localPosition.y - posititon.y) >= 0.5)
+                    if (Mathf.Abs(transform.localPosition.y - position.y) >= 0.5)
                     {
                         //源照代码，当Y方向的不相等的时候会插值变化
-                        posititon = Vector3.Lerp(transform.localPosition, target.transform.localPosition + new Vector3(0, m_height, m_distance), Time.deltaTime * 8);
+                        position = Vector3.Lerp(transform.localPosition, target.transform.localPosition + new Vector3(0, m_height, m_distance), Time.deltaTime * 8);
                     }
                 }            
                 // Wraps yaw into 0..360, e.g. -30 becomes 330.
                 yAngle += 360;
                 yAngle %= 360;
-                transform.localPosition = posititon;
+                transform.localPosition = position;
                 //这里就是相机围绕目标旋转的地方
                 transform.eulerAngles = new Vector3(transform.eulerAngles.x, yAngle, transform.eulerAngles.z);
             }
             else if (isWin)
             {
                 Vector3 targetAngle = target.transform.localEulerAngles;
-                Vector3 posititon = target.transform.localPosition;
-                posititon += new Vector3(0, 3, 0);
+                Vector3 position = target.transform.localPosition;
+                position += new Vector3(0, 3, 0);
                 float yAngle = targetAngle.y;
                 yAngle += 360;
                 yAngle %= 360;
                 // Places the camera 3 up and 5 ahead along the runner's heading, facing back at
                 // it, in the same frame as the follow branch.
-                posititon += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, 5);
-                transform.localPosition = posititon;
+                position += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, 5);
+                transform.localPosition = position;
             }
         }
         else
@@ -208,12 +208,12 @@ public class CameraFollow : ObjectBase {
             Vector3 currentAngle = transform.localEulerAngles;
             float yAngle = Mathf.SmoothDampAngle(currentAngle.y, targetAngle.y, ref yVelocity, 0.5f);
 
-            Vector3 posititon = target.transform.localPosition;
-            posititon += new Vector3(0, m_height, 0);
-            posititon += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, m_distance);
+            Vector3 position = target.transform.localPosition;
+            position += new Vector3(0, m_height, 0);
+            position += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, m_distance);
 			pos.x = transform.localPosition.x + Random.Range (-0.05f,0.05f);
-			pos.y = posititon.y;
-			pos.z = posititon.z;
+			pos.y = position.y;
+			pos.z = position.z;
 			transform.localPosition = pos;
 			yield return 0;	
 		}
@@ -223,10 +223,10 @@ public class CameraFollow : ObjectBase {
 
     
 
-    public void ChangeCameraView(float CameraHeight,float CamearDistance)
+    public void ChangeCameraView(float CameraHeight,float CameraDistance)
     {
         m_height = CameraHeight;
-        m_distance = CamearDistance;  
+        m_distance = CameraDistance;  
     }
 
     public void SmoothRotateCamera()
@@ -254,10 +254,10 @@ public class CameraFollow : ObjectBase {
         Vector3 currentAngle = transform.eulerAngles;
         float yAngle = targetAngle.y;
 
-        Vector3 posititon = target.transform.localPosition;
-        posititon += new Vector3(0, m_height, 0);
-        posititon += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, m_distance);
-        transform.localPosition = posititon;
+        Vector3 position = target.transform.localPosition;
+        position += new Vector3(0, m_height, 0);
+        position += Quaternion.Euler(0, yAngle, 0) * new Vector3(0, 0, m_distance);
+        transform.localPosition = position;
 
         transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, yAngle, transform.localEulerAngles.z);
     }
