@@ -62,35 +62,34 @@ public class BossAppearEffect : ObjectBase
         {
             Vector3 pos = transform.position;
             Vector3 forward = m_player.transform.TransformDirection(Vector3.forward);
-            // Named velocity but is a target point 35 units in front of the player.
-            Vector3 targetVelocity = m_player.transform.position + forward * 35.0f;
-            targetVelocity.y = pos.y;
+            // A target point 35 units in front of the player.
+            Vector3 targetPos = m_player.transform.position + forward * 35.0f;
+            targetPos.y = pos.y;
             switch (Dir)
             {
                 case BossControl.Direction.E_UP:
-                    targetVelocity.x = m_basePos;
-                    pos.z = targetVelocity.z;
+                    targetPos.x = m_basePos;
+                    pos.z = targetPos.z;
                     break;
 
                 case BossControl.Direction.E_DOWN:
-                    targetVelocity.x = m_basePos;
-                    pos.z = targetVelocity.z;
+                    targetPos.x = m_basePos;
+                    pos.z = targetPos.z;
                     break;
 
                 case BossControl.Direction.E_RIGHT:
-                    targetVelocity.z = m_basePos;
-                    pos.x = targetVelocity.x;
+                    targetPos.z = m_basePos;
+                    pos.x = targetPos.x;
                     break;
 
                 case BossControl.Direction.E_LEFT:
-                    targetVelocity.z = m_basePos;
-                    pos.x = targetVelocity.x;
+                    targetPos.z = m_basePos;
+                    pos.x = targetPos.x;
                     break;
             }
             // Lerp factor deltaTime*2 eases sideways toward the lane line, while the running axis
             // was already snapped to the target so it never lags behind the player.
-            Vector3 dir_speed = Vector3.Lerp(pos, targetVelocity, Time.deltaTime * 2.0f);
-            transform.position = dir_speed;
+            transform.position = Vector3.Lerp(pos, targetPos, Time.deltaTime * 2.0f);
         }
     }
 }

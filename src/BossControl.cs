@@ -478,35 +478,34 @@ public class BossControl : ObjectBase
         {
             Vector3 pos = this.transform.position;
             Vector3 forward = m_player.transform.TransformDirection(Vector3.forward);
-            Vector3 targetVelocity = m_player.transform.position + forward * distance;
-            targetVelocity.y = pos.y;
+            Vector3 targetPos = m_player.transform.position + forward * distance;
+            targetPos.y = pos.y;
             // stateid indexes posside 0..2.
-            float opposite = posside[stateid];
+            float laneOffset = posside[stateid];
             switch (Dir)
             {
                 case Direction.E_UP:
-                    targetVelocity.x = m_basePos + opposite;
-                    pos.z = targetVelocity.z;
+                    targetPos.x = m_basePos + laneOffset;
+                    pos.z = targetPos.z;
                     break;
 
                 case Direction.E_DOWN:
-                    targetVelocity.x = m_basePos + opposite;
-                    pos.z = targetVelocity.z;
+                    targetPos.x = m_basePos + laneOffset;
+                    pos.z = targetPos.z;
                     break;
 
                 case Direction.E_RIGHT:
-                    targetVelocity.z = m_basePos + opposite;
-                    pos.x = targetVelocity.x;
+                    targetPos.z = m_basePos + laneOffset;
+                    pos.x = targetPos.x;
                     break;
 
                 case Direction.E_LEFT:
-                    targetVelocity.z = m_basePos + opposite;
-                    pos.x = targetVelocity.x;
+                    targetPos.z = m_basePos + laneOffset;
+                    pos.x = targetPos.x;
                     break;
             }
             // Same eased lane follow as the appear effect, offset by the current lane.
-            Vector3 dir_speed = Vector3.Lerp(pos, targetVelocity, Time.deltaTime * 2.0f);
-            this.transform.position = dir_speed;
+            this.transform.position = Vector3.Lerp(pos, targetPos, Time.deltaTime * 2.0f);
         }
     }
 
