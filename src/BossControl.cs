@@ -87,10 +87,10 @@ public class BossControl : ObjectBase
 
         // The model and health bar stay hidden and the boss sits 100 units below the road until
         // BossAppear reverses both.
-        var CollBoss = this.transform.FindChild("boss");
+        var bossModel = this.transform.FindChild("boss");
 
-        this.animation = CollBoss.GetComponent<Animation>();
-        CollBoss.gameObject.SetActive(false);
+        this.animation = bossModel.GetComponent<Animation>();
+        bossModel.gameObject.SetActive(false);
         transform.FindChild("boss_progress").gameObject.SetActive(false);
 
         // Detached so the boss moves in world space instead of with its road piece.
@@ -110,7 +110,7 @@ public class BossControl : ObjectBase
 
         m_player = GameObject.Find("Player");
         // Follow distance ahead of the player; stateid 1 is the middle lane in posside.
-        distance = (float)36.0;
+        distance = 36.0f;
         stateid = 1;
 
         setEffectDisable();
@@ -226,8 +226,8 @@ public class BossControl : ObjectBase
 
     private void BossAppear()
     {
-        var CollBoss = this.transform.FindChild("boss");
-        CollBoss.gameObject.SetActive(true);  // 显示BOSS
+        var bossModel = this.transform.FindChild("boss");
+        bossModel.gameObject.SetActive(true);  // 显示BOSS
         transform.FindChild("boss_progress").gameObject.SetActive(true);
         Vector3 position = transform.position;
         // Undoes the 100-unit drop from Start.
@@ -330,8 +330,8 @@ public class BossControl : ObjectBase
         // Fades green and blue by 0.15 every 0.01 s to tint red, then back to white and stops.
         if (state == 0)
         {
-            localcolor.g -= (float)0.15;
-            localcolor.b -= (float)0.15;
+            localcolor.g -= 0.15f;
+            localcolor.b -= 0.15f;
             gameObject.GetComponent<ModelBend>().setColor(localcolor);
             if (localcolor.g <= 0)
             {
@@ -340,8 +340,8 @@ public class BossControl : ObjectBase
         }
         else if (state == 1)
         {
-            localcolor.g += (float)0.15;
-            localcolor.b += (float)0.15;
+            localcolor.g += 0.15f;
+            localcolor.b += 0.15f;
             gameObject.GetComponent<ModelBend>().setColor(localcolor);
             if (localcolor.g >= 1)
             {
@@ -523,23 +523,23 @@ public class BossControl : ObjectBase
             int iBehavior = GamePlugin.Random(0, 100);
             if (iBehavior <= 60)
             {
-                int iTmp = 0;
+                int newLane = 0;
                 do
                 {
                     // Upper bound is exclusive, giving lanes 0..2 as the do-while relies on.
-                    iTmp = GamePlugin.Random(0, 3);
-                } while (iTmp == stateid);
+                    newLane = GamePlugin.Random(0, 3);
+                } while (newLane == stateid);
 
-                if (iTmp > stateid) //右移
+                if (newLane > stateid) //右移
                 {
                     animation.Play("TurnRight");
                 }
-                else if (iTmp < stateid) //左移
+                else if (newLane < stateid) //左移
                 {
                     animation.Play("TurnLeft");
                 }
 
-                stateid = iTmp;
+                stateid = newLane;
             }
         }
     }
@@ -566,10 +566,10 @@ public class BossControl : ObjectBase
         }
         if (obj)
         {
-            GameObject meng_bazhua1 = (GameObject)Instantiate(obj);
-            meng_bazhua1.name = "Boss_AttackEffect";
-            meng_bazhua1.transform.parent = this.transform;
-            meng_bazhua1.transform.localPosition = new Vector3(0.0f, 4.0f, -4.5f);
+            GameObject castEffect = (GameObject)Instantiate(obj);
+            castEffect.name = "Boss_AttackEffect";
+            castEffect.transform.parent = this.transform;
+            castEffect.transform.localPosition = new Vector3(0.0f, 4.0f, -4.5f);
 
             // Bullet waits 0.7 s for the cast effect, or 0.1 s without one.
             Invoke("BossSkill1Bullet", 0.7f);
@@ -595,10 +595,10 @@ public class BossControl : ObjectBase
         }
         if (obj)
         {
-            GameObject skill0 = (GameObject)Instantiate(obj);
-            skill0.name = "Boss_bullet";
-            skill0.transform.position = transform.position;
-            skill0.AddComponent<BossBullet>();
+            GameObject bullet = (GameObject)Instantiate(obj);
+            bullet.name = "Boss_bullet";
+            bullet.transform.position = transform.position;
+            bullet.AddComponent<BossBullet>();
             // Lane offsets without the 0.2 margin used for the boss itself.
             float[] addx = new float[3];
             float roadWidth = float.Parse(DataConst.getConstValue("road_width"));
@@ -609,18 +609,18 @@ public class BossControl : ObjectBase
             switch (Dir)
             {
                 case Direction.E_UP:
-                    skill0.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill0.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_LEFT:
                     // Left and down index reversed to match the flipped lane order from
                     // setPossideData.
-                    skill0.transform.position = new Vector3(skill0.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
                 case Direction.E_DOWN:
-                    skill0.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill0.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_RIGHT:
-                    skill0.transform.position = new Vector3(skill0.transform.position.x, 0.0f, m_basePos + addx[stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
         }
@@ -657,10 +657,10 @@ public class BossControl : ObjectBase
         }
         if (obj)
         {
-            GameObject meng_bazhua1 = (GameObject)Instantiate(obj);
-            meng_bazhua1.name = "Boss_AttackEffect";
-            meng_bazhua1.transform.parent = this.transform;
-            meng_bazhua1.transform.localPosition = new Vector3(0.0f, 4.0f, -4.5f);
+            GameObject castEffect = (GameObject)Instantiate(obj);
+            castEffect.name = "Boss_AttackEffect";
+            castEffect.transform.parent = this.transform;
+            castEffect.transform.localPosition = new Vector3(0.0f, 4.0f, -4.5f);
 
             Invoke("BossSkill2Bullet", 0.7f);
         }else
@@ -684,11 +684,11 @@ public class BossControl : ObjectBase
         }
         if (obj)
         {
-            GameObject skill1 = (GameObject)Instantiate(obj);
-            skill1.name = "Boss_Skill2";
-            skill1.transform.position = transform.position;
-            skill1.transform.localEulerAngles = transform.eulerAngles;
-            skill1.AddComponent<BossBullet>();
+            GameObject bullet = (GameObject)Instantiate(obj);
+            bullet.name = "Boss_Skill2";
+            bullet.transform.position = transform.position;
+            bullet.transform.localEulerAngles = transform.eulerAngles;
+            bullet.AddComponent<BossBullet>();
             float[] addx = new float[3];
             float roadWidth = float.Parse(DataConst.getConstValue("road_width"));
             addx[0] = -roadWidth / 3.0f;
@@ -698,16 +698,16 @@ public class BossControl : ObjectBase
             switch (Dir)
             {
                 case Direction.E_UP:
-                    skill1.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill1.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_LEFT:
-                    skill1.transform.position = new Vector3(skill1.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
                 case Direction.E_DOWN:
-                    skill1.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill1.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_RIGHT:
-                    skill1.transform.position = new Vector3(skill1.transform.position.x, 0.0f, m_basePos + addx[stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
         }
@@ -740,11 +740,11 @@ public class BossControl : ObjectBase
         }
         if (obj)
         {
-            GameObject skill2 = (GameObject)Instantiate(obj);
-            skill2.name = "Boss_Skill3";
-            skill2.transform.position = transform.position;
-            skill2.transform.localEulerAngles = transform.eulerAngles;
-            skill2.AddComponent<BossBullet>();
+            GameObject bullet = (GameObject)Instantiate(obj);
+            bullet.name = "Boss_Skill3";
+            bullet.transform.position = transform.position;
+            bullet.transform.localEulerAngles = transform.eulerAngles;
+            bullet.AddComponent<BossBullet>();
             float[] addx = new float[3];
             // Fixed offsets rather than road-width thirds; lanes 1 and 2 share 1.1.
             addx[0] = -1.9f;
@@ -754,16 +754,16 @@ public class BossControl : ObjectBase
             switch (Dir)
             {
                 case Direction.E_UP:
-                    skill2.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, skill2.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_LEFT:
-                    skill2.transform.position = new Vector3(skill2.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[2 - stateid]);
                     break;
                 case Direction.E_DOWN:
-                    skill2.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, skill2.transform.position.z);
+                    bullet.transform.position = new Vector3(m_basePos + addx[2 - stateid], 0.0f, bullet.transform.position.z);
                     break;
                 case Direction.E_RIGHT:
-                    skill2.transform.position = new Vector3(skill2.transform.position.x, 0.0f, m_basePos + addx[stateid]);
+                    bullet.transform.position = new Vector3(bullet.transform.position.x, 0.0f, m_basePos + addx[stateid]);
                     break;
             }
         }
@@ -795,14 +795,13 @@ public class BossControl : ObjectBase
         transform.FindChild("boss_progress").gameObject.SetActive(false);
 
         UnityEngine.Object obj = null;
-        string AppName2 = SimpleFramework.AppConst.AppName;
-        if (AppName2 == "happyrun")
+        if (AppName == "happyrun")
         {
             // Disabling the collider stops further bullets hitting the dead boss.
             GetComponent<CapsuleCollider>().enabled = false;
             obj = AssetsManager.Load("Prefabs/effect/boss_deadeffect");
         }
-        else if (AppName2 == "doulong")
+        else if (AppName == "doulong")
         {
             GetComponent<BoxCollider>().enabled = false;
             string path = "Prefabs/effect/monster/siwang_" + m_BossImageId;
@@ -880,15 +879,14 @@ public class BossControl : ObjectBase
 
     private Vector3 RandomWeakpointPos()
     {
-        var collider = transform.FindChild("boss_weakpointsize");
-        BoxCollider pos = collider.GetComponent<BoxCollider>();
-        float offsetX = pos.size.x / 2.0f;
-        float offsetY = pos.size.y / 2.0f;
+        var weakpointArea = transform.FindChild("boss_weakpointsize");
+        BoxCollider box = weakpointArea.GetComponent<BoxCollider>();
+        float offsetX = box.size.x / 2.0f;
+        float offsetY = box.size.y / 2.0f;
         // Random point within the box half-extents on its local x/y plane.
         float x = Random.Range(-offsetX, offsetX);
         float y = Random.Range(-offsetY, offsetY);
-        Vector3 returnPos = new Vector3(x, y, 0);
-        return returnPos;
+        return new Vector3(x, y, 0);
     }
 
     private void BossStunEffect()
