@@ -341,27 +341,27 @@ public class MonsterBehave : ObjectBase
     {
         // Lane offset is a third of the road width plus 0.2; e.g. road_width 9 gives offsets -3.2,
         // 0, 3.2, scaled by opposite.
-        float bian = float.Parse(DataConst.getConstValue("road_width")) / 3 + 0.2f;
+        float laneOffset = float.Parse(DataConst.getConstValue("road_width")) / 3 + 0.2f;
         posside = new List<float>();
-        posside.Add(-bian * opposite);
+        posside.Add(-laneOffset * opposite);
         posside.Add(0);
-        posside.Add(bian * opposite);
+        posside.Add(laneOffset * opposite);
     }
 
     void UFOMove()
 	{
         // About 70% of ticks (0..70 of 0..99, assuming an exclusive upper bound) change lane,
         // always to one of the other two lanes.
-        int num = GamePlugin.Random(0, 100);
-        if (num <= 70)
+        int chance = GamePlugin.Random(0, 100);
+        if (chance <= 70)
         {
-            int ret = 0;
+            int newLane = 0;
             // The loop cannot end if GamePlugin.Random can only return the current stateid.
             do
             {
-                ret = GamePlugin.Random(0, 3);
-            } while (ret == stateid);
-            stateid = ret;
+                newLane = GamePlugin.Random(0, 3);
+            } while (newLane == stateid);
+            stateid = newLane;
         }
 	}
 
@@ -372,7 +372,7 @@ public class MonsterBehave : ObjectBase
         Vector3 dir = m_player.transform.TransformDirection(Vector3.forward);
 
         // Target point is distance_30010 ahead of the player, times disNum.
-        Vector3 t = m_player.transform.position + (dir * distance_30010 * disNum);
+        Vector3 target = m_player.transform.position + (dir * distance_30010 * disNum);
 
         int roty = (Mathf.RoundToInt(m_player.eulerAngles.y) + 360) % 360;
 
@@ -381,26 +381,24 @@ public class MonsterBehave : ObjectBase
         switch (roty)
         {
             case 0:
-                t.x = m_basePos.x + side;
+                target.x = m_basePos.x + side;
                 break;
             case 90:
-                t.z = m_basePos.z + side;
+                target.z = m_basePos.z + side;
                 break;
             case 180:
-                t.x = m_basePos.x + side;
+                target.x = m_basePos.x + side;
                 break;
             case 270:
-                t.z = m_basePos.z + side;
+                target.z = m_basePos.z + side;
                 break;
         }
 
-        t.y = pos.y;
+        target.y = pos.y;
 
         // Lerping by deltaTime*2 each frame eases toward the target rather than snapping, so lane
         // changes look smooth.
-        Vector3 tt = Vector3.Lerp(pos, t, Time.deltaTime * 2);
-
-        transform.position = tt;
+        transform.position = Vector3.Lerp(pos, target, Time.deltaTime * 2);
     }
 
     void UFOAttack()
