@@ -57,8 +57,8 @@ public class MonsterMove : ObjectBase {
             transform.GetComponent<BoxCollider>().enabled = true;
         }
         if (transform.GetComponent<MonsterControl>() != null) {
-            bool bFlag = transform.GetComponent<MonsterControl>().getProgressActive();
-            if (bFlag)
+            bool hasProgress = transform.GetComponent<MonsterControl>().getProgressActive();
+            if (hasProgress)
                 transform.GetChild(1).gameObject.SetActive(true);
 
             // Assumes a child named guaiwu with an Animation component and a MonsterBehave on the
@@ -96,8 +96,8 @@ public class MonsterMove : ObjectBase {
         Transform player = GameObject.Find("Player").transform;
         // Player yaw is rounded to a whole number of degrees in 0..359; only 0, 90, 180 or 270
         // match a case, any other angle leaves the offset at zero.
-        int iWeatherDir = Mathf.RoundToInt(player.eulerAngles.y);
-        iWeatherDir = (iWeatherDir + 360) % 360;
+        int playerYaw = Mathf.RoundToInt(player.eulerAngles.y);
+        playerYaw = (playerYaw + 360) % 360;
         Vector3 monsterPos = transform.position;//怪物坐标
         Vector3 playerPos = player.transform.position;
         
@@ -105,7 +105,7 @@ public class MonsterMove : ObjectBase {
         // local z shift is 2 * m_speed.
         int distance = 15;    //走到玩家脚下距离   控制速度
         float speedValue = 0.0f;
-        switch (iWeatherDir)
+        switch (playerYaw)
         {
             case 0://正前
                 speedValue = (monsterPos.z - (playerPos.z)) / distance;
@@ -120,7 +120,7 @@ public class MonsterMove : ObjectBase {
                 speedValue = (playerPos.x - monsterPos.x) / distance;
                 break;
         }
-        // m_speed is only set by setMovment; if that never ran it stays 0 and there is no shift.
+        // m_speed is only set by setMovement; if that never ran it stays 0 and there is no shift.
         transform.localPosition += new Vector3(0, 0, speedValue * m_speed);
     }
 
@@ -160,7 +160,7 @@ public class MonsterMove : ObjectBase {
     /// Builds a move of fixed length (unit count * 2) along each axis that has a nonzero speed,
     /// with the sign of that axis, and starts it paused until the monster's road is entered.
     /// </summary>
-    public void setMovment(Vector3 posSpeed, Vector3 rotationSpeed) {
+    public void setMovement(Vector3 posSpeed, Vector3 rotationSpeed) {
         if (posSpeed != Vector3.zero) {
             float _posSpeed = DataBarriers.getUnitCount() * 2;
             Vector3 vectorDir = Vector3.zero;
@@ -197,12 +197,12 @@ public class MonsterMove : ObjectBase {
     /// other value does nothing.
     /// </summary>
     void effectCallback() {
-        int weather = GameAttribute.gameAttribute.RocketState;
-        if (weather == 0) {
+        int rocketState = GameAttribute.gameAttribute.RocketState;
+        if (rocketState == 0) {
             UNotificationCenter.sharedNotificationCenter().postNotification("Msg_RocketTime");
             GameAttribute.gameAttribute.RocketState = 1;
         }
-        else if (weather == 1) {
+        else if (rocketState == 1) {
             UNotificationCenter.sharedNotificationCenter().postNotification("Msg_RocketTimeEnd");
             GameAttribute.gameAttribute.RocketState = 0;
         }

@@ -757,7 +757,7 @@ public class patternsystem : ObjectBase
                 {
                     monsterMove.Id = propId;
                     monsterMove.RoadIndex = road_index;
-                    monsterMove.setMovment(prop.MoveSpeed, prop.RotationSpeed);
+                    monsterMove.setMovement(prop.MoveSpeed, prop.RotationSpeed);
                     // Move type 1 hides the first child, and the second child as well when the
                     // prop is a monster.
                     if (monsterMove.m_MoveType == 1)
