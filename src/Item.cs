@@ -312,8 +312,8 @@ public class Item : ObjectBase
     {
         // Every table lookup takes element [0] of the Lua return values and reads its "value"
         // field as an int.
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", value, true);
         HideObj();
     }
@@ -323,11 +323,11 @@ public class Item : ObjectBase
         // Coin-type rewards are multiplied by the player's m_rate. For example, a value of 50 with
         // a rate of 2 posts 100 coins.
         LuaTable localPlayerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int m_codeRate = Util.Int(localPlayerInfo["m_rate"]);
+        int coinRate = Util.Int(localPlayerInfo["m_rate"]);
 
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
-        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddCoin",value * m_codeRate);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
+        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddCoin",value * coinRate);
         // Only ids 70001 and 70002 have an eat effect. Other gold ids give coins silently.
         if (m_itemId == 70001)
         {
@@ -355,35 +355,35 @@ public class Item : ObjectBase
     /// </summary>
     private void HitRandomBox()
     {
-        int ra = UnityEngine.Random.Range(0, 100);
+        int roll = UnityEngine.Random.Range(0, 100);
         GameAttribute.gameAttribute.GetItemNum++;
-        if (ra > 75)
+        if (roll > 75)
         {
             // The box reuses the values of the hp, magnet and sprint item rows 70006, 70012 and
             // 70010 rather than its own id.
-            LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70006)[0];
-            int value = Util.Int(luaTable["value"]);
+            LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70006)[0];
+            int value = Util.Int(itemRow["value"]);
             GameAttribute.gameAttribute.CurRoleHP += value;
             UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddHp");
             player.PlayEffect("HP", 0.5f);
         }
-        else if (ra > 50)
+        else if (roll > 50)
         {
             player.PlayEffect("Shield skills", 0);
             player.hasShield = true;
             FightUIControll.m_instance.AddBuff(70022, 0);
         }
-        else if (ra > 25)
+        else if (roll > 25)
         {
-            LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70012)[0];
-            int value = Util.Int(luaTable["value"]);
+            LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70012)[0];
+            int value = Util.Int(itemRow["value"]);
             player.Magnet(value);
             player.PlayEffect("magnet", value);
         }
         else
         {
-            LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70010)[0];
-            int value = Util.Int(luaTable["value"]);
+            LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70010)[0];
+            int value = Util.Int(itemRow["value"]);
             // Sprint runs at the current move speed plus 10, for the table value as duration.
             player.Sprint(GameAttribute.gameAttribute.moveSpeed + 10, value);
         }
@@ -392,11 +392,11 @@ public class Item : ObjectBase
 
     private void HitCoin()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         LuaTable localPlayerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int m_codeRate = Util.Int(localPlayerInfo["m_rate"]);
-        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddCoin", value * m_codeRate);
+        int coinRate = Util.Int(localPlayerInfo["m_rate"]);
+        UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddCoin", value * coinRate);
         initEffect(effectHit);
         SoundManager.Instance.PlayEffect("getcoin");
         HideObj();
@@ -414,16 +414,16 @@ public class Item : ObjectBase
     }
     private void HitItemSpeed()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         GameAttribute.gameAttribute.GetItemNum++;
         player.SpeedUp(GameAttribute.gameAttribute.moveSpeed + 10, value);
     }
 
     private void HitSprint()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         GameAttribute.gameAttribute.GetItemNum++;
         player.Sprint(GameAttribute.gameAttribute.moveSpeed + 10, value);
         HideObj();
@@ -431,8 +431,8 @@ public class Item : ObjectBase
 
     private void HitMagnet()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         GameAttribute.gameAttribute.GetItemNum++;
         player.Magnet(value);
         player.PlayEffect("magnet", value);
@@ -441,8 +441,8 @@ public class Item : ObjectBase
 
     private void HitHp()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         initEffect(effectHit);
         GameAttribute.gameAttribute.CurRoleHP += value;
         GameAttribute.gameAttribute.GetItemNum++;
@@ -452,8 +452,8 @@ public class Item : ObjectBase
     }
     private void HitMp()
     {
-        LuaTable luaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
-        int value = Util.Int(luaTable["value"]);
+        LuaTable itemRow = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", m_itemId)[0];
+        int value = Util.Int(itemRow["value"]);
         // Rage is added without a cap here, and the post passes 0 as its argument.
         GameAttribute.gameAttribute.RoleMp += value;
         UNotificationCenter.sharedNotificationCenter().postNotification("Msg_AddMp", 0);
@@ -510,9 +510,9 @@ public class Item : ObjectBase
         player.PlayEffect("impact", 0);
         // Damage scales with the current role's level. For example, Attack 10, AttackGrow 2 and
         // level 5 give a loss of 20 HP.
-        LuaTable otherRoleLuaTable = LuaManager.Instance["localdata/localplayerinfo"]
+        LuaTable playerInfo = LuaManager.Instance["localdata/localplayerinfo"]
                                         .getTable("LocalPlayerInfo");
-        int roleId = Util.Int(otherRoleLuaTable["m_CurRoleId"]);
+        int roleId = Util.Int(playerInfo["m_CurRoleId"]);
         LuaTable roleLuaTable = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId)[0];
         int level = Util.Int(roleLuaTable["level"]);
 
@@ -575,11 +575,11 @@ public class Item : ObjectBase
     /// </summary>
     private void initEffect(GameObject effect)
     {
-        GameObject t = (GameObject)Instantiate(effect,
+        GameObject effectObj = (GameObject)Instantiate(effect,
             player.transform.position, Quaternion.identity);
-        t.transform.parent = player.transform;
-        t.transform.localPosition = new Vector3(t.transform.localPosition.x, t.transform.localPosition.y + 0.7f, t.transform.localPosition.z - 0.5f);
-        t.transform.localEulerAngles = player.transform.eulerAngles;
+        effectObj.transform.parent = player.transform;
+        effectObj.transform.localPosition = new Vector3(effectObj.transform.localPosition.x, effectObj.transform.localPosition.y + 0.7f, effectObj.transform.localPosition.z - 0.5f);
+        effectObj.transform.localEulerAngles = player.transform.eulerAngles;
     }
 
     public void GetWind()
@@ -763,9 +763,9 @@ public class Item : ObjectBase
     private void PlayBomb(int id)
     {
         string name = string.Format("skill_explosion_{0}", id);
-        UnityEngine.Object temp = AssetsManager.Load(
+        UnityEngine.Object prefab = AssetsManager.Load(
             string.Format("Prefabs/skill/{0}", name));
-        GameObject g = (GameObject)Instantiate(temp, player.transform.position, Quaternion.identity);
+        Instantiate(prefab, player.transform.position, Quaternion.identity);
     }
 
     /// <summary>
@@ -778,15 +778,15 @@ public class Item : ObjectBase
         int z = UnityEngine.Random.Range(100, 110);
         float x = UnityEngine.Random.Range(0f, 4f);
         float y = UnityEngine.Random.Range(3f, 10f);
-        float i = UnityEngine.Random.Range(-0.3f, 0.3f);
+        float spin = UnityEngine.Random.Range(-0.3f, 0.3f);
         if (player.positionStand == playerControl.Position.Left)
         {
             Vector3 direction = player.transform.TransformDirection(Vector3.left);
-            Vector3 directionX = player.transform.TransformDirection(Vector3.forward);
+            Vector3 forward = player.transform.TransformDirection(Vector3.forward);
             Vector3 position = new Vector3(transform.position.x, transform.position.y + y, transform.position.z);
             position += direction * x;
-            position += directionX * z;
-            MoveByHit(position, i);
+            position += forward * z;
+            MoveByHit(position, spin);
         }
         else if (player.positionStand == playerControl.Position.Middle)
         {
@@ -800,20 +800,20 @@ public class Item : ObjectBase
             {
                 direction = player.transform.TransformDirection(Vector3.right);
             }
-            Vector3 directionX = player.transform.TransformDirection(Vector3.forward);
+            Vector3 forward = player.transform.TransformDirection(Vector3.forward);
             Vector3 position = new Vector3(transform.position.x, transform.position.y + y, transform.position.z);
             position += direction * x;
-            position += directionX * z;
-            MoveByHit(position, i);
+            position += forward * z;
+            MoveByHit(position, spin);
         }
         else if (player.positionStand == playerControl.Position.Right)
         {
             Vector3 direction = player.transform.TransformDirection(Vector3.right);
-            Vector3 directionX = player.transform.TransformDirection(Vector3.forward);
+            Vector3 forward = player.transform.TransformDirection(Vector3.forward);
             Vector3 position = new Vector3(transform.position.x, transform.position.y + y, transform.position.z);
             position += direction * x;
-            position += directionX * z;
-            MoveByHit(position, i);
+            position += forward * z;
+            MoveByHit(position, spin);
         }
     }
 
