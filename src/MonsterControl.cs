@@ -84,9 +84,9 @@ public class MonsterControl : ObjectBase
         m_MonsterAttack = m_MonsterData.Attack + m_MonsterData.AttackGrow * (Grade - 1);
         m_MonsterScore = m_MonsterData.Score + m_MonsterData.ScoreAdd * (Grade - 1);
 
-        float temp = m_player.GetComponent<playerControl>().MonsterScoreAdd;
+        float scoreBonus = m_player.GetComponent<playerControl>().MonsterScoreAdd;
         // The player's score bonus is a fraction; 0.25 turns 140 into 175, truncated to int.
-        m_MonsterScore = (int)(m_MonsterScore * (1.0f + temp));
+        m_MonsterScore = (int)(m_MonsterScore * (1.0f + scoreBonus));
 
         monster_progress = transform.FindChild("monster_progress");
         Transform blood_ui = monster_progress.FindChild("UI Root");
@@ -125,8 +125,8 @@ public class MonsterControl : ObjectBase
 
 
         LuaTable playerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int m_CurRoleID = Util.Int(playerinfo["m_CurRoleId"]);
-        LuaTable roledata = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", new object[] { m_CurRoleID })[0];
+        int roleId = Util.Int(playerinfo["m_CurRoleId"]);
+        LuaTable roledata = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", new object[] { roleId })[0];
         int bulletatk = Util.Int(roledata["attack"]);
         // An enemy that one basic shot kills gets no health bar updates.
         if (m_MonsterHp <= bulletatk)
@@ -197,10 +197,10 @@ public class MonsterControl : ObjectBase
         }
         else if (col.tag == "Item" && !m_isDead)
         {
-            MonsterBehave MoB = transform.GetComponent<MonsterBehave>();
+            MonsterBehave behave = transform.GetComponent<MonsterBehave>();
             // Only fleeing enemies die on obstacles, with coin reward but no score; they die once,
             // as in checkMonsterState.
-            if (MoB.isEscape)
+            if (behave.isEscape)
             {
                 Item.ItemType itype = col.GetComponent<Item>().itemType;
                 switch (itype)
@@ -312,13 +312,13 @@ public class MonsterControl : ObjectBase
 
             // If the upper bound is exclusive, only 1 or 2 are drawn and one of the two death
             // sounds always plays.
-            int t = GamePlugin.Random(1, 3);
+            int dieSound = GamePlugin.Random(1, 3);
 
-            if (t == 1)
+            if (dieSound == 1)
             {
                 SoundManager.Instance.PlayEffect("monster_die");
             }
-            else if (t == 2)
+            else if (dieSound == 2)
             {
                 SoundManager.Instance.PlayEffect("monster2_die");
             }
@@ -347,8 +347,8 @@ public class MonsterControl : ObjectBase
         // coordinates with the centre at 0.
         Vector3 viewportPos = Camera.main.WorldToViewportPoint(transform.position + new Vector3(0f, 1.5f, 0f));
 
-        UIRoot m_root = GameObject.Find("ui_Fight").GetComponent<UIRoot>();
-        Vector3 result = new Vector3(m_root.manualWidth * (viewportPos.x - 0.5f), m_root.manualHeight * (viewportPos.y - 0.5f), 0f);
+        UIRoot root = GameObject.Find("ui_Fight").GetComponent<UIRoot>();
+        Vector3 result = new Vector3(root.manualWidth * (viewportPos.x - 0.5f), root.manualHeight * (viewportPos.y - 0.5f), 0f);
 
         m_MonsterScoreObj.transform.position = result;
 
@@ -397,9 +397,9 @@ public class MonsterControl : ObjectBase
         }
 
         // Reads m_MonsterData, so it must run before checkMonsterState clears it.
-        DataDrops temp = new DataDrops(m_MonsterData.RewardId);
+        DataDrops drops = new DataDrops(m_MonsterData.RewardId);
         string goldName;
-        int goldnum = temp.getItemAtIndex(0).Number;
+        int goldnum = drops.getItemAtIndex(0).Number;
         // Only drops of 2, 5 or 10 award coins; any other count shows the two-gold effect and adds
         // 0.
         switch (goldnum)
