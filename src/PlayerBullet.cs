@@ -113,20 +113,20 @@ public class PlayerBullet : ObjectBase
     {
         if (bulletType == BulletType.Skill)//主角技能攻击
         {
-            LuaTable table = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int m_CurRoleId = Util.Int(table["m_CurRoleId"]);
-            LuaTable t = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId)[0];
-            int _attack = Util.Int(t["attack"]);//角色本身攻击力
+            LuaTable playerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int roleId = Util.Int(playerInfo["m_CurRoleId"]);
+            LuaTable role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId)[0];
+            int _attack = Util.Int(role["attack"]);//角色本身攻击力
 
             int skillId = 0;
             if(GameAttribute.gameAttribute.isTeachMode)
             {
                 // Teach mode uses the role's first skill from the role table instead of the skill
                 // on the current role entry.
-                skillId = Util.Int(t["skill_1"]);
+                skillId = Util.Int(role["skill_1"]);
             }else{
-                LuaTable liu = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole")[0];
-                skillId = Util.Int(liu["m_Skill1"]);
+                LuaTable curRole = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole")[0];
+                skillId = Util.Int(curRole["m_Skill1"]);
             }
 
             LuaTable skillInfo = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId)[0];
@@ -135,9 +135,9 @@ public class PlayerBullet : ObjectBase
             float _skillvalue = Util.Int(skillInfo["value"]);
             int _skilltype = Util.Int(skillInfo["Type"]);
 
-            int E_Damage = Util.Int(LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.SkillType", "E_Damage")[0]);
+            int damageType = Util.Int(LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.SkillType", "E_Damage")[0]);
 
-            if (_skilltype == E_Damage)
+            if (_skilltype == damageType)
             {
                 if (isWeakness)
                 {
@@ -159,10 +159,10 @@ public class PlayerBullet : ObjectBase
         }
         else if (bulletType == BulletType.Normal)
         {
-            LuaTable table = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int m_CurRoleId = Util.Int(table["m_CurRoleId"]);
-            LuaTable t = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId)[0];
-            int _attack = Util.Int(t["attack"]);//角色本身攻击力
+            LuaTable playerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int roleId = Util.Int(playerInfo["m_CurRoleId"]);
+            LuaTable role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId)[0];
+            int _attack = Util.Int(role["attack"]);//角色本身攻击力
             if (isWeakness)
             {
                 // Normal shots deal five times attack on a weakness.
