@@ -89,9 +89,9 @@ public class GameAttribute : ObjectBase
 	void Start ()
 	{
 		gameAttribute = this;
-		LuaTable data_localplayerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-		int m_CurRoleId = Util.Int(data_localplayerinfo["m_CurRoleId"]);			
-		LuaTable role_data = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId)[0];
+		LuaTable playerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+		int roleId = Util.Int(playerInfo["m_CurRoleId"]);			
+		LuaTable role_data = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId)[0];
 		// Base HP comes from the current role's Lua row; each held item 70033 adds its value
 		// percent. E.g. HP 100, value 10, two items: 100 × 1.2 = 120.
 		MaxRoleHp = Util.Int(role_data["HP"]);
@@ -179,9 +179,9 @@ public class GameAttribute : ObjectBase
     {
         // Same HP computation as Start. Unlike Start, this skips SurviveTime, HurtTime, direction,
         // debug and rocket fields, so they carry over.
-        LuaTable data_localplayerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int m_CurRoleId = Util.Int(data_localplayerinfo["m_CurRoleId"]);
-        LuaTable role_data = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId)[0];
+        LuaTable playerInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        int roleId = Util.Int(playerInfo["m_CurRoleId"]);
+        LuaTable role_data = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId)[0];
         gameAttribute = this;
         MaxRoleHp = Util.Int(role_data["HP"]);
         int itemnum = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
