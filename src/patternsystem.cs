@@ -210,8 +210,8 @@ public class patternsystem : ObjectBase
     private void saveElement(Transform parent)
     {
 
-        int childrenChild=parent.childCount;
-        while (childrenChild > 0)
+        int childCount=parent.childCount;
+        while (childCount > 0)
         {
             Transform child = parent.GetChild(0);
            
@@ -223,7 +223,7 @@ public class patternsystem : ObjectBase
                  {
                      child.parent = null;
                      Destroy(child.gameObject);
-                     childrenChild=parent.childCount;
+                     childCount=parent.childCount;
                      continue;
                  }
             }
@@ -249,7 +249,7 @@ public class patternsystem : ObjectBase
                     Destroy(child.gameObject);
                 }
 
-                childrenChild=parent.childCount;
+                childCount=parent.childCount;
             }
             catch (Exception) {
                 print("111");
@@ -331,8 +331,8 @@ public class patternsystem : ObjectBase
     {
         // The trigger is detached first so it is not destroyed along with the pieces removed
         // below.
-        GameObject m_tigger = GameObject.Find("trag");
-        m_tigger.transform.parent = null;
+        GameObject trigger = GameObject.Find("trag");
+        trigger.transform.parent = null;
         // The heading the runner flies on; a turning piece among the five below changes m_angle.
         int angle = m_angle;
         int i = 0;
@@ -348,7 +348,7 @@ public class patternsystem : ObjectBase
 
         GameObject nextroad;
 
-        Vector3 localpos = Vector3.zero;
+        Vector3 shift = Vector3.zero;
         int unitCount = DataBarriers.getUnitCount();
         // Shifts the track back against the flight's heading (angle) and rewinds the matching index by 5.
         // That way the next `AdjustRoad` call continues right after the shifted last piece. With
@@ -356,29 +356,29 @@ public class patternsystem : ObjectBase
         switch (angle)
         {
             case 0:
-                localpos = new Vector3(0, 0, unitCount * 5);
+                shift = new Vector3(0, 0, unitCount * 5);
                 Up_Index -= 5;
                 break;
             case 90:
-                localpos = new Vector3(unitCount * 5, 0, 0);
+                shift = new Vector3(unitCount * 5, 0, 0);
                 Right_Index -= 5;
                 break;
             case 180:
-                localpos = new Vector3(0, 0, -unitCount * 5);
+                shift = new Vector3(0, 0, -unitCount * 5);
                 Up_Index += 5;
                 break;
             case 270:
-                localpos = new Vector3(-unitCount * 5, 0, 0);
+                shift = new Vector3(-unitCount * 5, 0, 0);
                 Right_Index += 5;
                 break;
         }
 
         for (int j = 0; j < road_list.Count; j++)
         {
-            road_list[j].road.transform.position -= localpos;
+            road_list[j].road.transform.position -= shift;
         }
-        m_tigger.GetComponent<BoxCollider>().enabled = true;
-        m_tigger.GetComponent<tigger>().setRoadIndex(5);
+        trigger.GetComponent<BoxCollider>().enabled = true;
+        trigger.GetComponent<tigger>().setRoadIndex(5);
         nextroad = road_list[1].road;
         // Reattaches to the second piece, one unit deep, so the builder follows the shifted track.
         this.transform.parent = nextroad.transform;
@@ -391,13 +391,13 @@ public class patternsystem : ObjectBase
     /// <summary>
     /// 火箭状态下所有下一区块物体消失
     /// </summary>
-    public void RoadEnable(bool state1 = true, bool state2 = true, bool state3 = true)
+    public void RoadEnable(bool floorsActive = true, bool buildingsActive = true, bool obstaclesActive = true)
     {
         for (int i = 0; i < road_list.Count; i++)
         {
-            road_list[i].road.transform.GetChild(0).gameObject.SetActive(state1);
-            road_list[i].road.transform.GetChild(1).gameObject.SetActive(state2);
-            road_list[i].road.transform.GetChild(2).gameObject.SetActive(state3);
+            road_list[i].road.transform.GetChild(0).gameObject.SetActive(floorsActive);
+            road_list[i].road.transform.GetChild(1).gameObject.SetActive(buildingsActive);
+            road_list[i].road.transform.GetChild(2).gameObject.SetActive(obstaclesActive);
         }
     }
 
@@ -543,9 +543,9 @@ public class patternsystem : ObjectBase
         float preAngle = preRoad.transform.eulerAngles.y;
         // Adding 360 before `% 360` keeps the difference non-negative. A 90 or 270 result means
         // this piece follows a turn, and its first floor tile is halved in z.
-        int angled = ((int)eulerAngle.y - (int)preAngle + 360) % 360;
+        int turn = ((int)eulerAngle.y - (int)preAngle + 360) % 360;
 
-        switch (angled)
+        switch (turn)
         {
             case 0:
                 break;
@@ -599,33 +599,33 @@ public class patternsystem : ObjectBase
         obj.name = "Buildings";
         obj.transform.parent = road.transform;
 
-        List<GameObject> roadtmp = new List<GameObject>();
+        List<GameObject> placed = new List<GameObject>();
 
         // `buildings` holds left, middle and right entries for each row. Any remainder after
         // dividing by 3 is ignored.
         for (int i = 0; i < buildings.Count / 3; i++)
         {
             //左边
-            GameObject tmp1 = CheckBuilding(obj, buildings[i * 3], i, 0);
+            GameObject left = CheckBuilding(obj, buildings[i * 3], i, 0);
             //中间
-            GameObject tmp2 = CheckBuilding(obj, buildings[i * 3 + 1], i, 1);
+            GameObject middle = CheckBuilding(obj, buildings[i * 3 + 1], i, 1);
             //右边
-            GameObject tmp3 = CheckBuilding(obj, buildings[i * 3 + 2], i, 2);
-            if (tmp1 != null)
+            GameObject right = CheckBuilding(obj, buildings[i * 3 + 2], i, 2);
+            if (left != null)
             {
-                roadtmp.Add(tmp1);
+                placed.Add(left);
             }
-            if (tmp2 != null)
+            if (middle != null)
             {
-                roadtmp.Add(tmp2);
+                placed.Add(middle);
             }
-            if (tmp3 != null)
+            if (right != null)
             {
-                roadtmp.Add(tmp3);
+                placed.Add(right);
             }
         }
 
-        return roadtmp;
+        return placed;
     }
 
     /// <summary>
@@ -635,17 +635,17 @@ public class patternsystem : ObjectBase
     /// </summary>
     GameObject CheckBuilding(GameObject Buildings, DataBuilding building_data, int i, int defaultpos)
     {
-        GameObject tmp = null;
+        GameObject building = null;
         if (building_data.Id != 0)
         {
-            tmp = getElementFromCache(building_data.ImageId);
-            tmp.name = building_data.ImageId.ToString();
-            tmp.transform.parent = Buildings.transform;
-            tmp.transform.localPosition = new Vector3(tmp.transform.localPosition.x, tmp.transform.localPosition.y, 0);
-            tmp.transform.localPosition = defaultPosBuilding[defaultpos][i] + tmp.transform.localPosition;
+            building = getElementFromCache(building_data.ImageId);
+            building.name = building_data.ImageId.ToString();
+            building.transform.parent = Buildings.transform;
+            building.transform.localPosition = new Vector3(building.transform.localPosition.x, building.transform.localPosition.y, 0);
+            building.transform.localPosition = defaultPosBuilding[defaultpos][i] + building.transform.localPosition;
 
         }
-        return tmp;
+        return building;
     }
 
     void AddItem(GameObject road)
@@ -669,9 +669,9 @@ public class patternsystem : ObjectBase
         Transform trsObstacles = road.transform.FindChild("Obstacles");
         if (trsObstacles == null)
         {
-            GameObject Obj = new GameObject();
-            Obj.name = "Obstacles";
-            trsObstacles = Obj.transform;
+            GameObject container = new GameObject();
+            container.name = "Obstacles";
+            trsObstacles = container.transform;
             trsObstacles.parent = road.transform;
 
         }
@@ -679,9 +679,9 @@ public class patternsystem : ObjectBase
         Transform trsItem = road.transform.FindChild("Items");
         if (trsItem == null)
         {
-            GameObject Obj = new GameObject();
-            Obj.name = "Items";
-            trsItem = Obj.transform;
+            GameObject container = new GameObject();
+            container.name = "Items";
+            trsItem = container.transform;
             trsItem.parent = road.transform;
 
         }
