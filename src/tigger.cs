@@ -98,23 +98,23 @@ public class tigger : ObjectBase
             if (TragShow == GamePlugin.TragShow)
                 return;
             TragShow = GamePlugin.TragShow;
-            MeshRenderer[] Mr = gameObject.transform.GetComponentsInChildren<MeshRenderer>();
-            MeshRenderer TragMr = gameObject.transform.GetComponent<MeshRenderer>();
-            foreach (MeshRenderer tmp_Mr in Mr)
+            MeshRenderer[] renderers = gameObject.transform.GetComponentsInChildren<MeshRenderer>();
+            MeshRenderer ownRenderer = gameObject.transform.GetComponent<MeshRenderer>();
+            foreach (MeshRenderer meshRenderer in renderers)
             {
                 //筛出tigger的Mr
-                if (tmp_Mr == TragMr)
+                if (meshRenderer == ownRenderer)
                     continue;
-                tmp_Mr.enabled = TragShow;
+                meshRenderer.enabled = TragShow;
             }
         }
 
         void PostMessage()
         {
-            patternsystem _system = gameObject.transform.GetComponent<patternsystem>();
+            patternsystem track = gameObject.transform.GetComponent<patternsystem>();
 
             // Needs at least two entries in road_list.
-            if (_system.road_list[1].isEnd && m_rebornTime)
+            if (track.road_list[1].isEnd && m_rebornTime)
             {
                 // 复活时间结束标志
                 m_rebornTime = false;
@@ -135,9 +135,9 @@ public class tigger : ObjectBase
             {
                 case "Msg_RocketHit":
 					{
-						BoxCollider m_collider = GetComponent<BoxCollider>();
+						BoxCollider trigger = GetComponent<BoxCollider>();
 						// With the collider off, OnTriggerEnter no longer advances the road.
-						m_collider.enabled = false;
+						trigger.enabled = false;
 					}
                     break;
                 case "Msg_RebronBegin":
@@ -156,8 +156,8 @@ public class tigger : ObjectBase
 
                 // 复活时间开始标志
                 m_rebornTime = true;		
-                patternsystem _system = gameObject.transform.GetComponent<patternsystem>();			
-                List<patternsystem.Objects> allpatternlist = _system.road_list;
+                patternsystem track = gameObject.transform.GetComponent<patternsystem>();			
+                List<patternsystem.Objects> allpatternlist = track.road_list;
                 patternsystem.Objects objects;
                 // Hides obstacles on every piece up to and including the first ending piece after
                 // index 0. An ending piece at index 0 does not stop the loop.
