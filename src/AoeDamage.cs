@@ -26,27 +26,27 @@ public class AoeDamage : ObjectBase {
 		// Teach mode uses a fixed role for each app name, and any other app name gives 0.
 		if(GameAttribute.gameAttribute.isTeachMode)
 		{
-			string m_appname = AppConst.AppName;
-			if (m_appname == "happyrun") {
-				LuaTable tb = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10110) [0];
-				int skillId = Util.Int (tb ["skill_1"]);
+			string appName = AppConst.AppName;
+			if (appName == "happyrun") {
+				LuaTable teachRole = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10110) [0];
+				int skillId = Util.Int (teachRole ["skill_1"]);
 
-				LuaTable tb2 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId) [0];
-				float valueAdd = Util.Float (tb2 ["value"]);
+				LuaTable teachSkill = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId) [0];
+				float valueAdd = Util.Float (teachSkill ["value"]);
 
-                LuaTable tb3 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10110) [0];
-                float valueTemp = Util.Int(tb3["attack"]) * (1.0f + valueAdd);
+                LuaTable teachAttackRole = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10110) [0];
+                float valueTemp = Util.Int(teachAttackRole["attack"]) * (1.0f + valueAdd);
 
                 return (int)valueTemp;
-			} else if(m_appname == "doulong"){
-				LuaTable tb = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10150) [0];
-				int skillId = Util.Int (tb ["skill_1"]);
+			} else if(appName == "doulong"){
+				LuaTable teachRole = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10150) [0];
+				int skillId = Util.Int (teachRole ["skill_1"]);
 
-				LuaTable tb2 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId) [0];
-				float valueAdd = Util.Float (tb2 ["value"]);
+				LuaTable teachSkill = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId) [0];
+				float valueAdd = Util.Float (teachSkill ["value"]);
 
-                LuaTable tb3 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10150) [0];
-                float valueTemp = Util.Int(tb3["attack"]) * (1.0f + valueAdd);
+                LuaTable teachAttackRole = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", 10150) [0];
+                float valueTemp = Util.Int(teachAttackRole["attack"]) * (1.0f + valueAdd);
 
                 return (int)valueTemp;
             }
@@ -54,13 +54,13 @@ public class AoeDamage : ObjectBase {
 		}
         // Outside teach mode it uses the role currently chosen in the local player data.
         LuaTable playerInfoTable = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int m_CurRoleId = Util.Int(playerInfoTable["m_CurRoleId"]);
-        LuaTable tb4 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId) [0];
-        int skillId2 = Util.Int (tb4 ["skill_1"]);
-        LuaTable tb5 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId2) [0];
-        float valueAdd2 = Util.Float (tb5 ["value"]);
-        LuaTable tb6 = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId) [0];
-        float valueTemp2 = Util.Int(tb6["attack"]) * (1.0f + valueAdd2);
+        int roleId = Util.Int(playerInfoTable["m_CurRoleId"]);
+        LuaTable role = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", roleId) [0];
+        int skillId2 = Util.Int (role ["skill_1"]);
+        LuaTable skill = (LuaTable)LuaManager.callFunction ("xlsdata/ld_skill", "LuaData_skill.getValueTable", skillId2) [0];
+        float valueAdd2 = Util.Float (skill ["value"]);
+        LuaTable attackRole = (LuaTable)LuaManager.callFunction ("xlsdata/ld_role", "LuaData_role.getValueTable", roleId) [0];
+        float valueTemp2 = Util.Int(attackRole["attack"]) * (1.0f + valueAdd2);
         return (int)valueTemp2;
 	}
 }
