@@ -130,7 +130,7 @@ public class RoleAction : ObjectBase{
 
 		// Assumes 30 frames per second; for example, 60 frames gives 2 seconds before returning to
 		// idle.
-		float time = getxingFrame / (float)30;
+		float time = getxingFrame / 30f;
         if (AppConst.AppName == "doulong")
         {
             playGexingParticles();
@@ -191,7 +191,6 @@ public class RoleAction : ObjectBase{
         }
 
         float speed = MOVESPEED;
-		Vector3 position = Vector3.zero;
 		switch (dir) {
 		case MoveDir.E_Left:
 			// Leaving to the left means walking right, so x starts near 0 and grows until it
@@ -206,7 +205,6 @@ public class RoleAction : ObjectBase{
 		}
 
         playAction(m_action);
-		int index = Convert.ToInt32 (m_action);
 
         Callback = callback;
 	}
@@ -218,7 +216,6 @@ public class RoleAction : ObjectBase{
         float speed = MOVESPEED;
 		float distance = MOVEDISTANCE;
 
-        Vector3 position2 = Vector3.zero;
 		switch (dir) {
 		case MoveDir.E_Left:
 			m_action = AniAction.E_Rightwalk;
@@ -239,7 +236,6 @@ public class RoleAction : ObjectBase{
 		transform.localPosition = position;
 
         playAction(m_action);
-        int index = Convert.ToInt32(m_action);
 
 		Callback = callback;
 	}
