@@ -67,9 +67,9 @@ public class GameRunScene : UIBase
         
         for (int i = 0, length = assetsPath.Length; i < length; ++i)
         {
-            UnityEngine.Object _pk	= (UnityEngine.Object)AssetsManager.Load(assetsPath[i]);
-            GameObject _go			= (GameObject)GameObject.Instantiate(_pk);
-            _go.name = goName[i];
+            UnityEngine.Object prefab	= AssetsManager.Load(assetsPath[i]);
+            GameObject go			= (GameObject)GameObject.Instantiate(prefab);
+            go.name = goName[i];
         }
 
         // Pops the loading UI before the fight UI runs.
