@@ -67,8 +67,7 @@ public class RocketSceneControll : MonoBehaviour
 	            break;
 		}
 		// 使用差值函数，平滑修改位置,根据 Time.deltaTime * 2f 微调游戏难度
-		Vector3 _v3  = Vector3.Lerp(nowPos, targetPos, Time.deltaTime * 2f);
-		transform.position = _v3;
+		transform.position = Vector3.Lerp(nowPos, targetPos, Time.deltaTime * 2f);
 	}
 	void Update()
 	{
