@@ -18,12 +18,12 @@ public class ZhaiHomeController : ObjectBase
         {
             if (col.gameObject.name == "Player")
             {
-                Animator t_animator = GetComponent<Animator>();
-                bool t_bool = t_animator.GetBool("bOpen");
-                if (!t_bool)
+                Animator animator = GetComponent<Animator>();
+                bool isOpen = animator.GetBool("bOpen");
+                if (!isOpen)
                 {
-                    t_animator.Play("house_open");
-                    t_animator.SetBool("bOpen", true);
+                    animator.Play("house_open");
+                    animator.SetBool("bOpen", true);
                 }
             }
         }
