@@ -71,18 +71,18 @@ public class WeatherController : MonoBehaviour
         // A weather without a prefab adds nothing, and the triggers then return early.
         if (weatherobj != null)
         {
-            GameObject weatherffect = (GameObject)Instantiate(weatherobj);
-            position = weatherffect.transform.localPosition;
-            rotation = weatherffect.transform.localEulerAngles;
-            scale = weatherffect.transform.localScale;
-            weatherffect.transform.parent = this.transform;
-            weatherffect.transform.localPosition = position;
-            weatherffect.transform.localEulerAngles = rotation;
-            weatherffect.transform.localScale = scale;
+            GameObject weatherEffect = (GameObject)Instantiate(weatherobj);
+            position = weatherEffect.transform.localPosition;
+            rotation = weatherEffect.transform.localEulerAngles;
+            scale = weatherEffect.transform.localScale;
+            weatherEffect.transform.parent = this.transform;
+            weatherEffect.transform.localPosition = position;
+            weatherEffect.transform.localEulerAngles = rotation;
+            weatherEffect.transform.localScale = scale;
             // Weather starts hidden until a weatheropen trigger is passed.
-            weatherffect.SetActive(false);
+            weatherEffect.SetActive(false);
 
-            mWeatherObjs.Add(weatherffect);
+            mWeatherObjs.Add(weatherEffect);
         }
     }
     void OnTriggerEnter(Collider e)
