@@ -246,12 +246,12 @@ public class playerControl : ObjectBase
     private void ResetRoleHp(LuaTable role)
     {
         float maxHp = Util.Int(role["HP"]);
-        int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
-        if (num > 0)
+        int hpItemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
+        if (hpItemCount > 0)
         {
             LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70033)[0];
             int value = Util.Int(item["value"]);
-            maxHp = (int)(maxHp * (1 + value / 100f * num));
+            maxHp = (int)(maxHp * (1 + value / 100f * hpItemCount));
         }
         GameAttribute.gameAttribute.MaxRoleHp = maxHp;
         GameAttribute.gameAttribute.CurRoleHP = maxHp;
@@ -754,13 +754,13 @@ public class playerControl : ObjectBase
     /// Normal shot Prefabs/skill/bullet_&lt;image&gt;, named "Bullet". It is spawned unrotated:
     /// PlayerBullet picks the world axis from curDirection.
     /// </summary>
-    public void Attack(int imageId, bool flag)
+    public void Attack(int imageId, bool isWeakness)
     {
         PlayerBullet bullet = SpawnShot("Prefabs/skill/bullet_" + imageId, "Bullet", Quaternion.identity);
         if (bullet != null)
         {
             bullet.bulletType = PlayerBullet.BulletType.Normal;
-            bullet.isWeakness = flag;
+            bullet.isWeakness = isWeakness;
         }
     }
 
@@ -768,7 +768,7 @@ public class playerControl : ObjectBase
     /// Skill 1: Prefabs/skill/skill_&lt;skillId&gt;, named "Bullet", facing the run direction (skill
     /// shots fly along their own z). Role Type n uses PlayerBullet.SkillType n-1.
     /// </summary>
-    public void CastSkill(int roleType, int skillId, bool flag)
+    public void CastSkill(int roleType, int skillId, bool isWeakness)
     {
         if (m_isDead)
         {
@@ -782,7 +782,7 @@ public class playerControl : ObjectBase
             bullet.bulletType = PlayerBullet.BulletType.Skill;
             int type = Mathf.Clamp(roleType - 1, 0, (int)PlayerBullet.SkillType.S_LeiDiShouLong);
             bullet.skillType = (PlayerBullet.SkillType)type;
-            bullet.isWeakness = flag;
+            bullet.isWeakness = isWeakness;
         }
     }
 
