@@ -14,10 +14,10 @@ public class ReviveClearObstacle :  ObjectBase
 			// Item ids from 30000 to 30999 are replaced by a daoju_70002 prefab at the same spot.
 			if (itemScript.m_itemId >= 30000 && itemScript.m_itemId < 31000)
             {
-                Vector3 StarPos = col.transform.position;
+                Vector3 pos = col.transform.position;
 				string modelpath = "Prefabs/daoju/daoju_70002";
 				Object obj = AssetsManager.Load(modelpath);
-				GameObject effect = (GameObject)Instantiate(obj, StarPos, Quaternion.identity);
+				Instantiate(obj, pos, Quaternion.identity);
                 Destroy(col.gameObject);
             }
         }
