@@ -162,18 +162,18 @@ public class MonsterMove : ObjectBase {
     /// </summary>
     public void setMovement(Vector3 posSpeed, Vector3 rotationSpeed) {
         if (posSpeed != Vector3.zero) {
-            float _posSpeed = DataBarriers.getUnitCount() * 2;
-            Vector3 vectorDir = Vector3.zero;
+            float moveLength = DataBarriers.getUnitCount() * 2;
+            Vector3 amount = Vector3.zero;
             // Example: posSpeed (0, 0, -3) with a unit count of 5 gives amount (0, 0, -10) and
             // speed 3.
-            vectorDir.x = posSpeed.x != 0 ? posSpeed.x / Mathf.Abs(posSpeed.x) * _posSpeed : 0;
-            vectorDir.y = posSpeed.y != 0 ? posSpeed.y / Mathf.Abs(posSpeed.y) * _posSpeed : 0;
-            vectorDir.z = posSpeed.z != 0 ? posSpeed.z / Mathf.Abs(posSpeed.z) * _posSpeed : 0;
+            amount.x = posSpeed.x != 0 ? posSpeed.x / Mathf.Abs(posSpeed.x) * moveLength : 0;
+            amount.y = posSpeed.y != 0 ? posSpeed.y / Mathf.Abs(posSpeed.y) * moveLength : 0;
+            amount.z = posSpeed.z != 0 ? posSpeed.z / Mathf.Abs(posSpeed.z) * moveLength : 0;
 
             if (posSpeed.y < 0) //是否加跳
             {
                 // A negative y speed drops the monster to local height zero and hides its model.
-                vectorDir.y = -transform.localPosition.y;
+                amount.y = -transform.localPosition.y;
                 transform.GetChild(0).gameObject.SetActive(false);
             }
 
@@ -181,7 +181,7 @@ public class MonsterMove : ObjectBase {
             // SetStartPosition.
             float speedValue = Mathf.Max(Mathf.Abs(posSpeed.x), Mathf.Abs(posSpeed.y), Mathf.Abs(posSpeed.z));
             m_speed = speedValue;
-                iTween.MoveBy(this.gameObject, iTween.Hash("amount", vectorDir,
+                iTween.MoveBy(this.gameObject, iTween.Hash("amount", amount,
                                 "speed", speedValue,
                                 "easetype", iTween.EaseType.linear));
                 iTween.Pause(this.gameObject);
