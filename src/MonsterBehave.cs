@@ -291,16 +291,16 @@ public class MonsterBehave : ObjectBase
                 m_animation.Play("Run");
                 // The run covers the whole track length, so the enemy keeps moving ahead at 40
                 // units per second until disabled or killed.
-                float t = DataBarriers.getUnitCount() * 5;
-                iTween.MoveBy(gameObject, iTween.Hash("amount", new Vector3(0, 0, t), "speed", 40f, "easetype", iTween.EaseType.linear));
+                float runDistance = DataBarriers.getUnitCount() * 5;
+                iTween.MoveBy(gameObject, iTween.Hash("amount", new Vector3(0, 0, runDistance), "speed", 40f, "easetype", iTween.EaseType.linear));
             }
         }
         else if (name.Equals("doulong"))
         {
             transform.GetChild(0).localEulerAngles += new Vector3(0, 180, 0);
             m_animation.Play("Run");
-            float t = DataBarriers.getUnitCount() * 5;
-            iTween.MoveBy(gameObject, iTween.Hash("amount", new Vector3(0, 0, t), "speed", 40f, "easetype", iTween.EaseType.linear));
+            float runDistance = DataBarriers.getUnitCount() * 5;
+            iTween.MoveBy(gameObject, iTween.Hash("amount", new Vector3(0, 0, runDistance), "speed", 40f, "easetype", iTween.EaseType.linear));
         }
     }
 
