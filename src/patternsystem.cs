@@ -580,15 +580,15 @@ public class patternsystem : ObjectBase
                 continue;
             }
 
-            GameObject prefabs = getElementFromCache(roads_id[i].ImageId);
-            prefabs.name = roads_id[i].ImageId.ToString();
-            float fMinX = prefabs.renderer.bounds.min.x;
-            float fMaxX = prefabs.renderer.bounds.max.x;
-            float fminZ = prefabs.renderer.bounds.min.z;
-            float fmaxZ = prefabs.renderer.bounds.max.z;
-            float length = prefabs.renderer.bounds.size.z;
-            prefabs.transform.parent = obj.transform;
-            prefabs.transform.localPosition = prefabs.transform.position + new Vector3(-(fMinX + fMaxX) / 2, 0, -(fminZ + fmaxZ)) + Vector3.forward * length * i;
+            GameObject element = getElementFromCache(roads_id[i].ImageId);
+            element.name = roads_id[i].ImageId.ToString();
+            float fMinX = element.renderer.bounds.min.x;
+            float fMaxX = element.renderer.bounds.max.x;
+            float fminZ = element.renderer.bounds.min.z;
+            float fmaxZ = element.renderer.bounds.max.z;
+            float length = element.renderer.bounds.size.z;
+            element.transform.parent = obj.transform;
+            element.transform.localPosition = element.transform.position + new Vector3(-(fMinX + fMaxX) / 2, 0, -(fminZ + fmaxZ)) + Vector3.forward * length * i;
 
         }
     }
@@ -629,11 +629,11 @@ public class patternsystem : ObjectBase
     }
 
     /// <summary>
-    /// Places one roadside building in lane `defaultpos` at row `i`. An Id of 0 means an empty
+    /// Places one roadside building in `lane` at row `i`. An Id of 0 means an empty
     /// slot, and null is returned. The prefab's own z offset is dropped and its x and y are kept,
     /// so the row position alone sets its depth.
     /// </summary>
-    GameObject CheckBuilding(GameObject Buildings, DataBuilding building_data, int i, int defaultpos)
+    GameObject CheckBuilding(GameObject Buildings, DataBuilding building_data, int i, int lane)
     {
         GameObject building = null;
         if (building_data.Id != 0)
@@ -642,7 +642,7 @@ public class patternsystem : ObjectBase
             building.name = building_data.ImageId.ToString();
             building.transform.parent = Buildings.transform;
             building.transform.localPosition = new Vector3(building.transform.localPosition.x, building.transform.localPosition.y, 0);
-            building.transform.localPosition = defaultPosBuilding[defaultpos][i] + building.transform.localPosition;
+            building.transform.localPosition = defaultPosBuilding[lane][i] + building.transform.localPosition;
 
         }
         return building;
@@ -664,7 +664,7 @@ public class patternsystem : ObjectBase
     /// <summary>
     /// Creates the Obstacles and Items containers on first use, then places the unit's props.
     /// </summary>
-    void CheckItem(GameObject road, DataUnit unit, int i, int defaultpos)
+    void CheckItem(GameObject road, DataUnit unit, int i, int lane)
     {
         Transform trsObstacles = road.transform.FindChild("Obstacles");
         if (trsObstacles == null)
@@ -700,25 +700,25 @@ public class patternsystem : ObjectBase
                 {
                      return ;
                 }
-                GameObject prefabs = getElementFromCache(imageId);
-                prefabs.name = imageId.ToString();
+                GameObject element = getElementFromCache(imageId);
+                element.name = imageId.ToString();
                 // Bosses are not placed under either container. Only their id is recorded in
                 // `BossId`.
                 if(prop.Type!= XlsDataBase.ObjectType.E_Boss)
                 {
                     if(prop.Type == XlsDataBase.ObjectType.E_Item)
                     {
-                        prefabs.transform.parent = trsItem;
+                        element.transform.parent = trsItem;
                     }
                     else
                     {
-                        prefabs.transform.parent = trsObstacles;
+                        element.transform.parent = trsObstacles;
                     }
                     // Monster 30010 is given the current obstacle section length taken from
                     // `Msg_ObstacleBegin`.
                     if (prop.Id == 30010)
                     {
-                        MonsterBehave mon = prefabs.GetComponent<MonsterBehave>();
+                        MonsterBehave mon = element.GetComponent<MonsterBehave>();
                         mon.part_distance = part_distance;
                     }
                 }else
@@ -726,10 +726,10 @@ public class patternsystem : ObjectBase
                     BossId = propId;
                 }
 
-                Vector3 tmpPos = new Vector3(prefabs.transform.localPosition.x, prefabs.transform.localPosition.y, 0);
-                prefabs.transform.localPosition = defaultPosItem[defaultpos][i] + tmpPos + pos;
+                Vector3 tmpPos = new Vector3(element.transform.localPosition.x, element.transform.localPosition.y, 0);
+                element.transform.localPosition = defaultPosItem[lane][i] + tmpPos + pos;
 
-                MonsterControl monster = prefabs.GetComponent<MonsterControl>();
+                MonsterControl monster = element.GetComponent<MonsterControl>();
                 if(monster!=null)
                 {
                     monster.MonsterId = propId;
@@ -751,7 +751,7 @@ public class patternsystem : ObjectBase
                     }
 
                 }
-                MonsterMove monsterMove = prefabs.GetComponent<MonsterMove>();
+                MonsterMove monsterMove = element.GetComponent<MonsterMove>();
                 
                 if (monsterMove != null)
                 {
@@ -762,15 +762,15 @@ public class patternsystem : ObjectBase
                     // prop is a monster.
                     if (monsterMove.m_MoveType == 1)
                     {
-                        prefabs.transform.GetChild(0).gameObject.SetActive(false);
+                        element.transform.GetChild(0).gameObject.SetActive(false);
                         if (monster != null)
                         {
-                            prefabs.transform.GetChild(1).gameObject.SetActive(false);
+                            element.transform.GetChild(1).gameObject.SetActive(false);
                         }
                     }
                 }
 
-                BossControl boss = prefabs.GetComponent<BossControl>();
+                BossControl boss = element.GetComponent<BossControl>();
                 if(boss!=null)
                 {
                     if (DataLevels.Grade > m_Grade)
@@ -780,8 +780,8 @@ public class patternsystem : ObjectBase
                     boss.RoadIndex = road_index;
                     boss.Grade = m_Grade;
                     // A boss is placed at the local origin and ignores the lane slot.
-                    prefabs.transform.parent = road.transform;
-                    prefabs.transform.localPosition = Vector3.zero;
+                    element.transform.parent = road.transform;
+                    element.transform.localPosition = Vector3.zero;
                 }
                    
                 
