@@ -3442,7 +3442,7 @@ public class FightUIControll : UIBase {
         GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
         UpdateHp();
 
-        GameAttribute.gameAttribute.isChangePLayer = true;
+        GameAttribute.gameAttribute.isChangePlayer = true;
         GameAttribute.gameAttribute.direction = curdirection;
         GameAttribute.gameAttribute.position = currentpos;
     }

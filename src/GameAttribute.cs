@@ -54,7 +54,7 @@ public class GameAttribute : ObjectBase
 
 	public bool isIntact;
 	public bool isStageWin;
-	public bool isChangePLayer;
+	public bool isChangePlayer;
     public float CurRoleHP;  	//当前角色的血量
     public float MaxRoleHp;		//历史最高的血量
     public int RoleMp;			//当前觉醒值

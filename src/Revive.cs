@@ -637,7 +637,7 @@ public class Revive : UIBase
         FightUIControll.m_instance.ResetSkill();
 
         //2.4赋值额外属性
-        GameAttribute.gameAttribute.isChangePLayer = true;
+        GameAttribute.gameAttribute.isChangePlayer = true;
         GameAttribute.gameAttribute.direction = worldDirection;
         GameAttribute.gameAttribute.position = worldPos;
         GameAttribute.gameAttribute.ReliveCount++;
@@ -695,7 +695,7 @@ public class Revive : UIBase
         GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
         GameAttribute.gameAttribute.ReliveCount++;
         FightUIControll.m_instance.isChangePlayer = false;
-        GameAttribute.gameAttribute.isChangePLayer = false;
+        GameAttribute.gameAttribute.isChangePlayer = false;
 
         object[] reliveVal = LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_ReliveCount");
         int reliveEnum = Util.Int(reliveVal[0]);

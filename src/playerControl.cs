@@ -142,7 +142,7 @@ public class playerControl : ObjectBase
     /// <summary>
     /// A first spawn stands at the prefab position heading +z in the middle lane and waits for the
     /// camera intro (CameraFollow → Prepare → SetTouchEnabled). A replacement (GameAttribute
-    /// isChangePLayer, set by the baton revive and the tutorial transform) takes the old player's
+    /// isChangePlayer, set by the baton revive and the tutorial transform) takes the old player's
     /// position and heading and goes on at once.
     /// </summary>
     void Start()
@@ -165,7 +165,7 @@ public class playerControl : ObjectBase
         }
         SetAttackProgressVisible(false);
 
-        if (ga.isChangePLayer)
+        if (ga.isChangePlayer)
         {
             m_yaw = DirectionToYaw(ga.direction);
             curDirection = ga.direction;
