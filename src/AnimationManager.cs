@@ -247,13 +247,13 @@ public class AnimationManager : ObjectBase {
 		// stay disabled.
 		if (animation[prepare.animation.name].normalizedTime > 0.95f) 
 		{
-            CameraFollow.instace.isFly = false;
-            CameraFollow.instace.SetCameraHeight();
+            CameraFollow.instance.isFly = false;
+            CameraFollow.instance.SetCameraHeight();
 			FightUIControll.m_instance.SetMoveSpeed();
             animationState = Run;
             if(!GameAttribute.gameAttribute.isTeachMode)
             {
-				controller.SetTouchEnabel(true);                
+				controller.SetTouchEnabled(true);                
             }
             // Skills become usable one second after touch input is enabled.
             Invoke("SetCastSkillEnable", 1.0f);

@@ -7,7 +7,7 @@ using UnityEngine;
 public class BossAppearEffect : ObjectBase
 {
     protected GameObject m_player;
-    protected BossControl.Direcetion Dir;
+    protected BossControl.Direction Dir;
     protected float m_basePos;
 
     // Use this for initialization
@@ -23,23 +23,23 @@ public class BossAppearEffect : ObjectBase
         switch (iAngle)
         {
             case 0:
-                Dir = BossControl.Direcetion.E_UP;
+                Dir = BossControl.Direction.E_UP;
                 // Running along z keeps x fixed as the lane line; along x keeps z fixed.
                 m_basePos = transform.position.x;
                 break;
 
             case 90:
-                Dir = BossControl.Direcetion.E_RIGHT;
+                Dir = BossControl.Direction.E_RIGHT;
                 m_basePos = transform.position.z;
                 break;
 
             case 180:
-                Dir = BossControl.Direcetion.E_DOWN;
+                Dir = BossControl.Direction.E_DOWN;
                 m_basePos = transform.position.x;
                 break;
 
             case 270:
-                Dir = BossControl.Direcetion.E_LEFT;
+                Dir = BossControl.Direction.E_LEFT;
                 m_basePos = transform.position.z;
                 break;
         }
@@ -62,35 +62,34 @@ public class BossAppearEffect : ObjectBase
         {
             Vector3 pos = transform.position;
             Vector3 forward = m_player.transform.TransformDirection(Vector3.forward);
-            // Named velocity but is a target point 35 units in front of the player.
-            Vector3 targetVelocity = m_player.transform.position + forward * 35.0f;
-            targetVelocity.y = pos.y;
+            // A target point 35 units in front of the player.
+            Vector3 targetPos = m_player.transform.position + forward * 35.0f;
+            targetPos.y = pos.y;
             switch (Dir)
             {
-                case BossControl.Direcetion.E_UP:
-                    targetVelocity.x = m_basePos;
-                    pos.z = targetVelocity.z;
+                case BossControl.Direction.E_UP:
+                    targetPos.x = m_basePos;
+                    pos.z = targetPos.z;
                     break;
 
-                case BossControl.Direcetion.E_DOWN:
-                    targetVelocity.x = m_basePos;
-                    pos.z = targetVelocity.z;
+                case BossControl.Direction.E_DOWN:
+                    targetPos.x = m_basePos;
+                    pos.z = targetPos.z;
                     break;
 
-                case BossControl.Direcetion.E_RIGHT:
-                    targetVelocity.z = m_basePos;
-                    pos.x = targetVelocity.x;
+                case BossControl.Direction.E_RIGHT:
+                    targetPos.z = m_basePos;
+                    pos.x = targetPos.x;
                     break;
 
-                case BossControl.Direcetion.E_LEFT:
-                    targetVelocity.z = m_basePos;
-                    pos.x = targetVelocity.x;
+                case BossControl.Direction.E_LEFT:
+                    targetPos.z = m_basePos;
+                    pos.x = targetPos.x;
                     break;
             }
             // Lerp factor deltaTime*2 eases sideways toward the lane line, while the running axis
             // was already snapped to the target so it never lags behind the player.
-            Vector3 dir_speed = Vector3.Lerp(pos, targetVelocity, Time.deltaTime * 2.0f);
-            transform.position = dir_speed;
+            transform.position = Vector3.Lerp(pos, targetPos, Time.deltaTime * 2.0f);
         }
     }
 }

@@ -141,8 +141,8 @@ public class playerControl : ObjectBase
 
     /// <summary>
     /// A first spawn stands at the prefab position heading +z in the middle lane and waits for the
-    /// camera intro (CameraFollow → Prepare → SetTouchEnabel). A replacement (GameAttribute
-    /// isChangePLayer, set by the baton revive and the tutorial transform) takes the old player's
+    /// camera intro (CameraFollow → Prepare → SetTouchEnabled). A replacement (GameAttribute
+    /// isChangePlayer, set by the baton revive and the tutorial transform) takes the old player's
     /// position and heading and goes on at once.
     /// </summary>
     void Start()
@@ -165,7 +165,7 @@ public class playerControl : ObjectBase
         }
         SetAttackProgressVisible(false);
 
-        if (ga.isChangePLayer)
+        if (ga.isChangePlayer)
         {
             m_yaw = DirectionToYaw(ga.direction);
             curDirection = ga.direction;
@@ -183,7 +183,7 @@ public class playerControl : ObjectBase
             }
             if (!ga.isTeachMode)
             {
-                SetTouchEnabel(true);
+                SetTouchEnabled(true);
                 // 复活才清障碍；教学的变身不清（变身后的技能教学要打前面的怪）
                 StartReborn();
             }
@@ -246,12 +246,12 @@ public class playerControl : ObjectBase
     private void ResetRoleHp(LuaTable role)
     {
         float maxHp = Util.Int(role["HP"]);
-        int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
-        if (num > 0)
+        int hpItemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
+        if (hpItemCount > 0)
         {
             LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70033)[0];
             int value = Util.Int(item["value"]);
-            maxHp = (int)(maxHp * (1 + value / 100f * num));
+            maxHp = (int)(maxHp * (1 + value / 100f * hpItemCount));
         }
         GameAttribute.gameAttribute.MaxRoleHp = maxHp;
         GameAttribute.gameAttribute.CurRoleHP = maxHp;
@@ -544,13 +544,13 @@ public class playerControl : ObjectBase
         StopMove();
         transform.eulerAngles = new Vector3(0, m_yaw + 180, 0);
         animationManager.animationState = animationManager.Win;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isWin = true;
+            CameraFollow.instance.isWin = true;
         }
     }
 
-    public void SetTouchEnabel(bool enable)
+    public void SetTouchEnabled(bool enable)
     {
         m_touchEnable = enable;
         if (!enable)
@@ -569,9 +569,9 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_jumpCount = 1;
         animationManager.animationState = animationManager.Jump;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isJump = true;
+            CameraFollow.instance.isJump = true;
         }
         print("playerControl jump");
     }
@@ -603,9 +603,9 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_jumpCount = 1;
         animationManager.animationState = animationManager.Jump;
-        if (CameraFollow.instace != null)
+        if (CameraFollow.instance != null)
         {
-            CameraFollow.instace.isJump = true;
+            CameraFollow.instance.isJump = true;
         }
     }
 
@@ -649,7 +649,7 @@ public class playerControl : ObjectBase
     private void PlayerDie()
     {
         m_isDead = true;
-        SetTouchEnabel(false);
+        SetTouchEnabled(false);
         // 最后一个角色留着，接力棒总有角色可换
         if (GameAttribute.gameAttribute.leftRoleId.Count > 1)
         {
@@ -724,7 +724,7 @@ public class playerControl : ObjectBase
         animationManager.animationState = animationManager.Run;
         if (!GameAttribute.gameAttribute.isTeachMode)
         {
-            SetTouchEnabel(true);
+            SetTouchEnabled(true);
         }
         StartReborn();
     }
@@ -754,13 +754,13 @@ public class playerControl : ObjectBase
     /// Normal shot Prefabs/skill/bullet_&lt;image&gt;, named "Bullet". It is spawned unrotated:
     /// PlayerBullet picks the world axis from curDirection.
     /// </summary>
-    public void Attack(int imageId, bool flag)
+    public void Attack(int imageId, bool isWeakness)
     {
         PlayerBullet bullet = SpawnShot("Prefabs/skill/bullet_" + imageId, "Bullet", Quaternion.identity);
         if (bullet != null)
         {
             bullet.bulletType = PlayerBullet.BulletType.Normal;
-            bullet.isWeakness = flag;
+            bullet.isWeakness = isWeakness;
         }
     }
 
@@ -768,7 +768,7 @@ public class playerControl : ObjectBase
     /// Skill 1: Prefabs/skill/skill_&lt;skillId&gt;, named "Bullet", facing the run direction (skill
     /// shots fly along their own z). Role Type n uses PlayerBullet.SkillType n-1.
     /// </summary>
-    public void CastSkill(int roleType, int skillId, bool flag)
+    public void CastSkill(int roleType, int skillId, bool isWeakness)
     {
         if (m_isDead)
         {
@@ -782,7 +782,7 @@ public class playerControl : ObjectBase
             bullet.bulletType = PlayerBullet.BulletType.Skill;
             int type = Mathf.Clamp(roleType - 1, 0, (int)PlayerBullet.SkillType.S_LeiDiShouLong);
             bullet.skillType = (PlayerBullet.SkillType)type;
-            bullet.isWeakness = flag;
+            bullet.isWeakness = isWeakness;
         }
     }
 
@@ -1082,7 +1082,7 @@ public class playerControl : ObjectBase
         m_isGround = false;
         m_isFly = false;
         m_verticalSpeed = 0;
-        SetTouchEnabel(false);
+        SetTouchEnabled(false);
     }
 
     /// <summary>
