@@ -8,7 +8,7 @@ using PureMVC.Interfaces;
 /// </summary>
 public class BootstrapViewMediators : SimpleCommand {
     public override void Execute(INotification noti) {
-        // Needs an object named "GlobalGenerator" carrying AppView, which InitGameMangager adds to
+        // Needs an object named "GlobalGenerator" carrying AppView, which InitGameManager adds to
         // its own object.
         GameObject game = GameObject.Find("GlobalGenerator");
         AppView view = game.GetComponent<AppView>(); 
