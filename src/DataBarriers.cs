@@ -38,7 +38,7 @@ public class DataBarriers : XlsDataBase
     /// </summary>
     public static List<DataUnit> getDebugUnits(int id, bool bClearBoss = false)
     {
-        object[] results = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_obstacle_part", "LuaData_obstacle_part.getDistance", id);
+        object[] results = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_obstacle_part", "LuaData_obstacle_part.getDistance", id);
         int distance = Util.Int(results[0]);
 
         // The distance is rounded up to a multiple of the unit count, e.g. 40 with a count of 36
@@ -66,7 +66,7 @@ public class DataBarriers : XlsDataBase
         if (null == m_keyinfo)
         {
             m_keyinfo = new Dictionary<string, int>();
-            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_obstacle_part", "LuaData_obstacle_part.getKeysInfo");
+            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_obstacle_part", "LuaData_obstacle_part.getKeysInfo");
             // getKeysInfo returns a flat name, index, name, index sequence, so pairs are read two
             // at a time; an odd trailing entry is ignored.
             for (int i = 0; i < keyinfos.Length / 2; i++)
@@ -78,7 +78,7 @@ public class DataBarriers : XlsDataBase
         }
 
         // Lua tables are 1-based, so the loops below run from 1 to Count inclusive.
-        LuaTable luaindexs = (LuaTable)LuaManager.callFunction(XlsDataBase.PERFIX + "ld_obstacle_part", "LuaData_obstacle_part.getNoBlankIndexs", id)[0];
+        LuaTable luaindexs = (LuaTable)LuaManager.callFunction(XlsDataBase.PREFIX + "ld_obstacle_part", "LuaData_obstacle_part.getNoBlankIndexs", id)[0];
         int indexscount = luaindexs.Count;
 
         // Both branches place props the same way; this one only differs in blanking middle-lane
@@ -88,7 +88,7 @@ public class DataBarriers : XlsDataBase
             for (int i = 1; i <= indexscount; i++)
             {
                 int index = Util.Int(luaindexs[i]);
-                object[] objs = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_obstacle_part", "LuaData_obstacle_part.getValueByIndex", index);
+                object[] objs = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_obstacle_part", "LuaData_obstacle_part.getValueByIndex", index);
 
                 int distanceI = m_keyinfo["distance"];
                 int leftI = m_keyinfo["left"];
@@ -153,7 +153,7 @@ public class DataBarriers : XlsDataBase
         for (int i = 1; i <= indexscount; i++)
         {
             int index = Util.Int(luaindexs[i]);
-            object[] objs = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_obstacle_part", "LuaData_obstacle_part.getValueByIndex", index);
+            object[] objs = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_obstacle_part", "LuaData_obstacle_part.getValueByIndex", index);
 
             int distanceI = m_keyinfo["distance"];
             int leftI = m_keyinfo["left"];

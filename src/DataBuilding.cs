@@ -19,7 +19,7 @@ public class DataBuilding : XlsDataBase
         if (0 >= Id)
             return;
 
-        LuaTable luatb = (LuaTable)LuaManager.callFunction(PERFIX + "ld_building", "LuaData_building.getValueTable", id)[0];
+        LuaTable luatb = (LuaTable)LuaManager.callFunction(PREFIX + "ld_building", "LuaData_building.getValueTable", id)[0];
         Name = luatb["name"].ToString();
         ImageId = Util.Int(luatb["image"]);
         float speedx = Util.Float(luatb["speed_x"]);

@@ -44,7 +44,7 @@ public class DataBuildings : XlsDataBase
         if (null == m_keyinfo)
         {
             m_keyinfo = new Dictionary<string, int>();
-            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_building_part", "LuaData_building_part.getKeysInfo");
+            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_building_part", "LuaData_building_part.getKeysInfo");
             for (int i = 0; i < keyinfos.Length / 2; i++)
             {
                 string k = keyinfos[i * 2].ToString();
@@ -53,12 +53,12 @@ public class DataBuildings : XlsDataBase
             }
         }
 
-        LuaTable luaindexs = (LuaTable)LuaManager.callFunction(XlsDataBase.PERFIX + "ld_building_part", "LuaData_building_part.getNoBlankIndexs", id)[0];
+        LuaTable luaindexs = (LuaTable)LuaManager.callFunction(XlsDataBase.PREFIX + "ld_building_part", "LuaData_building_part.getNoBlankIndexs", id)[0];
         int indexscount = luaindexs.Count;
         for (int i = 1; i <= indexscount; i++)
         {
             int index = Util.Int(luaindexs[i]);
-            object[] objs = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_building_part", "LuaData_building_part.getValueByIndex", index);
+            object[] objs = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_building_part", "LuaData_building_part.getValueByIndex", index);
             int distanceI = m_keyinfo["distance"];
             int leftI = m_keyinfo["left"];
             int middleI = m_keyinfo["middle"];

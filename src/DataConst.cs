@@ -7,7 +7,7 @@ using LuaInterface;
 public class DataConst : XlsDataBase
 {
     protected static string FILENAME = "const";
-    protected static string LUANAME = PERFIX + "ld_const";
+    protected static string LUANAME = PREFIX + "ld_const";
     /// <summary>
     /// Returns the value of the first row whose key matches, or an empty string when none does;
     /// nothing is cached here.

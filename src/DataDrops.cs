@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class DataDrops : XlsDataBase
 {
-    public static string LUANAME = PERFIX + "ld_drop";
+    public static string LUANAME = PREFIX + "ld_drop";
 
     public List<DataDrop> Items;
 

@@ -28,7 +28,7 @@ public class DataItem : XlsDataBase
         E_Fire = 13, //火焰
         E_CoinDouble = 14,  //金币翻倍
     };
-    public static string LUANAME = PERFIX + "ld_item";
+    public static string LUANAME = PREFIX + "ld_item";
     /// <summary>
     /// Column name to row index for ld_item, filled once on the first construction and shared.
     /// </summary>
@@ -45,7 +45,7 @@ public class DataItem : XlsDataBase
         if (null == m_keyinfo)
         {
             m_keyinfo = new Dictionary<string, int>();
-            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_item", "LuaData_item.getKeysInfo");
+            object[] keyinfos = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_item", "LuaData_item.getKeysInfo");
             for (int i = 0; i < keyinfos.Length / 2; i++)
             {
                 string k = keyinfos[i * 2].ToString();
@@ -53,7 +53,7 @@ public class DataItem : XlsDataBase
                 m_keyinfo.Add(k, v);
             }
         }
-        object[] results = LuaManager.callFunction(XlsDataBase.PERFIX + "ld_item", "LuaData_item.getValue", id);
+        object[] results = LuaManager.callFunction(XlsDataBase.PREFIX + "ld_item", "LuaData_item.getValue", id);
         MoveSpeed = Vector3.zero;
         RotationSpeed = Vector3.zero;
         int TypeI = m_keyinfo["Type"];

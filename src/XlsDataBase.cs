@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class XlsDataBase
 {
     //表所在的Lua目录
-    public static string PERFIX = "xlsdata/";
+    public static string PREFIX = "xlsdata/";
     //表名定义
     public static string NODE_ID = "id";
     public static string NODE_NAME = "name";
@@ -23,7 +23,7 @@ public class XlsDataBase
     //启动编号分开
     public enum ObjectType
     {
-        E_Unkown = 0,
+        E_Unknown = 0,
         E_Item = 1,
         E_Obstacle = 2,
         E_Monster = 3,
@@ -66,7 +66,7 @@ public class XlsDataBase
         {
             return ObjectType.E_Role;
         }
-        return ObjectType.E_Unkown;
+        return ObjectType.E_Unknown;
     }
 
     /// <summary>
