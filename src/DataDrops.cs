@@ -48,11 +48,11 @@ public class DataDrops : XlsDataBase
             int itemid = int.Parse(objs[item_idindex].ToString());
             // Type ends up set from the last row's item id only.
             Type = getObjectType(itemid);
-            int rangemix = int.Parse(objs[rangeminindex].ToString());
+            int rangemin = int.Parse(objs[rangeminindex].ToString());
             int rangemax = int.Parse(objs[rangemaxindex].ToString());
             int drop_num = int.Parse(objs[drop_numindex].ToString());
             string name = objs[nameindex].ToString();
-            DataDrop dd = new DataDrop(itemid, drop_num, rangemix, rangemax, name);
+            DataDrop dd = new DataDrop(itemid, drop_num, rangemin, rangemax, name);
             Items.Add(dd);
         }
     }
@@ -84,7 +84,7 @@ public class DataDrops : XlsDataBase
         for (int i = 0; i < Items.Count; i++)
         {
             DataDrop dd = Items[i];
-            if (rand >= dd.Rand_mix && rand < dd.Rand_max)
+            if (rand >= dd.Rand_min && rand < dd.Rand_max)
             {
                 retList.Add(dd);
             }

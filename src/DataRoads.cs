@@ -9,9 +9,9 @@ using SimpleFramework;
 public class DataRoads : XlsDataBase
 {
 	//生成随机值用的区间
-	public int Rand_mix;
+	public int Rand_min;
 	/// <summary>
-	/// Rand_mix and Rand_max bound an inclusive range that getRandRoad tests against a roll from
+	/// Rand_min and Rand_max bound an inclusive range that getRandRoad tests against a roll from
 	/// GamePlugin.Random(1, 10000).
 	/// </summary>
 	public int Rand_max;
@@ -47,7 +47,7 @@ public class DataRoads : XlsDataBase
     public DataRoads(LuaTable data)
     {
         Id = Util.Int(data["road_part_id"]);
-		Rand_mix = Util.Int(data ["road_part_rangemin"]);
+		Rand_min = Util.Int(data ["road_part_rangemin"]);
 		Rand_max = Util.Int(data ["road_part_rangemax"]);
 
         BossObstacleId = Util.Int(data["boss_obstacle_id"]);

@@ -182,7 +182,7 @@ public class DataRoadsFrame : XlsDataBase
             foreach(KeyValuePair<int, DataRoads> item in m_roadList)
             {
                 DataRoads drTemp = item.Value;
-                int roadRandMin = drTemp.Rand_mix;
+                int roadRandMin = drTemp.Rand_min;
 				int roadRandMax = drTemp.Rand_max;
 				if (ran >= roadRandMin && ran <= roadRandMax) 
                 {
