@@ -15,13 +15,13 @@ public class DataLevels : XlsDataBase
 	protected bool m_bossRoadState = false;
 	protected bool m_bossState = false;
 	List<DataUnit> m_dataUnit;
-	protected Dictionary<int, DataRoadsFrame> m_frameList2;
+	protected Dictionary<int, DataRoadsFrame> m_frameList;
 	protected int m_curRoadId = -1;
 	protected int m_curBarriersId = -1;
 	protected int m_curBuildingsId = -1;
 	protected int m_totalFrameCount = 0;
 	protected int m_frameCount = 0;
-	protected int m_invaildFrameCount = 0;
+	protected int m_invalidFrameCount = 0;
 
 	public static int Grade = 0;
 	protected int m_gradeChange = -1;
@@ -46,32 +46,32 @@ public class DataLevels : XlsDataBase
 		int count = valueIndexs.Count;
 		// Scene rows that share a grade are merged into one DataRoadsFrame, so each grade key maps
 		// to a single frame holding all its roads.
-		m_frameList2 = new Dictionary<int, DataRoadsFrame>();
+		m_frameList = new Dictionary<int, DataRoadsFrame>();
 		for (int i = 1; i <= count; i++)
 		{
 			int index = Util.Int(valueIndexs[i]);
 			LuaTable lt = (LuaTable)LuaManager.callFunction("xlsdata/ld_scene", "LuaData_scene.getValueTableByIndex", index)[0];
 			int grade = Util.Int(lt["grade"]);
-			if (!m_frameList2.ContainsKey(grade))
+			if (!m_frameList.ContainsKey(grade))
 			{
 				DataRoadsFrame dataFrame = new DataRoadsFrame(lt);
-				m_frameList2.Add(grade, dataFrame);
+				m_frameList.Add(grade, dataFrame);
 			}
 			else
 			{
-				DataRoadsFrame dataFrame = m_frameList2[grade];
+				DataRoadsFrame dataFrame = m_frameList[grade];
 				dataFrame.addRoadData(lt);
 			}
 		}
 		// Keys are re-inserted in ascending grade order. setBarriers copies the key set and steps
 		// through it by position, so that order decides which grade comes next.
-		m_frameList2 = dictionarySort(m_frameList2);
+		m_frameList = dictionarySort(m_frameList);
 		m_curRoadId = -1;
 		m_curBarriersId = -1;
 		m_curBuildingsId = -1;
 		m_totalFrameCount = 0;
 		m_frameCount = 0;
-		m_invaildFrameCount = 0;
+		m_invalidFrameCount = 0;
 		Grade = 0;
 		m_gradeChange = -1;
 		m_homeFrameIndex = -1;
@@ -191,7 +191,7 @@ public class DataLevels : XlsDataBase
 		if (GamePlugin.RoadsId <= 0)
 		{
 			Debug.Log("cur grade = " + Grade);
-			DataRoadsFrame dataframe = m_frameList2[Grade];
+			DataRoadsFrame dataframe = m_frameList[Grade];
 			roadsframe = dataframe;
 			// A frame's begin road is used once. Setting BeginRoadId to 0 makes later calls to the
 			// same grade fall through to random or held roads.
@@ -457,7 +457,7 @@ public class DataLevels : XlsDataBase
 			}
 			if (m_homeFrameIndex == -1)
 			{
-				Dictionary<int, DataRoadsFrame>.KeyCollection keyset = m_frameList2.Keys;
+				Dictionary<int, DataRoadsFrame>.KeyCollection keyset = m_frameList.Keys;
 				int count = keyset.Count;
 				int[] keys = new int[count];
 				keyset.CopyTo(keys, 0);
