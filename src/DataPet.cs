@@ -29,7 +29,7 @@ public class DataPet : XlsDataBase
 		Dictionary<string, int> info2 = XlsDataBase.getKeysInfo(info);
 
 		int nameIndex = info2["name"];
-		int questIndex = info2["quality"];
+		int qualityIndex = info2["quality"];
 		int levelIndex = info2["level"];
 		int levelMaxIndex = info2["level_max"];
 		int skill1Index = info2["skill_1"];
@@ -40,7 +40,7 @@ public class DataPet : XlsDataBase
 		int nextIdIndex = info2["next_id"];
 
 		Name = d[nameIndex].ToString();
-		Quality = int.Parse(d[questIndex].ToString());
+		Quality = int.Parse(d[qualityIndex].ToString());
 		Level = int.Parse(d[levelIndex].ToString());
 		LevelMax = int.Parse(d[levelMaxIndex].ToString());
 		Skill1 = int.Parse(d[skill1Index].ToString());

@@ -33,7 +33,7 @@ public class DataRole : XlsDataBase
     /// <summary>
     /// 最大等级
     /// </summary>
-    public int LeveLMax;
+    public int LevelMax;
     /// <summary>
     /// 角色品质
     /// </summary>
@@ -145,7 +145,7 @@ public class DataRole : XlsDataBase
             ImageId = int.Parse(objs[imageIndex].ToString());
             Level = int.Parse(objs[levelIndex].ToString());
             NextId = int.Parse(objs[nextIdIndex].ToString());
-            LeveLMax = int.Parse(objs[levelMaxIndex].ToString());
+            LevelMax = int.Parse(objs[levelMaxIndex].ToString());
             Quality = int.Parse(objs[qualityIndex].ToString());
             HP = int.Parse(objs[hpIndex].ToString());
             MP = int.Parse(objs[mpIndex].ToString());
