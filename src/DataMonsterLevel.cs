@@ -18,10 +18,10 @@ public class DataMonsterLevel : XlsDataBase
 	{
 		Grade = id;
 		Monster = new int[10];
-		string ret1 = "LuaData_monsterlevel.getValueIndexs";
+		string callFunc = "LuaData_monsterlevel.getValueIndexs";
 		LuaData lua = LuaManager.Instance[LUANAME];
-		LuaFunction f1 = lua.getFunction(ret1);
-		var d = f1.Call(Grade);
+		LuaFunction func = lua.getFunction(callFunc);
+		var d = func.Call(Grade);
 		LuaTable arr = (LuaTable)d[0];
 		// Lua tables are 1-based, so position i is read at i + 1.
 		for(int i = 0;i<arr.Count;i++)
@@ -29,15 +29,14 @@ public class DataMonsterLevel : XlsDataBase
 			int index = Util.Int(arr[i+1]);
 			var d1 = LuaManager.callFunction(LUANAME, "LuaData_monsterlevel.getValueTableByIndex", index);
 			LuaTable item = (LuaTable)d1[0];
-			int TypeIndex = Util.Int(item["Type"]);
-			if(TypeIndex == type)
+			int rowType = Util.Int(item["Type"]);
+			if(rowType == type)
 			{
 				Grade = Util.Int(item["grade"]);
 				Speed = Util.Int(item["speed"]);
 				for (int j = 1; j <= 10; j++)
 				{
 					// The column names are spelled "manster1" to "manster10" in the table.
-					int temp = Util.Int(item["manster" + j.ToString()]);
 					Monster[j - 1] = Util.Int(item["manster" + j.ToString()]);
 				}
 			}
