@@ -37,25 +37,25 @@ public class DataMission : XlsDataBase
 	public DataMission(int id)
 	{
 		Id = id;
-		string ret1 = "LuaData_mission.getValue";
-		string ret2 = "LuaData_mission.getKeysInfo";
+		string callFunc = "LuaData_mission.getValue";
+		string keyCallFunc = "LuaData_mission.getKeysInfo";
 		LuaData lua = LuaManager.Instance[LUANAME];
-		LuaFunction f1 = lua.getFunction(ret1);
-		LuaFunction f2 = lua.getFunction(ret2);
-		var info = f2.Call();
-		var d = f1.Call(Id);
-		Dictionary<string, int> info2 = XlsDataBase.getKeysInfo(info);
-		int typeIndex = info2["Type"];
-		int taskIndex = info2["task"];
-		int valueIndex = info2["data"];
-		int RewardIdIndex = info2["reward"];
-		int StageIndex = info2["Stage"];
+		LuaFunction func = lua.getFunction(callFunc);
+		LuaFunction keyFunc = lua.getFunction(keyCallFunc);
+		var keys = keyFunc.Call();
+		var values = func.Call(Id);
+		Dictionary<string, int> keysInfo = XlsDataBase.getKeysInfo(keys);
+		int typeIndex = keysInfo["Type"];
+		int taskIndex = keysInfo["task"];
+		int valueIndex = keysInfo["data"];
+		int RewardIdIndex = keysInfo["reward"];
+		int StageIndex = keysInfo["Stage"];
 
-		MType = (MissionType)int.Parse(d[typeIndex].ToString());
-		Name = d[taskIndex].ToString();
-		Value = int.Parse(d[valueIndex].ToString());
-		Stage = int.Parse(d[StageIndex].ToString());
-		RewardId = int.Parse(d[RewardIdIndex].ToString());
+		MType = (MissionType)int.Parse(values[typeIndex].ToString());
+		Name = values[taskIndex].ToString();
+		Value = int.Parse(values[valueIndex].ToString());
+		Stage = int.Parse(values[StageIndex].ToString());
+		RewardId = int.Parse(values[RewardIdIndex].ToString());
 	}
 
 	public static List<int> getAllId()

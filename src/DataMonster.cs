@@ -39,50 +39,50 @@ public class DataMonster : XlsDataBase
 	public DataMonster(int id)
 	{
 		Id = id;
-		string luaFunc1 = "LuaData_monster.getValue";
-		string luaFunc2 = "LuaData_monster.getKeysInfo";
+		string callFunc = "LuaData_monster.getValue";
+		string keyCallFunc = "LuaData_monster.getKeysInfo";
 		LuaData lua = LuaManager.Instance[LUANAME];
-		LuaFunction f1 = lua.getFunction(luaFunc1);
-		LuaFunction f2 = lua.getFunction(luaFunc2);
-		var info = f2.Call();
-		var d = f1.Call(Id);
-		Dictionary<string, int> info2 = XlsDataBase.getKeysInfo(info);
-		int typeIndex = info2["Type"];
-		int nameIndex = info2["name"];
-		int imageIndex = info2["image"];
-		int HPIndex = info2["HP"];
-		int attackIndex = info2["attack"];
-		int HPGrowIndex = info2["hpgrow"];
-		int AttackGrowIndex = info2["attackgrow"];
-		int rewardIndex = info2["drop"];
-		int skill1Index = info2["skill1"];
-		int skill2Index = info2["skill2"];
-		int skill3Index = info2["skill3"];
-		int MoveSpeedIndex = info2["move_speed"];
-		int SkillSpeedIndex = info2["skill_speed"];
-		int LevelIndex = info2["lv"];
+		LuaFunction func = lua.getFunction(callFunc);
+		LuaFunction keyFunc = lua.getFunction(keyCallFunc);
+		var keys = keyFunc.Call();
+		var values = func.Call(Id);
+		Dictionary<string, int> keysInfo = XlsDataBase.getKeysInfo(keys);
+		int typeIndex = keysInfo["Type"];
+		int nameIndex = keysInfo["name"];
+		int imageIndex = keysInfo["image"];
+		int HPIndex = keysInfo["HP"];
+		int attackIndex = keysInfo["attack"];
+		int HPGrowIndex = keysInfo["hpgrow"];
+		int AttackGrowIndex = keysInfo["attackgrow"];
+		int rewardIndex = keysInfo["drop"];
+		int skill1Index = keysInfo["skill1"];
+		int skill2Index = keysInfo["skill2"];
+		int skill3Index = keysInfo["skill3"];
+		int MoveSpeedIndex = keysInfo["move_speed"];
+		int SkillSpeedIndex = keysInfo["skill_speed"];
+		int LevelIndex = keysInfo["lv"];
 		// The score columns are named "scroll" and "scrollgrow" in the table.
-		int ScoreIndex = info2["scroll"];
-		int ScoreAddIndex = info2["scrollgrow"];
+		int ScoreIndex = keysInfo["scroll"];
+		int ScoreAddIndex = keysInfo["scrollgrow"];
 
 		// Only forward (z) speed is read. x and y stay 0.
 		MoveSpeed = Vector3.zero;
-		MType = (MonsterType)int.Parse(d[typeIndex].ToString());
-		Name = d[nameIndex].ToString();
-		ImageId = int.Parse(d[imageIndex].ToString());
-		HP = int.Parse(d[HPIndex].ToString());
-		Attack = int.Parse(d[attackIndex].ToString());
-		RewardId = int.Parse(d[rewardIndex].ToString());
-		Skill1Id = int.Parse(d[skill1Index].ToString());
-		Skill2Id = int.Parse(d[skill2Index].ToString());
-		Skill3Id = int.Parse(d[skill3Index].ToString());
-		MoveSpeed.z = float.Parse(d[MoveSpeedIndex].ToString());
-		SkillSpeed = float.Parse(d[SkillSpeedIndex].ToString());
-		Level = int.Parse(d[LevelIndex].ToString());
+		MType = (MonsterType)int.Parse(values[typeIndex].ToString());
+		Name = values[nameIndex].ToString();
+		ImageId = int.Parse(values[imageIndex].ToString());
+		HP = int.Parse(values[HPIndex].ToString());
+		Attack = int.Parse(values[attackIndex].ToString());
+		RewardId = int.Parse(values[rewardIndex].ToString());
+		Skill1Id = int.Parse(values[skill1Index].ToString());
+		Skill2Id = int.Parse(values[skill2Index].ToString());
+		Skill3Id = int.Parse(values[skill3Index].ToString());
+		MoveSpeed.z = float.Parse(values[MoveSpeedIndex].ToString());
+		SkillSpeed = float.Parse(values[SkillSpeedIndex].ToString());
+		Level = int.Parse(values[LevelIndex].ToString());
 
-		HPGrow = int.Parse(d[HPGrowIndex].ToString());
-		AttackGrow = int.Parse(d[AttackGrowIndex].ToString());
-		Score = int.Parse(d[ScoreIndex].ToString());
-		ScoreAdd = int.Parse(d[ScoreAddIndex].ToString());
+		HPGrow = int.Parse(values[HPGrowIndex].ToString());
+		AttackGrow = int.Parse(values[AttackGrowIndex].ToString());
+		Score = int.Parse(values[ScoreIndex].ToString());
+		ScoreAdd = int.Parse(values[ScoreAddIndex].ToString());
 	}
 }

@@ -19,32 +19,32 @@ public class DataPackage : XlsDataBase
     public DataPackage(int id)
 	{
 		Id = id;
-		string luaFunc1 = "LuaData_package.getValue";
-		string luaFunc2 = "LuaData_package.getKeysInfo";
+		string callFunc = "LuaData_package.getValue";
+		string keyCallFunc = "LuaData_package.getKeysInfo";
 		LuaData lua = LuaManager.Instance[LUANAME];
-		LuaFunction f1 = lua.getFunction(luaFunc1);
-		LuaFunction f2 = lua.getFunction(luaFunc2);
-		var info = f2.Call();
-		var d = f1.Call(Id);
-		Dictionary<string, int> info2 = XlsDataBase.getKeysInfo(info);
+		LuaFunction func = lua.getFunction(callFunc);
+		LuaFunction keyFunc = lua.getFunction(keyCallFunc);
+		var keys = keyFunc.Call();
+		var values = func.Call(Id);
+		Dictionary<string, int> keysInfo = XlsDataBase.getKeysInfo(keys);
 
-		int typeIndex = info2["Type"];
-		int nameIndex = info2["name"];
-		int explainIndex = info2["explain"];
-		int rewardIndex = info2["drop"];
-		int valTypeIndex = info2["valuetype"];
-		int valueIndex = info2["value"];
-		int PriceIndex = info2["price"];
-		int PayIdIndex = info2["payid"];
+		int typeIndex = keysInfo["Type"];
+		int nameIndex = keysInfo["name"];
+		int explainIndex = keysInfo["explain"];
+		int rewardIndex = keysInfo["drop"];
+		int valTypeIndex = keysInfo["valuetype"];
+		int valueIndex = keysInfo["value"];
+		int PriceIndex = keysInfo["price"];
+		int PayIdIndex = keysInfo["payid"];
 
-		PackageType = int.Parse(d[typeIndex].ToString());
-		Name = d[nameIndex].ToString();
-		Description = d[explainIndex].ToString();
-		RewardId = int.Parse(d[rewardIndex].ToString());
-		ValueType = int.Parse(d[valTypeIndex].ToString());
-		Value = int.Parse(d[valueIndex].ToString());
-		Price = int.Parse(d[PriceIndex].ToString());
-		Payid = int.Parse(d[PayIdIndex].ToString());
+		PackageType = int.Parse(values[typeIndex].ToString());
+		Name = values[nameIndex].ToString();
+		Description = values[explainIndex].ToString();
+		RewardId = int.Parse(values[rewardIndex].ToString());
+		ValueType = int.Parse(values[valTypeIndex].ToString());
+		Value = int.Parse(values[valueIndex].ToString());
+		Price = int.Parse(values[PriceIndex].ToString());
+		Payid = int.Parse(values[PayIdIndex].ToString());
 	}
 
 	/// <summary>

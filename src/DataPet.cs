@@ -19,34 +19,34 @@ public class DataPet : XlsDataBase
     public DataPet(int id)
 	{
 		Id = id;
-		string luaFunc1 = "LuaData_pet.getValue";
-		string luaFunc2 = "LuaData_pet.getKeysInfo";
+		string callFunc = "LuaData_pet.getValue";
+		string keyCallFunc = "LuaData_pet.getKeysInfo";
 		LuaData lua = LuaManager.Instance[LUANAME];
-		LuaFunction f1 = lua.getFunction(luaFunc1);
-		LuaFunction f2 = lua.getFunction(luaFunc2);
-		var info = f2.Call();
-		var d = f1.Call(Id);
-		Dictionary<string, int> info2 = XlsDataBase.getKeysInfo(info);
+		LuaFunction func = lua.getFunction(callFunc);
+		LuaFunction keyFunc = lua.getFunction(keyCallFunc);
+		var keys = keyFunc.Call();
+		var values = func.Call(Id);
+		Dictionary<string, int> keysInfo = XlsDataBase.getKeysInfo(keys);
 
-		int nameIndex = info2["name"];
-		int qualityIndex = info2["quality"];
-		int levelIndex = info2["level"];
-		int levelMaxIndex = info2["level_max"];
-		int skill1Index = info2["skill_1"];
-		int skill2Index = info2["skill_2"];
-		int upgradeCostIndex = info2["upgrade"];
+		int nameIndex = keysInfo["name"];
+		int qualityIndex = keysInfo["quality"];
+		int levelIndex = keysInfo["level"];
+		int levelMaxIndex = keysInfo["level_max"];
+		int skill1Index = keysInfo["skill_1"];
+		int skill2Index = keysInfo["skill_2"];
+		int upgradeCostIndex = keysInfo["upgrade"];
 		// The image id comes from the "C2d_image" column.
-		int imageIndex = info2["C2d_image"];
-		int nextIdIndex = info2["next_id"];
+		int imageIndex = keysInfo["C2d_image"];
+		int nextIdIndex = keysInfo["next_id"];
 
-		Name = d[nameIndex].ToString();
-		Quality = int.Parse(d[qualityIndex].ToString());
-		Level = int.Parse(d[levelIndex].ToString());
-		LevelMax = int.Parse(d[levelMaxIndex].ToString());
-		Skill1 = int.Parse(d[skill1Index].ToString());
-		Skill2 = int.Parse(d[skill2Index].ToString());
-		upgradeCost = int.Parse(d[upgradeCostIndex].ToString());
-		ImageId = int.Parse(d[imageIndex].ToString());
-		NextId = int.Parse(d[nextIdIndex].ToString());
+		Name = values[nameIndex].ToString();
+		Quality = int.Parse(values[qualityIndex].ToString());
+		Level = int.Parse(values[levelIndex].ToString());
+		LevelMax = int.Parse(values[levelMaxIndex].ToString());
+		Skill1 = int.Parse(values[skill1Index].ToString());
+		Skill2 = int.Parse(values[skill2Index].ToString());
+		upgradeCost = int.Parse(values[upgradeCostIndex].ToString());
+		ImageId = int.Parse(values[imageIndex].ToString());
+		NextId = int.Parse(values[nextIdIndex].ToString());
 	}
 }
