@@ -22,19 +22,19 @@ public class DataObstacle : XlsDataBase
 		if (m_keyinfo == null)
 		{
 			m_keyinfo = new Dictionary<string, int>();
-			object[] info2 = LuaManager.callFunction("xlsdata/ld_obstacle", "LuaData_obstacle.getKeysInfo");
+			object[] keyinfos = LuaManager.callFunction("xlsdata/ld_obstacle", "LuaData_obstacle.getKeysInfo");
 			// getKeysInfo returns flat name/index pairs, so n values make n / 2 entries. A
 			// repeated name makes Add throw.
-			for (int i = 0; i < info2.Length / 2; i++)
+			for (int i = 0; i < keyinfos.Length / 2; i++)
 			{
-				string key = info2[i * 2].ToString();
-				int value = Util.Int(info2[i * 2 + 1]);
+				string key = keyinfos[i * 2].ToString();
+				int value = Util.Int(keyinfos[i * 2 + 1]);
 				m_keyinfo.Add(key, value);
 			}
 		}
 
 
-		object[] d = LuaManager.callFunction("xlsdata/ld_obstacle", "LuaData_obstacle.getValue", id);
+		object[] values = LuaManager.callFunction("xlsdata/ld_obstacle", "LuaData_obstacle.getValue", id);
 		int typeIndex = m_keyinfo["Type"];
 		int nameIndex = m_keyinfo["name"];
 		int imageIndex = m_keyinfo["image"];
@@ -46,13 +46,13 @@ public class DataObstacle : XlsDataBase
 
 		// Attack is parsed as a float here, while AttackGrow is an int.
 		MoveSpeed = Vector3.zero;
-		Name = d[nameIndex].ToString();
-		Attack = float.Parse(d[attackIndex].ToString());
-		AttackGrow = int.Parse(d[AttackGrowIndex].ToString());
-		ImageId = int.Parse(d[imageIndex].ToString());
-		float speed = float.Parse(d[MoveSpeedIndex_X].ToString());
-		float speed2 = float.Parse(d[MoveSpeedIndex_Y].ToString());
-		float speed3 = float.Parse(d[MoveSpeedIndex_Z].ToString());
-		MoveSpeed = new Vector3(speed, speed2, speed3);
+		Name = values[nameIndex].ToString();
+		Attack = float.Parse(values[attackIndex].ToString());
+		AttackGrow = int.Parse(values[AttackGrowIndex].ToString());
+		ImageId = int.Parse(values[imageIndex].ToString());
+		float speedX = float.Parse(values[MoveSpeedIndex_X].ToString());
+		float speedY = float.Parse(values[MoveSpeedIndex_Y].ToString());
+		float speedZ = float.Parse(values[MoveSpeedIndex_Z].ToString());
+		MoveSpeed = new Vector3(speedX, speedY, speedZ);
 	}
 }
