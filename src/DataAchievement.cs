@@ -36,25 +36,25 @@ public class DataAchievement : XlsDataBase {
 
         
         string funcName = "LuaData_achievement.getValue";
-        string funcName1 = "LuaData_achievement.getKeysInfo";
+        string keysFuncName = "LuaData_achievement.getKeysInfo";
         LuaData ld = LuaManager.Instance[LUANAME];
         LuaFunction seekFunc = ld.getFunction(funcName);
-        LuaFunction keysInfoFunc = ld.getFunction(funcName1);
+        LuaFunction keysInfoFunc = ld.getFunction(keysFuncName);
 
-        object[] seekValues = keysInfoFunc.Call();
+        object[] keyinfos = keysInfoFunc.Call();
         object[] values = seekFunc.Call((double)Id);
-        Dictionary<string, int> keys = XlsDataBase.getKeysInfo(seekValues);
+        Dictionary<string, int> keys = XlsDataBase.getKeysInfo(keyinfos);
         int iNext = keys["Next"];
         int iType = keys["Type"];
         int itask = keys["task"];
-        int now = keys["data"];
+        int iData = keys["data"];
         int ireward = keys["reward"];
 
         NextId = int.Parse(values[iNext].ToString());
         // A Type not listed in AchieveType is still cast without error and counts as its own type.
         AType = (AchieveType)(int.Parse(values[iType].ToString()));
         Name = values[itask].ToString();
-        Value = int.Parse(values[now].ToString());
+        Value = int.Parse(values[iData].ToString());
         RewardId = int.Parse(values[ireward].ToString());
     
     }
