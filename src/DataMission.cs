@@ -60,8 +60,8 @@ public class DataMission : XlsDataBase
 
 	public static List<int> getAllId()
 	{
-		string check = "LuaData_mission.getIds";
-		List<int> ids = DataManager.getIds(LUANAME, check);
+		string callFunc = "LuaData_mission.getIds";
+		List<int> ids = DataManager.getIds(LUANAME, callFunc);
 		return ids;
 	}
 
@@ -77,22 +77,22 @@ public class DataMission : XlsDataBase
 		}
 		m_MissionInfo = new Dictionary<int, List<int>>();
 		List<int> ids = getAllId();
-		int c1 = ids.Count;
-		for (int i = 0; i < c1; i++)
+		int count = ids.Count;
+		for (int i = 0; i < count; i++)
 		{
 			int id = ids[i];
-			string check2 = "LuaData_mission.seekValue";
-			List<string> value2 = DataManager.getLuaValue(LUANAME, check2, id, "Stage");
-			int st = int.Parse(value2[0]);
+			string callFunc = "LuaData_mission.seekValue";
+			List<string> value = DataManager.getLuaValue(LUANAME, callFunc, id, "Stage");
+			int st = int.Parse(value[0]);
 
-			List<int> _data = null;
+			List<int> stageIds = null;
 			if (!m_MissionInfo.ContainsKey(st))
 			{
 				m_MissionInfo.Add(st, new List<int>());
 			}
 
-			_data = m_MissionInfo[st];
-			_data.Add(id);
+			stageIds = m_MissionInfo[st];
+			stageIds.Add(id);
 		}
 
 		foreach (var kvp in m_MissionInfo)
@@ -136,28 +136,28 @@ public class DataMission : XlsDataBase
 	public static int getStageCount()
 	{
 		List<int> ids = getAllId();
-		Dictionary<MissionType, int> m_data = new Dictionary<MissionType, int>();
+		Dictionary<MissionType, int> stageFirstIds = new Dictionary<MissionType, int>();
 		for (int i = 0; i < ids.Count; i++)
 		{
 			int id = ids[i];
-			string check = "LuaData_mission.seekValue";
-			List<string> value = DataManager.getLuaValue(LUANAME, check, id, "Stage");
+			string callFunc = "LuaData_mission.seekValue";
+			List<string> value = DataManager.getLuaValue(LUANAME, callFunc, id, "Stage");
 			// The "Stage" column is cast to MissionType here, so this counts distinct stage
 			// values, keeping the smallest id for each.
 			MissionType type = (MissionType)int.Parse(value[0]);
-			if (m_data.ContainsKey(type))
+			if (stageFirstIds.ContainsKey(type))
 			{
-				if (m_data[type] > id)
+				if (stageFirstIds[type] > id)
 				{
-					m_data[type] = id;
+					stageFirstIds[type] = id;
 				}
 			}
 			else
 			{
-				m_data.Add(type, id);
+				stageFirstIds.Add(type, id);
 			}
 		}
-		return m_data.Count;
+		return stageFirstIds.Count;
 	}
 
 	public static int getMaxStage()
@@ -167,8 +167,8 @@ public class DataMission : XlsDataBase
 		for (int i = 0; i < ids.Count; i++)
 		{
 			int id = ids[i];
-			string check = "LuaData_mission.seekValue";
-			List<string> value = DataManager.getLuaValue(LUANAME, check, id, "Stage");
+			string callFunc = "LuaData_mission.seekValue";
+			List<string> value = DataManager.getLuaValue(LUANAME, callFunc, id, "Stage");
 			int _stage = int.Parse(value[0]);
 			// Returns 0 when there are no missions.
 			if (_stage >= stage)
