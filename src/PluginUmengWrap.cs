@@ -15,7 +15,7 @@ public class PluginUmengWrap
 
 	public static void Register(IntPtr L)
 	{
-		LuaMethod[] array = new LuaMethod[]
+		LuaMethod[] regs = new LuaMethod[]
 		{
 			new LuaMethod("getDeviceIdentifier", new LuaCSFunction(PluginUmengWrap.getDeviceIdentifier)),
 			new LuaMethod("StartAnalytics", new LuaCSFunction(PluginUmengWrap.StartAnalytics)),
@@ -40,11 +40,11 @@ public class PluginUmengWrap
 
 		// No fields or properties are exposed; everything is reached through the static methods
 		// above.
-		LuaField[] array2 = new LuaField[0];
+		LuaField[] fields = new LuaField[0];
 
 		// PluginUmeng is exposed to Lua under this name, with MonoBehaviour given as its base
 		// type.
-		LuaScriptMgr.RegisterLib(L, "PluginUmeng", typeof(PluginUmeng), array, array2, typeof(MonoBehaviour));
+		LuaScriptMgr.RegisterLib(L, "PluginUmeng", typeof(PluginUmeng), regs, fields, typeof(MonoBehaviour));
 	}
 
 	/// <summary>
@@ -89,18 +89,18 @@ public class PluginUmengWrap
 	{
 		// The overload is chosen by argument count alone; argument types are not checked before
 		// reading.
-		int num = LuaDLL.lua_gettop(L);
-		if (num == 1)
+		int count = LuaDLL.lua_gettop(L);
+		if (count == 1)
 		{
-			string luaString = LuaScriptMgr.GetLuaString(L, 1);
-			PluginUmeng.Event(luaString);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			PluginUmeng.Event(arg0);
 			return 0;
 		}
-		if (num == 2)
+		if (count == 2)
 		{
-			string luaString2 = LuaScriptMgr.GetLuaString(L, 1);
-			string luaString3 = LuaScriptMgr.GetLuaString(L, 2);
-			PluginUmeng.Event(luaString2, luaString3);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			string arg1 = LuaScriptMgr.GetLuaString(L, 2);
+			PluginUmeng.Event(arg0, arg1);
 			return 0;
 		}
 		// luaL_error raises a Lua error and does not return, so this return only satisfies the
@@ -112,11 +112,11 @@ public class PluginUmengWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EventWithAttributes(IntPtr L)
 	{
-		int num = LuaDLL.lua_gettop(L);
+		int count = LuaDLL.lua_gettop(L);
 		string luaString = LuaScriptMgr.GetLuaString(L, 1);
 		// Every argument after the event name is gathered as a string. With only the name passed,
 		// the count is 0 and no attributes are sent.
-		string[] paramsString = LuaScriptMgr.GetParamsString(L, 2, num - 1);
+		string[] paramsString = LuaScriptMgr.GetParamsString(L, 2, count - 1);
 		PluginUmeng.EventWithAttributes(luaString, paramsString);
 		return 0;
 	}
@@ -124,18 +124,18 @@ public class PluginUmengWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EventBegin(IntPtr L)
 	{
-		int num = LuaDLL.lua_gettop(L);
-		if (num == 1)
+		int count = LuaDLL.lua_gettop(L);
+		if (count == 1)
 		{
-			string luaString = LuaScriptMgr.GetLuaString(L, 1);
-			PluginUmeng.EventBegin(luaString);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			PluginUmeng.EventBegin(arg0);
 			return 0;
 		}
-		if (num == 2)
+		if (count == 2)
 		{
-			string luaString2 = LuaScriptMgr.GetLuaString(L, 1);
-			string luaString3 = LuaScriptMgr.GetLuaString(L, 2);
-			PluginUmeng.EventBegin(luaString2, luaString3);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			string arg1 = LuaScriptMgr.GetLuaString(L, 2);
+			PluginUmeng.EventBegin(arg0, arg1);
 			return 0;
 		}
 		LuaDLL.luaL_error(L, "invalid arguments to method: PluginUmeng.EventBegin");
@@ -145,18 +145,18 @@ public class PluginUmengWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EventEnd(IntPtr L)
 	{
-		int num = LuaDLL.lua_gettop(L);
-		if (num == 1)
+		int count = LuaDLL.lua_gettop(L);
+		if (count == 1)
 		{
-			string luaString = LuaScriptMgr.GetLuaString(L, 1);
-			PluginUmeng.EventEnd(luaString);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			PluginUmeng.EventEnd(arg0);
 			return 0;
 		}
-		if (num == 2)
+		if (count == 2)
 		{
-			string luaString2 = LuaScriptMgr.GetLuaString(L, 1);
-			string luaString3 = LuaScriptMgr.GetLuaString(L, 2);
-			PluginUmeng.EventEnd(luaString2, luaString3);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			string arg1 = LuaScriptMgr.GetLuaString(L, 2);
+			PluginUmeng.EventEnd(arg0, arg1);
 			return 0;
 		}
 		LuaDLL.luaL_error(L, "invalid arguments to method: PluginUmeng.EventEnd");
@@ -166,22 +166,22 @@ public class PluginUmengWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EventDuration(IntPtr L)
 	{
-		int num = LuaDLL.lua_gettop(L);
-		if (num == 2)
+		int count = LuaDLL.lua_gettop(L);
+		if (count == 2)
 		{
-			string luaString = LuaScriptMgr.GetLuaString(L, 1);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
 			// Lua numbers are doubles and the cast truncates toward zero, so 2.9 seconds is sent
 			// as 2.
-			int num2 = (int)LuaScriptMgr.GetNumber(L, 2);
-			PluginUmeng.EventDuration(luaString, num2);
+			int arg1 = (int)LuaScriptMgr.GetNumber(L, 2);
+			PluginUmeng.EventDuration(arg0, arg1);
 			return 0;
 		}
-		if (num == 3)
+		if (count == 3)
 		{
-			string luaString2 = LuaScriptMgr.GetLuaString(L, 1);
-			string luaString3 = LuaScriptMgr.GetLuaString(L, 2);
-			int num3 = (int)LuaScriptMgr.GetNumber(L, 3);
-			PluginUmeng.EventDuration(luaString2, luaString3, num3);
+			string arg0 = LuaScriptMgr.GetLuaString(L, 1);
+			string arg1 = LuaScriptMgr.GetLuaString(L, 2);
+			int arg2 = (int)LuaScriptMgr.GetNumber(L, 3);
+			PluginUmeng.EventDuration(arg0, arg1, arg2);
 			return 0;
 		}
 		LuaDLL.luaL_error(L, "invalid arguments to method: PluginUmeng.EventDuration");
@@ -209,22 +209,22 @@ public class PluginUmengWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int Pay(IntPtr L)
 	{
-		int num = LuaDLL.lua_gettop(L);
-		if (num == 2)
+		int count = LuaDLL.lua_gettop(L);
+		if (count == 2)
 		{
 			// Two numbers pick the numeric form. Three arguments pick the form taking a number, a
 			// string and a truncated int.
-			double number = LuaScriptMgr.GetNumber(L, 1);
-			double number2 = LuaScriptMgr.GetNumber(L, 2);
-			PluginUmeng.Pay(number, number2);
+			double arg0 = LuaScriptMgr.GetNumber(L, 1);
+			double arg1 = LuaScriptMgr.GetNumber(L, 2);
+			PluginUmeng.Pay(arg0, arg1);
 			return 0;
 		}
-		if (num == 3)
+		if (count == 3)
 		{
-			double number3 = LuaScriptMgr.GetNumber(L, 1);
-			string luaString = LuaScriptMgr.GetLuaString(L, 2);
-			int num2 = (int)LuaScriptMgr.GetNumber(L, 3);
-			PluginUmeng.Pay(number3, luaString, num2);
+			double arg0 = LuaScriptMgr.GetNumber(L, 1);
+			string arg1 = LuaScriptMgr.GetLuaString(L, 2);
+			int arg2 = (int)LuaScriptMgr.GetNumber(L, 3);
+			PluginUmeng.Pay(arg0, arg1, arg2);
 			return 0;
 		}
 		LuaDLL.luaL_error(L, "invalid arguments to method: PluginUmeng.Pay");
