@@ -13,7 +13,6 @@ public class SocketCommand : SimpleCommand {
         // the cast throws. Code and buffer go to the Lua Network.OnSocket.
         if (message == null) return;
         KeyValuePair<int, ByteBuffer> op = (KeyValuePair<int, ByteBuffer>)message;
-        int code = op.Key;
         Util.CallMethod("Network", "OnSocket", op.Key, op.Value);
     }
 }
