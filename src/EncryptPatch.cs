@@ -110,9 +110,9 @@ public class EncryptPatch
 	}
 	
 	//解压
-	public static byte[] depressData(byte[] comData)
+	public static byte[] decompressData(byte[] compressedData)
 	{
-		Stream fis = BytesToStream(comData);
+		Stream fis = BytesToStream(compressedData);
 		byte[] buffer = null;
 		using (ZipInputStream InputStream = new ZipInputStream(fis))
 		{
@@ -134,14 +134,14 @@ public class EncryptPatch
 						int dataSize = (int)InputStream.Length - pos;
 						if (dataSize <= size)
 						{
-							int get = InputStream.Read(buffer, pos, dataSize);
-							pos += get;
+							int read = InputStream.Read(buffer, pos, dataSize);
+							pos += read;
 							break;
 						}
 						else
 						{
-							int num = InputStream.Read(buffer, pos, size);
-							pos += num;
+							int read = InputStream.Read(buffer, pos, size);
+							pos += read;
 						}
 					}
 				}
