@@ -59,7 +59,7 @@ public class VersionInfo
         string data = string.Format("PackageVersion:{0}|ResVersion:{1}",
 PackageVersion, ResVersion);
 
-        byte[] rawData = Encoding.UTF8.GetBytes(data.ToString());
+        byte[] rawData = Encoding.UTF8.GetBytes(data);
         rawData = EncryptPatch.EncryptDES(rawData);
 
         File.WriteAllBytes(fullFileName, rawData);
@@ -84,15 +84,15 @@ PackageVersion, ResVersion);
                     // "PackageVersion:3" sets only PackageVersion.
                     if (item.Contains("PackageVersion"))
                     {
-                        string[] finger = item.Split(new char[] { ':' });
-                        // An item with no ':' makes finger[1] throw, and the catch then resets
+                        string[] parts = item.Split(new char[] { ':' });
+                        // An item with no ':' makes parts[1] throw, and the catch then resets
                         // both fields to their defaults.
-                        PackageVersion = Util.Int(finger[1]);
+                        PackageVersion = Util.Int(parts[1]);
                     }
                     else if (item.Contains("ResVersion"))
                     {
-                        string[] finger = item.Split(new char[] { ':' });
-                        ResVersion = Util.Int(finger[1]);
+                        string[] parts = item.Split(new char[] { ':' });
+                        ResVersion = Util.Int(parts[1]);
                     }
                 }
             }
@@ -108,12 +108,12 @@ PackageVersion, ResVersion);
 
     private string getFileFullPath()
     {
-        string pp = Util.LuaPath() + "localdata";
+        string folder = Util.LuaPath() + "localdata";
 
-        if (Directory.Exists(pp) == false)
-            Util.createDirectory(pp);
+        if (Directory.Exists(folder) == false)
+            Util.createDirectory(folder);
 
-        string fullFileName = Path.Combine(pp, "localdataplayer.lua");
+        string fullFileName = Path.Combine(folder, "localdataplayer.lua");
         // With hashed names on, any plain-named copy is removed so only the hashed file is read
         // and written.
         if (AppConst.MD5FileName)
