@@ -68,7 +68,7 @@ public class SystemManager : ObjectBase
         m_fps = string.Format("{0:F2}", curFps);
     }
 
-    public void showMessageBox(string title, string msg, string okButton, string cancalButton)
+    public void showMessageBox(string title, string msg, string okButton, string cancelButton)
     {
         // Pauses the game and posts the previous time scale so listeners can see what was in
         // effect before the prompt.
@@ -100,7 +100,7 @@ public class SystemManager : ObjectBase
             try
             {
                 AndroidJavaClass jc = new AndroidJavaClass("platform.system.manager.SystemManager");
-                jc.CallStatic("showMessageBox", title, msg, okButton, cancalButton);
+                jc.CallStatic("showMessageBox", title, msg, okButton, cancelButton);
             }
             catch (Exception e)
             {
@@ -122,8 +122,8 @@ public class SystemManager : ObjectBase
     {
         // Called from the Android side with "0" to quit or "1" to cancel; a non-numeric string
         // throws in Convert.ToInt32.
-        int flag = Convert.ToInt32(msg);
-        if (flag == 0)
+        int button = Convert.ToInt32(msg);
+        if (button == 0)
         {
             Time.timeScale = 1;
             DateManager.saveTimeInfo();
