@@ -58,7 +58,7 @@ public class LocalDataBase
 		int count = list.Count;
 		if (count > 0)
 		{
-			object o = (object)list[0];
+			object o = list[0];
 			// Only the first item is inspected, so a mixed list reports just that item's type.
 			str = o.GetType().Name;
 		}
@@ -76,7 +76,7 @@ public class LocalDataBase
 		int count = list.Count;
 		for ( int i = 0; i < count; ++i)
 		{
-			object o = (object)list[i];
+			object o = list[i];
 			// Each pass prefixes a separator, so the result starts with '|'. Items 1, 2, 3 give
 			// "|1|2|3" before trimming.
 			str = string.Format("{0}|{1}", str, o.ToString());
@@ -198,7 +198,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			float temp = (float)float.Parse(str);
+			float temp = float.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -212,7 +212,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			double temp = (double)double.Parse(str);
+			double temp = double.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -226,7 +226,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			char temp = (char)char.Parse(str);
+			char temp = char.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -240,7 +240,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			byte temp = (byte)byte.Parse(str);
+			byte temp = byte.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -254,7 +254,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			long temp = (long)long.Parse(str);
+			long temp = long.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -268,7 +268,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			uint temp = (uint)uint.Parse(str);
+			uint temp = uint.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
@@ -282,7 +282,7 @@ public class LocalDataBase
 	{
 		try
 		{
-			ulong temp = (ulong)ulong.Parse(str);
+			ulong temp = ulong.Parse(str);
 			return temp;
 		}
 		catch (Exception e)
