@@ -70,9 +70,7 @@ public class LuaManager {
             func.Call(protoName);
         }
 
-        byte[] bb = LuaHelper.StringBuffer;
-
-        return bb;
+        return LuaHelper.StringBuffer;
 
     }
 
@@ -81,8 +79,7 @@ public class LuaManager {
     {
         LuaFunction func = m_manager["protocol/protocolhelper"].getFunction("ProtoHelper.getReceiveMsgData");
         LuaStringBuffer sb = new LuaStringBuffer(msg);
-        LuaTable tb = (LuaTable)func.Call(protoName, sb)[0];
-        return tb;
+        return (LuaTable)func.Call(protoName, sb)[0];
     }
 
     static public int getProtoId(string protoName)
@@ -94,8 +91,7 @@ public class LuaManager {
 
     static public int getTableArrayCount(LuaTable table)
     {
-        int nb = Util.Int(LuaManager.callFunction("main", "getTableArrayCount", table)[0]);
-        return nb;
+        return Util.Int(LuaManager.callFunction("main", "getTableArrayCount", table)[0]);
     }
 
     static public string getProtoName(int protoId)
@@ -119,8 +115,7 @@ public class LuaManager {
     static public bool ConfigHaveKey(string key)
     {
         object data = LuaManager.callFunction("config/config", "ConfigHaveSwitch", key)[0];
-        bool b = Util.Bool(data);
-        return b;
+        return Util.Bool(data);
     }
 
     /// <summary>
@@ -165,8 +160,8 @@ public class LuaManager {
         {
             return false;
         }
-        LuaData temp = m_data[luaName];
-        if(temp.getFunction(funcName) == null)
+        LuaData data = m_data[luaName];
+        if(data.getFunction(funcName) == null)
         {
             return false;
         }
@@ -178,8 +173,8 @@ public class LuaManager {
     /// </summary>
     static public object[] callFunction(string luaName, string funcName, params object[] param)
     {
-        LuaData temp = Instance[luaName];
-        return temp.callFunction(funcName, param);
+        LuaData data = Instance[luaName];
+        return data.callFunction(funcName, param);
     }
     /// <summary>
     /// Returns only the first result of the call.
@@ -187,8 +182,8 @@ public class LuaManager {
     static public object callFunctionWithOneParam(string luaName, string funcName, params object[] param)
     {
 
-        LuaData temp = Instance[luaName];
-        object[] ret = temp.callFunction(funcName, param);
+        LuaData data = Instance[luaName];
+        object[] ret = data.callFunction(funcName, param);
         return ret[0];
     }
 }
@@ -244,8 +239,8 @@ public class LuaData {
             Debug.LogError(string.Format("LuaManager callFunction function null:{0}", funcName));
             return null;
         }
-        LuaFunction temp = m_luaFunc[funcName];
-        return temp.Call(param);
+        LuaFunction func = m_luaFunc[funcName];
+        return func.Call(param);
     }
 
 
