@@ -15,18 +15,18 @@ public class DataManager : ObjectBase {
     /// </summary>
     static public List<string> getLuaValue(string tableName, string funcName, int id, string key)
     {
-        LuaData temp = LuaManager.Instance[tableName];
-        LuaFunction func = temp.getFunction(funcName);
+        LuaData luaData = LuaManager.Instance[tableName];
+        LuaFunction func = luaData.getFunction(funcName);
         object[] ret = func.Call(id, key);
-        List<string> rb = new List<string>();
-        LuaTable rLt = (LuaTable)ret[0];
+        List<string> values = new List<string>();
+        LuaTable table = (LuaTable)ret[0];
         // Lua arrays start at 1, so the loop runs from 1 to Count.
-        for (int i = 1; i <= rLt.Count; i ++)
+        for (int i = 1; i <= table.Count; i ++)
         {
-            string str = rLt[i].ToString();
-            rb.Add(str);
+            string str = table[i].ToString();
+            values.Add(str);
         }
-        return rb;
+        return values;
     }
 
     /// <summary>
@@ -35,16 +35,16 @@ public class DataManager : ObjectBase {
     /// </summary>
     static public List<int> getIds(string tableName, string funcName)
     {
-		LuaData temp = LuaManager.Instance[tableName];
-        LuaFunction func = temp.getFunction(funcName);
+		LuaData luaData = LuaManager.Instance[tableName];
+        LuaFunction func = luaData.getFunction(funcName);
         object[] ret = func.Call();
-        List<int> rb = new List<int>();
+        List<int> ids = new List<int>();
         foreach (object ib in ret)
         {
 			int id = int.Parse(ib.ToString());
-			rb.Add (id);
+			ids.Add (id);
         }
-        rb.Sort ();
-        return rb;
+        ids.Sort ();
+        return ids;
     }
 }
