@@ -136,18 +136,18 @@ public class LuaLoader : UIBase
 				}
 
 				byte[] buffer = SystemManager.getAssetsByteData(string.Format("lua/{0}.lua", filename));
-				string temp = string.Format("{0}/{1}.lua", luaPath, preload);
-				if(File.Exists(temp))
+				string path = string.Format("{0}/{1}.lua", luaPath, preload);
+				if(File.Exists(path))
 				{
-					File.Delete(temp);
+					File.Delete(path);
 				}
-				temp = string.Format("{0}/{1}.lua", luaPath, filename);
-				if(File.Exists(temp))
+				path = string.Format("{0}/{1}.lua", luaPath, filename);
+				if(File.Exists(path))
 				{
-					File.Delete(temp);
+					File.Delete(path);
 				}
 				
-				File.WriteAllBytes(temp, buffer);
+				File.WriteAllBytes(path, buffer);
 				print("refresh:" + preload);
 			}
 		}
@@ -231,9 +231,9 @@ public class LuaLoader : UIBase
 				if(pathname.Contains("/"))
 				{
 					int index = pathname.LastIndexOf("/");
-					string temp = pathname.Substring(0, index);
+					string folder = pathname.Substring(0, index);
 					filename = pathname.Substring(index+1);
-					directory = string.Format("{0}/{1}", luaPath, temp);
+					directory = string.Format("{0}/{1}", luaPath, folder);
 					
 					Util.createDirectory(directory);
 				}
@@ -273,8 +273,8 @@ public class LuaLoader : UIBase
 			{
 				FileInfo fi = new FileInfo(dataFilename);
 
-				string temp = Util.md5FileName(dataFilename);
-				fi.MoveTo(temp);
+				string hashedName = Util.md5FileName(dataFilename);
+				fi.MoveTo(hashedName);
 			}
 		}
 		
