@@ -63,10 +63,10 @@ public class DataRoads : XlsDataBase
         string[] arr = rocketInfo.Split('|');
         foreach (string str in arr)
         {
-            int ret = int.Parse(str);
-            if (ret > 0)
+            int rocketId = int.Parse(str);
+            if (rocketId > 0)
             {
-                RocketObstacleId.Add(ret);
+                RocketObstacleId.Add(rocketId);
             }
         }
 
@@ -90,10 +90,10 @@ public class DataRoads : XlsDataBase
         int count = strs.Length;
         for (int i = 0; i < count; i++)
         {
-            int ret = System.Convert.ToInt32(strs[i]);
-            if (ret > 0)
+            int roadId = System.Convert.ToInt32(strs[i]);
+            if (roadId > 0)
             {
-                NextRoadList.Add(ret);
+                NextRoadList.Add(roadId);
             }
         }
         // History length is one less than the number of roads in the list, capped at 5, so at least

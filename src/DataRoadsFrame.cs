@@ -121,7 +121,7 @@ public class DataRoadsFrame : XlsDataBase
     /// <returns></returns>
     public DataRoads getRandRoad(int curRoadId)
     {
-        DataRoads dd = null;
+        DataRoads road = null;
 
         //指定下一条路信息获取
         if (curRoadId > 0)
@@ -135,7 +135,7 @@ public class DataRoadsFrame : XlsDataBase
                     int nextRoadId = curRd.NextRoadList[0];
                     if (nextRoadId > 0)
                     {
-                        dd = getRoad(nextRoadId);
+                        road = getRoad(nextRoadId);
                     }
                 }
                 else
@@ -159,7 +159,7 @@ public class DataRoadsFrame : XlsDataBase
 
                     int nextRoadId = curRd.NextRoadList[realIndex];
 
-                    dd = getRoad(nextRoadId);
+                    road = getRoad(nextRoadId);
 
                     //更新路历史index
                     curRd.RoadIndexHistory.Enqueue(realIndex);
@@ -175,7 +175,7 @@ public class DataRoadsFrame : XlsDataBase
         // take the first combination whose inclusive range holds it. Ranges that overlap or leave
         // gaps can give a different pick or none.
         int ran = 0;
-        if (dd == null)
+        if (road == null)
         {
             ran = GamePlugin.Random(1, 10000);
             //路的下一个随机，只有刚开始的路会用到这种判断分支
@@ -186,18 +186,18 @@ public class DataRoadsFrame : XlsDataBase
 				int roadRandMax = drTemp.Rand_max;
 				if (ran >= roadRandMin && ran <= roadRandMax) 
                 {
-					dd = drTemp;
+					road = drTemp;
 					break;
 				}
             }
         }
 
-        if (dd == null)
+        if (road == null)
         {
             // Returns null after logging when nothing matched; callers must handle it.
             Debug.LogError(string.Format("DataRoadsFrame.getRandRoad rand error:{0},{1},{2}", Id, curRoadId, ran));
         }
 
-        return dd;
+        return road;
     }
 }
