@@ -61,9 +61,9 @@ public class DataItem : XlsDataBase
         int valueI = m_keyinfo["value"];
         int cdI = m_keyinfo["cd"];
         int imageI = m_keyinfo["image"];
-        int rot_x = m_keyinfo["angle_x"];
-        int rot_y = m_keyinfo["angle_y"];
-        int rot_z = m_keyinfo["angle_z"];
+        int angle_xI = m_keyinfo["angle_x"];
+        int angle_yI = m_keyinfo["angle_y"];
+        int angle_zI = m_keyinfo["angle_z"];
         // Numbers not listed in ItemType still cast without error and give an unnamed enum value.
         IType = (ItemType)int.Parse(results[TypeI].ToString());
         Name = results[nameI].ToString();
@@ -72,9 +72,9 @@ public class DataItem : XlsDataBase
         ImageId = int.Parse(results[imageI].ToString());
         // The angle columns are used as rotation speed; float.Parse follows the current culture's
         // decimal separator.
-        float rotx = float.Parse(results[rot_x].ToString());
-        float roty = float.Parse(results[rot_y].ToString());
-        float rotz = float.Parse(results[rot_z].ToString());
+        float rotx = float.Parse(results[angle_xI].ToString());
+        float roty = float.Parse(results[angle_yI].ToString());
+        float rotz = float.Parse(results[angle_zI].ToString());
         RotationSpeed = new Vector3(rotx, roty, rotz);
         MoveSpeed = new Vector3(0, 0, 0);
     }
