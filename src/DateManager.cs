@@ -109,8 +109,7 @@ public class DateManager : ObjectBase {
         // The epoch has no kind and Now is local, so the result includes the device's UTC offset.
         // At UTC+8 it runs 28800 s ahead of Unix time.
         TimeSpan ts = m_date - new DateTime(1970, 1, 1, 0, 0, 0);
-        long rs = (long)ts.TotalSeconds;
-        return rs;
+        return (long)ts.TotalSeconds;
     }
 
     /// <summary>

@@ -36,8 +36,7 @@ public class GamePlugin
             RandSeed++;
         }
         System.Random ran = new System.Random(RandSeed);
-        int retVal = ran.Next(minValue, maxValue);
-        return retVal;
+        return ran.Next(minValue, maxValue);
     }
 
     public GamePlugin()  

@@ -10,8 +10,7 @@ public class XmlHelper
     /// </summary>
     static public XmlElement getItem(XmlNode xmlElement, string childName)
     {
-        XmlElement element = (XmlElement)xmlElement.SelectSingleNode(childName);
-        return element;
+        return (XmlElement)xmlElement.SelectSingleNode(childName);
     }
 
     /// <summary>
@@ -78,8 +77,7 @@ public class XmlHelper
 
     static public XmlElement createElement(XmlDocument doc, string childName)
     {
-        XmlElement element = doc.CreateElement(childName);
-        return element;
+        return doc.CreateElement(childName);
     }
 
 
