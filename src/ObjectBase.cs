@@ -182,10 +182,10 @@ public class ObjectBase : MonoBehaviour
 		List<string> removeFuncName = new List<string>();
 		// A copy is walked, so a callback may schedule or cancel timers on this object; a timer
 		// cancelled by an earlier callback of this pass is skipped.
-		foreach(var func in new List<KeyValuePair<string, InvokeFunc>>(m_invokeFunc))
+		foreach(var entry in new List<KeyValuePair<string, InvokeFunc>>(m_invokeFunc))
 		{
-			InvokeFunc f = func.Value;
-			if(!m_invokeFunc.ContainsKey(func.Key) || m_invokeFunc[func.Key] != f)
+			InvokeFunc f = entry.Value;
+			if(!m_invokeFunc.ContainsKey(entry.Key) || m_invokeFunc[entry.Key] != f)
 			{
 				continue;
 			}
@@ -205,9 +205,9 @@ public class ObjectBase : MonoBehaviour
 				f.LoopTime = 0f;
 				
 				// 只调用一次 (unless the callback cancelled it or scheduled another under its name)
-				if(f.RepeatTime <= 0 && m_invokeFunc.ContainsKey(func.Key) && m_invokeFunc[func.Key] == f)
+				if(f.RepeatTime <= 0 && m_invokeFunc.ContainsKey(entry.Key) && m_invokeFunc[entry.Key] == f)
 				{
-					removeFuncName.Add(func.Key);
+					removeFuncName.Add(entry.Key);
 					f.Func.Dispose();
 				}
 			}
