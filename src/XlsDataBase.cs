@@ -75,7 +75,7 @@ public class XlsDataBase
     /// </summary>
     public static Dictionary<string, int> getKeysInfo(object[] keysInfo)
     {
-        Dictionary<string, int> kb = new Dictionary<string, int>();
+        Dictionary<string, int> keys = new Dictionary<string, int>();
 
         // With an odd length the last unpaired entry is dropped.
         int count = keysInfo.Length / 2;
@@ -84,9 +84,9 @@ public class XlsDataBase
             string key = (String)(keysInfo[i * 2]);
             int v = int.Parse(keysInfo[i * 2 + 1].ToString());
             // A repeated key throws, because Dictionary.Add rejects duplicates.
-            kb.Add(key, v);
+            keys.Add(key, v);
         }
-        return kb;
+        return keys;
     }
 
     public int Id;
