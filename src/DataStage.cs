@@ -125,10 +125,10 @@ public class DataStage : XlsDataBase
     /// Only normal and endless stages are counted; other types return 0. Throws if no stage of the
     /// requested type exists.
     /// </summary>
-    public static int getCountByType(StageType GameType)
+    public static int getCountByType(StageType stageType)
     {
         Arrange();
-        switch (GameType)
+        switch (stageType)
         {
             case StageType.E_Stage:
             case StageType.E_Endless:
@@ -136,7 +136,7 @@ public class DataStage : XlsDataBase
             default:
                 return 0;
         }
-        int type = (int)GameType;
+        int type = (int)stageType;
         List<int> levels = m_stagesInfo[type];
         return levels.Count;
     }
