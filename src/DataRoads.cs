@@ -9,9 +9,9 @@ using SimpleFramework;
 public class DataRoads : XlsDataBase
 {
 	//生成随机值用的区间
-	public int Rand_mix;
+	public int Rand_min;
 	/// <summary>
-	/// Rand_mix and Rand_max bound an inclusive range that getRandRoad tests against a roll from
+	/// Rand_min and Rand_max bound an inclusive range that getRandRoad tests against a roll from
 	/// GamePlugin.Random(1, 10000).
 	/// </summary>
 	public int Rand_max;
@@ -47,7 +47,7 @@ public class DataRoads : XlsDataBase
     public DataRoads(LuaTable data)
     {
         Id = Util.Int(data["road_part_id"]);
-		Rand_mix = Util.Int(data ["road_part_rangemin"]);
+		Rand_min = Util.Int(data ["road_part_rangemin"]);
 		Rand_max = Util.Int(data ["road_part_rangemax"]);
 
         BossObstacleId = Util.Int(data["boss_obstacle_id"]);
@@ -63,10 +63,10 @@ public class DataRoads : XlsDataBase
         string[] arr = rocketInfo.Split('|');
         foreach (string str in arr)
         {
-            int ret = int.Parse(str);
-            if (ret > 0)
+            int rocketId = int.Parse(str);
+            if (rocketId > 0)
             {
-                RocketObstacleId.Add(ret);
+                RocketObstacleId.Add(rocketId);
             }
         }
 
@@ -90,10 +90,10 @@ public class DataRoads : XlsDataBase
         int count = strs.Length;
         for (int i = 0; i < count; i++)
         {
-            int ret = System.Convert.ToInt32(strs[i]);
-            if (ret > 0)
+            int roadId = System.Convert.ToInt32(strs[i]);
+            if (roadId > 0)
             {
-                NextRoadList.Add(ret);
+                NextRoadList.Add(roadId);
             }
         }
         // History length is one less than the number of roads in the list, capped at 5, so at least

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class XlsDataBase
 {
     //表所在的Lua目录
-    public static string PERFIX = "xlsdata/";
+    public static string PREFIX = "xlsdata/";
     //表名定义
     public static string NODE_ID = "id";
     public static string NODE_NAME = "name";
@@ -23,7 +23,7 @@ public class XlsDataBase
     //启动编号分开
     public enum ObjectType
     {
-        E_Unkown = 0,
+        E_Unknown = 0,
         E_Item = 1,
         E_Obstacle = 2,
         E_Monster = 3,
@@ -66,7 +66,7 @@ public class XlsDataBase
         {
             return ObjectType.E_Role;
         }
-        return ObjectType.E_Unkown;
+        return ObjectType.E_Unknown;
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class XlsDataBase
     /// </summary>
     public static Dictionary<string, int> getKeysInfo(object[] keysInfo)
     {
-        Dictionary<string, int> kb = new Dictionary<string, int>();
+        Dictionary<string, int> keys = new Dictionary<string, int>();
 
         // With an odd length the last unpaired entry is dropped.
         int count = keysInfo.Length / 2;
@@ -84,9 +84,9 @@ public class XlsDataBase
             string key = (String)(keysInfo[i * 2]);
             int v = int.Parse(keysInfo[i * 2 + 1].ToString());
             // A repeated key throws, because Dictionary.Add rejects duplicates.
-            kb.Add(key, v);
+            keys.Add(key, v);
         }
-        return kb;
+        return keys;
     }
 
     public int Id;
