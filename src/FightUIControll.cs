@@ -106,9 +106,9 @@ public class FightUIControll : UIBase {
 
     private DataStageMission m_missionData;
 
-    private DataStageMission m_missoionData1;
-    private DataStageMission m_missoionData2;
-    private DataStageMission m_missoionData3;
+    private DataStageMission m_missionData1;
+    private DataStageMission m_missionData2;
+    private DataStageMission m_missionData3;
 
     private bool m_isOver;
     private bool m_isLost;
@@ -173,7 +173,7 @@ public class FightUIControll : UIBase {
     private bool isStartCor;
     private bool teachCastSkill;
     private bool doubleJump;
-    private bool flage = true;
+    private bool teachChangePending = true;
 
     private TouchDirection touchDirection = TouchDirection.NULL;
 
@@ -697,13 +697,13 @@ public class FightUIControll : UIBase {
         switch(missionIndex)
         {
             case 0:
-                missionLabel.text = m_missoionData1.Name;
+                missionLabel.text = m_missionData1.Name;
                 break;
             case 1:
-                missionLabel.text = m_missoionData2.Name;
+                missionLabel.text = m_missionData2.Name;
                 break;
             case 2:
-                missionLabel.text = m_missoionData3.Name;
+                missionLabel.text = m_missionData3.Name;
                 break;
             default:
                 break;
@@ -744,27 +744,27 @@ public class FightUIControll : UIBase {
         int missionId1=Util.Int(m_stage["stagemission_id1"]);
         if (missionId1 != 0)
         {
-            m_missoionData1 = new DataStageMission(missionId1);
-            m_missionType.Add(m_missoionData1.MType);
-            m_missionValue.Add(m_missoionData1.Value);
+            m_missionData1 = new DataStageMission(missionId1);
+            m_missionType.Add(m_missionData1.MType);
+            m_missionValue.Add(m_missionData1.Value);
             m_missionCount = 1;
         }
 
         int missionId2 = Util.Int(m_stage["stagemission_id2"]);
         if (missionId2 != 0)
         {
-            m_missoionData2 = new DataStageMission(missionId2);
-            m_missionType.Add(m_missoionData2.MType);
-            m_missionValue.Add(m_missoionData2.Value);
+            m_missionData2 = new DataStageMission(missionId2);
+            m_missionType.Add(m_missionData2.MType);
+            m_missionValue.Add(m_missionData2.Value);
             m_missionCount = 2;
         }
 
         int missionId3 = Util.Int(m_stage["stagemission_id3"]);
         if (missionId3 != 0)
         {
-            m_missoionData3 = new DataStageMission(missionId3);
-            m_missionType.Add(m_missoionData3.MType);
-            m_missionValue.Add(m_missoionData3.Value);
+            m_missionData3 = new DataStageMission(missionId3);
+            m_missionType.Add(m_missionData3.MType);
+            m_missionValue.Add(m_missionData3.Value);
             m_missionCount = 3;
         }
         
@@ -965,7 +965,7 @@ public class FightUIControll : UIBase {
                 if (type2 == 2)
                 {
                     Invoke("ShowChangeHardTip", 0.2f);
-                    HideTroyphNode();
+                    HideTrophyNode();
                     SetMoveSpeed();
                 }
                 break;
@@ -1029,7 +1029,7 @@ public class FightUIControll : UIBase {
 
         return false;
     }
-    private void HideTroyphNode()
+    private void HideTrophyNode()
     {
         m_trophyBox.SetActive(false);
         m_saveTrophyNode.SetActive(false);
@@ -3239,9 +3239,9 @@ public class FightUIControll : UIBase {
             {
                 // The transformation step uses its own one-shot flag instead of isStartCor, so it
                 // can never run twice, even after leaving and re-entering the window.
-                if (flage)
+                if (teachChangePending)
                 {
-                    flage = false;
+                    teachChangePending = false;
                     m_TeachTipNode.SetActive(true);
                     SetTeachTipNode(5);
                     GameAttribute.gameAttribute.moveSpeed = 0;

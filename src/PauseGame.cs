@@ -14,9 +14,9 @@ public class PauseGame : UIBase
 
 	private DataStage m_stage;
 	private int m_missionCount = 0;
-	private DataStageMission m_missoionData1;
-	private DataStageMission m_missoionData2;
-	private DataStageMission m_missoionData3;
+	private DataStageMission m_missionData1;
+	private DataStageMission m_missionData2;
+	private DataStageMission m_missionData3;
 
 	private DataStageMission.StageMissionType m_missionType;
 
@@ -51,24 +51,24 @@ public class PauseGame : UIBase
     {
         if (m_stage.MissionId1 != 0)
         {
-            m_missoionData1 = new DataStageMission(m_stage.MissionId1);
+            m_missionData1 = new DataStageMission(m_stage.MissionId1);
             // The count is taken from the highest filled slot, not by counting, so a gap (slot 2
             // empty, slot 3 set) still gives 3 and slot 2 is then read as null.
             m_missionCount = 1;
         }
         if (m_stage.MissionId2 != 0)
         {
-            m_missoionData2 = new DataStageMission(m_stage.MissionId2);
+            m_missionData2 = new DataStageMission(m_stage.MissionId2);
             m_missionCount = 2;
         }
         if (m_stage.MissionId3 != 0)
         {
-            m_missoionData3 = new DataStageMission(m_stage.MissionId3);
+            m_missionData3 = new DataStageMission(m_stage.MissionId3);
             m_missionCount = 3;
         }
         // Reads mission slot 1 even if only slots 2 or 3 are set; a stage of type E_Stage is
         // expected to always have MissionId1 non-zero, or this throws.
-        m_missionType = m_missoionData1.MType;
+        m_missionType = m_missionData1.MType;
     }
 
     private void InitStageMission()
@@ -174,26 +174,26 @@ public class PauseGame : UIBase
         switch (index)
         {
             case 1:
-                nameLabel.text = m_missoionData1.Name;
-                int v1 = GetMissionValue(m_missoionData1.MType,1);
+                nameLabel.text = m_missionData1.Name;
+                int v1 = GetMissionValue(m_missionData1.MType,1);
                 // The ratio is not clamped here, unlike the daily path; values above target or the
                 // -1 from an unknown type go straight to the slider. A target Value of 0 gives a
                 // float division, infinity or NaN, not an exception.
-                mission1Slider.value = (float)v1/(float)m_missoionData1.Value;
-                percentLabel.text = v1.ToString() + "/" + m_missoionData1.Value.ToString();
+                mission1Slider.value = (float)v1/(float)m_missionData1.Value;
+                percentLabel.text = v1.ToString() + "/" + m_missionData1.Value.ToString();
             
             break;
             case 2:
-                nameLabel.text = m_missoionData2.Name; 
-                int v2 = GetMissionValue(m_missoionData2.MType,2);
-                mission2Slider.value = (float)v2/(float)m_missoionData2.Value;
-                percentLabel.text = v2.ToString() + "/" + m_missoionData2.Value.ToString();
+                nameLabel.text = m_missionData2.Name; 
+                int v2 = GetMissionValue(m_missionData2.MType,2);
+                mission2Slider.value = (float)v2/(float)m_missionData2.Value;
+                percentLabel.text = v2.ToString() + "/" + m_missionData2.Value.ToString();
             break;
             case 3:
-                nameLabel.text = m_missoionData3.Name;
-                int v3 = GetMissionValue(m_missoionData3.MType,3);
-                mission3Slider.value = (float)v3/(float)m_missoionData3.Value;
-                percentLabel.text = v3.ToString() + "/" + m_missoionData3.Value.ToString();
+                nameLabel.text = m_missionData3.Name;
+                int v3 = GetMissionValue(m_missionData3.MType,3);
+                mission3Slider.value = (float)v3/(float)m_missionData3.Value;
+                percentLabel.text = v3.ToString() + "/" + m_missionData3.Value.ToString();
             break;
         }
     }
@@ -203,11 +203,11 @@ public class PauseGame : UIBase
         switch (index)
         {
             case 1:
-                return m_missoionData1.Value;
+                return m_missionData1.Value;
             case 2:
-                return m_missoionData2.Value;
+                return m_missionData2.Value;
             case 3:
-                return m_missoionData3.Value;
+                return m_missionData3.Value;
             default:
                 return -1;
         }
