@@ -251,8 +251,8 @@ public class FightUIControll : UIBase {
         }
         else if (gameName == "doulong")
         {
-            LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+            LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
             m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
             int roleImageId = Util.Int(m_role["image"]);
             PlayRoleSound(roleImageId);
@@ -560,8 +560,8 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void UpdateMissionByIndex(int index)
     {
-        int num = m_completeIndex.Count;
-        for (int i = 0; i < num; i++)
+        int completeCount = m_completeIndex.Count;
+        for (int i = 0; i < completeCount; i++)
         {
             if (m_completeIndex[i] == index)
             {
@@ -930,8 +930,8 @@ public class FightUIControll : UIBase {
                 break;
 
             case "Msg_KillMonster":
-                int num = Convert.ToInt32(param[0]);
-                KillMonster(num);
+                int monsterScore = Convert.ToInt32(param[0]);
+                KillMonster(monsterScore);
                 break;
             case "Msg_SaveTrophy":
                 StartCoroutine(UpdateDistance(1.0f));
@@ -1130,8 +1130,8 @@ public class FightUIControll : UIBase {
         m_achievement = GetGameObjectByName("Achievement");
         m_achievement.SetActive(false);
 
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
         m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
 
         m_missionNode = GetGameObjectByName("MissionNode");
@@ -1488,11 +1488,11 @@ public class FightUIControll : UIBase {
             case 4:
                 //按百分比恢复生命值
                 player.PlayEffect("HP",1.5f);
-                LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-                int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
-                LuaTable m_role = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId)[0];
-                int m_skill2Id = Util.Int(m_role["m_Skill2"]);
-                LuaTable skill = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", m_skill2Id)[0];
+                LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+                int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
+                LuaTable curRole = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId)[0];
+                int skill2Id = Util.Int(curRole["m_Skill2"]);
+                LuaTable skill = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", skill2Id)[0];
                 float value = Util.Float(skill["value"]);
                 // The heal is MaxRoleHp × value, truncated to int. For example, 1000 × 0.15 adds
                 // 150. UpdateHp then caps HP at the max.
@@ -1503,11 +1503,11 @@ public class FightUIControll : UIBase {
                 StartCoroutine("SecondSkillCD");
                 break;
             case 5:
-                LuaTable m_LocalInfo1 = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-                int curRoleId1 = Util.Int(m_LocalInfo1["m_CurRoleId"]);
-                LuaTable m_role1 = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId1)[0];
-                int m_skill2Id1 = Util.Int(m_role1["m_Skill2"]);
-                LuaTable skill1 = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", m_skill2Id1)[0];
+                LuaTable localInfo1 = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+                int curRoleId1 = Util.Int(localInfo1["m_CurRoleId"]);
+                LuaTable curRole1 = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId1)[0];
+                int skill2Id1 = Util.Int(curRole1["m_Skill2"]);
+                LuaTable skill1 = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", skill2Id1)[0];
                 int range = Util.Int(skill1["value"]);
                 player.Magnet(range);
                 player.PlayEffect("magnet",range);
@@ -1572,8 +1572,8 @@ public class FightUIControll : UIBase {
         }
         else
         {
-            LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+            LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
             m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
         }
 
@@ -1781,8 +1781,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemHPIsReady)
                 {
@@ -1805,8 +1805,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70010)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70010)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemSprintIsReady)
                 {
@@ -1826,8 +1826,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70022)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70022)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemShieldIsReady)
                 {
@@ -1843,8 +1843,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70011)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70011)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemSuperBombIsReady)
                 {
@@ -1891,11 +1891,11 @@ public class FightUIControll : UIBase {
             // the guide index to the "qiandao" entry.
             Time.timeScale = 1;
 
-            LuaTable m_LocalGuide = LuaManager.Instance["localdata/localguideinfo"].getTable("LocalGuideInfo");
-            m_LocalGuide["m_isGuide"] = "-1";
+            LuaTable localGuide = LuaManager.Instance["localdata/localguideinfo"].getTable("LocalGuideInfo");
+            localGuide["m_isGuide"] = "-1";
             LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.Save");
-            LuaTable m_GuideTable = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable")[0];
-            LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", Util.Int(m_GuideTable["qiandao"].ToString()));
+            LuaTable guideTable = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable")[0];
+            LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", Util.Int(guideTable["qiandao"].ToString()));
 
             SceneController.replaceScene(1);
         }
@@ -1931,11 +1931,11 @@ public class FightUIControll : UIBase {
         LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_hpCount", 1);
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_HpUseCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_HpUseCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("HP药剂", 1);
 		PluginUmeng.Event("DJuseNum", "HP药剂");
@@ -1962,11 +1962,11 @@ public class FightUIControll : UIBase {
         LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_sprintCount", 1);
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_SprintCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_SprintCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("全力冲刺", 1);
 		PluginUmeng.Event("DJuseNum", "全力冲刺");
@@ -1989,11 +1989,11 @@ public class FightUIControll : UIBase {
             LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_itemUseCount", 1);
         }
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_ShieldCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_ShieldCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("护盾", 1);
 		PluginUmeng.Event("DJuseNum", "护盾");
@@ -2016,8 +2016,8 @@ public class FightUIControll : UIBase {
         }
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("超人炸弹", 1);
 		PluginUmeng.Event("DJuseNum", "超人炸弹");
@@ -2359,9 +2359,9 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void UpdateStage(int index, int count)
     {
-        float num = (float)index / (float)(count+2);
+        float progress = (float)index / (float)(count+2);
 
-        StartCoroutine(UpdateDistance(num));
+        StartCoroutine(UpdateDistance(progress));
     }
 
     /// <summary>
@@ -2541,18 +2541,18 @@ public class FightUIControll : UIBase {
 	/// </summary>
 	private void InitAttackCDTime()
 	{
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
-        LuaTable m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
-		float value = Util.Float(m_role["atkrate"]);
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
+        LuaTable role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
+		float value = Util.Float(role["atkrate"]);
 		m_attackCDTime = value;
 		
-		int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70032)[0]);
-		if (num > 0)
+		int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70032)[0]);
+		if (itemCount > 0)
 		{
 			LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70032)[0];
 			int item_value = Util.Int(item["value"]);
-			m_attackCDTime = m_attackCDTime * (1 - (item_value / 100f * num));
+			m_attackCDTime = m_attackCDTime * (1 - (item_value / 100f * itemCount));
 			if (m_attackCDTime < 0)
 			{
 				m_attackCDTime = 0;
@@ -2565,8 +2565,8 @@ public class FightUIControll : UIBase {
 	/// </summary>
 	public void CheckAndOpenAttack()
 	{
-		int num = Util.Int(m_stage["Pattern"]);
-		if (num == 1)
+		int pattern = Util.Int(m_stage["Pattern"]);
+		if (pattern == 1)
 		{
 			SetAttackEnable(false);
             SetCastSkillEnable(false);
@@ -2587,8 +2587,8 @@ public class FightUIControll : UIBase {
 		if (enable)
 		{
 			//检查是不是解锁
-			int num = Util.Int(m_stage["Pattern"]);
-			if (num != 1)
+			int pattern = Util.Int(m_stage["Pattern"]);
+			if (pattern != 1)
 			{
 				m_enableattack = enable;
 				InitAttackCDTime();
@@ -2607,8 +2607,8 @@ public class FightUIControll : UIBase {
     /// </summary>
     public void SetCastSkillEnable(bool enable)
     {
-        int num = Util.Int(m_stage["Pattern"]);
-        if (num != 1)
+        int pattern = Util.Int(m_stage["Pattern"]);
+        if (pattern != 1)
         {
             m_enableCastSkill = enable;
         }
@@ -2827,16 +2827,16 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void SetScoreAdd()
     {
-        int num = (int)(m_scoreAdd * 100);
-        if (num > 0)
+        int percent = (int)(m_scoreAdd * 100);
+        if (percent > 0)
         {
             m_scoreAddLabel.SetActive(true);
 
 
             UILabel scoreAddLabel = m_scoreAddLabel.GetComponent<UILabel>();
             scoreAddLabel.effectStyle = UILabel.Effect.Outline;
-            scoreAddLabel.text = "+" + num + "%";
-            switch (num)
+            scoreAddLabel.text = "+" + percent + "%";
+            switch (percent)
             {
                 case 20:
                     scoreAddLabel.color = new Color(137.0f / 255.0f, 1, 53.0f / 255.0f);
@@ -2878,10 +2878,10 @@ public class FightUIControll : UIBase {
 
     /// <summary>
     /// Any kill within 3 s of the previous one extends the combo. The timer restarts at 3 s each
-    /// time, and the combo multiplier applies to this kill's score. For example, num 100 at a +40%
+    /// time, and the combo multiplier applies to this kill's score. For example, score 100 at a +40%
     /// bonus adds 140 to OtherScore.
     /// </summary>
-    private void KillMonster(int num,bool SpecificMonster = false)
+    private void KillMonster(int score,bool SpecificMonster = false)
     {
 
         if (m_isCombo)
@@ -2914,7 +2914,7 @@ public class FightUIControll : UIBase {
         }
 
         GameAttribute.gameAttribute.MonsterNum++;
-        GameAttribute.gameAttribute.OtherScore += (int)(num * (1 + m_scoreAdd));
+        GameAttribute.gameAttribute.OtherScore += (int)(score * (1 + m_scoreAdd));
     }
 
     /// <summary>
@@ -3401,7 +3401,7 @@ public class FightUIControll : UIBase {
         Vector3 currentpos = playerControl.instance.transform.position;
         GameObject oldPlayer = GameObject.Find("Player");
         Destroy(oldPlayer.gameObject);
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
 
         string gameName = SimpleFramework.AppConst.AppName;
 
@@ -3431,12 +3431,12 @@ public class FightUIControll : UIBase {
 
         ResetSkill();
         GameAttribute.gameAttribute.MaxRoleHp = Util.Int(m_role["HP"]);
-        int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
-        if (num > 0)
+        int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
+        if (itemCount > 0)
         {
             LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70033)[0];
             int item_value = Util.Int(item["value"]);
-            GameAttribute.gameAttribute.MaxRoleHp = (int)(GameAttribute.gameAttribute.MaxRoleHp * (1 + item_value / 100f * num));
+            GameAttribute.gameAttribute.MaxRoleHp = (int)(GameAttribute.gameAttribute.MaxRoleHp * (1 + item_value / 100f * itemCount));
         }
 
         GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
