@@ -1511,7 +1511,7 @@ public class FightUIControll : UIBase {
                 int range = Util.Int(skill1["value"]);
                 player.Magnet(range);
                 player.PlayEffect("magnet",range);
-                Invoke("StartSecondCD", (float)range);
+                Invoke("StartSecondCD", range);
                 break;
             default:
                 break;
@@ -1604,7 +1604,7 @@ public class FightUIControll : UIBase {
 			if (m_skill1LeftCD > 0)
 			{
 				m_skill1LeftCD -= Time.deltaTime;
-				m_cover1.fillAmount = (float)m_skill1LeftCD / m_skill1CDTime;
+				m_cover1.fillAmount = m_skill1LeftCD / m_skill1CDTime;
 			}
 			else
 			{
@@ -1619,7 +1619,7 @@ public class FightUIControll : UIBase {
             if (m_ItemHPLeftCD > 0)
             {
                 m_ItemHPLeftCD -= Time.deltaTime;
-                m_ItemHPCover.fillAmount = (float)m_ItemHPLeftCD / m_ItemHPCDTime;
+                m_ItemHPCover.fillAmount = m_ItemHPLeftCD / m_ItemHPCDTime;
             }
             else
             {
@@ -1633,7 +1633,7 @@ public class FightUIControll : UIBase {
             if (m_ItemSprintLeftCD > 0)
             {
                 m_ItemSprintLeftCD -= Time.deltaTime;
-                m_ItemSprintCover.fillAmount = (float)m_ItemSprintLeftCD / m_ItemSprintCDTime;
+                m_ItemSprintCover.fillAmount = m_ItemSprintLeftCD / m_ItemSprintCDTime;
             }
             else
             {
@@ -1646,7 +1646,7 @@ public class FightUIControll : UIBase {
             if (m_ItemShieldLeftCD > 0)
             {
                 m_ItemShieldLeftCD -= Time.deltaTime;
-                m_ItemShieldCover.fillAmount = (float)m_ItemShieldLeftCD / m_ItemShieldCDTime;
+                m_ItemShieldCover.fillAmount = m_ItemShieldLeftCD / m_ItemShieldCDTime;
             }
             else
             {
@@ -1659,7 +1659,7 @@ public class FightUIControll : UIBase {
             if (m_ItemSuperBombLeftCD > 0)
             {
                 m_ItemSuperBombLeftCD -= Time.deltaTime;
-                m_ItemSuperBombCover.fillAmount = (float)m_ItemSuperBombLeftCD / m_ItemSuperBombCDTime;
+                m_ItemSuperBombCover.fillAmount = m_ItemSuperBombLeftCD / m_ItemSuperBombCDTime;
             }
             else
             {
@@ -2359,7 +2359,7 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void UpdateStage(int index, int count)
     {
-        float progress = (float)index / (float)(count+2);
+        float progress = (float)index / (count+2);
 
         StartCoroutine(UpdateDistance(progress));
     }
@@ -3603,7 +3603,7 @@ public class FightUIControll : UIBase {
         while (loop)
         {
             DirectionAngleInput();
-			if ((int)touchDirection == (int)TouchDirection.Left)
+			if (touchDirection == TouchDirection.Left)
 			{
                 player.directInput = playerControl.DirectionInput.Left;
 				m_TeachNode.SetActive(false);
