@@ -272,8 +272,8 @@ public class FightUIControll : UIBase {
     {
         // This method expects an object named "Player" to exist when the screen starts. The
         // tutorial's Change later replaces it with a new object of the same name.
-        GameObject obj = GameObject.Find("Player");
-        player = obj.GetComponent<playerControl>();
+        GameObject playerObject = GameObject.Find("Player");
+        player = playerObject.GetComponent<playerControl>();
     }
 
     private void initItemPos()
@@ -471,8 +471,8 @@ public class FightUIControll : UIBase {
             return;
         }
         m_grid.gameObject.SetActive(true);
-        Dictionary<int, float> tmp = new Dictionary<int, float>(m_gridData);
-        foreach(KeyValuePair<int,float> data in tmp)
+        Dictionary<int, float> buffsCopy = new Dictionary<int, float>(m_gridData);
+        foreach(KeyValuePair<int,float> data in buffsCopy)
         {
             int id = data.Key;
             float value = data.Value;
@@ -521,9 +521,9 @@ public class FightUIControll : UIBase {
             {
                 if (item != null)
                 {
-                    Transform time = m_grid.transform.FindChild(id.ToString()).FindChild("Seconds");
+                    Transform secondsNode = m_grid.transform.FindChild(id.ToString()).FindChild("Seconds");
 
-                    UILabel timeLabel = time.GetComponent<UILabel>();
+                    UILabel timeLabel = secondsNode.GetComponent<UILabel>();
 
                     timeLabel.text = ((int)value) + "s";
 
@@ -1001,8 +1001,8 @@ public class FightUIControll : UIBase {
         if (changeScene)
         {
             string path = "Prefabs/effect/zhuanchuang";
-            UnityEngine.Object obj = AssetsManager.Load(path);
-            GameObject m_zhuanchuang = Instantiate(obj) as GameObject;
+            UnityEngine.Object prefab = AssetsManager.Load(path);
+            GameObject m_zhuanchuang = Instantiate(prefab) as GameObject;
             m_zhuanchuang.transform.parent = transform.FindChild("Anchor_Center");
             m_zhuanchuang.transform.localPosition = new Vector3(0, 0, -100);
 
@@ -2408,11 +2408,11 @@ public class FightUIControll : UIBase {
     void PlaySaveTrophyEffect()
     {
         string path = "Prefabs/effect/SetmentGlod";
-        UnityEngine.Object obj = AssetsManager.Load(path);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
 
-        if (obj)
+        if (prefab)
         {
-            GameObject effect = (GameObject)Instantiate(obj);
+            GameObject effect = (GameObject)Instantiate(prefab);
             effect.transform.parent = transform.FindChild("Anchor_Center");
             effect.transform.localPosition = Vector3.zero;
             effect.transform.localScale = new Vector3(1, 1, 1);
@@ -2986,8 +2986,8 @@ public class FightUIControll : UIBase {
     private void PlayerSmoke()
     {
 
-        UnityEngine.Object obj = AssetsManager.Load("Prefabs/effect/smoke");
-        GameObject smoke = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load("Prefabs/effect/smoke");
+        GameObject smoke = (GameObject)Instantiate(prefab);
 
     }
 
@@ -3420,8 +3420,8 @@ public class FightUIControll : UIBase {
 
         int roleImageId = Util.Int(m_role["image"]);
         string path="Prefabs/player/player_"+roleImageId;
-        UnityEngine.Object obj = AssetsManager.Load(path);
-        GameObject newPlayer = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
+        GameObject newPlayer = (GameObject)Instantiate(prefab);
         newPlayer.name = "Player";
 
         // The camera and this screen's player reference have to point at the new object, or they
@@ -3472,7 +3472,7 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         string path = "Prefabs/effect/Change the background light";
-        UnityEngine.Object obj = AssetsManager.Load(path);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
         Vector3 pos=Vector3.zero;
         if (gameName == "happyrun")
         {
@@ -3483,12 +3483,12 @@ public class FightUIControll : UIBase {
             pos = new Vector3(player.transform.position.x, player.transform.position.y + 5, player.transform.position.z - 6);
         }
         
-        GameObject backEffect = (GameObject)Instantiate(obj, pos, Quaternion.Euler(90, 0, 0));
+        GameObject backEffect = (GameObject)Instantiate(prefab, pos, Quaternion.Euler(90, 0, 0));
         backEffect.name = "backEffect";
 
         string rolePath="Prefabs/rolers/role_10000";
-        UnityEngine.Object obj1 = AssetsManager.Load(rolePath);
-        GameObject change = (GameObject)Instantiate(obj1, pos, Quaternion.Euler(0, -180, 0));
+        UnityEngine.Object rolePrefab = AssetsManager.Load(rolePath);
+        GameObject change = (GameObject)Instantiate(rolePrefab, pos, Quaternion.Euler(0, -180, 0));
         change.name = "kaixin";
         change.transform.parent = transform.FindChild("Anchor_Center");
         change.transform.localPosition = new Vector3(0,-100,0);
@@ -3506,8 +3506,8 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         string path = "Prefabs/effect/change";
-        UnityEngine.Object obj = AssetsManager.Load(path);
-        GameObject change = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
+        GameObject change = (GameObject)Instantiate(prefab);
         change.name = "change";
         if (gameName == "happyrun")
         {
@@ -3531,8 +3531,8 @@ public class FightUIControll : UIBase {
             rolePath = "Prefabs/rolers/role_10006";
         }
         
-        UnityEngine.Object obj1 = AssetsManager.Load(rolePath);
-        GameObject jijia = (GameObject)Instantiate(obj1);
+        UnityEngine.Object rolePrefab = AssetsManager.Load(rolePath);
+        GameObject jijia = (GameObject)Instantiate(rolePrefab);
 
         jijia.name = "jijia";
         jijia.transform.parent = transform.FindChild("Anchor_Center");
