@@ -17,7 +17,7 @@ public class BossFightLost : UIBase
     {
         if (button.name == "ButtonContinue" || button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 }

@@ -22,7 +22,7 @@ public class BossFightWin : UIBase
     {
         if (button.name == "ButtonContinue" || button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 }

@@ -1897,7 +1897,7 @@ public class FightUIControll : UIBase {
             LuaTable guideTable = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable")[0];
             LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", Util.Int(guideTable["qiandao"].ToString()));
 
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 

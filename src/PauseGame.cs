@@ -388,7 +388,7 @@ public class PauseGame : UIBase
         if (buttonIndex == 0)
         {
             PluginUmeng.Event("GKClickLayerNum", "主界面");
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
             // Time is restored after the scene change is requested; replaceScene is called while
             // time is still 0.
             Time.timeScale = 1f;

@@ -228,13 +228,13 @@ public class Settlement : UIBase
     {
         if (button.name == "ButtonBeStrong")
         {
-            SceneController.replaceScene((int)SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         else if (button.name == "ButtonContinue")
         {
             if (m_stage.SType == DataStage.StageType.E_Endless)
             {
-                SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+                SceneController.replaceScene(SceneController.SceneType.E_Game);
             }
             else if (m_stage.SType == DataStage.StageType.E_Stage)
             {
@@ -244,11 +244,11 @@ public class Settlement : UIBase
                 // opening the stage list.
                 if (index == Util.Int(guideTable["jiaocheng"].ToString()))
                 {
-                    SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+                    SceneController.replaceScene(SceneController.SceneType.E_Game);
                 }
                 else
                 {
-                    SceneController.replaceScene((int)SceneController.SceneType.E_Game, "stage/ui_stage");
+                    SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
                 }
                 
             }
@@ -260,7 +260,7 @@ public class Settlement : UIBase
         }
         else if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 

@@ -129,11 +129,11 @@ public class SettlementEndless : UIBase
         if (button.name == "ButtonBeStrong")
         {
             UIHome.bRandRole = false;
-            SceneController.replaceScene(1, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         if (button.name == "ButtonContinue")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
         if (button.name == "ButtonShare")
         {
@@ -141,7 +141,7 @@ public class SettlementEndless : UIBase
         }
         if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 

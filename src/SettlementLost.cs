@@ -114,13 +114,13 @@ public class SettlementLost : UIBase
         if (button.name == "ButtonBeStrong")
         {
             UIHome.bRandRole = false;
-            SceneController.replaceScene(1, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         // Continue and Close both go back to the stage list. The endless screen instead replaces
         // the scene with no panel given.
         if (button.name == "ButtonContinue")
         {
-            SceneController.replaceScene(1, "stage/ui_stage");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
         }
         if (button.name == "ButtonShare")
         {
@@ -128,7 +128,7 @@ public class SettlementLost : UIBase
         }
         if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1, "stage/ui_stage");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
         }
     }
 

@@ -36,7 +36,7 @@ public class UIStageInfo : UIBase
 				// is left early.
 				LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangePower",-1,false);
 				GameAttribute.StageId = stageId;
-				SceneController.replaceScene(2);
+				SceneController.replaceScene(SceneController.SceneType.SCENE_BATTLE);
 
 				PluginUmeng.Event("GKGoNum",stageId.ToString());
 				PluginUmeng.Event("GKClickLayerNum","关卡战斗界面");
