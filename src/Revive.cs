@@ -66,13 +66,13 @@ public class Revive : UIBase
         {
             case "Msg_UIChange":
                 string sourceName = param[0].ToString();
-                string destingationName = param[1].ToString();
+                string destinationName = param[1].ToString();
                 // param[2] is parsed but never used; it still throws if the third argument is
                 // missing or not an integer.
                 int index = int.Parse(param[2].ToString());
                 // This only reacts when the pay screen hands control back to this screen; the
                 // refresh also restarts the countdown.
-                if (sourceName == "ui_pay" && destingationName == "ui_Revive")
+                if (sourceName == "ui_pay" && destinationName == "ui_Revive")
                 {
                     RefreshDiamond();
                 }
@@ -96,7 +96,7 @@ public class Revive : UIBase
     //初始化宝箱
     void InitTrophyNode()
     {
-        int num = FightUIControll.m_instance.GetCoinNum();
+        int coinCount = FightUIControll.m_instance.GetCoinNum();
         int cash = FightUIControll.m_instance.GetDiamondNum();
         // With no diamonds collected, the second trophy is hidden and the first is moved to world
         // x = 0 so the lone trophy sits centred.
@@ -106,7 +106,7 @@ public class Revive : UIBase
             // this name, so both trophy labels must exist and be active.
             GameObject label1 = GameObject.Find("Trophy1Num");
             UILabel coinLabel1 = label1.GetComponent<UILabel>();
-            coinLabel1.text = "x" + num.ToString();
+            coinLabel1.text = "x" + coinCount.ToString();
             m_TrophyNode2.SetActive(false);
             Vector3 pos = new Vector3(0.0f, m_TrophyNode1.transform.position.y, m_TrophyNode1.transform.position.z);
             m_TrophyNode1.transform.position = pos;
@@ -115,7 +115,7 @@ public class Revive : UIBase
         {
             GameObject label1 = GameObject.Find("Trophy1Num");
             UILabel coinLabel1 = label1.GetComponent<UILabel>();
-            coinLabel1.text = "x" + num.ToString();
+            coinLabel1.text = "x" + coinCount.ToString();
             GameObject label2 = GameObject.Find("Trophy2Num");
             UILabel cashLabel2 = label2.GetComponent<UILabel>();
             cashLabel2.text = "x" + cash.ToString();
@@ -180,12 +180,12 @@ public class Revive : UIBase
             // The diamond cost rises by 5 with each revive and is capped at 50. For example, 0
             // revives costs 10, 3 revives costs 25, and 8 or more costs 50. onButtonClick and
             // ReLive repeat this formula, so all three must be kept in step.
-            int num = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
-            if (num > 50) //钻石上限
+            int diamondCost = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
+            if (diamondCost > 50) //钻石上限
             {
-                num = 50;
+                diamondCost = 50;
             }
-            costNum.text = "x" + num.ToString();
+            costNum.text = "x" + diamondCost.ToString();
 
             LuaInterface.LuaTable table = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
             int diamond = Util.Int(table["m_Diamond"]);
@@ -434,8 +434,8 @@ public class Revive : UIBase
     {
         // m_buyIndex is never assigned in this class, so the retry repeats whatever recharge index
         // it holds, which is 0 by default.
-        object[] array = LuaManager.callFunction("xlsdata/ld_recharge", "LuaData_recharge.getValueFieldByIndex", m_buyIndex, "id");
-        int id = Util.Int(array[0]);
+        object[] rechargeId = LuaManager.callFunction("xlsdata/ld_recharge", "LuaData_recharge.getValueFieldByIndex", m_buyIndex, "id");
+        int id = Util.Int(rechargeId[0]);
         IAPPayment.getInstance().Purchase(id, 1, PayCallback);
     }
     public bool RepeatBuyCallback(int index)
@@ -455,16 +455,16 @@ public class Revive : UIBase
     }
     void BuyDiamondSuccess()
     {
-        object[] array = LuaManager.callFunction("xlsdata/ld_recharge", "LuaData_recharge.getValueByIndex", m_buyIndex);
+        object[] rechargeRow = LuaManager.callFunction("xlsdata/ld_recharge", "LuaData_recharge.getValueByIndex", m_buyIndex);
 
         // Fields 2 and 4 of the recharge row are read as the drop id and the price. Only the first
         // drop's number is credited as diamonds.
-        DataDrops dataDrops = new DataDrops(Util.Int(array[2].ToString()));
+        DataDrops dataDrops = new DataDrops(Util.Int(rechargeRow[2].ToString()));
 
         DataDrop dataDrop = dataDrops.getItemAtIndex(0);
         int number = dataDrop.Number;
 
-        int price = Util.Int(array[4].ToString());
+        int price = Util.Int(rechargeRow[4].ToString());
 
         /*
          * 付费点统计
@@ -497,15 +497,15 @@ public class Revive : UIBase
                 LuaInterface.LuaTable table = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
                 int diamond = Util.Int(table["m_Diamond"]);
 
-                int num = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
-                if (num > 50) //钻石上限
+                int diamondCost = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
+                if (diamondCost > 50) //钻石上限
                 {
-                    num = 50;
+                    diamondCost = 50;
                 }
 
                 // When diamonds are short, the countdown stays stopped until GotoPay either leaves
                 // for the shop or restarts it.
-                if (diamond < num)
+                if (diamond < diamondCost)
                 {
                     UIMessagebox.Show("钻石不足,请充值！", string.Empty, string.Empty);
                     UIMessagebox.MessageCallBack cb = new UIMessagebox.MessageCallBack(GotoPay);
@@ -603,10 +603,10 @@ public class Revive : UIBase
         Vector3 worldPos = playerControl.instance.transform.position;
         
         //2.1释放旧的角色
-        GameObject obj = GameObject.Find("Player");
+        GameObject oldPlayer = GameObject.Find("Player");
         // This assumes a scene object named "Player"; the replacement is renamed "Player" so the
         // next baton revive can find it again.
-        GameObject.Destroy(obj.gameObject);
+        GameObject.Destroy(oldPlayer.gameObject);
 
         //2.2生成新的角色
         
@@ -683,12 +683,12 @@ public class Revive : UIBase
     {
         // The cost is read before ReliveCount is incremented, so this charge matches the price
         // shown for the current revive.
-        int num = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
-        if (num > 50) //钻石上限
+        int diamondCost = 10 + GameAttribute.gameAttribute.ReliveCount * 5;
+        if (diamondCost > 50) //钻石上限
         {
-            num = 50;
+            diamondCost = 50;
         }
-        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", -num);
+        LuaManager.callFunction("localdata/localplayerinfo", "LocalPlayerInfo.ChangeDiamond", -diamondCost);
 
         // A diamond revive keeps the current character and only restores HP, unlike a baton
         // revive.
