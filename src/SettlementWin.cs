@@ -367,18 +367,18 @@ public class SettlementWin : UIBase {
 
         // This totals the drop_num of every queued drop for the analytics event. For example,
         // drops of 50 and 100 are reported as coin 150.
-        int t1 = 0;
+        int coinTotal = 0;
         for (int i = 0; i < length; i++)
         {
             object[] result = LuaManager.callFunction("xlsdata/ld_drop", "LuaData_drop.getValueTable", m_dropId[i]);
             LuaTable ld_drop = (LuaTable)result[0];
-            int num = Util.Int(ld_drop["drop_num"]);
-            t1 += num;
+            int dropNum = Util.Int(ld_drop["drop_num"]);
+            coinTotal += dropNum;
                 
         }
         ShowButton();
         PluginUmeng.EventWithAttributes("JBrenwuNum",new []{
-                "coin",t1.ToString(),
+                "coin",coinTotal.ToString(),
                  "name","关卡任务"
 
             });
@@ -396,18 +396,18 @@ public class SettlementWin : UIBase {
         }
         else if (m_missionCount == 2)
         {
-            GameObject complete3Node = GetGameObjectByName("mission3");
-            complete3Node.SetActive(false);
+            GameObject mission3Node = GetGameObjectByName("mission3");
+            mission3Node.SetActive(false);
             initMissionItem(1);
             initMissionItem(2);
         }
         else if (m_missionCount == 1)
         {
-            GameObject complete2 = GetGameObjectByName("mission2");
-            complete2.SetActive(false);
+            GameObject mission2Node = GetGameObjectByName("mission2");
+            mission2Node.SetActive(false);
 
-            GameObject complete3Node = GetGameObjectByName("mission3");
-            complete3Node.SetActive(false);
+            GameObject mission3Node = GetGameObjectByName("mission3");
+            mission3Node.SetActive(false);
             initMissionItem(1);
         }
 
@@ -578,27 +578,27 @@ public class SettlementWin : UIBase {
 
         // The total score is scaled by the bonus and truncated. With a score of 1000 and
         // m_ScoreAdd of 0.25, the label shows 1,250.
-        string ingeger = ((int)((GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore)*(1+m_ScoreAdd))).ToString();
+        string scoreText = ((int)((GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore)*(1+m_ScoreAdd))).ToString();
 
         // Commas are inserted from the leftmost group first, so the offsets measured from the end
         // stay valid. For example, "1234567" becomes "1,234567" and then "1,234,567".
-        if (ingeger.Length > 9)
+        if (scoreText.Length > 9)
         {
-            ingeger = ingeger.Insert(ingeger.Length - 9, ",");
-            ingeger = ingeger.Insert(ingeger.Length - 6, ",");
-            ingeger = ingeger.Insert(ingeger.Length - 3, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 9, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 6, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 3, ",");
 
         }
-        else if (ingeger.Length > 6)
+        else if (scoreText.Length > 6)
         {
-            ingeger = ingeger.Insert(ingeger.Length - 6, ",");
-            ingeger = ingeger.Insert(ingeger.Length - 3, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 6, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 3, ",");
         }
-        else if (ingeger.Length > 3)
+        else if (scoreText.Length > 3)
         {
-            ingeger = ingeger.Insert(ingeger.Length - 3, ",");
+            scoreText = scoreText.Insert(scoreText.Length - 3, ",");
         }
-        integralLabel.text = ingeger;
+        integralLabel.text = scoreText;
 
         //金币
         GameObject coinNode = GetGameObjectByName("Coin");
@@ -606,26 +606,26 @@ public class SettlementWin : UIBase {
         UILabel coinLabel = coinNode.GetComponent<UILabel>();
 
         // The same truncation and grouping as the score, applied to coins with m_coinAdd.
-        string ingeger1 = ((int)(GameAttribute.gameAttribute.Coin * (1+m_coinAdd))).ToString();
+        string coinText = ((int)(GameAttribute.gameAttribute.Coin * (1+m_coinAdd))).ToString();
 
-        if (ingeger1.Length > 9)
+        if (coinText.Length > 9)
         {
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 9, ",");
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 6, ",");
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 3, ",");
+            coinText = coinText.Insert(coinText.Length - 9, ",");
+            coinText = coinText.Insert(coinText.Length - 6, ",");
+            coinText = coinText.Insert(coinText.Length - 3, ",");
 
         }
-        else if (ingeger1.Length > 6)
+        else if (coinText.Length > 6)
         {
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 6, ",");
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 3, ",");
+            coinText = coinText.Insert(coinText.Length - 6, ",");
+            coinText = coinText.Insert(coinText.Length - 3, ",");
         }
-        else if (ingeger1.Length > 3)
+        else if (coinText.Length > 3)
         {
-            ingeger1 = ingeger1.Insert(ingeger1.Length - 3, ",");
+            coinText = coinText.Insert(coinText.Length - 3, ",");
         }
 
-        coinLabel.text = ingeger1;
+        coinLabel.text = coinText;
     }
 
     void initStars() {
@@ -687,8 +687,8 @@ public class SettlementWin : UIBase {
         if (GameAttribute.gameAttribute.isTeachMode)
         {
             LuaTable player = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int m_CurRoleId = Util.Int(player["m_CurRoleId"]);
-            object[] t = LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", m_CurRoleId);
+            int roleId = Util.Int(player["m_CurRoleId"]);
+            object[] t = LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", roleId);
             LuaTable role1 = (LuaTable)t[0];
 
             skillId = Util.Int(role1["skill_1"]);
@@ -705,36 +705,36 @@ public class SettlementWin : UIBase {
 
         if (skill.SType == DataSkill.SkillType.E_Score)
         {
-            m_ScoreAdd += (float)skill.Value;
+            m_ScoreAdd += skill.Value;
         }
         else if (skill.SType == DataSkill.SkillType.E_Coin)
         {
-            m_coinAdd += (float)skill.Value;
+            m_coinAdd += skill.Value;
         }
 
 
         //道具 金元宝
         object[] t1 = LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70030);
-        int value = Util.Int(t1[0]);
-        if (value > 0)
+        int coinItemCount = Util.Int(t1[0]);
+        if (coinItemCount > 0)
         {
             object[] t2 = LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70030);
             LuaTable item = (LuaTable)t2[0];
             float add = Util.Int(item["value"]);
             // The item value is a percent per owned item. With a value of 10 and 2 items owned,
             // 0.2 is added, which is +20%.
-            m_coinAdd += add / 100 * value;
+            m_coinAdd += add / 100 * coinItemCount;
         }
 
         //道具 银元宝
         object[] t1_1 = LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70031);
-        int value1 = Util.Int(t1_1[0]);
-        if (value1 > 0)
+        int scoreItemCount = Util.Int(t1_1[0]);
+        if (scoreItemCount > 0)
         {
             object[] t2 = LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70031);
             LuaTable item = (LuaTable)t2[0];
             float add = Util.Int(item["value"]);
-            m_ScoreAdd += add / 100 * value1;
+            m_ScoreAdd += add / 100 * scoreItemCount;
         }
 
         // With no bonus, the whole row is hidden rather than showing +0%.
@@ -800,14 +800,14 @@ public class SettlementWin : UIBase {
         }
 
         object[] task = LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_MonsterNum");
-        int curMonsterNum = Util.Int(task[0]);
+        int achieveType = Util.Int(task[0]);
 
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", curMonsterNum, GameAttribute.gameAttribute.MonsterNum);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, GameAttribute.gameAttribute.MonsterNum);
 
         task = LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_BossNum");
-        curMonsterNum = Util.Int(task[0]);
+        achieveType = Util.Int(task[0]);
 
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", curMonsterNum, GameAttribute.gameAttribute.BossNum);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, GameAttribute.gameAttribute.BossNum);
     }
 	
 }
