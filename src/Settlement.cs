@@ -179,15 +179,13 @@ public class Settlement : UIBase
             LuaTable playerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
             int maxscore = Util.Int(playerinfo["m_MaxScore"]);
 
-            int maxscore2 = maxscore;
-
             GameObject m_objMaxScore = GetGameObjectByName("MaxScore");
             UILabel maxlabel = m_objMaxScore.GetComponent<UILabel>();
-            maxlabel.text = maxscore2.ToString();
+            maxlabel.text = maxscore.ToString();
 
             // A score equal to the stored best counts as a new best. It is saved through
             // SetMaxScore and reported.
-            if (GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore < maxscore2)
+            if (GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore < maxscore)
             {
                 GameObject m_objBestScore = GetGameObjectByName("BestScore");
                 m_objBestScore.SetActive(false);
@@ -846,21 +844,21 @@ public class Settlement : UIBase
 
     void initBoss()
     {
-        GameObject m_scollView = GetGameObjectByName("BossList");
+        GameObject bossListNode = GetGameObjectByName("BossList");
 
-        TableView m_View = m_scollView.GetComponent<TableView>();
+        TableView bossTable = bossListNode.GetComponent<TableView>();
 
 
         int canCount = FightUIControll.getInstance().GetBossList().Count;
 
         // The cell count is set even when it is zero. The cell callback is attached and the list
         // reloaded only when there is at least one boss.
-        m_View.setCellNumber(canCount);
+        bossTable.setCellNumber(canCount);
 
         if (canCount > 0)
         {
-            m_View.UpdateCell = initBossItem;
-            m_View.Reload();
+            bossTable.UpdateCell = initBossItem;
+            bossTable.Reload();
         }
             
 
@@ -870,10 +868,10 @@ public class Settlement : UIBase
     void initBossItem(int index)
     {
 
-        GameObject m_scollView = GetGameObjectByName("BossList");
-        TableView m_View = m_scollView.GetComponent<TableView>();
+        GameObject bossListNode = GetGameObjectByName("BossList");
+        TableView bossTable = bossListNode.GetComponent<TableView>();
 
-        Transform cell = m_View.getCellAtIndex(index);
+        Transform cell = bossTable.getCellAtIndex(index);
 
         List<BossData> bossList = FightUIControll.getInstance().GetBossList();
 

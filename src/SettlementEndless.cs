@@ -312,19 +312,19 @@ public class SettlementEndless : UIBase
     {
         GameObject monsters = GetGameObjectByName("BossList");
         TableView m_bossList = monsters.GetComponent<TableView>();
-        Transform transform = m_bossList.getCellAtIndex(index);
+        Transform cell = m_bossList.getCellAtIndex(index);
         List<BossData> datalist = FightUIControll.getInstance().GetBossList();
-        DataMonster newmosterdata = new DataMonster(datalist[index].id);
+        DataMonster monsterData = new DataMonster(datalist[index].id);
 
-        Transform bosslevel = transform.FindChild("Boss1Level");
+        Transform bosslevel = cell.FindChild("Boss1Level");
         UILabel bosslevelCom = bosslevel.GetComponent<UILabel>();
         // The label's current text is used as the format string, so this must run only once per
         // cell, or the placeholder is already used up.
         bosslevelCom.text = String.Format(bosslevelCom.text, datalist[index].level);
 
-        Transform boss = transform.FindChild("Boss1Icon");
+        Transform boss = cell.FindChild("Boss1Icon");
         UISprite bossSprite = boss.GetComponent<UISprite>();
-        bossSprite.spriteName = "card" + newmosterdata.ImageId;
+        bossSprite.spriteName = "card" + monsterData.ImageId;
     }
 
     //记录每日任务

@@ -55,12 +55,12 @@ public class SettlementLost : UIBase
             GameObject shareButton = GetGameObjectByName("ButtonShare");
             shareButton.SetActive(false);
 
-            GameObject continueButton = GetGameObjectByName("ButtonBeStrong");
+            GameObject beStrongButton = GetGameObjectByName("ButtonBeStrong");
             string appName = SimpleFramework.AppConst.AppName;
             if (appName == "happyrun")
-                continueButton.transform.localPosition = new Vector3(0, -185, 0);
+                beStrongButton.transform.localPosition = new Vector3(0, -185, 0);
             else if (appName == "doulong")
-                continueButton.transform.localPosition = new Vector3(0, -260, 0);
+                beStrongButton.transform.localPosition = new Vector3(0, -260, 0);
 
         }
     }
