@@ -7,28 +7,28 @@ using UnityEngine;
 /// </summary>
 public class UILoadingLayer : UIBase
 {
-    protected static GameObject m_instatnce = null;
+    protected static GameObject m_instance = null;
 
     public static void show(bool showDesc = false)
     {
-        if (m_instatnce != null)
+        if (m_instance != null)
         {
-            GameObject.DestroyImmediate(m_instatnce.gameObject);
-            m_instatnce = null;
+            GameObject.DestroyImmediate(m_instance.gameObject);
+            m_instance = null;
         }
 		string layerName = "base/ui_loadinglayer";
 		string path = UIController.getUIPath(layerName);
-        UnityEngine.Object label = AssetsManager.Load(path);
-        GameObject gameObject = Instantiate(label) as GameObject;
-        gameObject.name = "ui_loadingLayer";
+        UnityEngine.Object prefab = AssetsManager.Load(path);
+        GameObject layer = Instantiate(prefab) as GameObject;
+        layer.name = "ui_loadingLayer";
         if (showDesc)
         {
-            Transform descTranform = gameObject.transform.FindChild("Anchor_Center/Label_desc");
-            descTranform.gameObject.SetActive(showDesc);
+            Transform descTransform = layer.transform.FindChild("Anchor_Center/Label_desc");
+            descTransform.gameObject.SetActive(showDesc);
             
         }
 
-        m_instatnce = gameObject;
+        m_instance = layer;
     }
 
 	/// <summary>
@@ -36,29 +36,29 @@ public class UILoadingLayer : UIBase
 	/// </summary>
 	public static void ShowMask()
 	{
-		if (m_instatnce != null)
+		if (m_instance != null)
 		{
-			GameObject.DestroyImmediate(m_instatnce.gameObject);
-			m_instatnce = null;
+			GameObject.DestroyImmediate(m_instance.gameObject);
+			m_instance = null;
 		}
 		string layerName = "base/ui_loadinglayer";
 		string path = UIController.getUIPath(layerName);
-		UnityEngine.Object label = AssetsManager.Load(path);
-		GameObject gameObject = Instantiate(label) as GameObject;
-		gameObject.name = "ui_loadingLayer";
-        Transform descTranform = gameObject.transform.FindChild("Anchor_Center");
-        descTranform.gameObject.SetActive(false);
+		UnityEngine.Object prefab = AssetsManager.Load(path);
+		GameObject layer = Instantiate(prefab) as GameObject;
+		layer.name = "ui_loadingLayer";
+        Transform descTransform = layer.transform.FindChild("Anchor_Center");
+        descTransform.gameObject.SetActive(false);
 
-        m_instatnce = gameObject;
+        m_instance = layer;
 	}
     
     
     public static void hide()
     {
-        if (m_instatnce != null)
+        if (m_instance != null)
         {
-            GameObject.DestroyImmediate(m_instatnce);
-            m_instatnce = null;
+            GameObject.DestroyImmediate(m_instance);
+            m_instance = null;
         }
     }
 
@@ -68,6 +68,6 @@ public class UILoadingLayer : UIBase
     /// </summary>
     void OnDestroy()
     {
-        m_instatnce = null;
+        m_instance = null;
     }
 }
