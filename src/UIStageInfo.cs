@@ -72,9 +72,9 @@ public class UIStageInfo : UIBase
 		Transform task2 = transtemp.FindChild ("Sprite_task2");
 		Transform task3 = transtemp.FindChild ("Sprite_task3");
 
-		Transform desceiption1 = transtemp.FindChild ("Sprite_task1/desc1");
-		Transform desceiption2 = transtemp.FindChild ("Sprite_task2/desc2");
-		Transform desceiption3 = transtemp.FindChild ("Sprite_task3/desc3");
+		Transform description1 = transtemp.FindChild ("Sprite_task1/desc1");
+		Transform description2 = transtemp.FindChild ("Sprite_task2/desc2");
+		Transform description3 = transtemp.FindChild ("Sprite_task3/desc3");
 
 		Transform count1 = transtemp.FindChild ("Sprite_task1/count1");
 		Transform count2 = transtemp.FindChild ("Sprite_task2/count2");
@@ -86,7 +86,7 @@ public class UIStageInfo : UIBase
 		// 通关任务
 		if (info.MissionId1 > 0) {
 			DataStageMission mission1 = new DataStageMission (info.MissionId1);
-			desceiption1.GetComponent<UILabel>().text = string.Format("1.{0}",mission1.Name);
+			description1.GetComponent<UILabel>().text = string.Format("1.{0}",mission1.Name);
 			 
 			DataDrops drop1 = new DataDrops(mission1.RewardId);
 			count1.GetComponent<UILabel>().text = drop1.getItemAtIndex(0).Number.ToString();
@@ -96,7 +96,7 @@ public class UIStageInfo : UIBase
 		if (info.MissionId2 > 0) {
 			DataStageMission mission2 = new DataStageMission (info.MissionId2);
 
-			desceiption2.GetComponent<UILabel>().text = string.Format("2.{0}",mission2.Name);
+			description2.GetComponent<UILabel>().text = string.Format("2.{0}",mission2.Name);
 
 			DataDrops drop2 = new DataDrops(mission2.RewardId);
 			count2.GetComponent<UILabel>().text = drop2.getItemAtIndex(0).Number.ToString();
@@ -106,7 +106,7 @@ public class UIStageInfo : UIBase
 		if (info.MissionId3 > 0) {
 			DataStageMission mission3 = new DataStageMission (info.MissionId3);
 
-			desceiption3.GetComponent<UILabel>().text = string.Format("3.{0}",mission3.Name);
+			description3.GetComponent<UILabel>().text = string.Format("3.{0}",mission3.Name);
 
 			DataDrops drop3 = new DataDrops(mission3.RewardId);
 			count3.GetComponent<UILabel>().text = drop3.getItemAtIndex(0).Number.ToString();
