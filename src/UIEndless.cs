@@ -23,8 +23,8 @@ public class UIEndless : UIBase{
 		// Ids[cellIndex].
 		Ids = initDataIds();
 
-         GameObject obj = GameObject.Find("list_item");
-        script = obj.GetComponent<TableView>();
+         GameObject itemList = GameObject.Find("list_item");
+        script = itemList.GetComponent<TableView>();
 
         // The cell count must be set before Reload, or the table builds the wrong number of cells.
         script.setCellNumber(Ids.Count);
@@ -239,7 +239,7 @@ public class UIEndless : UIBase{
         int protoId = LuaManager.getProtoId(protoName);
 
         NetworkManager nMgr = NetworkManager.getInstance();
-        nMgr.SendMessage((int)protoId, data, NetworkCallback);
+        nMgr.SendMessage(protoId, data, NetworkCallback);
     }
 
     //网络请求回调
@@ -399,7 +399,6 @@ public class UIEndless : UIBase{
     private LuaTable getDataById(int id)
     {
         object[] results = LuaManager.callFunction("xlsdata/ld_supple", "LuaData_supple.getValueTable", id);
-        LuaTable localData = (LuaTable)results[0];
-        return localData;
+        return (LuaTable)results[0];
     }
 } 

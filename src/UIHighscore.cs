@@ -47,8 +47,8 @@ public class UIHighscore : UIBase
         // initLayer reads data_highscore, so getData must run first.
         initLayer();
 
-        GameObject obj = GameObject.Find("list_rank");
-        script = obj.GetComponent<TableView>();
+        GameObject rankList = GameObject.Find("list_rank");
+        script = rankList.GetComponent<TableView>();
 
         // The count includes any placeholder row inserted by getData.
         int itemNum = data_highscore.RankList.Count;
@@ -358,7 +358,7 @@ public class UIHighscore : UIBase
         byte[] data = LuaManager.getLuaSendData(protoName);
 
         NetworkManager nMgr = NetworkManager.getInstance();
-        nMgr.SendMessage((int)protoId, data, NetworkCallback);
+        nMgr.SendMessage(protoId, data, NetworkCallback);
     }
 
 
@@ -375,8 +375,8 @@ public class UIHighscore : UIBase
                 bool succeed = Util.Bool(extraTable["succeed"]);
                 if (succeed)
                 {
-                    int severTime = Util.Int(resultTable["time"]);
-                    getReward(severTime);
+                    int serverTime = Util.Int(resultTable["time"]);
+                    getReward(serverTime);
                 }
                 else
                 {
@@ -432,7 +432,7 @@ public class UIHighscore : UIBase
     }
 
 
-    private void getReward(int severTime)
+    private void getReward(int serverTime)
     {
         LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
         int rankreward_state = Util.Int(localInfo["m_rankrewardState"]);
@@ -474,7 +474,7 @@ public class UIHighscore : UIBase
             // The server time is taken as seconds since 1970-01-01 and converted to local time, to
             // match the locally stored claim time.
             DateTime origin = DateTime.Parse(DateTime.Now.ToString("1970-01-01 00:00:00"));
-            origin = origin.AddSeconds(severTime);
+            origin = origin.AddSeconds(serverTime);
             origin = tz2.ToLocalTime(origin);
             TimeSpan now_past = origin - new DateTime(1970, 1, 2, 10, 0, 0);
             long now_time = (long)now_past.TotalSeconds;
