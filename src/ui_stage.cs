@@ -56,8 +56,8 @@ public class UIStage : UIBase
         m_cellInfo = getCellData();
 
         stagesign = GameObject.Find("stagesign").transform;
-        GameObject sgameobj= GameObject.Find("list_stage");
-        script = sgameobj.GetComponent<TableView>();
+        GameObject stageList= GameObject.Find("list_stage");
+        script = stageList.GetComponent<TableView>();
         
         listcount = DataStage.getCountByType(DataStage.StageType.E_Stage);
         // Ceiling division for the number of cells: 23 stages give 23/11 + 1 = 3 cells, and 22
@@ -138,11 +138,11 @@ public class UIStage : UIBase
         if (dragged && m_isDrag)
         {
             
-            float speed = Input.mousePosition.y;
+            float touchY = Input.mousePosition.y;
             // Screen delta divided by 2000: a 200-pixel move shifts the background by 0.1 world
             // units.
-            float roll = (lastTouch - speed) / 2000f;
-            lastTouch = speed;
+            float roll = (lastTouch - touchY) / 2000f;
+            lastTouch = touchY;
             SetPosition(roll);
         }
     }
@@ -290,9 +290,9 @@ public class UIStage : UIBase
         Transform mask1 = cell.FindChild("mask1");
         Transform mask2 = cell.FindChild("mask2");
 
-        LuaTable tableTmp = (LuaTable)data_stage["m_stages"];
+        LuaTable stages = (LuaTable)data_stage["m_stages"];
         // Counts below 20 are raised to 20, so the first two mask thresholds always open.
-        int passStageNum = tableTmp.Count;
+        int passStageNum = stages.Count;
         if (passStageNum <= 20)
         {
             passStageNum = 20;
@@ -331,8 +331,8 @@ public class UIStage : UIBase
         bg2.spriteName = "state_star" + cellrandom2;
 
         List<Transform> nodeList = new List<Transform>();
-        int nDesIndex = m_cellInfo[index].info.Count;
-        for (int i = 0; i < nDesIndex; i++)
+        int nodeCount = m_cellInfo[index].info.Count;
+        for (int i = 0; i < nodeCount; i++)
         {
             nodeList.Add(cell.FindChild("StageNode" + i));
 
@@ -353,7 +353,7 @@ public class UIStage : UIBase
             Transform stagenum = nodeList[i].FindChild("stagenum");
 
             Transform lock_sprite = nodeList[i].FindChild("Sprite_lock");
-            Transform sprite_lock = lock_sprite.FindChild("Label_lockstar");
+            Transform lockStarLabel = lock_sprite.FindChild("Label_lockstar");
 
             // 三种状态 -1,0,1 -1 不存储任何数据，也不进行任何显示，0 表示是关卡未开启的状态，1 表示已经通关的状态
             if (node.state < 0)
@@ -398,7 +398,7 @@ public class UIStage : UIBase
                         //显示lock
                         stagenum.gameObject.SetActive(false);
                         lock_sprite.gameObject.SetActive(true);
-                        sprite_lock.GetComponent<UILabel>().text = node.lockStar.ToString();
+                        lockStarLabel.GetComponent<UILabel>().text = node.lockStar.ToString();
                     }
                 }
                 else if (node.state == 1)
@@ -437,14 +437,14 @@ public class UIStage : UIBase
             lb.text = totalStagenum.ToString();
         }
 
-        if (nDesIndex < UIItemcount)
+        if (nodeCount < UIItemcount)
         {
             // Unused node slots from 10 down to the last filled one are hidden, which only matters
             // in a short final chapter; it assumes the prefab has StageNode0..StageNode10.
-            for (int i = 10; i >= nDesIndex; i--)
+            for (int i = 10; i >= nodeCount; i--)
             {
-                Transform temp = cell.FindChild("StageNode" + i);
-                temp.gameObject.SetActive(false);
+                Transform unusedNode = cell.FindChild("StageNode" + i);
+                unusedNode.gameObject.SetActive(false);
             }
         }
     }
@@ -487,14 +487,12 @@ public class UIStage : UIBase
         if (LocalDataManager.haveKey("LocalStageData"))
         {
             LuaManager.callFunction("localdata/localstagedata", "LocalStageData.readData");
-            LuaTable localStageData = LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
-            return localStageData;
+            return LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
         }
         else
         {
             LuaManager.callFunction("localdata/localstagedata", "LocalStageData.InitData");
-            LuaTable localStageData = LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
-            return localStageData;
+            return LuaManager.Instance["localdata/localstagedata"].getTable("LocalStageData");
         }
     }
 
@@ -502,9 +500,8 @@ public class UIStage : UIBase
     static public int getPassStageNum()
     {
         LuaTable localStageData = getStageData();
-        LuaTable tableTmp = (LuaTable)localStageData["m_stages"];
-        int passStageNum = tableTmp.Count;
-        return passStageNum;
+        LuaTable stages = (LuaTable)localStageData["m_stages"];
+        return stages.Count;
     }
 
     public List<CellInfo> getCellData()
@@ -514,10 +511,10 @@ public class UIStage : UIBase
         // 获得剧情关卡数据
         List<DataStage> stageData = DataStage.initData();
         // 获得开启的关卡数据
-        LuaTable tableTmp = (LuaTable)data_stage["m_stages"];
-        int passStageNum = tableTmp.Count;
+        LuaTable stages = (LuaTable)data_stage["m_stages"];
+        int passStageNum = stages.Count;
         // 如果玩家创建了角色，且进入ui_stage界面，则说明是在最开始的状态，需要将passstage对应的数量减为0
-        if (Util.Int(((LuaTable)tableTmp[1])["m_stageId"]) == -1)
+        if (Util.Int(((LuaTable)stages[1])["m_stageId"]) == -1)
         {
             passStageNum = 0;
         }
@@ -531,7 +528,7 @@ public class UIStage : UIBase
             if (i < passStageNum)
             {
                 node.state = 1;
-                node.Star = Util.Int(((LuaTable)tableTmp[i + 1])["m_stageStar"]);
+                node.Star = Util.Int(((LuaTable)stages[i + 1])["m_stageStar"]);
             }
             else if (i == passStageNum)
             {
@@ -561,7 +558,7 @@ public class UIStage : UIBase
 
         // Cells are ordered by their first stage id, descending, so the highest chapter comes
         // first; UpdateCellDelegate depends on this reversed order.
-        cellData.Sort(delegate(CellInfo cell1, CellInfo cell2) { return (int)((StageInfo)cell2.info[0]).Id - ((StageInfo)cell1.info[0]).Id; });
+        cellData.Sort(delegate(CellInfo cell1, CellInfo cell2) { return ((StageInfo)cell2.info[0]).Id - ((StageInfo)cell1.info[0]).Id; });
 
         return cellData;
     }
