@@ -179,20 +179,20 @@ public class PauseGame : UIBase
                 // The ratio is not clamped here, unlike the daily path; values above target or the
                 // -1 from an unknown type go straight to the slider. A target Value of 0 gives a
                 // float division, infinity or NaN, not an exception.
-                mission1Slider.value = (float)v1/(float)m_missionData1.Value;
+                mission1Slider.value = (float)v1/m_missionData1.Value;
                 percentLabel.text = v1.ToString() + "/" + m_missionData1.Value.ToString();
             
             break;
             case 2:
                 nameLabel.text = m_missionData2.Name; 
                 int v2 = GetMissionValue(m_missionData2.MType,2);
-                mission2Slider.value = (float)v2/(float)m_missionData2.Value;
+                mission2Slider.value = (float)v2/m_missionData2.Value;
                 percentLabel.text = v2.ToString() + "/" + m_missionData2.Value.ToString();
             break;
             case 3:
                 nameLabel.text = m_missionData3.Name;
                 int v3 = GetMissionValue(m_missionData3.MType,3);
-                mission3Slider.value = (float)v3/(float)m_missionData3.Value;
+                mission3Slider.value = (float)v3/m_missionData3.Value;
                 percentLabel.text = v3.ToString() + "/" + m_missionData3.Value.ToString();
             break;
         }
@@ -215,14 +215,14 @@ public class PauseGame : UIBase
 
     private void InitDayMission()
     {
-        // getTaskValue and getCurrentTaskValue both write into the same luaTable, so they must run
+        // getTaskValue and getCurrentTaskValue both write into the same taskData, so they must run
         // before "m_values" is read below; the second pass overrides "value" with stored daily
         // totals plus this run's numbers.
-        LuaTable luaTable = UITask.getTaskData(1);
-		UITask.getTaskValue(luaTable);
-		getCurrentTaskValue(luaTable);
+        LuaTable taskData = UITask.getTaskData(1);
+		UITask.getTaskValue(taskData);
+		getCurrentTaskValue(taskData);
 
-		LuaTable valueTable = (LuaTable)luaTable["m_values"];
+		LuaTable valueTable = (LuaTable)taskData["m_values"];
 		// Lua tables are 1-based, so i runs from 1 to Count, and i doubles as the node index; more
 		// than three entries find no "Mission4Name" node and the null lookup throws.
 		for(int i =1;i<=valueTable.Count;i++)
@@ -233,7 +233,7 @@ public class PauseGame : UIBase
 		}
     }
 
-    private void InitDayMissionNode(int index,string name,int num,int value)
+    private void InitDayMissionNode(int index,string name,int progress,int value)
     {
         string itemStr = "Mission" + index.ToString() + "Name";
         GameObject itemObj = GetGameObjectByName(itemStr);
@@ -244,35 +244,35 @@ public class PauseGame : UIBase
         string percentStr = "missionPercent" + index.ToString();
         GameObject percentObj = GetGameObjectByName(percentStr);
         UILabel percentLabel = percentObj.GetComponent<UILabel>();
-        percentLabel.text = num.ToString() + "/" + value.ToString();
+        percentLabel.text = progress.ToString() + "/" + value.ToString();
 
         switch (index)
         {
             case 1:
                 // Progress at or past the target is shown as a full bar instead of a ratio above
-                // 1; the label still shows the raw "num/value".
-                if (num >= value)
+                // 1; the label still shows the raw "progress/value".
+                if (progress >= value)
                 {
                     mission1Slider.value = 1;
                 }
                 else
-                    mission1Slider.value = (float)num/(float)value;
+                    mission1Slider.value = (float)progress/value;
                 break;
             case 2:
-                if (num >= value)
+                if (progress >= value)
                 {
                     mission2Slider.value = 1;
                 }
                 else
-                    mission2Slider.value = (float)num/(float)value;
+                    mission2Slider.value = (float)progress/value;
                 break;
             case 3:
-                if (num >= value)
+                if (progress >= value)
                 {
                     mission3Slider.value = 1;
                 }
                 else
-                    mission3Slider.value = (float)num/(float)value;
+                    mission3Slider.value = (float)progress/value;
                 break;
             default:
                 break;
