@@ -125,7 +125,7 @@ public class UIGameLoading : MonoBehaviour
 
     // Update is called once per frame
 	void Update () {
-        float percent = (float)m_loadingIndex / (float)m_loadingCount;
+        float percent = (float)m_loadingIndex / m_loadingCount;
 
         //修改读条
         string appName = SimpleFramework.AppConst.AppName;
