@@ -3806,7 +3806,7 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         GameObject teachName = GetGameObjectByName("teachName");
-        UILabel text = teachName.GetComponent<UILabel>();
+        UILabel label = teachName.GetComponent<UILabel>();
 
         GameObject teachArrow = GetGameObjectByName("teachArrow");
 
@@ -3816,7 +3816,7 @@ public class FightUIControll : UIBase {
         switch (direction)
         {
             case TouchDirection.Left:
-                text.text = "向左躲避~";
+                label.text = "向左躲避~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 90);
 
                 tp.duration = 1;
@@ -3825,7 +3825,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Right:
-                text.text = "向右躲避~";
+                label.text = "向右躲避~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, -90);
 
                 tp.duration = 1;
@@ -3834,7 +3834,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Up:
-                text.text = "跳起来~";
+                label.text = "跳起来~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3851,7 +3851,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Down:
-                text.text = "蹲下~";
+                label.text = "蹲下~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 180);
 
                 tp.duration = 1;
@@ -3869,7 +3869,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.JumpToTrain:
-                text.text = "跳上火车！";
+                label.text = "跳上火车！";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3892,13 +3892,13 @@ public class FightUIControll : UIBase {
                 tp.duration = 1;
                 if (gameName == "happyrun")
                 {
-                    text.text = "开心机甲可以二段跳";
+                    label.text = "开心机甲可以二段跳";
                     tp.from = new Vector3(0, -95, 0);
                     tp.to = new Vector3(0, -5, 0);
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "铠甲兽龙可以二段跳";
+                    label.text = "铠甲兽龙可以二段跳";
                     tp.from = new Vector3(40, -95, 0);
                     tp.to = new Vector3(40, -5, 0);
                 }
@@ -3906,7 +3906,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.ContineJump:
-                text.text = "继续跳";
+                label.text = "继续跳";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3931,7 +3931,7 @@ public class FightUIControll : UIBase {
     private void SetAttackNode(TeachState state)
     {
         GameObject teachAttackName = GetGameObjectByName("teachAttackName");
-        UILabel text = teachAttackName.GetComponent<UILabel>();
+        UILabel label = teachAttackName.GetComponent<UILabel>();
         UISprite pic = m_TeachAttackNode.GetComponent<UISprite>();
         string gameName = SimpleFramework.AppConst.AppName;
         switch (state)
@@ -3939,7 +3939,7 @@ public class FightUIControll : UIBase {
             case TeachState.Praise:
                 break;
             case TeachState.Attack:
-                text.text = "有坏蛋！点击屏幕打败它~";
+                label.text = "有坏蛋！点击屏幕打败它~";
                 pic.width = 480;
                 pic.height = 200;
                 GameObject point = GetGameObjectByName("teachPoint");
@@ -3948,11 +3948,11 @@ public class FightUIControll : UIBase {
             case TeachState.CastSkill:
                 if (gameName == "happyrun")
                 {
-                    text.text = "这只怪物好强大，看我的开心铁拳！";
+                    label.text = "这只怪物好强大，看我的开心铁拳！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "这只恐龙好强大，释放必杀技！";
+                    label.text = "这只恐龙好强大，释放必杀技！";
                 }
                 
                 pic.width = 480;
@@ -3961,7 +3961,7 @@ public class FightUIControll : UIBase {
                 point1.transform.localPosition = new Vector3(252, -454, 0);
                 break;
             case TeachState.JijiaAttack:
-                text.text = "点击屏幕快速攻击";
+                label.text = "点击屏幕快速攻击";
                 pic.width = 480;
                 pic.height = 220;
                 GameObject point2 = GetGameObjectByName("teachPoint");
@@ -3970,11 +3970,11 @@ public class FightUIControll : UIBase {
             case TeachState.JijiaSkill:
                 if (gameName == "happyrun")
                 {
-                    text.text = "看我的！开心铁拳—白刃式！";
+                    label.text = "看我的！开心铁拳—白刃式！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "看我的！焰雷喷发！";
+                    label.text = "看我的！焰雷喷发！";
                 }
                 pic.width = 480;
                 pic.height = 200;
@@ -3982,7 +3982,7 @@ public class FightUIControll : UIBase {
                 point3.transform.localPosition = new Vector3(252, -454, 0);
                 break;
             case TeachState.OnceMore:
-                text.text = "再来一次！";
+                label.text = "再来一次！";
                 pic.width = 400;
                 pic.height = 200;
                 GameObject point4 = GetGameObjectByName("teachPoint");
@@ -3997,7 +3997,7 @@ public class FightUIControll : UIBase {
     private void SetTeachTipNode(int index)
     {
         GameObject teachTipName = GetGameObjectByName("teachTipName");
-        UILabel text = teachTipName.GetComponent<UILabel>();
+        UILabel label = teachTipName.GetComponent<UILabel>();
         UISprite pic = m_TeachTipNode.GetComponent<UISprite>();
         string gameName = SimpleFramework.AppConst.AppName;
         switch(index)
@@ -4005,44 +4005,44 @@ public class FightUIControll : UIBase {
             case 0:
                 if (gameName == "happyrun")
                 {
-                    text.text = "欢迎来到星星球！";
+                    label.text = "欢迎来到星星球！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "欢迎来到斗龙圣域！";
+                    label.text = "欢迎来到斗龙圣域！";
                 }
                 
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 1:
-                text.text = "真棒！我们继续前进！";
+                label.text = "真棒！我们继续前进！";
                 pic.width = 500;
                 pic.height = 200;
                 break;
             case 2:
-                text.text = "很好，等等…\n前面是什么？";
+                label.text = "很好，等等…\n前面是什么？";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 3:
-                text.text = "漂亮~ 继续！";
+                label.text = "漂亮~ 继续！";
                 pic.width = 420;
                 pic.height = 200;
                 break;
             case 4:
-                text.text = "厉害~";
+                label.text = "厉害~";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 5:
                 if (gameName == "happyrun")
                 {
-                    text.text = "怪物越来越多了！\n变身机车侠！";
+                    label.text = "怪物越来越多了！\n变身机车侠！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "一大波怪物！\n铠甲兽龙登场！";
+                    label.text = "一大波怪物！\n铠甲兽龙登场！";
                 }
                 
                 pic.width = 500;
@@ -4051,34 +4051,34 @@ public class FightUIControll : UIBase {
             case 6:
                 if (gameName == "happyrun")
                 {
-                    text.text = "机车侠变身！";
+                    label.text = "机车侠变身！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "铠甲兽龙变身！";
+                    label.text = "铠甲兽龙变身！";
                 }
                 
                 pic.width = 400;
                 pic.height = 300;
                 break;
             case 7:
-                text.text = "漂亮！";
+                label.text = "漂亮！";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 8:
-                text.text = "完美！";
+                label.text = "完美！";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 9:
                 if (gameName == "happyrun")
                 {
-                    text.text = "星星球有危险了~\n我要保护它~";
+                    label.text = "星星球有危险了~\n我要保护它~";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "星龙圣域有危险了~\n我要保护它~";
+                    label.text = "星龙圣域有危险了~\n我要保护它~";
                 }
                 
                 pic.width = 500;
@@ -4087,18 +4087,18 @@ public class FightUIControll : UIBase {
             case 10:
                 if (gameName == "happyrun")
                 {
-                    text.text = "到宅博士家休整\n马上出发！";
+                    label.text = "到宅博士家休整\n马上出发！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "到基地修整\n马上出发！";
+                    label.text = "到基地修整\n马上出发！";
                 }
                 
                 pic.width = 500;
                 pic.height = 250;
                 break;
             case 11:
-                text.text = "难度提升";
+                label.text = "难度提升";
                 pic.width = 400;
                 pic.height = 200;
                 break;
