@@ -457,35 +457,35 @@ public class Settlement : UIBase
     {
         string missionlabel = "Mission" + index.ToString() + "Name";
         GameObject objMission = GetGameObjectByName(missionlabel);
-        UILabel username = objMission.GetComponent<UILabel>();
+        UILabel nameLabel = objMission.GetComponent<UILabel>();
 
         string perlabel = "Percent" + index.ToString();
         GameObject objPercent = GetGameObjectByName(perlabel);
-        UILabel userpercent = objPercent.GetComponent<UILabel>();
+        UILabel percentLabel = objPercent.GetComponent<UILabel>();
 
 
         if (index == 1)
         {
-            username.text = "1." + m_mission1.Name;
+            nameLabel.text = "1." + m_mission1.Name;
             // Mission 1 is shown as full with no check, because this is reached only after a stage
             // win.
-            userpercent.text = m_mission1.Value.ToString() + "/" + m_mission1.Value.ToString();
+            percentLabel.text = m_mission1.Value.ToString() + "/" + m_mission1.Value.ToString();
 			m_complete1 = GetGameObjectByName("Complete1");
 			m_complete1.SetActive (false);
 
         }
         else if (index == 2)
         {
-            username.text = "2." + m_mission2.Name;
+            nameLabel.text = "2." + m_mission2.Name;
             if (FightUIControll.getInstance().GetCompleteNum() >= 2)
             {
-                userpercent.text = m_mission2.Value.ToString() + "/" + m_mission2.Value.ToString();
+                percentLabel.text = m_mission2.Value.ToString() + "/" + m_mission2.Value.ToString();
             }
             else
             {
                 // Progress uses the run value for mission 1's type for every slot, so all of a
                 // stage's missions are treated as measuring the same thing.
-                userpercent.text = GetMissionNum().ToString() + "/" + m_mission2.Value.ToString();
+                percentLabel.text = GetMissionNum().ToString() + "/" + m_mission2.Value.ToString();
             }
 			m_complete2 = GetGameObjectByName("Complete2");
 			m_complete2.SetActive (false);
@@ -493,14 +493,14 @@ public class Settlement : UIBase
         }
         else if (index == 3)
         {
-            username.text = "3." + m_mission3.Name;
+            nameLabel.text = "3." + m_mission3.Name;
             if (FightUIControll.getInstance().GetCompleteNum() >= 3)
             {
-                userpercent.text = m_mission3.Value.ToString() + "/" + m_mission3.Value.ToString();
+                percentLabel.text = m_mission3.Value.ToString() + "/" + m_mission3.Value.ToString();
             }
             else
             {
-                userpercent.text = GetMissionNum().ToString() + "/" + m_mission3.Value.ToString();
+                percentLabel.text = GetMissionNum().ToString() + "/" + m_mission3.Value.ToString();
             }
 			m_complete3 = GetGameObjectByName("Complete3");
 			m_complete3.SetActive (false);
@@ -598,8 +598,8 @@ public class Settlement : UIBase
         // StageStarNum is read here as the stars held before this run. SaveDailytask records the
         // new stars through LocalStageData.StagePass, and the chain relies on that value not being
         // visible yet.
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 1)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 1)
         {
             m_dropId.Add(m_mission1.RewardId);
         }
@@ -620,8 +620,8 @@ public class Settlement : UIBase
 
     void ShowMission2Complete()
     {
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 2)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 2)
         {
             m_dropId.Add(m_mission2.RewardId);
         }
@@ -647,8 +647,8 @@ public class Settlement : UIBase
 
     void ShowMission3Complete()
     {
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 3)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 3)
         {
             m_dropId.Add(m_mission3.RewardId);
         }
