@@ -324,12 +324,12 @@ public class UIEndless : UIBase{
 
         Transform icon = bg.FindChild("Sprite/cardhead");
         Transform Sprite_num = bg.FindChild("Sprite/Sprite_num");
-        Transform stageNum = bg.FindChild("Sprite/Sprite_num/Label_num");
+        Transform ownedCountLabel = bg.FindChild("Sprite/Sprite_num/Label_num");
         Transform name = bg.FindChild("text1");
         Transform desc = bg.FindChild("text2");
 
-        Transform icon_diamond = null;
-        Transform text_diamond = null;
+        Transform priceIcon = null;
+        Transform priceLabel = null;
 
 
         string AppName = AppConst.AppName;
@@ -338,13 +338,13 @@ public class UIEndless : UIBase{
         // leaves both price transforms null.
         if (AppName.Equals("happyrun"))
         {
-            icon_diamond = bg.FindChild("Button/Sprite/Sprite_icon");
-            text_diamond = bg.FindChild("Button/Sprite/Label_count");
+            priceIcon = bg.FindChild("Button/Sprite/Sprite_icon");
+            priceLabel = bg.FindChild("Button/Sprite/Label_count");
         }
         else if (AppName.Equals("doulong"))
         {
-            icon_diamond = bg.FindChild("Button/Sprite_icon");
-            text_diamond = bg.FindChild("Button/Label_count");
+            priceIcon = bg.FindChild("Button/Sprite_icon");
+            priceLabel = bg.FindChild("Button/Label_count");
         }
 
         LuaTable dataTable = getDataById(Ids[index]);
@@ -354,11 +354,11 @@ public class UIEndless : UIBase{
         int cur_num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", item_id)[0]);
 
 
-        stageNum.GetComponent<UILabel>().text = cur_num.ToString();
+        ownedCountLabel.GetComponent<UILabel>().text = cur_num.ToString();
         // The name is shown with the pack size, for example "name" with num 3 gives "namex3".
         name.GetComponent<UILabel>().text = dataTable["name"].ToString() + "x" + dataTable["num"].ToString();
         desc.GetComponent<UILabel>().text = dataTable["explain"].ToString();
-        text_diamond.GetComponent<UILabel>().text = dataTable["mom"].ToString();
+        priceLabel.GetComponent<UILabel>().text = dataTable["mom"].ToString();
 
 
 
@@ -367,14 +367,14 @@ public class UIEndless : UIBase{
         if (Util.Int(dataTable["Type"]) == 1)
         {
              //钻石购买
-            UISprite buttonBgSprite = icon_diamond.GetComponent<UISprite>();
-            buttonBgSprite.spriteName = "common_diamond";   
+            UISprite priceIconSprite = priceIcon.GetComponent<UISprite>();
+            priceIconSprite.spriteName = "common_diamond";   
         }
         else if (Util.Int(dataTable["Type"]) == 2)
         {
             //金币购买
-            UISprite buttonBgSprite = icon_diamond.GetComponent<UISprite>();
-            buttonBgSprite.spriteName = "common_coin";
+            UISprite priceIconSprite = priceIcon.GetComponent<UISprite>();
+            priceIconSprite.spriteName = "common_coin";
         }
 
         CardHead.setHead(icon.gameObject, Util.Int(dataTable["itemid"]), false);
