@@ -95,9 +95,9 @@ public class UIStage : UIBase
         switch (msg)
         {
             case "Msg_UIChange":
-                string UIBase_Name = param[0].ToString();
-                string UIName = param[1].ToString();
-                if(UIName != "ui_stage")
+                string sourceName = param[0].ToString();
+                string destinationName = param[1].ToString();
+                if(destinationName != "ui_stage")
                 {
                     m_isSelf = false;
                 }
@@ -315,20 +315,20 @@ public class UIStage : UIBase
 
         // Background art cycles 1..4 across half-cells: chapter 0 uses 1 and 2, chapter 1 uses 3
         // and 4, and chapter 2 uses 1 and 2 again.
-        int cellrandom1 = ((m_cellInfo.Count - index - 1) * 2 + 1) % 4;
-        int cellrandom2 = ((m_cellInfo.Count - index - 1) * 2 + 2) % 4;
-        if (cellrandom1 == 0)
+        int bgArt1 = ((m_cellInfo.Count - index - 1) * 2 + 1) % 4;
+        int bgArt2 = ((m_cellInfo.Count - index - 1) * 2 + 2) % 4;
+        if (bgArt1 == 0)
         {
-            cellrandom1 = 4;
+            bgArt1 = 4;
         }
 
-        if (cellrandom2 == 0)
+        if (bgArt2 == 0)
         {
-            cellrandom2 = 4;
+            bgArt2 = 4;
         }
 
-        bg1.spriteName = "state_star" + cellrandom1;
-        bg2.spriteName = "state_star" + cellrandom2;
+        bg1.spriteName = "state_star" + bgArt1;
+        bg2.spriteName = "state_star" + bgArt2;
 
         List<Transform> nodeList = new List<Transform>();
         int nodeCount = m_cellInfo[index].info.Count;
