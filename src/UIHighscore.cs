@@ -235,11 +235,11 @@ public class UIHighscore : UIBase
         {
             RankData ra = new RankData();
 
-            LuaTable temp = (LuaTable)rank[(object)i];
+            LuaTable rankRow = (LuaTable)rank[(object)i];
 
-            ra.rank = Util.Int(temp["rank"]);
-            ra.name = temp["name"].ToString();
-            ra.score = Util.Int(temp["value"]);
+            ra.rank = Util.Int(rankRow["rank"]);
+            ra.name = rankRow["name"].ToString();
+            ra.score = Util.Int(rankRow["value"]);
 
             hd.RankList.Add(ra);
         }
@@ -299,7 +299,7 @@ public class UIHighscore : UIBase
         {
             return "0";
         }
-        string a = string.Empty;
+        string result = string.Empty;
         var targetNumber = score;
         do
         {
@@ -321,12 +321,12 @@ public class UIHighscore : UIBase
             {
                 str = tempNumber.ToString();
             }
-            a = string.Format("{0},{1}", str, a);
+            result = string.Format("{0},{1}", str, result);
         } while (targetNumber > 0);
         // Every pass appends a trailing comma, and this strips the last one, so 1234567 gives
         // "1,234,567".
-        a = a.Substring(0, a.Length - 1);
-        return a;
+        result = result.Substring(0, result.Length - 1);
+        return result;
     }
 
     //---------------------------------------
