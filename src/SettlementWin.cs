@@ -118,17 +118,17 @@ public class SettlementWin : UIBase {
     /// 初始化掉落ID
     /// </summary>
     void initDropId() {
-        int num = GameAttribute.gameAttribute.StageStarNum;
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
 
-        if (num < 1 && m_missionCount >= 1)
+        if (storedStars < 1 && m_missionCount >= 1)
         {
             m_dropId.Add(m_mission1.RewardId);
         }
-        else if (num < 2 && m_missionCount >= 2)
+        else if (storedStars < 2 && m_missionCount >= 2)
         {
             m_dropId.Add(m_mission2.RewardId);
         }
-        else if (num < 3 && m_missionCount >= 3)
+        else if (storedStars < 3 && m_missionCount >= 3)
         {
             m_dropId.Add(m_mission3.RewardId);
         }
