@@ -63,22 +63,22 @@ public class UIStageInfo : UIBase
 	{
 		DataStage info = new DataStage (stageId);
 
-		Transform transtemp = GameObject.Find ("ui_stageinfo/Anchor_center").transform;
+		Transform anchorCenter = GameObject.Find ("ui_stageinfo/Anchor_center").transform;
 
-		Transform text_stagename = transtemp.FindChild ("Sprite_bg2/text_stageinfo");
-		Transform text_description = transtemp.FindChild ("Sprite/text_desc");
+		Transform text_stagename = anchorCenter.FindChild ("Sprite_bg2/text_stageinfo");
+		Transform text_description = anchorCenter.FindChild ("Sprite/text_desc");
 
-		Transform task1 = transtemp.FindChild ("Sprite_task1");
-		Transform task2 = transtemp.FindChild ("Sprite_task2");
-		Transform task3 = transtemp.FindChild ("Sprite_task3");
+		Transform task1 = anchorCenter.FindChild ("Sprite_task1");
+		Transform task2 = anchorCenter.FindChild ("Sprite_task2");
+		Transform task3 = anchorCenter.FindChild ("Sprite_task3");
 
-		Transform description1 = transtemp.FindChild ("Sprite_task1/desc1");
-		Transform description2 = transtemp.FindChild ("Sprite_task2/desc2");
-		Transform description3 = transtemp.FindChild ("Sprite_task3/desc3");
+		Transform description1 = anchorCenter.FindChild ("Sprite_task1/desc1");
+		Transform description2 = anchorCenter.FindChild ("Sprite_task2/desc2");
+		Transform description3 = anchorCenter.FindChild ("Sprite_task3/desc3");
 
-		Transform count1 = transtemp.FindChild ("Sprite_task1/count1");
-		Transform count2 = transtemp.FindChild ("Sprite_task2/count2");
-		Transform count3 = transtemp.FindChild ("Sprite_task3/count3");
+		Transform count1 = anchorCenter.FindChild ("Sprite_task1/count1");
+		Transform count2 = anchorCenter.FindChild ("Sprite_task2/count2");
+		Transform count3 = anchorCenter.FindChild ("Sprite_task3/count3");
 
 		text_stagename.GetComponent<UILabel> ().text = info.Name;
 		text_description.GetComponent<UILabel> ().text = info.Description;
