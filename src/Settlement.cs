@@ -540,8 +540,8 @@ public class Settlement : UIBase
             // The analytics coin total is the sum of drop_num over every collected drop id. For
             // example, drops of 100 and 200 report "300".
             LuaTable config = (LuaTable)LuaManager.callFunction("xlsdata/ld_drop", "LuaData_drop.getValueTable", m_dropId[i])[0];
-            int num = Util.Int(config["drop_num"]);
-            coinnum += num;
+            int dropNum = Util.Int(config["drop_num"]);
+            coinnum += dropNum;
         }
 
 
