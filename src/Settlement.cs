@@ -179,16 +179,16 @@ public class Settlement : UIBase
             LuaTable playerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
             int maxscore = Util.Int(playerinfo["m_MaxScore"]);
 
-            GameObject m_objMaxScore = GetGameObjectByName("MaxScore");
-            UILabel maxlabel = m_objMaxScore.GetComponent<UILabel>();
+            GameObject maxScoreNode = GetGameObjectByName("MaxScore");
+            UILabel maxlabel = maxScoreNode.GetComponent<UILabel>();
             maxlabel.text = maxscore.ToString();
 
             // A score equal to the stored best counts as a new best. It is saved through
             // SetMaxScore and reported.
             if (GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore < maxscore)
             {
-                GameObject m_objBestScore = GetGameObjectByName("BestScore");
-                m_objBestScore.SetActive(false);
+                GameObject bestScoreNode = GetGameObjectByName("BestScore");
+                bestScoreNode.SetActive(false);
             }
             else//统计土豪最佳
             {

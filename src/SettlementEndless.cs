@@ -264,10 +264,10 @@ public class SettlementEndless : UIBase
         if (m_ScoreAdd > 0)
         {
             m_scoreAddLabel = GetGameObjectByName("ScoreAddNum");
-            UILabel m_scoreAddLabelComponent = m_scoreAddLabel.GetComponent<UILabel>();
+            UILabel scoreAddLabel = m_scoreAddLabel.GetComponent<UILabel>();
             // A bonus fraction of 0.3 shows as "+30%". The float is printed as is, so rounding
             // error can show extra decimals.
-            m_scoreAddLabelComponent.text = "+" + (m_ScoreAdd * 100).ToString() + "%";
+            scoreAddLabel.text = "+" + (m_ScoreAdd * 100).ToString() + "%";
         }
         else
         {
@@ -279,8 +279,8 @@ public class SettlementEndless : UIBase
         if (m_coinAdd > 0)
         {
             m_coinAddLabel = GetGameObjectByName("CoinAddNum");
-            UILabel m_coinAddLabelComponent = m_coinAddLabel.GetComponent<UILabel>();
-            m_coinAddLabelComponent.text = "+" + (m_coinAdd * 100).ToString() + "%";
+            UILabel coinAddLabel = m_coinAddLabel.GetComponent<UILabel>();
+            coinAddLabel.text = "+" + (m_coinAdd * 100).ToString() + "%";
         }
         else
         {
@@ -292,15 +292,15 @@ public class SettlementEndless : UIBase
     private void initBoss()
     {
         GameObject monsters = GetGameObjectByName("BossList");
-        TableView m_bossList = monsters.GetComponent<TableView>();
+        TableView bossTable = monsters.GetComponent<TableView>();
         int currentBossCount = FightUIControll.getInstance().GetBossList().Count;
         // The cell count is set even when it is 0. The cell callback and Reload are set up only
         // when at least one boss was beaten.
-        m_bossList.setCellNumber(currentBossCount);
+        bossTable.setCellNumber(currentBossCount);
         if (currentBossCount > 0)
         {
-            m_bossList.UpdateCell = new TableView.UpdateCellDelegate(initBossItem);
-            m_bossList.Reload();
+            bossTable.UpdateCell = new TableView.UpdateCellDelegate(initBossItem);
+            bossTable.Reload();
         }
     }
 
@@ -311,8 +311,8 @@ public class SettlementEndless : UIBase
     private void initBossItem(int index)
     {
         GameObject monsters = GetGameObjectByName("BossList");
-        TableView m_bossList = monsters.GetComponent<TableView>();
-        Transform cell = m_bossList.getCellAtIndex(index);
+        TableView bossTable = monsters.GetComponent<TableView>();
+        Transform cell = bossTable.getCellAtIndex(index);
         List<BossData> datalist = FightUIControll.getInstance().GetBossList();
         DataMonster monsterData = new DataMonster(datalist[index].id);
 
