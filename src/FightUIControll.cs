@@ -106,9 +106,9 @@ public class FightUIControll : UIBase {
 
     private DataStageMission m_missionData;
 
-    private DataStageMission m_missoionData1;
-    private DataStageMission m_missoionData2;
-    private DataStageMission m_missoionData3;
+    private DataStageMission m_missionData1;
+    private DataStageMission m_missionData2;
+    private DataStageMission m_missionData3;
 
     private bool m_isOver;
     private bool m_isLost;
@@ -173,7 +173,7 @@ public class FightUIControll : UIBase {
     private bool isStartCor;
     private bool teachCastSkill;
     private bool doubleJump;
-    private bool flage = true;
+    private bool teachChangePending = true;
 
     private TouchDirection touchDirection = TouchDirection.NULL;
 
@@ -251,8 +251,8 @@ public class FightUIControll : UIBase {
         }
         else if (gameName == "doulong")
         {
-            LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+            LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
             m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
             int roleImageId = Util.Int(m_role["image"]);
             PlayRoleSound(roleImageId);
@@ -272,8 +272,8 @@ public class FightUIControll : UIBase {
     {
         // This method expects an object named "Player" to exist when the screen starts. The
         // tutorial's Change later replaces it with a new object of the same name.
-        GameObject obj = GameObject.Find("Player");
-        player = obj.GetComponent<playerControl>();
+        GameObject playerObject = GameObject.Find("Player");
+        player = playerObject.GetComponent<playerControl>();
     }
 
     private void initItemPos()
@@ -471,8 +471,8 @@ public class FightUIControll : UIBase {
             return;
         }
         m_grid.gameObject.SetActive(true);
-        Dictionary<int, float> tmp = new Dictionary<int, float>(m_gridData);
-        foreach(KeyValuePair<int,float> data in tmp)
+        Dictionary<int, float> buffsCopy = new Dictionary<int, float>(m_gridData);
+        foreach(KeyValuePair<int,float> data in buffsCopy)
         {
             int id = data.Key;
             float value = data.Value;
@@ -521,9 +521,9 @@ public class FightUIControll : UIBase {
             {
                 if (item != null)
                 {
-                    Transform time = m_grid.transform.FindChild(id.ToString()).FindChild("Seconds");
+                    Transform secondsNode = m_grid.transform.FindChild(id.ToString()).FindChild("Seconds");
 
-                    UILabel timeLabel = time.GetComponent<UILabel>();
+                    UILabel timeLabel = secondsNode.GetComponent<UILabel>();
 
                     timeLabel.text = ((int)value) + "s";
 
@@ -560,8 +560,8 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void UpdateMissionByIndex(int index)
     {
-        int num = m_completeIndex.Count;
-        for (int i = 0; i < num; i++)
+        int completeCount = m_completeIndex.Count;
+        for (int i = 0; i < completeCount; i++)
         {
             if (m_completeIndex[i] == index)
             {
@@ -697,13 +697,13 @@ public class FightUIControll : UIBase {
         switch(missionIndex)
         {
             case 0:
-                missionLabel.text = m_missoionData1.Name;
+                missionLabel.text = m_missionData1.Name;
                 break;
             case 1:
-                missionLabel.text = m_missoionData2.Name;
+                missionLabel.text = m_missionData2.Name;
                 break;
             case 2:
-                missionLabel.text = m_missoionData3.Name;
+                missionLabel.text = m_missionData3.Name;
                 break;
             default:
                 break;
@@ -744,27 +744,27 @@ public class FightUIControll : UIBase {
         int missionId1=Util.Int(m_stage["stagemission_id1"]);
         if (missionId1 != 0)
         {
-            m_missoionData1 = new DataStageMission(missionId1);
-            m_missionType.Add(m_missoionData1.MType);
-            m_missionValue.Add(m_missoionData1.Value);
+            m_missionData1 = new DataStageMission(missionId1);
+            m_missionType.Add(m_missionData1.MType);
+            m_missionValue.Add(m_missionData1.Value);
             m_missionCount = 1;
         }
 
         int missionId2 = Util.Int(m_stage["stagemission_id2"]);
         if (missionId2 != 0)
         {
-            m_missoionData2 = new DataStageMission(missionId2);
-            m_missionType.Add(m_missoionData2.MType);
-            m_missionValue.Add(m_missoionData2.Value);
+            m_missionData2 = new DataStageMission(missionId2);
+            m_missionType.Add(m_missionData2.MType);
+            m_missionValue.Add(m_missionData2.Value);
             m_missionCount = 2;
         }
 
         int missionId3 = Util.Int(m_stage["stagemission_id3"]);
         if (missionId3 != 0)
         {
-            m_missoionData3 = new DataStageMission(missionId3);
-            m_missionType.Add(m_missoionData3.MType);
-            m_missionValue.Add(m_missoionData3.Value);
+            m_missionData3 = new DataStageMission(missionId3);
+            m_missionType.Add(m_missionData3.MType);
+            m_missionValue.Add(m_missionData3.Value);
             m_missionCount = 3;
         }
         
@@ -930,8 +930,8 @@ public class FightUIControll : UIBase {
                 break;
 
             case "Msg_KillMonster":
-                int num = Convert.ToInt32(param[0]);
-                KillMonster(num);
+                int monsterScore = Convert.ToInt32(param[0]);
+                KillMonster(monsterScore);
                 break;
             case "Msg_SaveTrophy":
                 StartCoroutine(UpdateDistance(1.0f));
@@ -965,7 +965,7 @@ public class FightUIControll : UIBase {
                 if (type2 == 2)
                 {
                     Invoke("ShowChangeHardTip", 0.2f);
-                    HideTroyphNode();
+                    HideTrophyNode();
                     SetMoveSpeed();
                 }
                 break;
@@ -1001,8 +1001,8 @@ public class FightUIControll : UIBase {
         if (changeScene)
         {
             string path = "Prefabs/effect/zhuanchuang";
-            UnityEngine.Object obj = AssetsManager.Load(path);
-            GameObject m_zhuanchuang = Instantiate(obj) as GameObject;
+            UnityEngine.Object prefab = AssetsManager.Load(path);
+            GameObject m_zhuanchuang = Instantiate(prefab) as GameObject;
             m_zhuanchuang.transform.parent = transform.FindChild("Anchor_Center");
             m_zhuanchuang.transform.localPosition = new Vector3(0, 0, -100);
 
@@ -1029,7 +1029,7 @@ public class FightUIControll : UIBase {
 
         return false;
     }
-    private void HideTroyphNode()
+    private void HideTrophyNode()
     {
         m_trophyBox.SetActive(false);
         m_saveTrophyNode.SetActive(false);
@@ -1130,8 +1130,8 @@ public class FightUIControll : UIBase {
         m_achievement = GetGameObjectByName("Achievement");
         m_achievement.SetActive(false);
 
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
         m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
 
         m_missionNode = GetGameObjectByName("MissionNode");
@@ -1488,11 +1488,11 @@ public class FightUIControll : UIBase {
             case 4:
                 //按百分比恢复生命值
                 player.PlayEffect("HP",1.5f);
-                LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-                int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
-                LuaTable m_role = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId)[0];
-                int m_skill2Id = Util.Int(m_role["m_Skill2"]);
-                LuaTable skill = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", m_skill2Id)[0];
+                LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+                int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
+                LuaTable curRole = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId)[0];
+                int skill2Id = Util.Int(curRole["m_Skill2"]);
+                LuaTable skill = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", skill2Id)[0];
                 float value = Util.Float(skill["value"]);
                 // The heal is MaxRoleHp × value, truncated to int. For example, 1000 × 0.15 adds
                 // 150. UpdateHp then caps HP at the max.
@@ -1503,15 +1503,15 @@ public class FightUIControll : UIBase {
                 StartCoroutine("SecondSkillCD");
                 break;
             case 5:
-                LuaTable m_LocalInfo1 = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-                int curRoleId1 = Util.Int(m_LocalInfo1["m_CurRoleId"]);
-                LuaTable m_role1 = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId1)[0];
-                int m_skill2Id1 = Util.Int(m_role1["m_Skill2"]);
-                LuaTable skill1 = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", m_skill2Id1)[0];
+                LuaTable localInfo1 = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+                int curRoleId1 = Util.Int(localInfo1["m_CurRoleId"]);
+                LuaTable curRole1 = (LuaTable)LuaManager.callFunction("localdata/localrolelist", "LocalRoleList.getCurRole", curRoleId1)[0];
+                int skill2Id1 = Util.Int(curRole1["m_Skill2"]);
+                LuaTable skill1 = (LuaTable)LuaManager.callFunction("xlsdata/ld_skill", "LuaData_skill.getValueTable", skill2Id1)[0];
                 int range = Util.Int(skill1["value"]);
                 player.Magnet(range);
                 player.PlayEffect("magnet",range);
-                Invoke("StartSecondCD", (float)range);
+                Invoke("StartSecondCD", range);
                 break;
             default:
                 break;
@@ -1572,8 +1572,8 @@ public class FightUIControll : UIBase {
         }
         else
         {
-            LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-            int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
+            LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+            int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
             m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
         }
 
@@ -1604,7 +1604,7 @@ public class FightUIControll : UIBase {
 			if (m_skill1LeftCD > 0)
 			{
 				m_skill1LeftCD -= Time.deltaTime;
-				m_cover1.fillAmount = (float)m_skill1LeftCD / m_skill1CDTime;
+				m_cover1.fillAmount = m_skill1LeftCD / m_skill1CDTime;
 			}
 			else
 			{
@@ -1619,7 +1619,7 @@ public class FightUIControll : UIBase {
             if (m_ItemHPLeftCD > 0)
             {
                 m_ItemHPLeftCD -= Time.deltaTime;
-                m_ItemHPCover.fillAmount = (float)m_ItemHPLeftCD / m_ItemHPCDTime;
+                m_ItemHPCover.fillAmount = m_ItemHPLeftCD / m_ItemHPCDTime;
             }
             else
             {
@@ -1633,7 +1633,7 @@ public class FightUIControll : UIBase {
             if (m_ItemSprintLeftCD > 0)
             {
                 m_ItemSprintLeftCD -= Time.deltaTime;
-                m_ItemSprintCover.fillAmount = (float)m_ItemSprintLeftCD / m_ItemSprintCDTime;
+                m_ItemSprintCover.fillAmount = m_ItemSprintLeftCD / m_ItemSprintCDTime;
             }
             else
             {
@@ -1646,7 +1646,7 @@ public class FightUIControll : UIBase {
             if (m_ItemShieldLeftCD > 0)
             {
                 m_ItemShieldLeftCD -= Time.deltaTime;
-                m_ItemShieldCover.fillAmount = (float)m_ItemShieldLeftCD / m_ItemShieldCDTime;
+                m_ItemShieldCover.fillAmount = m_ItemShieldLeftCD / m_ItemShieldCDTime;
             }
             else
             {
@@ -1659,7 +1659,7 @@ public class FightUIControll : UIBase {
             if (m_ItemSuperBombLeftCD > 0)
             {
                 m_ItemSuperBombLeftCD -= Time.deltaTime;
-                m_ItemSuperBombCover.fillAmount = (float)m_ItemSuperBombLeftCD / m_ItemSuperBombCDTime;
+                m_ItemSuperBombCover.fillAmount = m_ItemSuperBombLeftCD / m_ItemSuperBombCDTime;
             }
             else
             {
@@ -1781,8 +1781,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70006)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemHPIsReady)
                 {
@@ -1805,8 +1805,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70010)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70010)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemSprintIsReady)
                 {
@@ -1826,8 +1826,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70022)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70022)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemShieldIsReady)
                 {
@@ -1843,8 +1843,8 @@ public class FightUIControll : UIBase {
             {
                 return;
             }
-            int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70011)[0]);
-            if (num > 0)
+            int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70011)[0]);
+            if (itemCount > 0)
             {
                 if (m_ItemSuperBombIsReady)
                 {
@@ -1891,13 +1891,13 @@ public class FightUIControll : UIBase {
             // the guide index to the "qiandao" entry.
             Time.timeScale = 1;
 
-            LuaTable m_LocalGuide = LuaManager.Instance["localdata/localguideinfo"].getTable("LocalGuideInfo");
-            m_LocalGuide["m_isGuide"] = "-1";
+            LuaTable localGuide = LuaManager.Instance["localdata/localguideinfo"].getTable("LocalGuideInfo");
+            localGuide["m_isGuide"] = "-1";
             LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.Save");
-            LuaTable m_GuideTable = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable")[0];
-            LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", Util.Int(m_GuideTable["qiandao"].ToString()));
+            LuaTable guideTable = (LuaTable)LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.getGuideTable")[0];
+            LuaManager.callFunction("localdata/localguideinfo", "LocalGuideInfo.setGuideIndex", Util.Int(guideTable["qiandao"].ToString()));
 
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 
@@ -1931,11 +1931,11 @@ public class FightUIControll : UIBase {
         LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_hpCount", 1);
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_HpUseCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_HpUseCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("HP药剂", 1);
 		PluginUmeng.Event("DJuseNum", "HP药剂");
@@ -1962,11 +1962,11 @@ public class FightUIControll : UIBase {
         LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_sprintCount", 1);
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_SprintCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_SprintCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("全力冲刺", 1);
 		PluginUmeng.Event("DJuseNum", "全力冲刺");
@@ -1989,11 +1989,11 @@ public class FightUIControll : UIBase {
             LuaManager.callFunction("localdata/localdailytask", "LocalDailyTask.setValue", "m_itemUseCount", 1);
         }
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
-        num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_ShieldCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_ShieldCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("护盾", 1);
 		PluginUmeng.Event("DJuseNum", "护盾");
@@ -2016,8 +2016,8 @@ public class FightUIControll : UIBase {
         }
 
         //记录成就
-        int num = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
-        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", num, 1);
+        int achieveType = Util.Int(LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.AchieveType", "E_UseItemCount")[0]);
+        LuaManager.callFunction("localdata/localachievementdata", "LocalAchievementData.addValue", achieveType, 1);
 
         PluginUmeng.Use("超人炸弹", 1);
 		PluginUmeng.Event("DJuseNum", "超人炸弹");
@@ -2359,9 +2359,9 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void UpdateStage(int index, int count)
     {
-        float num = (float)index / (float)(count+2);
+        float progress = (float)index / (count+2);
 
-        StartCoroutine(UpdateDistance(num));
+        StartCoroutine(UpdateDistance(progress));
     }
 
     /// <summary>
@@ -2408,11 +2408,11 @@ public class FightUIControll : UIBase {
     void PlaySaveTrophyEffect()
     {
         string path = "Prefabs/effect/SetmentGlod";
-        UnityEngine.Object obj = AssetsManager.Load(path);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
 
-        if (obj)
+        if (prefab)
         {
-            GameObject effect = (GameObject)Instantiate(obj);
+            GameObject effect = (GameObject)Instantiate(prefab);
             effect.transform.parent = transform.FindChild("Anchor_Center");
             effect.transform.localPosition = Vector3.zero;
             effect.transform.localScale = new Vector3(1, 1, 1);
@@ -2541,18 +2541,18 @@ public class FightUIControll : UIBase {
 	/// </summary>
 	private void InitAttackCDTime()
 	{
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
-        int curRoleId = Util.Int(m_LocalInfo["m_CurRoleId"]);
-        LuaTable m_role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
-		float value = Util.Float(m_role["atkrate"]);
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        int curRoleId = Util.Int(localInfo["m_CurRoleId"]);
+        LuaTable role = (LuaTable)LuaManager.callFunction("xlsdata/ld_role", "LuaData_role.getValueTable", curRoleId)[0];
+		float value = Util.Float(role["atkrate"]);
 		m_attackCDTime = value;
 		
-		int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70032)[0]);
-		if (num > 0)
+		int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70032)[0]);
+		if (itemCount > 0)
 		{
 			LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70032)[0];
 			int item_value = Util.Int(item["value"]);
-			m_attackCDTime = m_attackCDTime * (1 - (item_value / 100f * num));
+			m_attackCDTime = m_attackCDTime * (1 - (item_value / 100f * itemCount));
 			if (m_attackCDTime < 0)
 			{
 				m_attackCDTime = 0;
@@ -2565,8 +2565,8 @@ public class FightUIControll : UIBase {
 	/// </summary>
 	public void CheckAndOpenAttack()
 	{
-		int num = Util.Int(m_stage["Pattern"]);
-		if (num == 1)
+		int pattern = Util.Int(m_stage["Pattern"]);
+		if (pattern == 1)
 		{
 			SetAttackEnable(false);
             SetCastSkillEnable(false);
@@ -2587,8 +2587,8 @@ public class FightUIControll : UIBase {
 		if (enable)
 		{
 			//检查是不是解锁
-			int num = Util.Int(m_stage["Pattern"]);
-			if (num != 1)
+			int pattern = Util.Int(m_stage["Pattern"]);
+			if (pattern != 1)
 			{
 				m_enableattack = enable;
 				InitAttackCDTime();
@@ -2607,8 +2607,8 @@ public class FightUIControll : UIBase {
     /// </summary>
     public void SetCastSkillEnable(bool enable)
     {
-        int num = Util.Int(m_stage["Pattern"]);
-        if (num != 1)
+        int pattern = Util.Int(m_stage["Pattern"]);
+        if (pattern != 1)
         {
             m_enableCastSkill = enable;
         }
@@ -2827,16 +2827,16 @@ public class FightUIControll : UIBase {
     /// </summary>
     private void SetScoreAdd()
     {
-        int num = (int)(m_scoreAdd * 100);
-        if (num > 0)
+        int percent = (int)(m_scoreAdd * 100);
+        if (percent > 0)
         {
             m_scoreAddLabel.SetActive(true);
 
 
             UILabel scoreAddLabel = m_scoreAddLabel.GetComponent<UILabel>();
             scoreAddLabel.effectStyle = UILabel.Effect.Outline;
-            scoreAddLabel.text = "+" + num + "%";
-            switch (num)
+            scoreAddLabel.text = "+" + percent + "%";
+            switch (percent)
             {
                 case 20:
                     scoreAddLabel.color = new Color(137.0f / 255.0f, 1, 53.0f / 255.0f);
@@ -2878,10 +2878,10 @@ public class FightUIControll : UIBase {
 
     /// <summary>
     /// Any kill within 3 s of the previous one extends the combo. The timer restarts at 3 s each
-    /// time, and the combo multiplier applies to this kill's score. For example, num 100 at a +40%
+    /// time, and the combo multiplier applies to this kill's score. For example, score 100 at a +40%
     /// bonus adds 140 to OtherScore.
     /// </summary>
-    private void KillMonster(int num,bool SpecificMonster = false)
+    private void KillMonster(int score,bool SpecificMonster = false)
     {
 
         if (m_isCombo)
@@ -2914,7 +2914,7 @@ public class FightUIControll : UIBase {
         }
 
         GameAttribute.gameAttribute.MonsterNum++;
-        GameAttribute.gameAttribute.OtherScore += (int)(num * (1 + m_scoreAdd));
+        GameAttribute.gameAttribute.OtherScore += (int)(score * (1 + m_scoreAdd));
     }
 
     /// <summary>
@@ -2986,8 +2986,8 @@ public class FightUIControll : UIBase {
     private void PlayerSmoke()
     {
 
-        UnityEngine.Object obj = AssetsManager.Load("Prefabs/effect/smoke");
-        GameObject smoke = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load("Prefabs/effect/smoke");
+        GameObject smoke = (GameObject)Instantiate(prefab);
 
     }
 
@@ -3239,9 +3239,9 @@ public class FightUIControll : UIBase {
             {
                 // The transformation step uses its own one-shot flag instead of isStartCor, so it
                 // can never run twice, even after leaving and re-entering the window.
-                if (flage)
+                if (teachChangePending)
                 {
-                    flage = false;
+                    teachChangePending = false;
                     m_TeachTipNode.SetActive(true);
                     SetTeachTipNode(5);
                     GameAttribute.gameAttribute.moveSpeed = 0;
@@ -3401,7 +3401,7 @@ public class FightUIControll : UIBase {
         Vector3 currentpos = playerControl.instance.transform.position;
         GameObject oldPlayer = GameObject.Find("Player");
         Destroy(oldPlayer.gameObject);
-        LuaTable m_LocalInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
+        LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
 
         string gameName = SimpleFramework.AppConst.AppName;
 
@@ -3420,8 +3420,8 @@ public class FightUIControll : UIBase {
 
         int roleImageId = Util.Int(m_role["image"]);
         string path="Prefabs/player/player_"+roleImageId;
-        UnityEngine.Object obj = AssetsManager.Load(path);
-        GameObject newPlayer = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
+        GameObject newPlayer = (GameObject)Instantiate(prefab);
         newPlayer.name = "Player";
 
         // The camera and this screen's player reference have to point at the new object, or they
@@ -3431,12 +3431,12 @@ public class FightUIControll : UIBase {
 
         ResetSkill();
         GameAttribute.gameAttribute.MaxRoleHp = Util.Int(m_role["HP"]);
-        int num = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
-        if (num > 0)
+        int itemCount = Util.Int(LuaManager.callFunction("localdata/localitemlist", "LocalItemList.getItemNum", 70033)[0]);
+        if (itemCount > 0)
         {
             LuaTable item = (LuaTable)LuaManager.callFunction("xlsdata/ld_item", "LuaData_item.getValueTable", 70033)[0];
             int item_value = Util.Int(item["value"]);
-            GameAttribute.gameAttribute.MaxRoleHp = (int)(GameAttribute.gameAttribute.MaxRoleHp * (1 + item_value / 100f * num));
+            GameAttribute.gameAttribute.MaxRoleHp = (int)(GameAttribute.gameAttribute.MaxRoleHp * (1 + item_value / 100f * itemCount));
         }
 
         GameAttribute.gameAttribute.CurRoleHP = GameAttribute.gameAttribute.MaxRoleHp;
@@ -3472,7 +3472,7 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         string path = "Prefabs/effect/Change the background light";
-        UnityEngine.Object obj = AssetsManager.Load(path);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
         Vector3 pos=Vector3.zero;
         if (gameName == "happyrun")
         {
@@ -3483,12 +3483,12 @@ public class FightUIControll : UIBase {
             pos = new Vector3(player.transform.position.x, player.transform.position.y + 5, player.transform.position.z - 6);
         }
         
-        GameObject backEffect = (GameObject)Instantiate(obj, pos, Quaternion.Euler(90, 0, 0));
+        GameObject backEffect = (GameObject)Instantiate(prefab, pos, Quaternion.Euler(90, 0, 0));
         backEffect.name = "backEffect";
 
         string rolePath="Prefabs/rolers/role_10000";
-        UnityEngine.Object obj1 = AssetsManager.Load(rolePath);
-        GameObject change = (GameObject)Instantiate(obj1, pos, Quaternion.Euler(0, -180, 0));
+        UnityEngine.Object rolePrefab = AssetsManager.Load(rolePath);
+        GameObject change = (GameObject)Instantiate(rolePrefab, pos, Quaternion.Euler(0, -180, 0));
         change.name = "kaixin";
         change.transform.parent = transform.FindChild("Anchor_Center");
         change.transform.localPosition = new Vector3(0,-100,0);
@@ -3506,8 +3506,8 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         string path = "Prefabs/effect/change";
-        UnityEngine.Object obj = AssetsManager.Load(path);
-        GameObject change = (GameObject)Instantiate(obj);
+        UnityEngine.Object prefab = AssetsManager.Load(path);
+        GameObject change = (GameObject)Instantiate(prefab);
         change.name = "change";
         if (gameName == "happyrun")
         {
@@ -3531,8 +3531,8 @@ public class FightUIControll : UIBase {
             rolePath = "Prefabs/rolers/role_10006";
         }
         
-        UnityEngine.Object obj1 = AssetsManager.Load(rolePath);
-        GameObject jijia = (GameObject)Instantiate(obj1);
+        UnityEngine.Object rolePrefab = AssetsManager.Load(rolePath);
+        GameObject jijia = (GameObject)Instantiate(rolePrefab);
 
         jijia.name = "jijia";
         jijia.transform.parent = transform.FindChild("Anchor_Center");
@@ -3603,7 +3603,7 @@ public class FightUIControll : UIBase {
         while (loop)
         {
             DirectionAngleInput();
-			if ((int)touchDirection == (int)TouchDirection.Left)
+			if (touchDirection == TouchDirection.Left)
 			{
                 player.directInput = playerControl.DirectionInput.Left;
 				m_TeachNode.SetActive(false);
@@ -3806,7 +3806,7 @@ public class FightUIControll : UIBase {
     {
         string gameName = SimpleFramework.AppConst.AppName;
         GameObject teachName = GetGameObjectByName("teachName");
-        UILabel text = teachName.GetComponent<UILabel>();
+        UILabel label = teachName.GetComponent<UILabel>();
 
         GameObject teachArrow = GetGameObjectByName("teachArrow");
 
@@ -3816,7 +3816,7 @@ public class FightUIControll : UIBase {
         switch (direction)
         {
             case TouchDirection.Left:
-                text.text = "向左躲避~";
+                label.text = "向左躲避~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 90);
 
                 tp.duration = 1;
@@ -3825,7 +3825,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Right:
-                text.text = "向右躲避~";
+                label.text = "向右躲避~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, -90);
 
                 tp.duration = 1;
@@ -3834,7 +3834,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Up:
-                text.text = "跳起来~";
+                label.text = "跳起来~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3851,7 +3851,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.Down:
-                text.text = "蹲下~";
+                label.text = "蹲下~";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 180);
 
                 tp.duration = 1;
@@ -3869,7 +3869,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.JumpToTrain:
-                text.text = "跳上火车！";
+                label.text = "跳上火车！";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3892,13 +3892,13 @@ public class FightUIControll : UIBase {
                 tp.duration = 1;
                 if (gameName == "happyrun")
                 {
-                    text.text = "开心机甲可以二段跳";
+                    label.text = "开心机甲可以二段跳";
                     tp.from = new Vector3(0, -95, 0);
                     tp.to = new Vector3(0, -5, 0);
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "铠甲兽龙可以二段跳";
+                    label.text = "铠甲兽龙可以二段跳";
                     tp.from = new Vector3(40, -95, 0);
                     tp.to = new Vector3(40, -5, 0);
                 }
@@ -3906,7 +3906,7 @@ public class FightUIControll : UIBase {
                 tp.enabled = true;
                 break;
             case TouchDirection.ContineJump:
-                text.text = "继续跳";
+                label.text = "继续跳";
                 teachArrow.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 tp.duration = 1;
@@ -3931,7 +3931,7 @@ public class FightUIControll : UIBase {
     private void SetAttackNode(TeachState state)
     {
         GameObject teachAttackName = GetGameObjectByName("teachAttackName");
-        UILabel text = teachAttackName.GetComponent<UILabel>();
+        UILabel label = teachAttackName.GetComponent<UILabel>();
         UISprite pic = m_TeachAttackNode.GetComponent<UISprite>();
         string gameName = SimpleFramework.AppConst.AppName;
         switch (state)
@@ -3939,7 +3939,7 @@ public class FightUIControll : UIBase {
             case TeachState.Praise:
                 break;
             case TeachState.Attack:
-                text.text = "有坏蛋！点击屏幕打败它~";
+                label.text = "有坏蛋！点击屏幕打败它~";
                 pic.width = 480;
                 pic.height = 200;
                 GameObject point = GetGameObjectByName("teachPoint");
@@ -3948,11 +3948,11 @@ public class FightUIControll : UIBase {
             case TeachState.CastSkill:
                 if (gameName == "happyrun")
                 {
-                    text.text = "这只怪物好强大，看我的开心铁拳！";
+                    label.text = "这只怪物好强大，看我的开心铁拳！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "这只恐龙好强大，释放必杀技！";
+                    label.text = "这只恐龙好强大，释放必杀技！";
                 }
                 
                 pic.width = 480;
@@ -3961,7 +3961,7 @@ public class FightUIControll : UIBase {
                 point1.transform.localPosition = new Vector3(252, -454, 0);
                 break;
             case TeachState.JijiaAttack:
-                text.text = "点击屏幕快速攻击";
+                label.text = "点击屏幕快速攻击";
                 pic.width = 480;
                 pic.height = 220;
                 GameObject point2 = GetGameObjectByName("teachPoint");
@@ -3970,11 +3970,11 @@ public class FightUIControll : UIBase {
             case TeachState.JijiaSkill:
                 if (gameName == "happyrun")
                 {
-                    text.text = "看我的！开心铁拳—白刃式！";
+                    label.text = "看我的！开心铁拳—白刃式！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "看我的！焰雷喷发！";
+                    label.text = "看我的！焰雷喷发！";
                 }
                 pic.width = 480;
                 pic.height = 200;
@@ -3982,7 +3982,7 @@ public class FightUIControll : UIBase {
                 point3.transform.localPosition = new Vector3(252, -454, 0);
                 break;
             case TeachState.OnceMore:
-                text.text = "再来一次！";
+                label.text = "再来一次！";
                 pic.width = 400;
                 pic.height = 200;
                 GameObject point4 = GetGameObjectByName("teachPoint");
@@ -3997,7 +3997,7 @@ public class FightUIControll : UIBase {
     private void SetTeachTipNode(int index)
     {
         GameObject teachTipName = GetGameObjectByName("teachTipName");
-        UILabel text = teachTipName.GetComponent<UILabel>();
+        UILabel label = teachTipName.GetComponent<UILabel>();
         UISprite pic = m_TeachTipNode.GetComponent<UISprite>();
         string gameName = SimpleFramework.AppConst.AppName;
         switch(index)
@@ -4005,44 +4005,44 @@ public class FightUIControll : UIBase {
             case 0:
                 if (gameName == "happyrun")
                 {
-                    text.text = "欢迎来到星星球！";
+                    label.text = "欢迎来到星星球！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "欢迎来到斗龙圣域！";
+                    label.text = "欢迎来到斗龙圣域！";
                 }
                 
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 1:
-                text.text = "真棒！我们继续前进！";
+                label.text = "真棒！我们继续前进！";
                 pic.width = 500;
                 pic.height = 200;
                 break;
             case 2:
-                text.text = "很好，等等…\n前面是什么？";
+                label.text = "很好，等等…\n前面是什么？";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 3:
-                text.text = "漂亮~ 继续！";
+                label.text = "漂亮~ 继续！";
                 pic.width = 420;
                 pic.height = 200;
                 break;
             case 4:
-                text.text = "厉害~";
+                label.text = "厉害~";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 5:
                 if (gameName == "happyrun")
                 {
-                    text.text = "怪物越来越多了！\n变身机车侠！";
+                    label.text = "怪物越来越多了！\n变身机车侠！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "一大波怪物！\n铠甲兽龙登场！";
+                    label.text = "一大波怪物！\n铠甲兽龙登场！";
                 }
                 
                 pic.width = 500;
@@ -4051,34 +4051,34 @@ public class FightUIControll : UIBase {
             case 6:
                 if (gameName == "happyrun")
                 {
-                    text.text = "机车侠变身！";
+                    label.text = "机车侠变身！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "铠甲兽龙变身！";
+                    label.text = "铠甲兽龙变身！";
                 }
                 
                 pic.width = 400;
                 pic.height = 300;
                 break;
             case 7:
-                text.text = "漂亮！";
+                label.text = "漂亮！";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 8:
-                text.text = "完美！";
+                label.text = "完美！";
                 pic.width = 400;
                 pic.height = 200;
                 break;
             case 9:
                 if (gameName == "happyrun")
                 {
-                    text.text = "星星球有危险了~\n我要保护它~";
+                    label.text = "星星球有危险了~\n我要保护它~";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "星龙圣域有危险了~\n我要保护它~";
+                    label.text = "星龙圣域有危险了~\n我要保护它~";
                 }
                 
                 pic.width = 500;
@@ -4087,18 +4087,18 @@ public class FightUIControll : UIBase {
             case 10:
                 if (gameName == "happyrun")
                 {
-                    text.text = "到宅博士家休整\n马上出发！";
+                    label.text = "到宅博士家休整\n马上出发！";
                 }
                 else if (gameName == "doulong")
                 {
-                    text.text = "到基地修整\n马上出发！";
+                    label.text = "到基地修整\n马上出发！";
                 }
                 
                 pic.width = 500;
                 pic.height = 250;
                 break;
             case 11:
-                text.text = "难度提升";
+                label.text = "难度提升";
                 pic.width = 400;
                 pic.height = 200;
                 break;

@@ -179,18 +179,16 @@ public class Settlement : UIBase
             LuaTable playerinfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
             int maxscore = Util.Int(playerinfo["m_MaxScore"]);
 
-            int maxscore2 = maxscore;
-
-            GameObject m_objMaxScore = GetGameObjectByName("MaxScore");
-            UILabel maxlabel = m_objMaxScore.GetComponent<UILabel>();
-            maxlabel.text = maxscore2.ToString();
+            GameObject maxScoreNode = GetGameObjectByName("MaxScore");
+            UILabel maxlabel = maxScoreNode.GetComponent<UILabel>();
+            maxlabel.text = maxscore.ToString();
 
             // A score equal to the stored best counts as a new best. It is saved through
             // SetMaxScore and reported.
-            if (GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore < maxscore2)
+            if (GameAttribute.gameAttribute.RunScore + GameAttribute.gameAttribute.OtherScore < maxscore)
             {
-                GameObject m_objBestScore = GetGameObjectByName("BestScore");
-                m_objBestScore.SetActive(false);
+                GameObject bestScoreNode = GetGameObjectByName("BestScore");
+                bestScoreNode.SetActive(false);
             }
             else//统计土豪最佳
             {
@@ -228,13 +226,13 @@ public class Settlement : UIBase
     {
         if (button.name == "ButtonBeStrong")
         {
-            SceneController.replaceScene((int)SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         else if (button.name == "ButtonContinue")
         {
             if (m_stage.SType == DataStage.StageType.E_Endless)
             {
-                SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+                SceneController.replaceScene(SceneController.SceneType.E_Game);
             }
             else if (m_stage.SType == DataStage.StageType.E_Stage)
             {
@@ -244,11 +242,11 @@ public class Settlement : UIBase
                 // opening the stage list.
                 if (index == Util.Int(guideTable["jiaocheng"].ToString()))
                 {
-                    SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+                    SceneController.replaceScene(SceneController.SceneType.E_Game);
                 }
                 else
                 {
-                    SceneController.replaceScene((int)SceneController.SceneType.E_Game, "stage/ui_stage");
+                    SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
                 }
                 
             }
@@ -260,7 +258,7 @@ public class Settlement : UIBase
         }
         else if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene((int)SceneController.SceneType.E_Game);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 
@@ -459,35 +457,35 @@ public class Settlement : UIBase
     {
         string missionlabel = "Mission" + index.ToString() + "Name";
         GameObject objMission = GetGameObjectByName(missionlabel);
-        UILabel username = objMission.GetComponent<UILabel>();
+        UILabel nameLabel = objMission.GetComponent<UILabel>();
 
         string perlabel = "Percent" + index.ToString();
         GameObject objPercent = GetGameObjectByName(perlabel);
-        UILabel userpercent = objPercent.GetComponent<UILabel>();
+        UILabel percentLabel = objPercent.GetComponent<UILabel>();
 
 
         if (index == 1)
         {
-            username.text = "1." + m_mission1.Name;
+            nameLabel.text = "1." + m_mission1.Name;
             // Mission 1 is shown as full with no check, because this is reached only after a stage
             // win.
-            userpercent.text = m_mission1.Value.ToString() + "/" + m_mission1.Value.ToString();
+            percentLabel.text = m_mission1.Value.ToString() + "/" + m_mission1.Value.ToString();
 			m_complete1 = GetGameObjectByName("Complete1");
 			m_complete1.SetActive (false);
 
         }
         else if (index == 2)
         {
-            username.text = "2." + m_mission2.Name;
+            nameLabel.text = "2." + m_mission2.Name;
             if (FightUIControll.getInstance().GetCompleteNum() >= 2)
             {
-                userpercent.text = m_mission2.Value.ToString() + "/" + m_mission2.Value.ToString();
+                percentLabel.text = m_mission2.Value.ToString() + "/" + m_mission2.Value.ToString();
             }
             else
             {
                 // Progress uses the run value for mission 1's type for every slot, so all of a
                 // stage's missions are treated as measuring the same thing.
-                userpercent.text = GetMissionNum().ToString() + "/" + m_mission2.Value.ToString();
+                percentLabel.text = GetMissionNum().ToString() + "/" + m_mission2.Value.ToString();
             }
 			m_complete2 = GetGameObjectByName("Complete2");
 			m_complete2.SetActive (false);
@@ -495,14 +493,14 @@ public class Settlement : UIBase
         }
         else if (index == 3)
         {
-            username.text = "3." + m_mission3.Name;
+            nameLabel.text = "3." + m_mission3.Name;
             if (FightUIControll.getInstance().GetCompleteNum() >= 3)
             {
-                userpercent.text = m_mission3.Value.ToString() + "/" + m_mission3.Value.ToString();
+                percentLabel.text = m_mission3.Value.ToString() + "/" + m_mission3.Value.ToString();
             }
             else
             {
-                userpercent.text = GetMissionNum().ToString() + "/" + m_mission3.Value.ToString();
+                percentLabel.text = GetMissionNum().ToString() + "/" + m_mission3.Value.ToString();
             }
 			m_complete3 = GetGameObjectByName("Complete3");
 			m_complete3.SetActive (false);
@@ -542,8 +540,8 @@ public class Settlement : UIBase
             // The analytics coin total is the sum of drop_num over every collected drop id. For
             // example, drops of 100 and 200 report "300".
             LuaTable config = (LuaTable)LuaManager.callFunction("xlsdata/ld_drop", "LuaData_drop.getValueTable", m_dropId[i])[0];
-            int num = Util.Int(config["drop_num"]);
-            coinnum += num;
+            int dropNum = Util.Int(config["drop_num"]);
+            coinnum += dropNum;
         }
 
 
@@ -600,8 +598,8 @@ public class Settlement : UIBase
         // StageStarNum is read here as the stars held before this run. SaveDailytask records the
         // new stars through LocalStageData.StagePass, and the chain relies on that value not being
         // visible yet.
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 1)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 1)
         {
             m_dropId.Add(m_mission1.RewardId);
         }
@@ -622,8 +620,8 @@ public class Settlement : UIBase
 
     void ShowMission2Complete()
     {
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 2)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 2)
         {
             m_dropId.Add(m_mission2.RewardId);
         }
@@ -649,8 +647,8 @@ public class Settlement : UIBase
 
     void ShowMission3Complete()
     {
-        int star2 = GameAttribute.gameAttribute.StageStarNum;
-        if (star2 < 3)
+        int storedStars = GameAttribute.gameAttribute.StageStarNum;
+        if (storedStars < 3)
         {
             m_dropId.Add(m_mission3.RewardId);
         }
@@ -846,21 +844,21 @@ public class Settlement : UIBase
 
     void initBoss()
     {
-        GameObject m_scollView = GetGameObjectByName("BossList");
+        GameObject bossListNode = GetGameObjectByName("BossList");
 
-        TableView m_View = m_scollView.GetComponent<TableView>();
+        TableView bossTable = bossListNode.GetComponent<TableView>();
 
 
         int canCount = FightUIControll.getInstance().GetBossList().Count;
 
         // The cell count is set even when it is zero. The cell callback is attached and the list
         // reloaded only when there is at least one boss.
-        m_View.setCellNumber(canCount);
+        bossTable.setCellNumber(canCount);
 
         if (canCount > 0)
         {
-            m_View.UpdateCell = initBossItem;
-            m_View.Reload();
+            bossTable.UpdateCell = initBossItem;
+            bossTable.Reload();
         }
             
 
@@ -870,10 +868,10 @@ public class Settlement : UIBase
     void initBossItem(int index)
     {
 
-        GameObject m_scollView = GetGameObjectByName("BossList");
-        TableView m_View = m_scollView.GetComponent<TableView>();
+        GameObject bossListNode = GetGameObjectByName("BossList");
+        TableView bossTable = bossListNode.GetComponent<TableView>();
 
-        Transform cell = m_View.getCellAtIndex(index);
+        Transform cell = bossTable.getCellAtIndex(index);
 
         List<BossData> bossList = FightUIControll.getInstance().GetBossList();
 

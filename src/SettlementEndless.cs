@@ -129,11 +129,11 @@ public class SettlementEndless : UIBase
         if (button.name == "ButtonBeStrong")
         {
             UIHome.bRandRole = false;
-            SceneController.replaceScene(1, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         if (button.name == "ButtonContinue")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
         if (button.name == "ButtonShare")
         {
@@ -141,7 +141,7 @@ public class SettlementEndless : UIBase
         }
         if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1);
+            SceneController.replaceScene(SceneController.SceneType.E_Game);
         }
     }
 
@@ -264,10 +264,10 @@ public class SettlementEndless : UIBase
         if (m_ScoreAdd > 0)
         {
             m_scoreAddLabel = GetGameObjectByName("ScoreAddNum");
-            UILabel m_scoreAddLabelComponent = m_scoreAddLabel.GetComponent<UILabel>();
+            UILabel scoreAddLabel = m_scoreAddLabel.GetComponent<UILabel>();
             // A bonus fraction of 0.3 shows as "+30%". The float is printed as is, so rounding
             // error can show extra decimals.
-            m_scoreAddLabelComponent.text = "+" + (m_ScoreAdd * 100).ToString() + "%";
+            scoreAddLabel.text = "+" + (m_ScoreAdd * 100).ToString() + "%";
         }
         else
         {
@@ -279,8 +279,8 @@ public class SettlementEndless : UIBase
         if (m_coinAdd > 0)
         {
             m_coinAddLabel = GetGameObjectByName("CoinAddNum");
-            UILabel m_coinAddLabelComponent = m_coinAddLabel.GetComponent<UILabel>();
-            m_coinAddLabelComponent.text = "+" + (m_coinAdd * 100).ToString() + "%";
+            UILabel coinAddLabel = m_coinAddLabel.GetComponent<UILabel>();
+            coinAddLabel.text = "+" + (m_coinAdd * 100).ToString() + "%";
         }
         else
         {
@@ -292,15 +292,15 @@ public class SettlementEndless : UIBase
     private void initBoss()
     {
         GameObject monsters = GetGameObjectByName("BossList");
-        TableView m_bossList = monsters.GetComponent<TableView>();
+        TableView bossTable = monsters.GetComponent<TableView>();
         int currentBossCount = FightUIControll.getInstance().GetBossList().Count;
         // The cell count is set even when it is 0. The cell callback and Reload are set up only
         // when at least one boss was beaten.
-        m_bossList.setCellNumber(currentBossCount);
+        bossTable.setCellNumber(currentBossCount);
         if (currentBossCount > 0)
         {
-            m_bossList.UpdateCell = new TableView.UpdateCellDelegate(initBossItem);
-            m_bossList.Reload();
+            bossTable.UpdateCell = new TableView.UpdateCellDelegate(initBossItem);
+            bossTable.Reload();
         }
     }
 
@@ -311,20 +311,20 @@ public class SettlementEndless : UIBase
     private void initBossItem(int index)
     {
         GameObject monsters = GetGameObjectByName("BossList");
-        TableView m_bossList = monsters.GetComponent<TableView>();
-        Transform transform = m_bossList.getCellAtIndex(index);
+        TableView bossTable = monsters.GetComponent<TableView>();
+        Transform cell = bossTable.getCellAtIndex(index);
         List<BossData> datalist = FightUIControll.getInstance().GetBossList();
-        DataMonster newmosterdata = new DataMonster(datalist[index].id);
+        DataMonster monsterData = new DataMonster(datalist[index].id);
 
-        Transform bosslevel = transform.FindChild("Boss1Level");
+        Transform bosslevel = cell.FindChild("Boss1Level");
         UILabel bosslevelCom = bosslevel.GetComponent<UILabel>();
         // The label's current text is used as the format string, so this must run only once per
         // cell, or the placeholder is already used up.
         bosslevelCom.text = String.Format(bosslevelCom.text, datalist[index].level);
 
-        Transform boss = transform.FindChild("Boss1Icon");
+        Transform boss = cell.FindChild("Boss1Icon");
         UISprite bossSprite = boss.GetComponent<UISprite>();
-        bossSprite.spriteName = "card" + newmosterdata.ImageId;
+        bossSprite.spriteName = "card" + monsterData.ImageId;
     }
 
     //记录每日任务

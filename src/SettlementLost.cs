@@ -55,12 +55,12 @@ public class SettlementLost : UIBase
             GameObject shareButton = GetGameObjectByName("ButtonShare");
             shareButton.SetActive(false);
 
-            GameObject continueButton = GetGameObjectByName("ButtonBeStrong");
+            GameObject beStrongButton = GetGameObjectByName("ButtonBeStrong");
             string appName = SimpleFramework.AppConst.AppName;
             if (appName == "happyrun")
-                continueButton.transform.localPosition = new Vector3(0, -185, 0);
+                beStrongButton.transform.localPosition = new Vector3(0, -185, 0);
             else if (appName == "doulong")
-                continueButton.transform.localPosition = new Vector3(0, -260, 0);
+                beStrongButton.transform.localPosition = new Vector3(0, -260, 0);
 
         }
     }
@@ -114,13 +114,13 @@ public class SettlementLost : UIBase
         if (button.name == "ButtonBeStrong")
         {
             UIHome.bRandRole = false;
-            SceneController.replaceScene(1, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "homepage/ui_home", "CharacterLevelUp/ui_CharacterLevelUp");
         }
         // Continue and Close both go back to the stage list. The endless screen instead replaces
         // the scene with no panel given.
         if (button.name == "ButtonContinue")
         {
-            SceneController.replaceScene(1, "stage/ui_stage");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
         }
         if (button.name == "ButtonShare")
         {
@@ -128,7 +128,7 @@ public class SettlementLost : UIBase
         }
         if (button.name == "ButtonClose")
         {
-            SceneController.replaceScene(1, "stage/ui_stage");
+            SceneController.replaceScene(SceneController.SceneType.E_Game, "stage/ui_stage");
         }
     }
 

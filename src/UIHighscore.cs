@@ -47,8 +47,8 @@ public class UIHighscore : UIBase
         // initLayer reads data_highscore, so getData must run first.
         initLayer();
 
-        GameObject obj = GameObject.Find("list_rank");
-        script = obj.GetComponent<TableView>();
+        GameObject rankList = GameObject.Find("list_rank");
+        script = rankList.GetComponent<TableView>();
 
         // The count includes any placeholder row inserted by getData.
         int itemNum = data_highscore.RankList.Count;
@@ -235,11 +235,11 @@ public class UIHighscore : UIBase
         {
             RankData ra = new RankData();
 
-            LuaTable temp = (LuaTable)rank[(object)i];
+            LuaTable rankRow = (LuaTable)rank[(object)i];
 
-            ra.rank = Util.Int(temp["rank"]);
-            ra.name = temp["name"].ToString();
-            ra.score = Util.Int(temp["value"]);
+            ra.rank = Util.Int(rankRow["rank"]);
+            ra.name = rankRow["name"].ToString();
+            ra.score = Util.Int(rankRow["value"]);
 
             hd.RankList.Add(ra);
         }
@@ -299,7 +299,7 @@ public class UIHighscore : UIBase
         {
             return "0";
         }
-        string a = string.Empty;
+        string result = string.Empty;
         var targetNumber = score;
         do
         {
@@ -321,12 +321,12 @@ public class UIHighscore : UIBase
             {
                 str = tempNumber.ToString();
             }
-            a = string.Format("{0},{1}", str, a);
+            result = string.Format("{0},{1}", str, result);
         } while (targetNumber > 0);
         // Every pass appends a trailing comma, and this strips the last one, so 1234567 gives
         // "1,234,567".
-        a = a.Substring(0, a.Length - 1);
-        return a;
+        result = result.Substring(0, result.Length - 1);
+        return result;
     }
 
     //---------------------------------------
@@ -358,7 +358,7 @@ public class UIHighscore : UIBase
         byte[] data = LuaManager.getLuaSendData(protoName);
 
         NetworkManager nMgr = NetworkManager.getInstance();
-        nMgr.SendMessage((int)protoId, data, NetworkCallback);
+        nMgr.SendMessage(protoId, data, NetworkCallback);
     }
 
 
@@ -375,8 +375,8 @@ public class UIHighscore : UIBase
                 bool succeed = Util.Bool(extraTable["succeed"]);
                 if (succeed)
                 {
-                    int severTime = Util.Int(resultTable["time"]);
-                    getReward(severTime);
+                    int serverTime = Util.Int(resultTable["time"]);
+                    getReward(serverTime);
                 }
                 else
                 {
@@ -432,7 +432,7 @@ public class UIHighscore : UIBase
     }
 
 
-    private void getReward(int severTime)
+    private void getReward(int serverTime)
     {
         LuaTable localInfo = LuaManager.Instance["localdata/localplayerinfo"].getTable("LocalPlayerInfo");
         int rankreward_state = Util.Int(localInfo["m_rankrewardState"]);
@@ -474,7 +474,7 @@ public class UIHighscore : UIBase
             // The server time is taken as seconds since 1970-01-01 and converted to local time, to
             // match the locally stored claim time.
             DateTime origin = DateTime.Parse(DateTime.Now.ToString("1970-01-01 00:00:00"));
-            origin = origin.AddSeconds(severTime);
+            origin = origin.AddSeconds(serverTime);
             origin = tz2.ToLocalTime(origin);
             TimeSpan now_past = origin - new DateTime(1970, 1, 2, 10, 0, 0);
             long now_time = (long)now_past.TotalSeconds;
